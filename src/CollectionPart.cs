@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class CollectionPart
+{
+    public CollectionRarity Rarity;
+    public CollectionItem Parent;
+    public int ID;
+    public bool Unlocked;
+    public bool JustUnlocked;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ScoreFlagMacro : MonoBehaviour{
+    public UILabel Label;
+    public UISprite Flag;
+}

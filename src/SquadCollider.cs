@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SquadCollider : MonoBehaviour
+{
+    public Squad Squad;
+
+}

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Assets.Code.Gameplay.AI;
-using Shell;
+using static Shell;
 using UnityEngine;
 
 public class Boss : Unit
@@ -25,7 +25,7 @@ public class Boss : Unit
     private bool m_isSlowing;
     private Vector3[] m_waypoints;
     private int m_currentWaypoint;
-    private ShellPathInfos m_shellPathInfos;
+    private Shell.ShellPathInfos m_shellPathInfos;
     private float m_timeNextTargetCheck;
 
     public override float Spacing

@@ -37,7 +37,7 @@ public class BossGeneric : Unit
 
     public static Squad Create(GameObject spawnPoint, BossSaveData data)
     {
-        GameObject bossGo = Instantiate(Resources.Load("BossGeneric/BossGeneric"), spawnPoint.transform.position, Quaternion.identity) as GameObject;
+        GameObject bossGo = Object.Instantiate(Resources.Load("BossGeneric/BossGeneric"), spawnPoint.transform.position, Quaternion.identity) as GameObject;
 
         BuildBossModel(bossGo, data, false);
 
@@ -108,25 +108,25 @@ public class BossGeneric : Unit
         GameObject deco1Go = null;
 
         if (legs != null)
-            legsGo = Instantiate(legs) as GameObject;
+            legsGo = Object.Instantiate(legs) as GameObject;
 
         if (bossMgr.PrefabBody.gameObject != null)
-            bodyGo = Instantiate(bossMgr.PrefabBody.gameObject) as GameObject;
+            bodyGo = Object.Instantiate(bossMgr.PrefabBody.gameObject) as GameObject;
 
         if (longCannon != null)
-            longCannonGo = Instantiate(longCannon) as GameObject;
+            longCannonGo = Object.Instantiate(longCannon) as GameObject;
 
         if (canon0 != null)
-            canon0Go = Instantiate(canon0) as GameObject;
+            canon0Go = Object.Instantiate(canon0) as GameObject;
 
         if (canon1 != null)
-            canon1Go = Instantiate(canon1) as GameObject;
+            canon1Go = Object.Instantiate(canon1) as GameObject;
 
         if (deco0 != null)
-            deco0Go = Instantiate(deco0) as GameObject;
+            deco0Go = Object.Instantiate(deco0) as GameObject;
 
         if (deco1 != null)
-            deco1Go = Instantiate(deco1) as GameObject;
+            deco1Go = Object.Instantiate(deco1) as GameObject;
 
         if (legsGo != null)
             bossMgr.Legs = legsGo.GetComponent<BossLegsMonoBehavior>();
@@ -886,7 +886,7 @@ public class BossGeneric : Unit
 
     private void CreateAttachShadow(GameObject prefab, GameObject parent)
     {
-        GameObject go = Instantiate(prefab, parent.transform.position, Quaternion.identity) as GameObject;
+        GameObject go = Object.Instantiate(prefab, parent.transform.position, Quaternion.identity) as GameObject;
 
         ShadowBehavior sb = go.GetComponent<ShadowBehavior>();
         sb.ParentToFollow = parent;
@@ -1007,7 +1007,7 @@ public class BossGeneric : Unit
             s.Paused = true;
 
         {
-            BehaviorTree tree = new BehaviorTree();
+            BehaviorTree tree = new BehaviorTree(null, 0.016f);
             yield return new WaitForSeconds(0.05f);
             {
                 PlayTween play = new PlayTween("CinematicMode", 0);
@@ -1023,7 +1023,7 @@ public class BossGeneric : Unit
         yield return new WaitForSeconds(0.1f);
 
         GameObject cameraUIGo = GameObject.Find("CameraUI");
-        GameObject cinematicGo = Instantiate(Resources.Load("Micro/CinematicMode"), cameraUIGo.transform.position, Quaternion.identity) as GameObject;
+        GameObject cinematicGo = Object.Instantiate(Resources.Load("Micro/CinematicMode"), cameraUIGo.transform.position, Quaternion.identity) as GameObject;
         cinematicGo.name = "CinematicMode";
 
         GenericTool.SetParentNGUI(cinematicGo, cameraUIGo);
@@ -1154,7 +1154,7 @@ public class BossGeneric : Unit
 
             yield return new WaitForSeconds(0.12f);
 
-            BehaviorTree tree = new BehaviorTree();
+            BehaviorTree tree = new BehaviorTree(null, 0.016f);
             CameraShake shake = new CameraShake(0.15f, 1.0f);
             tree.AddChild(shake);
 
@@ -1195,7 +1195,7 @@ public class BossGeneric : Unit
 
             yield return new WaitForSeconds(0.12f);
 
-            BehaviorTree tree = new BehaviorTree();
+            BehaviorTree tree = new BehaviorTree(null, 0.016f);
             CameraShake shake = new CameraShake(0.15f, 1.0f);
             tree.AddChild(shake);
 
@@ -1224,7 +1224,7 @@ public class BossGeneric : Unit
 
             yield return new WaitForSeconds(0.12f);
 
-            BehaviorTree tree = new BehaviorTree();
+            BehaviorTree tree = new BehaviorTree(null, 0.016f);
             CameraShake shake = new CameraShake(0.15f, 1.0f);
             tree.AddChild(shake);
 
@@ -1261,7 +1261,7 @@ public class BossGeneric : Unit
         }
 
         {
-            BehaviorTree tree = new BehaviorTree();
+            BehaviorTree tree = new BehaviorTree(null, 0.016f);
             {
                 PlayTween play = new PlayTween("CinematicMode", 1);
                 tree.AddChild(play);

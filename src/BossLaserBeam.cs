@@ -229,7 +229,7 @@ public class BossLaserBeam : MonoBehaviour
 
         m_curentTimer += Time.deltaTime;
 
-        if (UpgradeType == BossMonoBehavior.BossPartCannonType.None)
+        if (UpgradeType == BossMonoBehavior.BossPartCannonType.Basic)
         {
             UpdateLineRay();
         }
@@ -289,7 +289,7 @@ public class BossLaserBeam : MonoBehaviour
             m_state = LaserState.ATTACK;
 
             Vector3 position = TowerPosition;
-            List<Squad> squad = SoldiersManager.Instance.GetSquads(TeamCategory.Mercenary);
+            List<Squad> squad = SoldiersManager.Instance.GetSquads(TeamInformations.TeamPlayer);
             float distMin = float.MaxValue;
             Squad closestSquad = null;
             foreach (Squad squadIt in squad)
@@ -345,7 +345,7 @@ public class BossLaserBeam : MonoBehaviour
             m_curentTimer = 0f;
             Vector3 position = TowerPosition;
             
-            List<Squad> squad = SoldiersManager.Instance.GetSquads(TeamCategory.Mercenary);
+            List<Squad> squad = SoldiersManager.Instance.GetSquads(TeamInformations.TeamPlayer);
             float distMin = float.MaxValue;
             Squad closestSquad = null;
             foreach (Squad squadIt in squad)
@@ -423,7 +423,7 @@ public class BossLaserBeam : MonoBehaviour
             m_curentTimer = 0f;
             Vector3 position = TowerPosition;
 
-            List<Squad> squad = SoldiersManager.Instance.GetSquads(TeamCategory.Mercenary);
+            List<Squad> squad = SoldiersManager.Instance.GetSquads(TeamInformations.TeamPlayer);
             float distMin = float.MaxValue;
             Squad closestSquad = null;
             foreach (Squad squadIt in squad)
@@ -509,7 +509,7 @@ public class BossLaserBeam : MonoBehaviour
 
         Vector3 position = TowerPosition;
         position.y = 0f;
-        List<Squad> squad = SoldiersManager.Instance.GetSquads(TeamCategory.Mercenary);
+        List<Squad> squad = SoldiersManager.Instance.GetSquads(TeamInformations.TeamPlayer);
         float distMin = float.MaxValue;
         Squad closestSquad = null;
         foreach (Squad squadIt in squad)
@@ -629,7 +629,7 @@ public class BossLaserBeam : MonoBehaviour
         bool toFar = false;
 
         int deadSoldierCount = 0;
-        List<Squad> squad = SoldiersManager.Instance.GetSquads(TeamCategory.Mercenary);
+        List<Squad> squad = SoldiersManager.Instance.GetSquads(TeamInformations.TeamPlayer);
         foreach (Squad squadIt in squad)
         {
             for (int id = squadIt.Units.Count - 1; id >= 0; id--)
@@ -642,7 +642,7 @@ public class BossLaserBeam : MonoBehaviour
 
                     squadIt.Units[id].Hit(DirectDamage);
 
-                    if (m_target != squadIt.Units[id] && squadIt.Units[id].Team == TeamCategory.Mercenary && squadIt.Units[id].Life <= 0)
+                    if (m_target != squadIt.Units[id] && squadIt.Units[id].Team == TeamInformations.TeamPlayer && squadIt.Units[id].Life <= 0)
                         deadSoldierCount++;
 
                 }
@@ -677,7 +677,7 @@ public class BossLaserBeam : MonoBehaviour
         if (m_state == LaserState.ATTACK)
             return true;
 
-        Squad squad = SoldiersManager.Instance.GetSquad(TeamCategory.Mercenary);
+        Squad squad = SoldiersManager.Instance.GetSquad(TeamInformations.TeamPlayer);
         float distance = GenericTool.GetDistanceWithoutYSq(squad.CenterOfMass, TowerPosition);
 
         bool isInRange = distance >= LaserMinRange * LaserMinRange;
@@ -700,7 +700,7 @@ public class BossLaserBeam : MonoBehaviour
 
     private List<Unit> FindTarget()
     {
-        List<Squad> squad = SoldiersManager.Instance.GetSquads(TeamCategory.Mercenary);
+        List<Squad> squad = SoldiersManager.Instance.GetSquads(TeamInformations.TeamPlayer);
         List<Unit> soldiersInRange = new List<Unit>();
         foreach (Squad squadIt in squad)
         {

@@ -166,7 +166,7 @@ internal class Bunker : Unit
 	
 	private void SpawnUnits()
 	{
-		AIScript aiScript = new SpawnAction(0, GameObject.transform.position, m_bunker.SpawnFormationName, -1,null);
+		SpawnAction aiScript = new SpawnAction(0, GameObject.transform.position, m_bunker.SpawnFormationName, -1,null);
 		aiScript.Script = "SquadFollowPlayer";
 		aiScript.Update();
 		

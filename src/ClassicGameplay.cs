@@ -1346,7 +1346,7 @@ public class ClassicGameplay : MonoBehaviour
 
         if (colorConsumption == true && GlobalsVariables.ShootRateBoost == true)
         {
-            PowerUpsManager.Instance.PowerUpConsumption(PowerUpsManager.PowerUpsType.ShootFrequency, GlobalsVariables.ShootRateDuration, PowerUpsManager.PowerUpsType.ShootFrequency);
+            PowerUpsManager.Instance.PowerUpConsumption(PowerUpsManager.PowerUpsType.ShootFrequency, GlobalsVariables.ShootRateDuration, PowerUpsManager.PowerUpsType.ShootFrequency, false);
         }
         return true;
     }
@@ -1396,7 +1396,7 @@ public class ClassicGameplay : MonoBehaviour
 
         if (colorConsumption == true && GlobalsVariables.ShootRateBoost == true)
         {
-            PowerUpsManager.Instance.PowerUpConsumption(PowerUpsManager.PowerUpsType.ShootFrequency, GlobalsVariables.ShootRateDuration, PowerUpsManager.PowerUpsType.ShootFrequency);
+            PowerUpsManager.Instance.PowerUpConsumption(PowerUpsManager.PowerUpsType.ShootFrequency, GlobalsVariables.ShootRateDuration, PowerUpsManager.PowerUpsType.ShootFrequency, false);
         }
     }
 

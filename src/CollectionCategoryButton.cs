@@ -43,13 +43,13 @@ public class CollectionCategoryButton : MonoBehaviour
 
     public void VerifyUnlockedCollection()
     {
-        UnlockedItemIndicator.SetActive(Grid.HasJustUnlockedCard(Category));
+        UnlockedItemIndicator.SetActive(CollectionManager.HasJustUnlockedCard(Category));
         UpdateProgress();
     }
 
     public void UpdateProgress()
     {
-        FillingRatio = Grid.GetFillingRatio(Category);
+        FillingRatio = CollectionManager.GetFillingRatio(Category);
         progressBar.value = FillingRatio;
     }
 

@@ -147,7 +147,7 @@ public class HeliPigment : FlyingUnit
 
 	public static Squad Create(Vector3 position)
 	{
-		Squad squad = SoldiersManager.Instance.CreateASquadOf(Resources.Load("HeliPigment"), 100, Vector3.zero, null, 0, attack: false, string.Empty, show: false, fromEditor: true, select: true, swarm: true);
+		Squad squad = SoldiersManager.Instance.CreateASquadOf(Resources.Load("HeliPigment"), 100, Vector3.zero, null, 0, false, string.Empty, false, true, true, true);
 		squad.DisableShoot = true;
 		squad.FirstUnit.InitializePosition(position);
 		return squad;

@@ -251,7 +251,7 @@ class InputsGameplay
                 else {
 
                     Squad f = SoldiersManager.Instance.ClosestSquadAtPosition(UI.Instance.ComputeWorldPos(InputsManager.Instance.InputScreen0.Position), -1, out sqDistance);
-                    if (f != null && f.Team != Team.Team0 && sqDistance < SimpleClickSelectionOffsetMax*SimpleClickSelectionOffsetMax)
+                    if (f != null && f.Team != TeamInformations.TeamPlayer && sqDistance < SimpleClickSelectionOffsetMax*SimpleClickSelectionOffsetMax)
                     {
                         SoldiersManager.Instance.CurrentSquad.TargetSquad = f;
                     }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 public class MercenaryGatling : Mercenary
 {
-    public MercenaryGatlingInfos Infos;
+    public MercenaryGatlingLiteInfos Infos;
 
     private Vector3 m_offsetCircle = new Vector3(-1.01f, 0f, -1.36f); 
 

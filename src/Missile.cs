@@ -184,7 +184,7 @@ public class Missile : MonoBehaviour
 
         int numSoldierBlow = 0;
 
-        var squads = SoldiersManager.Instance.GetSquads(Unit.UnitTeam.Hero);
+        var squads = SoldiersManager.Instance.GetSquads(TeamInformations.TeamPlayer);
 
         foreach (var squad in squads)
         {
@@ -194,7 +194,7 @@ public class Missile : MonoBehaviour
                 {
                     unit.Hit(damage);
 
-                    if (unit.Team == Unit.UnitTeam.Hero && unit.Life <= 0)
+                    if (unit.Team == TeamInformations.TeamPlayer && unit.Life <= 0)
                     {
                         numSoldierBlow++;
                     }
@@ -212,7 +212,7 @@ public class Missile : MonoBehaviour
 
     private bool EnemyAround()
     {
-        var squads = SoldiersManager.Instance.GetSquads(Unit.UnitTeam.Hero);
+        var squads = SoldiersManager.Instance.GetSquads(TeamInformations.TeamPlayer);
 
         foreach (var squad in squads)
         {
@@ -223,7 +223,7 @@ public class Missile : MonoBehaviour
                 {
                     unit.Hit(Damage);
 
-                    if (unit.Team == Unit.UnitTeam.Hero && unit.Life <= 0)
+                    if (unit.Team == TeamInformations.TeamPlayer && unit.Life <= 0)
                     {
                         return true;
                     }

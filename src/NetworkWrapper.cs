@@ -11,11 +11,13 @@ public class NetworkWrapper : MonoBehaviour
     public const string IOS_PaymentMode = "Z4";
     public const string Android_PaymentMode = "Z1";
     // Adresse du serveur de jeu
-    public const string ServerAddress = "https://game-api.example/json/TactileWars/v1/";
+    public static string ServerAddress { get { return ServerHost("https://game-api.example") + "/json/TactileWars/v1/"; } }
     // Adresse du serveur du shop et de l'api
-    public const string ServerAddressShop = "https://game-api.example/json/Store/v2/";
+    public static string ServerAddressShop { get { return ServerHost("https://game-api.example") + "/json/Store/v2/"; } }
     // Adresse d'interrogation de l'état de disponibilité du serveur
-    public const string ServerMaintenanceCheckAddress = "http://status.example/status/tactilewars.json";
+    public static string ServerMaintenanceCheckAddress { get { return ServerHost("http://status.example") + "/status/tactilewars.json"; } }
+    // TACTILEWARS_SERVER (ex. http://127.0.0.1:5080) remplace l'hôte par défaut
+    static string ServerHost(string defaultHost) { return Environment.GetEnvironmentVariable("TACTILEWARS_SERVER") ?? defaultHost; }
     public const string CurrentServerVersion = "";
 
     private static NetworkWrapper s_instance = null;
@@ -340,7 +342,7 @@ public class NetworkWrapper : MonoBehaviour
         UpdatePlayer(handler, new KeyValuePair<string, object>("map_unlocked", extensions));
     }
 
-    public virtual void UpdatePlayerXP(int level, int xp, System.Action<HttpServiceJSONCall.ConnectionState, SimpleJSON.JSONNode> handler)
+    public virtual void UpdatePlayerXP(int level, int xp, System.Action<HttpServiceJSONCall.ConnectionState, SimpleJSON.JSONNode> handler = null)
     {
         UpdatePlayer(handler, new KeyValuePair<string, object>("level", level), new KeyValuePair<string, object>("xp", xp));
     }

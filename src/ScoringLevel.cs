@@ -292,7 +292,7 @@ public class ScoringLevel : MonoBehaviour
 
     private void CheckSuccesValidation()
     {
-        if (ClassicGameplay.BossModeActive != ClassicGameplay.BossModeState.Regular)
+        if (ClassicGameplay.BossModeActive != ClassicGameplay.BossModeState.None)
         {
             return;
         }
@@ -1485,7 +1485,7 @@ public class ScoringLevel : MonoBehaviour
             int totalGold = gainMoney + moneyBonus;
             Debug.Log("money won " + totalGold);
             m_medals += totalGold;
-            int gainXp = scoreDataProxy.GetXp(this.NoteAsInt, terrainCount, LevelAttack.CurrentMapWeight);
+            float gainXp = scoreDataProxy.GetXp(this.NoteAsInt, terrainCount, LevelAttack.CurrentMapWeight);
             m_xp = gainXp;
 
             if (!m_earnRewards)

@@ -99,7 +99,7 @@ internal class ShootManager
 		this.m_shoots.Add(shoot);
 		
 		string textureName = "shootYellow";
-		if (team != (int)TeamInformation.EnumTeam.Yellow)
+		if (team != (int)TeamInformations.TeamPlayer)
 			textureName = "shootRed";
 		if (string.IsNullOrEmpty(overrideName) == false)
 			textureName = overrideName;
@@ -123,7 +123,7 @@ internal class ShootManager
 		this.m_explosiveShoots.Add(shoot);
 		
 		string textureName = "shootYellow";
-		if (team != (int)TeamInformation.EnumTeam.Yellow)
+		if (team != (int)TeamInformations.TeamPlayer)
 			textureName = "shootRed";
 		if (string.IsNullOrEmpty(overrideName) == false)
 			textureName = overrideName;

@@ -72,7 +72,7 @@ class ShootSpecial : Shoot
 			return;
 		
 		//invincible powerup
-		if (target.Squad.PowerUpConsumed == true && PowerUpsManager.Instance.PowerUpActual == PowerUpsManager.PowerUpsType.Invincibility && target.Team == (int)TeamInformation.EnumTeam.Yellow)
+		if (target.Squad.PowerUpConsumed == true && PowerUpsManager.Instance.PowerUpActual == PowerUpsManager.PowerUpsType.Invincibility && target.Team == (int)TeamInformations.TeamPlayer)
 			return;
 		
 		Vector3 directionProjectile = this.Velocity.normalized;
@@ -94,7 +94,7 @@ class ShootSpecial : Shoot
 		
 		target.Hit(this.Damage);
 		
-		if (wasDying == true && this.EmitterItemIndex != -1 && target.Team == (int)TeamInformation.EnumTeam.Yellow && target.Life <= 0)
+		if (wasDying == true && this.EmitterItemIndex != -1 && target.Team == (int)TeamInformations.TeamPlayer && target.Life <= 0)
 		{
 			GameHistoriesManager.Instance.AddLoseSoldierFromItemAction(1, this.EmitterItemIndex);
 		}
@@ -138,7 +138,7 @@ class ShootSpecial : Shoot
 				
 				unit.Hit(this.AreaDamage);
 				
-				if (wasDying == true && this.EmitterItemIndex != -1 && unit.Team == (int)TeamInformation.EnumTeam.Yellow && unit.Life <= 0)
+				if (wasDying == true && this.EmitterItemIndex != -1 && unit.Team == (int)TeamInformations.TeamPlayer && unit.Life <= 0)
 				{
 					GameHistoriesManager.Instance.AddLoseSoldierFromItemAction(1, this.EmitterItemIndex);
 				}

@@ -360,7 +360,7 @@ public class SoldiersManager : MonoBehaviour
         return CreateASquadOf(prefab, team, otherSquad.CenterOfMass, newPositions, otherSquad.TeamInformation.AlternativeIndex);
     }
 
-    public Squad CreateASquadOf(UnityEngine.Object prefab, int team, Vector3 position, List<Vector3> formation, int alternativeIndex = 0, bool addLeader = true, string nameLeader = "",
+    public Squad CreateASquadOf(UnityEngine.Object prefab, int team, Vector3 position, List<Vector3> formation = null, int alternativeIndex = 0, bool addLeader = true, string nameLeader = "",
         bool latePresenceBuild = false, bool noSquadCollider = false, bool displayCross = true, bool isPrefab = true)
     {
         if (formation == null)

@@ -145,7 +145,7 @@ public class SpawnAction : BehaviorNode, IOutableBehavior
 
         Squad s =
             SoldiersManager.Instance.CreateASquadOf(null, TeamInformations.Instance.CurrentEnemyTeam, m_position,
-                positions, levelUp: 0, isLeader0: LeaderPosition != -1, leaderNameStr: NameLeader, removeLast: false, fromStart: false, pauseSquad: true);
+                positions, alternativeIndex: 0, addLeader: LeaderPosition != -1, nameLeader: NameLeader, latePresenceBuild: false, noSquadCollider: false, displayCross: true);
 
         TeamInformations.Instance.CurrentEnemyTeam = teamIndex;
 
@@ -172,7 +172,7 @@ public class SpawnAction : BehaviorNode, IOutableBehavior
             }
         }
 
-        if ((ClassicGameplay.Instance.State != ClassicGameplay.State.Init) && !GlobalsVariables.Stealth)
+        if ((ClassicGameplay.Instance.State != ClassicGameplay.GameState.Cinematic) && !GlobalsVariables.Stealth)
         {
             GameObject warningsParent = GameObject.Find("WarningsParent");
 

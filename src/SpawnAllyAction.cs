@@ -21,8 +21,8 @@ public class SpawnAllyAction : BehaviorNode
     protected override NodeState UpdateInternal()
     {
         SoldiersManager.Instance.CreateASquadOf(null, 0, m_spawnPosition,
-            FormationsManager.QuadFormation(m_quantity), levelUp: 0, isLeader0: true, leaderNameStr: string.Empty, removeLast: false,
-            fromStart: false, pauseSquad: true);
+            FormationsManager.QuadFormation(m_quantity), alternativeIndex: 0, addLeader: true, nameLeader: string.Empty, latePresenceBuild: false,
+            noSquadCollider: false, displayCross: true);
 
         return NodeState.Success;
     }

@@ -765,7 +765,7 @@ public class Squad : IScriptOwner
     public void AddRootSequence(RootSequence root)
     {
         if (this.AITree == null)
-            AITree = new BehaviorTree(this);
+            AITree = new BehaviorTree(this, 0.2f);
         AITree.AddRootSequence(root);
     }
 

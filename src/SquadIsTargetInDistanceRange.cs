@@ -24,7 +24,7 @@ public class SquadIsTargetInDistanceRange : BehaviorNode, IOutableBehavior
 	protected override NodeState UpdateInternal()
 	{
 		Squad thisSquad = CurrentOwner as Squad;
-		var squadsPlayer = SoldiersManager.Instance.GetSquads( EntitySide.PLAYER );
+		var squadsPlayer = SoldiersManager.Instance.GetSquads( TeamInformations.TeamPlayer );
 
 		// Determine si cela fais partie d'une range donnee en distance ou directe aux squads du player
 		if (!string.IsNullOrEmpty(DistanceName) && !string.IsNullOrEmpty(SquadName))

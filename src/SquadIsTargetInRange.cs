@@ -20,7 +20,7 @@ public class SquadIsTargetInRange : BehaviorNode, IOutableBehavior
 		}
 		else
 		{
-			List<Squad> squadsPlayer = SoldiersManager.Instance.GetSquads(EntitySide.PLAYER);
+			List<Squad> squadsPlayer = SoldiersManager.Instance.GetSquads(TeamInformations.TeamPlayer);
 			thisSquad.FirstUnit.FindTarget(squadsPlayer);
 			if (thisSquad.FirstUnit.Target != null)
 			{

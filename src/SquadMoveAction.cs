@@ -42,7 +42,7 @@ public class SquadMoveAction : BehaviorNode
 		if (thisSquad != null) {
 			squads.Add (thisSquad);
 		} else {
-			squads = SoldiersManager.Instance.GetSquads (EntitySide.PLAYER);
+			squads = SoldiersManager.Instance.GetSquads (TeamInformations.TeamPlayer);
 		}
 
 		if (m_isInitialized == false)

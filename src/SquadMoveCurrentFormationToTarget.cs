@@ -17,7 +17,7 @@ public class SquadMoveCurrentFormationToTarget : BehaviorNode
 		Vector3 direction;
 		if (!m_isInitialized)
 		{
-			m_destination = SoldiersManager.Instance.GetSquad( EntitySide.PLAYER ).FirstUnit.Position ;
+			m_destination = SoldiersManager.Instance.GetSquad( TeamInformations.TeamPlayer ).FirstUnit.Position ;
 			direction = m_destination - thisSquad.CenterOfMass;			
 
 			foreach (Unit unit in thisSquad.Units)

@@ -14,7 +14,7 @@ public class SquadMoveToPlayer : BehaviorNode
 	{
 		Squad thisSquad = CurrentOwner as Squad;
 		
-		m_destination = SoldiersManager.Instance.GetSquad( EntitySide.PLAYER ).FirstUnit.Position;
+		m_destination = SoldiersManager.Instance.GetSquad( TeamInformations.TeamPlayer ).FirstUnit.Position;
 		Vector3 direction = m_destination - thisSquad.FirstUnit.Position;
 		if (direction.sqrMagnitude < DistanceContinueMove*DistanceContinueMove)
 		{

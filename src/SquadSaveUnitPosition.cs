@@ -36,7 +36,7 @@ public class SquadSaveUnitPosition : BehaviorNode
 		}
 
 		if( squads.Count == 0 )
-			squads = SoldiersManager.Instance.GetSquads (EntitySide.PLAYER);
+			squads = SoldiersManager.Instance.GetSquads (TeamInformations.TeamPlayer);
 
 		if (squads != null)
 		{

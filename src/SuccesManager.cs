@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using CommonLoader;
+using static CommonLoader;
 using SimpleJSON;
 using System;
 using Logger = UnityEngine.Logger;

@@ -22,7 +22,7 @@ public class VictoryAction : BehaviorNode
 
     protected override NodeState UpdateInternal()
     {
-        if (ClassicGameplay.BossModeActive != ClassicGameplay.BossState.None)
+        if (ClassicGameplay.BossModeActive != ClassicGameplay.BossModeState.None)
         {
             //executing vanilla behavior for boss
             if(m_bossScript == null)

@@ -24,7 +24,7 @@ public class WaitSoldierAround : BehaviorNode
         GameObject location = GameObject.Find(Location);
         Vector3 pos = location.transform.position;
 
-        List<Squad> squads = SoldiersManager.Instance.GetSquads(PlayerID.Sergio);
+        List<Squad> squads = SoldiersManager.Instance.GetSquads(TeamInformations.TeamPlayer);
 
         foreach (Squad s in squads)
         {

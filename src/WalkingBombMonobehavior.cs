@@ -172,7 +172,7 @@ public class WalkingBombUnit : Unit
         m_currentWaypoint = 0;
         m_path.ClearCorners();
         bool result;
-        if (ClassicGameplay.BossModeActive == ClassicGameplay.BossMode.NONE)
+        if (ClassicGameplay.BossModeActive == ClassicGameplay.BossModeState.None)
         {
             result = NavMesh.CalculatePath(Position, destination, SoldiersManager.NavmeshPassableMask, m_path.NavPath);
         }

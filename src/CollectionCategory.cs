@@ -1,0 +1,8 @@
+public enum CollectionCategory
+{
+	Attack,
+	Fame,
+	GDC,
+	Skin,
+	Boss,
+}

@@ -1,0 +1,6 @@
+public enum CollectionRarity
+{
+	Silver,
+	Gold,
+	Platinium,
+}

@@ -1,0 +1,10 @@
+public enum CollectionType
+{
+	Mercenary,
+	Potion,
+	GradeMedal,
+	Boss,
+	Skin,
+	Skin_Premium,
+	Title,
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+// The grid of the collection window: shows the boards of one category.
+public class GridCollection : MonoBehaviour
+{
+	public void ShowCategory(CollectionCategory category)
+	{
+		foreach (CollectionBoard board in GetComponentsInChildren<CollectionBoard>(true))
+			board.gameObject.SetActive(board.Item != null && board.Item.Category == category);
+	}
+}

@@ -1,0 +1,4 @@
+public interface IOutableBehavior
+{
+    string NodeDestinationGuid { get; set; }
+}

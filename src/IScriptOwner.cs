@@ -1,0 +1,6 @@
+public interface IScriptOwner
+{
+    bool Enabled { get; set; }
+    bool Paused { get; set; }
+    bool Resume { get; set; }
+}

@@ -1,0 +1,232 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+// The player's headquarters map ("CreationMap" scene): loads the player, shows his money and keys,
+// lets him drag defence items onto his tiles and opens the shop, collection and ranking menus.
+public class LevelCreation : MacroLevelCommon
+{
+	public enum LevelCreationState
+	{
+		Idle,
+		Dragging,
+		ChooseDifficulty,
+		ValidateTerritory,
+		Menu,
+	}
+
+	public static new LevelCreation Instance;
+	public static bool ShowFade = false;
+
+	public LevelCreationState State = LevelCreationState.Idle;
+	public int CostMax = 100;
+	public bool BlockMapModification;
+	public bool DarkMoney;
+	public Inventory Inventory;
+
+	public UILabel MoneyLabel;
+	public UILabel PrismLabel;
+	public UILabel KeysLabel;
+	public GameObject FrontMenu;
+	public GameObject CollectionMenu;
+	public GameObject ShopMenu;
+	public GameObject WorkshopMenu;
+	public RankingPanelController RankingPanel;
+	public CreationCameraUpdater CameraUpdater;
+
+	// Back button on the map leaves the game.
+	public static void CheckApplicationQuit()
+	{
+		if (BackButtonHelper.IsBackDown())
+			Application.Quit();
+	}
+
+	// An interstitial ad is shown every third finished fight.
+	public static void RefreshInterstitialCount()
+	{
+		PlayerPrefs.SetInt("InterstitialCount", 3);
+	}
+
+	// A pillaged item grows back on its tile.
+	public static void TileItemRespawn(GameObject item, float delay)
+	{
+		Vector3 scale = item.transform.localScale;
+		item.transform.localScale = Vector3.zero;
+		TweenScale tween = TweenScale.Begin(item, 0.3f, scale);
+		tween.from = Vector3.zero;
+		tween.delay = delay;
+	}
+
+	void Start()
+	{
+		Instance = this;
+		if (ShowFade)
+			CameraFade.ShowFade(CameraFade.AnimationType.UnFade);
+		ShowFade = false;
+		if (GameTools.Player == null)
+			NetworkWrapper.Instance.PullPlayer(GameTools.GetPlayerPseudo(), GameTools.GetPlayerHash(), PlayerPulled);
+		else
+			OnPlayerReady();
+	}
+
+	void OnDestroy()
+	{
+		if (Instance == this)
+			Instance = null;
+	}
+
+	void PlayerPulled(HttpServiceJSONCall.ConnectionState state, SimpleJSON.JSONNode node)
+	{
+		if (state.Status == HttpServiceJSONCall.ConnectionStateStatus.Error)
+			return;
+		GameTools.Player = new NetworkPlayer(GameTools.GetPlayerPseudo(), node);
+		OnPlayerReady();
+	}
+
+	void OnPlayerReady()
+	{
+		NetworkPlayer player = GameTools.Player;
+		if (player.Collection == null)
+		{
+			player.Collection = new CollectionManager();
+			player.Collection.Initialise(player.CollectionRawData);
+		}
+		Inventory = player.Inventory != null ? new Inventory(player.Inventory) : new Inventory();
+		ColorTool.SetColorForCreationMap();
+		MusicsManager.Instance.PlayNormalMusic(Application.loadedLevelName);
+		RefreshLabels();
+	}
+
+	void Update()
+	{
+		InputsManager.Instance.Update();
+		if (CameraUpdater != null)
+			CameraUpdater.ManualUpdate();
+		if (GameTools.Player != null && GameTools.Player.Collection != null)
+			GameTools.Player.Collection.Update();
+		CheckApplicationQuit();
+	}
+
+	void RefreshLabels()
+	{
+		NetworkPlayer player = GameTools.Player;
+		if (player == null)
+			return;
+		if (MoneyLabel != null)
+			MoneyLabel.text = ((int)player.Money).ToString();
+		if (PrismLabel != null)
+			PrismLabel.text = player.HardCurrency.ToString();
+		if (KeysLabel != null)
+			KeysLabel.text = player.Keys.ToString();
+	}
+
+	public IEnumerator AddPlayerMoney(int amount, int xp, float delay, bool save)
+	{
+		if (delay > 0)
+			yield return new WaitForSeconds(delay);
+		GameTools.Player.Xp += xp;
+		ModifyPlayerMoney(amount, save, true);
+	}
+
+	// Prisms given by a booster: the server counted them already.
+	public IEnumerator AddPlayerPrism(int amount, int xp, float delay)
+	{
+		if (delay > 0)
+			yield return new WaitForSeconds(delay);
+		GameTools.Player.Xp += xp;
+		ModifyPlayerHardMoney(amount);
+	}
+
+	public void ModifyPlayerMoney(int amount, bool save, bool animate)
+	{
+		GameTools.Player.Money.AddValue(amount);
+		if (save)
+			NetworkWrapper.Instance.UpdatePlayerMoney((int)GameTools.Player.Money);
+		if (animate && MoneyLabel != null)
+			GenericTool.TweenBumpBounce(MoneyLabel.gameObject, 0.15f, 1f, 0.9f);
+		RefreshLabels();
+	}
+
+	public void ModifyPlayerHardMoney(int amount)
+	{
+		GameTools.Player.HardCurrency += amount;
+		RefreshLabels();
+	}
+
+	public void UpdateKeys()
+	{
+		RefreshLabels();
+	}
+
+	public void UpdateInventoryCount(Dictionary<ItemInfos, int> newItems)
+	{
+		NetworkWrapper.Instance.UpdatePlayerInventory(Inventory.ToNode(), null);
+	}
+
+	public void StartDragging(GameObject item)
+	{
+		State = LevelCreationState.Dragging;
+	}
+
+	public void EndDragging()
+	{
+		State = LevelCreationState.Idle;
+	}
+
+	public IEnumerator AskLeagueRanking(int leagueID)
+	{
+		ShowMenu(RankingPanel != null ? RankingPanel.gameObject : null);
+		if (RankingPanel != null)
+			yield return StartCoroutine(RankingPanel.PopulatePanelEnumerator(leagueID));
+	}
+
+	public void ShowFriendsRanking(int leagueID)
+	{
+		ShowMenu(RankingPanel != null ? RankingPanel.gameObject : null);
+		if (RankingPanel != null)
+			RankingPanel.PopulatePanelFriends();
+	}
+
+	public void CollectionToShop()
+	{
+		SetActive(CollectionMenu, false);
+		SetActive(ShopMenu, true);
+	}
+
+	public void ShopToCollection()
+	{
+		SetActive(ShopMenu, false);
+		SetActive(CollectionMenu, true);
+	}
+
+	public void ShopToWorkshop()
+	{
+		SetActive(ShopMenu, false);
+		SetActive(WorkshopMenu, true);
+	}
+
+	public void HideCollection()
+	{
+		SetActive(CollectionMenu, false);
+		State = LevelCreationState.Idle;
+	}
+
+	public void OnHideFrontMenu()
+	{
+		SetActive(FrontMenu, true);
+		RefreshLabels();
+	}
+
+	void ShowMenu(GameObject menu)
+	{
+		State = LevelCreationState.Menu;
+		SetActive(FrontMenu, false);
+		SetActive(menu, true);
+	}
+
+	static void SetActive(GameObject go, bool active)
+	{
+		if (go != null)
+			go.SetActive(active);
+	}
+}

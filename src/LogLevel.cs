@@ -1,0 +1,5 @@
+public enum LogLevel
+{
+	Normal,
+	Error
+}

@@ -1,0 +1,8 @@
+public enum ModuleType
+{
+    MOVE,
+    SHORT,
+    LONG,
+    FRONT_DECO,
+    BACK_DECO,
+}

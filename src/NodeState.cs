@@ -1,0 +1,6 @@
+public enum NodeState
+{
+    Running,
+    Success,
+    Fail
+}

@@ -1,0 +1,12 @@
+using System;
+
+[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+public class OrderAttribute : Attribute
+{
+    public int Order;
+
+    public OrderAttribute(int order)
+    {
+        Order = order;
+    }
+}

@@ -1,0 +1,6 @@
+public enum SCREEN_RATIO
+{
+	RATIO_4_3,
+	RATIO_16_10,
+	RATIO_16_9,
+}

@@ -1,0 +1,6 @@
+public enum SalesGroups
+{
+	UB,
+	TRAPS,
+	TROOPS,
+}

@@ -1,0 +1,10 @@
+public enum ShopCategory
+{
+	None,
+	Defence,
+	Tresor,
+	Promotion,
+	Skin,
+	Repaint,
+	Booster,
+}

@@ -1,0 +1,6 @@
+public enum SkinType
+{
+	Soldier,
+	Helmet,
+	Macro,
+}

@@ -1,0 +1,6 @@
+public enum SuccesCat
+{
+	Attack,
+	Defence,
+	Progress,
+}

@@ -1,0 +1,6 @@
+public enum SuccesState
+{
+	Locked,
+	Unlocked,
+	Completed,
+}

@@ -1,0 +1,48 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds a colour to the unit for Durability seconds (after a wait), then gives it back its own.
+/// </summary>
+public class UnitAnimationFlash : UnitAnimation
+{
+    public float Durability;
+    protected float m_value;
+    protected Color m_color;
+
+    public UnitAnimationFlash(string name, float timeToWait, float durability, float value, Color color) : base(name)
+    {
+        WaitOffset = timeToWait;
+        Durability = durability;
+        m_value = value;
+        m_color = color;
+    }
+
+    protected override bool UpdateInternal(Unit unit, float deltaTime)
+    {
+        Timer += deltaTime;
+        Durability -= deltaTime;
+        if (Durability <= 0f)
+            return false;
+
+        Apply(unit, new Color(m_color.r * m_value, m_color.g * m_value, m_color.b * m_value, 1f));
+        return true;
+    }
+
+    protected void Apply(Unit unit, Color color)
+    {
+        m_unit = unit;
+        if (unit is Soldier)
+            SetSpriteColor(unit, color);
+        else
+            SetMeshesColor(unit, color);
+    }
+
+    private Unit m_unit;
+
+    public override bool Dispose()
+    {
+        if (m_unit != null && !m_unit.IsDead)
+            Apply(m_unit, new Color(0f, 0f, 0f, 1f));
+        return base.Dispose();
+    }
+}

@@ -1,0 +1,7 @@
+namespace UnityEngine
+{
+	// The older place of the game's log: files that name UnityEngine.Logger, or Logger under `using UnityEngine;`, reach DebugLogger.Logger.
+	public class Logger : DebugLogger.Logger
+	{
+	}
+}

@@ -1,0 +1,191 @@
+// Stand-in for Tactile Wars' game server: its players, kept in memory, and the routes of /json/TactileWars/v1/.
+using System.Text.Json.Nodes;
+
+namespace GameServer;
+
+public sealed class Player
+{
+	public int Id;
+	public string Hash;
+	public JsonObject Fields;
+	public string Name => Json.Str(Fields["name"]);
+	public int Elo => Json.Int(Fields["elo"]);
+	public int League => Elo < 800 ? 0 : Elo < 1200 ? 1 : Elo < 2000 ? 2 : 3;
+}
+
+public sealed class Game
+{
+	// Fields the client may not set through Player/Update.
+	static readonly string[] ReadOnly = { "id", "name", "hard_currency", "elo", "data" };
+	// Routes the client sends whose answer it does not read.
+	static readonly string[] Acknowledged = { "Player/PillagePieces", "Player/GetPieces", "Player/CollectCard" };
+
+	readonly List<Player> players = new();
+	readonly Dictionary<int, Player> sessions = new();
+	readonly Dictionary<string, Player> apiKeys = new();
+	int nextSession = 1;
+	public readonly Shop Shop;
+
+	public Game() { Shop = new Shop(this); }
+
+	public JsonObject Call(string route, JsonObject q)
+	{
+		lock (this)
+		{
+			if (route == "Player/Create") return Create(q);
+			if (route == "Player/Get")
+			{
+				string wanted = Json.Str(q["player_to_get"]);
+				var found = players.Find(p => p.Name == wanted || p.Id.ToString() == wanted);
+				return found == null ? Json.Error("UNKNOWN_PLAYER") : View(found);
+			}
+			if (route.StartsWith("Ladder/")) return Ladder(route, q);
+
+			var player = Auth(q);
+			if (player == null) return Json.Error("BAD_PLAYER");
+			switch (route)
+			{
+				case "Player/Connect":
+					sessions[nextSession] = player;
+					return Json.Ok(new JsonObject
+					{
+						["session_id"] = nextSession++,
+						["shop_version"] = Shop.Version,
+						["last_news"] = Shop.News.DeepClone(),
+					});
+				case "Player/Pull":
+					return View(player);
+				case "Player/Update":
+					foreach (var field in (q["fields"] as JsonObject ?? new JsonObject()).ToList())
+						if (!ReadOnly.Contains(field.Key))
+							player.Fields[field.Key] = field.Value is JsonValue or null ? field.Value?.DeepClone() : field.Value.ToJsonString();
+					return Json.Ok();
+				case "Player/SetData":
+					player.Fields["data"]![Json.Str(q["key"])] = q["value"]?.DeepClone();
+					return Json.Ok();
+				case "Player/UseKey":
+					if (Json.Int(player.Fields["player_keys"]) <= 0) return Json.Error("NO_KEY");
+					player.Fields["player_keys"] = Json.Int(player.Fields["player_keys"]) - 1;
+					return Json.Ok(new JsonObject { ["current_drop"] = new JsonObject() });
+				case "Player/SetSkin":
+					player.Fields["current_skin"] = new JsonObject { ["item"] = Json.Int(q["skin_id"]) };
+					return Json.Ok();
+				case "Player/UpdateBoss":
+					player.Fields["boss"] = q["definition"]?.DeepClone();
+					return Json.Ok();
+				case "Player/ModifyAchievement":
+					var success = JsonNode.Parse(Json.Str(player.Fields["success"]) ?? "{}") as JsonObject ?? new JsonObject();
+					foreach (var item in q["success"] is JsonArray sent ? sent.OfType<JsonObject>() : new[] { q["success"] as JsonObject ?? new JsonObject() })
+						foreach (var entry in item.ToList())
+							success[entry.Key] = entry.Value?.DeepClone();
+					player.Fields["success"] = success.ToJsonString();
+					return Json.Ok(new JsonObject { ["cards"] = new JsonArray() });
+				case "Player/GetGiftCode":
+					player.Fields["gift_code"] ??= "TW" + player.Id.ToString("X6");
+					return Json.Ok(new JsonObject { ["gift_code"] = Json.Str(player.Fields["gift_code"]) });
+				case "Player/CreateApiKey":
+					string key = Guid.NewGuid().ToString("N");
+					apiKeys[key] = player;
+					return Json.Ok(new JsonObject { ["key"] = key });
+				case "Player/GetRandoms":
+					var list = new JsonArray();
+					foreach (var other in players.Where(p => p != player && p.Name != null).OrderBy(p => Math.Abs(Json.Int(p.Fields["level"]) - Json.Int(player.Fields["level"]))).Take(5))
+						list.Add(View(other));
+					return Json.Ok(new JsonObject { ["list"] = list });
+				case "Player/TryBossOfTheDay":
+				case "Player/BeatBoss":
+					return Json.Ok(new JsonObject { ["drop"] = new JsonArray() });
+				case "Game/Store":
+					var attacker = players.Find(p => p.Id == Json.Int(q["attacker"]));
+					var defender = players.Find(p => p.Id == Json.Int(q["defender"]));
+					if (attacker != null) attacker.Fields["elo"] = attacker.Elo + Json.Int(q["elo_offset_attacker"]);
+					if (defender != null) defender.Fields["elo"] = defender.Elo + Json.Int(q["elo_offset_defender"]);
+					return Json.Ok();
+			}
+			return Acknowledged.Contains(route) ? Json.Ok() : Json.Error("UNKNOWN_ROUTE");
+		}
+	}
+
+	// The player named by name, id or session, whose hash is given.
+	Player Auth(JsonObject q)
+	{
+		string name = Json.Str(q["name"]), hash = Json.Str(q["hash"]);
+		int id = Json.Int(q["id"]);
+		return players.Find(p => p.Hash == hash && (string.IsNullOrEmpty(name) || p.Name == name) && (id == 0 || p.Id == id));
+	}
+
+	public Player BySession(int session) { lock (this) return sessions.GetValueOrDefault(session); }
+
+	// Player/Create: a new player with an ID and a hash; named at once when the name is given (older form).
+	JsonObject Create(JsonObject q)
+	{
+		string name = Json.Str(q["name"]);
+		if (!string.IsNullOrEmpty(name) && players.Exists(p => p.Name == name)) return Json.Error("NAME_TAKEN");
+		var counts = Enumerable.Range(0, 6).ToDictionary(c => c, c => players.Count(p => Json.Int(p.Fields["color"]) == c));
+		var player = new Player { Id = 1000 + players.Count, Hash = Json.Str(q["hash"]) ?? Guid.NewGuid().ToString("N") };
+		player.Fields = new JsonObject
+		{
+			["id"] = player.Id, ["name"] = string.IsNullOrEmpty(name) ? null : name, ["color"] = Json.Int(q["color"]),
+			["level"] = 1, ["xp"] = 0, ["money"] = Shop.StartMoney, ["hard_currency"] = Shop.StartHardCurrency, ["elo"] = 500,
+			["player_keys"] = 1, ["tutorial_step"] = 0, ["data"] = new JsonObject(), ["unviewed"] = new JsonArray(),
+			["current_boost"] = new JsonArray(), ["time_added"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
+		};
+		players.Add(player);
+		int fewest = counts.Values.Min();
+		return Json.Ok(new JsonObject
+		{
+			["id"] = player.Id, ["security_hash"] = player.Hash,
+			["color_to_rise"] = new JsonArray(counts.Where(c => c.Value == fewest).Select(c => (JsonNode)c.Key).ToArray()),
+		});
+	}
+
+	JsonObject View(Player player)
+	{
+		var view = Json.Ok((JsonObject)player.Fields.DeepClone());
+		int league = player.League;
+		view["rank"] = new JsonObject { ["league"] = Ranked(league).IndexOf(player) + 1, ["global"] = Ranked(-1).IndexOf(player) + 1 };
+		view["time_server"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+		return view;
+	}
+
+	List<Player> Ranked(int league) =>
+		players.Where(p => p.Name != null && (league < 0 || p.League == league)).OrderByDescending(p => p.Elo).ToList();
+
+	// Ladder/GetRanks (league, division = count) and Ladder/GetTopsByLeague (league, limit): the league's best players.
+	JsonObject Ladder(string route, JsonObject q)
+	{
+		if (route != "Ladder/GetRanks" && route != "Ladder/GetTopsByLeague") return Json.Error("UNKNOWN_ROUTE");
+		int league = Json.Int(q["league"]);
+		int count = Json.Int(route == "Ladder/GetRanks" ? q["division"] : q["limit"]);
+		var global = Ranked(-1);
+		var entries = new JsonArray();
+		foreach (var (p, i) in Ranked(league).Take(count).Select((p, i) => (p, i)))
+			entries.Add(new JsonObject
+			{
+				["player_id"] = p.Id, ["player_name"] = p.Name, ["player_level"] = Json.Int(p.Fields["level"]),
+				["player_xp"] = Json.Int(p.Fields["xp"]), ["player_elo"] = p.Elo, ["player_color"] = Json.Int(p.Fields["color"]),
+				["player_league"] = league, ["player_rank"] = i + 1, ["player_global_rank"] = global.IndexOf(p) + 1,
+			});
+		return Json.Ok(new JsonObject { [route == "Ladder/GetRanks" ? "ranks" : "list"] = entries });
+	}
+
+	// Takes amount of the player's hard currency; false when the balance is short.
+	public bool Spend(Player player, int amount)
+	{
+		lock (this)
+		{
+			int balance = Json.Int(player.Fields["hard_currency"]);
+			if (amount > balance) return false;
+			player.Fields["hard_currency"] = balance - amount;
+			return true;
+		}
+	}
+}
+
+public static class Json
+{
+	public static string Str(JsonNode n) => n is JsonValue v ? (v.TryGetValue(out string s) ? s : v.ToJsonString()) : n?.ToJsonString();
+	public static int Int(JsonNode n) => int.TryParse(Str(n), out int i) ? i : (int)(double.TryParse(Str(n), System.Globalization.CultureInfo.InvariantCulture, out double d) ? d : 0);
+	public static JsonObject Ok(JsonObject o = null) { o ??= new JsonObject(); o["status"] = 0; return o; }
+	public static JsonObject Error(string reason) => new() { ["status"] = 1, ["reason"] = reason };
+}

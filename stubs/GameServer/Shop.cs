@@ -1,0 +1,66 @@
+// Stand-in for Tactile Wars' shop server (/json/Store/v2/): categories and articles from shop.json, purchases paid in the game's currency.
+using System.Text.Json.Nodes;
+
+namespace GameServer;
+
+public sealed class Shop
+{
+	readonly Game game;
+	readonly JsonObject data;
+	int nextOrder;
+
+	public Shop(Game game)
+	{
+		this.game = game;
+		using var stream = typeof(Shop).Assembly.GetManifestResourceStream("GameServer.shop.json")!;
+		data = (JsonObject)JsonNode.Parse(stream)!;
+	}
+
+	public int Version => Json.Int(data["version"]);
+	public int StartMoney => Json.Int(data["start_money"]);
+	public int StartHardCurrency => Json.Int(data["start_hard_currency"]);
+	public JsonArray News => (JsonArray)data["news"];
+	IEnumerable<JsonObject> Articles => data["articles"]!.AsArray().OfType<JsonObject>();
+
+	public JsonNode Call(string route, JsonObject q)
+	{
+		switch (route)
+		{
+			case "Shop/CategoriesList":
+				return data["categories"]!.DeepClone();
+			case "Shop/ArticlesListByCategory":
+				return List(a => Json.Int(a["category_id"]) == Json.Int(q["category_id"]));
+			case "Shop/ArticlesListByCategoryKey":
+				string key = Json.Str(q["key"]);
+				var category = data["categories"]!.AsArray().FirstOrDefault(c => Json.Str(c!["name"]) == key);
+				return List(a => category != null && Json.Int(a["category_id"]) == Json.Int(category["id"]));
+			case "Shop/ArticlesListByIds":
+				var ids = q["ids"] is JsonArray many ? many.Select(Json.Int).ToList() : new List<int> { Json.Int(q["ids"]) };
+				return List(a => ids.Contains(Json.Int(a["id"])));
+			case "Shop/Buy":
+				return Buy(q);
+			case "Shop/MobileValidateOrder":
+				// A store receipt is never valid here: nothing is paid.
+				return Json.Error("PAIDFAILED");
+		}
+		return Json.Error("UNKNOWN_ROUTE");
+	}
+
+	JsonArray List(Func<JsonObject, bool> which) => new(Articles.Where(which).Select(a => a.DeepClone()).ToArray());
+
+	// data: [{"id":..,"quantity":..}], paid from the hard currency of the session's player.
+	JsonObject Buy(JsonObject q)
+	{
+		var player = game.BySession(Json.Int(q["session_id"]));
+		if (player == null) return Json.Error("NO_SESSION");
+		int total = 0;
+		foreach (var item in (JsonNode.Parse(Json.Str(q["data"]) ?? "[]") as JsonArray ?? new JsonArray()).OfType<JsonObject>())
+		{
+			var article = Articles.FirstOrDefault(a => Json.Int(a["id"]) == Json.Int(item["id"]));
+			if (article == null) return Json.Error("UNKNOWN_ARTICLE");
+			total += Json.Int(article["price"]) * Math.Max(1, Json.Int(item["quantity"]));
+		}
+		if (!game.Spend(player, total)) return Json.Error("NOT_ENOUGH_CURRENCY");
+		return Json.Ok(new JsonObject { ["order_id"] = Interlocked.Increment(ref nextOrder) });
+	}
+}

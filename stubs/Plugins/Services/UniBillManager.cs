@@ -1,0 +1,24 @@
+// Stand-in for the game's wrapper over Unibill (in-app billing): the store answers at once with no currency and nothing paid.
+using UnityEngine;
+
+public static class UniBillManager
+{
+	static string s_currency = "";
+
+	public static bool IsReady { get; set; }
+
+	public static void Initialize()
+	{
+		IsReady = true;
+		Debug.Log("[Unibill] initialized: no store, nothing purchasable");
+	}
+
+	public static bool HasCurrency() => !string.IsNullOrEmpty(s_currency);
+
+	public static string GetCurrency() => s_currency;
+
+	public static void ForceCurrency(string currency)
+	{
+		s_currency = currency ?? "";
+	}
+}

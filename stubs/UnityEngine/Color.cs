@@ -1,0 +1,56 @@
+// Stand-in for Unity's Color (UnityEngine): RGBA float colour with Unity's named colours and operators.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	public struct Color : IEquatable<Color>
+	{
+		public float r, g, b, a;
+
+		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+		public Color(float r, float g, float b) : this(r, g, b, 1f) { }
+
+		public float this[int index]
+		{
+			get => index switch { 0 => r, 1 => g, 2 => b, 3 => a, _ => throw new IndexOutOfRangeException("Invalid Color index(" + index + ")!") };
+			set { switch (index) { case 0: r = value; break; case 1: g = value; break; case 2: b = value; break; case 3: a = value; break; default: throw new IndexOutOfRangeException("Invalid Color index(" + index + ")!"); } }
+		}
+
+		public static Color red => new Color(1f, 0f, 0f, 1f);
+		public static Color green => new Color(0f, 1f, 0f, 1f);
+		public static Color blue => new Color(0f, 0f, 1f, 1f);
+		public static Color white => new Color(1f, 1f, 1f, 1f);
+		public static Color black => new Color(0f, 0f, 0f, 1f);
+		public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f, 1f);
+		public static Color cyan => new Color(0f, 1f, 1f, 1f);
+		public static Color magenta => new Color(1f, 0f, 1f, 1f);
+		public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
+		public static Color grey => gray;
+		public static Color clear => new Color(0f, 0f, 0f, 0f);
+
+		public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
+
+		public static Color Lerp(Color a, Color b, float t)
+		{
+			t = Mathf.Clamp01(t);
+			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+		}
+
+		public static Color operator +(Color a, Color b) => new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
+		public static Color operator -(Color a, Color b) => new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a);
+		public static Color operator *(Color a, Color b) => new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
+		public static Color operator *(Color a, float b) => new Color(a.r * b, a.g * b, a.b * b, a.a * b);
+		public static Color operator *(float b, Color a) => a * b;
+		public static Color operator /(Color a, float b) => new Color(a.r / b, a.g / b, a.b / b, a.a / b);
+		public static bool operator ==(Color lhs, Color rhs) => (Vector4)lhs == (Vector4)rhs;
+		public static bool operator !=(Color lhs, Color rhs) => !(lhs == rhs);
+		public static implicit operator Vector4(Color c) => new Vector4(c.r, c.g, c.b, c.a);
+		public static implicit operator Color(Vector4 v) => new Color(v.x, v.y, v.z, v.w);
+
+		public bool Equals(Color other) => r == other.r && g == other.g && b == other.b && a == other.a;
+		public override bool Equals(object other) => other is Color c && Equals(c);
+		public override int GetHashCode() => ((Vector4)this).GetHashCode();
+		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
+	}
+}

@@ -5,7 +5,7 @@ using UnityEngine;
 public static class GenericTool
 {
 	// Signed angle in degrees from v1 to v2 around the normal n.
-	public static float AngleSigned(Vector3 v1, Vector3 v2, Vector3 n)
+	public static float AngleSigned(this Vector3 v1, Vector3 v2, Vector3 n)
 	{
 		return Mathf.Atan2(Vector3.Dot(n, Vector3.Cross(v1, v2)), Vector3.Dot(v1, v2)) * Mathf.Rad2Deg;
 	}
@@ -21,13 +21,13 @@ public static class GenericTool
 		return d;
 	}
 
-	public static float GetDistanceWithoutYSq(Vector3 a, Vector3 b)
+	public static float GetDistanceWithoutYSq(this Vector3 a, Vector3 b)
 	{
 		float dx = a.x - b.x, dz = a.z - b.z;
 		return dx * dx + dz * dz;
 	}
 
-	public static float GetDistanceWithoutY(Vector3 a, Vector3 b)
+	public static float GetDistanceWithoutY(this Vector3 a, Vector3 b)
 	{
 		return Mathf.Sqrt(GetDistanceWithoutYSq(a, b));
 	}
@@ -48,6 +48,20 @@ public static class GenericTool
 	public static Vector3 SetXZ(Vector3 target, Vector3 source)
 	{
 		return new Vector3(source.x, target.y, source.z);
+	}
+
+	public static void SetX(this Transform transform, float x)
+	{
+		Vector3 p = transform.position;
+		p.x = x;
+		transform.position = p;
+	}
+
+	public static void SetY(this Transform transform, float y)
+	{
+		Vector3 p = transform.position;
+		p.y = y;
+		transform.position = p;
 	}
 
 	public static void SetXLocal(Transform transform, float x)

@@ -148,10 +148,12 @@ public class HeliTower : MonoBehaviour
     }
 
     /// <summary>
-    /// The leading helicopter reached its point of the curve: its point moves on.
+    /// The leading helicopter reached its point of the curve: its point moves on, except at the hive, where it waits for its new bomb.
     /// </summary>
     public void IncrementCurvePercent(HeliPigment helicopter)
     {
+        if (helicopter.CurvePercent <= 0f && helicopter.BombLaunched)
+            return;
         helicopter.CurvePercent = Mathf.Min(1f, helicopter.CurvePercent + CurveStep / m_curveLength);
     }
 

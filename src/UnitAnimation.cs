@@ -106,6 +106,17 @@ public abstract class UnitAnimation
     }
 
     /// <summary>
+    /// The colour added to a unit: to the sprite of a soldier, to the meshes of a vehicle.
+    /// </summary>
+    protected static void SetAddedColor(Unit unit, Color color)
+    {
+        if (unit is Soldier)
+            SetSpriteColor(unit, color);
+        else
+            SetMeshesColor(unit, color);
+    }
+
+    /// <summary>
     /// The model of a vehicle: the first child of its game object, so that the heading of the object stays free.
     /// </summary>
     protected static Transform GetVisual(Unit unit)

@@ -6,8 +6,9 @@ using UnityEngine;
 public class UnitAnimationFlash : UnitAnimation
 {
     public float Durability;
-    protected float m_value;
-    protected Color m_color;
+    private float m_value;
+    private Color m_color;
+    private Unit m_unit;
 
     public UnitAnimationFlash(string name, float timeToWait, float durability, float value, Color color) : base(name)
     {
@@ -19,30 +20,20 @@ public class UnitAnimationFlash : UnitAnimation
 
     protected override bool UpdateInternal(Unit unit, float deltaTime)
     {
+        m_unit = unit;
         Timer += deltaTime;
         Durability -= deltaTime;
         if (Durability <= 0f)
             return false;
 
-        Apply(unit, new Color(m_color.r * m_value, m_color.g * m_value, m_color.b * m_value, 1f));
+        SetAddedColor(unit, new Color(m_color.r * m_value, m_color.g * m_value, m_color.b * m_value, 1f));
         return true;
     }
-
-    protected void Apply(Unit unit, Color color)
-    {
-        m_unit = unit;
-        if (unit is Soldier)
-            SetSpriteColor(unit, color);
-        else
-            SetMeshesColor(unit, color);
-    }
-
-    private Unit m_unit;
 
     public override bool Dispose()
     {
         if (m_unit != null && !m_unit.IsDead)
-            Apply(m_unit, new Color(0f, 0f, 0f, 1f));
+            SetAddedColor(m_unit, new Color(0f, 0f, 0f, 1f));
         return base.Dispose();
     }
 }

@@ -1,24 +1,33 @@
 using UnityEngine;
 
 /// <summary>
-/// A vehicle that takes a hit flashes white, fading back to its colour.
+/// A unit that takes a hit flashes white, fading back to its colour.
 /// </summary>
-public class UnitAnimationHit : UnitAnimationFlash
+public class UnitAnimationHit : UnitAnimation
 {
     private const float Duration = 0.2f;
+    private Unit m_unit;
 
-    public UnitAnimationHit(string name) : base(name, 0f, Duration, 1f, Color.white)
+    public UnitAnimationHit(string name) : base(name, Duration)
     {
     }
 
     protected override bool UpdateInternal(Unit unit, float deltaTime)
     {
+        m_unit = unit;
         Timer += deltaTime;
-        if (Timer >= Duration)
+        if (Timer >= TimeEnd)
             return false;
 
-        float white = 1f - Timer / Duration;
-        Apply(unit, new Color(white, white, white, 1f));
+        float white = 1f - Timer / TimeEnd;
+        SetAddedColor(unit, new Color(white, white, white, 1f));
         return true;
+    }
+
+    public override bool Dispose()
+    {
+        if (m_unit != null && !m_unit.IsDead)
+            SetAddedColor(m_unit, new Color(0f, 0f, 0f, 1f));
+        return base.Dispose();
     }
 }

@@ -6,6 +6,7 @@ using UnityEngine;
 [CategorizeClass("Common")]
 public class WaitVariableAction : BehaviorNode
 {
+	[XmlType("WaitVariableCompareType")]
 	public enum CompareType
 	{
 		Equal,

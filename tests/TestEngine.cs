@@ -11,6 +11,7 @@ public static class TestEngine
 	public static void Fresh()
 	{
 		Engine.Reset();
+		StandIns.Reset();
 		Application.persistentDataPath = Directory.CreateTempSubdirectory("tw").FullName;
 		TactileWarsHost.Program.RegisterAll();
 	}

@@ -17,6 +17,7 @@ public static class Engine
 	}
 
 	internal static readonly List<GameObject> objects = new();
+	static readonly Dictionary<string, List<GameObject>> byName = new();
 	internal static readonly List<Invocation> invokes = new();
 	static readonly List<Coroutine> coroutines = new();
 	static readonly List<(Object obj, float at)> doomed = new();
@@ -86,7 +87,7 @@ public static class Engine
 			g.destroyed = true;
 			foreach (var c in g.components) c.destroyed = true;
 		}
-		objects.Clear(); invokes.Clear(); coroutines.Clear(); doomed.Clear(); scenes.Clear(); sceneOrder.Clear();
+		objects.Clear(); byName.Clear(); invokes.Clear(); coroutines.Clear(); doomed.Clear(); scenes.Clear(); sceneOrder.Clear();
 		prefabs.Clear(); prefabCache.Clear(); loads.Clear(); pendingLoads.Clear(); Errors.Clear();
 		suspend = 0; fixedAccum = 0f; loading = false;
 		Camera.all.Clear();
@@ -94,6 +95,19 @@ public static class Engine
 	}
 
 	internal static IEnumerable<GameObject> LiveObjects() => objects.ToArray().Where(g => !g.destroyed);
+	internal static void List(GameObject g) { objects.Add(g); Named(g.name).Add(g); }
+	static void Unlist(GameObject g) { objects.Remove(g); Named(g.name).Remove(g); }
+	static List<GameObject> Named(string name) => byName.TryGetValue(name ?? "", out var l) ? l : byName[name ?? ""] = new();
+	internal static void Renamed(GameObject g, string old)
+	{
+		if (!Named(old).Remove(g)) return;
+		Named(g.name).Add(g);
+	}
+	internal static GameObject FindNamed(string name)
+	{
+		foreach (var g in Named(name)) if (g.activeInHierarchy) return g;
+		return null;
+	}
 
 	static IEnumerable<MonoBehaviour> Behaviours() =>
 		LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.ToArray()).OfType<MonoBehaviour>();
@@ -204,7 +218,7 @@ public static class Engine
 				foreach (var c in g.components) { c.destroyed = true; Forget(c); }
 				g.transform.parentT?.children.Remove(g.transform);
 				g.destroyed = true;
-				objects.Remove(g);
+				Unlist(g);
 				break;
 			case Transform:
 				Debug.LogError("Can't destroy Transform component of " + obj.name);
@@ -445,7 +459,7 @@ public static class Engine
 		catch (Exception e) { Debug.LogException(e); asset = null; }
 		finally { suspend--; }
 		if (asset is not null) asset.name = path.Substring(path.LastIndexOf('/') + 1);
-		if (asset is GameObject g) foreach (var x in g.Tree(true).ToArray()) { x.asset = true; objects.Remove(x); }
+		if (asset is GameObject g) foreach (var x in g.Tree(true).ToArray()) { x.asset = true; Unlist(x); }
 		return prefabCache[path] = asset;
 	}
 }

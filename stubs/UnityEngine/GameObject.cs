@@ -15,15 +15,21 @@ public sealed class GameObject : Object
 	{
 		this.name = name;
 		transform = (Transform)Attach(typeof(Transform));
-		Engine.objects.Add(this);
+		Engine.List(this);
 	}
 
+	public override string name
+	{
+		get => base.name;
+		set { var old = base.name; base.name = value; Engine.Renamed(this, old); }
+	}
 	public Transform transform { get; }
 	public GameObject gameObject => this;
 	public string tag { get; set; } = "Untagged";
 	public int layer { get; set; }
 	public bool activeSelf => active;
-	public bool activeInHierarchy => active && !asset && !destroyed && (transform.parentT is null || transform.parentT.gameObject.activeInHierarchy);
+	public bool activeInHierarchy => !asset && !destroyed && ActiveChain;
+	bool ActiveChain => active && (transform.parentT is null || transform.parentT.gameObject.ActiveChain);
 
 	public void SetActive(bool value)
 	{
@@ -55,12 +61,14 @@ public sealed class GameObject : Object
 	internal Component[] GetComponents(Type type) => components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
 	public T[] GetComponents<T>() => GetComponents(typeof(T)).Cast<T>().ToArray();
 
-	internal IEnumerable<GameObject> Tree(bool includeInactive)
+	// This object and its descendants (on a prefab too); without includeInactive, only the active ones.
+	internal IEnumerable<GameObject> Tree(bool includeInactive) => includeInactive || ActiveChain ? Subtree(includeInactive) : Enumerable.Empty<GameObject>();
+	IEnumerable<GameObject> Subtree(bool includeInactive)
 	{
-		if (!includeInactive && !activeInHierarchy) yield break;
 		yield return this;
 		foreach (var child in transform.children.ToArray())
-			foreach (var g in child.gameObject.Tree(includeInactive)) yield return g;
+			if (includeInactive || child.gameObject.active)
+				foreach (var g in child.gameObject.Subtree(includeInactive)) yield return g;
 	}
 	internal Component GetComponentInChildren(Type type, bool includeInactive = false) => GetComponentsInChildren(type, includeInactive).FirstOrDefault();
 	public T GetComponentInChildren<T>(bool includeInactive = false) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
@@ -69,7 +77,7 @@ public sealed class GameObject : Object
 	internal Component GetComponentInParent(Type type)
 	{
 		for (var t = transform; t is not null; t = t.parentT)
-			if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent(type) is Component c) return c;
+			if (t.gameObject.ActiveChain && t.gameObject.GetComponent(type) is Component c) return c;
 		return null;
 	}
 	public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
@@ -80,23 +88,23 @@ public sealed class GameObject : Object
 
 	public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 	public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		=> Deliver(new[] { this }, methodName, value, options);
+	public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		=> Deliver(Tree(false).ToArray(), methodName, value, options);
+	void Deliver(GameObject[] targets, string methodName, object value, SendMessageOptions options)
 	{
 		bool found = false;
-		foreach (var m in components.OfType<MonoBehaviour>().ToArray())
+		foreach (var m in targets.SelectMany(g => g.components.OfType<MonoBehaviour>()).ToArray())
 			found |= Engine.Send(m, methodName, value == null ? Array.Empty<object>() : new[] { value });
 		if (!found && options == SendMessageOptions.RequireReceiver)
-			Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
-	}
-	public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-	{
-		foreach (var g in Tree(false).ToArray()) g.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+			Debug.LogError("SendMessage " + methodName + " has no receiver on " + name + "!");
 	}
 
 	public static GameObject Find(string name)
 	{
-		if (!name.Contains('/')) return Engine.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+		if (!name.Contains('/')) return Engine.FindNamed(name);
 		var parts = name.TrimStart('/').Split('/', 2);
-		foreach (var g in Engine.LiveObjects().Where(g => g.name == parts[0] && (!name.StartsWith('/') || g.transform.parentT is null)))
+		foreach (var g in Engine.objects.Where(g => g.name == parts[0] && !g.destroyed && (!name.StartsWith('/') || g.transform.parentT is null)))
 			if (g.transform.Find(parts[1]) is Transform t && t.gameObject.activeInHierarchy) return t.gameObject;
 		return null;
 	}

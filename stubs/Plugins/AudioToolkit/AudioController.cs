@@ -137,32 +137,36 @@ public class AudioController : MonoBehaviour
 		Instance.m_future.Add(new KeyValuePair<float, string>(Time.time + delay, audioID));
 	}
 
+	// The sounds now playing that match; none when there is no AudioController.
+	static List<AudioObject> Find(System.Func<AudioObject, bool> match) =>
+		s_instance == null ? new List<AudioObject>() : s_instance.playing.Where(match).ToList();
+
 	public static bool Stop(string audioID)
 	{
-		var found = Instance.playing.Where(o => o.audioID == audioID).ToList();
+		var found = Find(o => o.audioID == audioID);
 		found.ForEach(o => o.Stop());
 		return found.Count > 0;
 	}
 
-	public static void PauseSound(string audioID) => Instance.playing.Where(o => o.audioID == audioID).ToList().ForEach(o => o.Pause());
-	public static void UnpauseSound(string audioID) => Instance.playing.Where(o => o.audioID == audioID).ToList().ForEach(o => o.Unpause());
+	public static void PauseSound(string audioID) => Find(o => o.audioID == audioID).ForEach(o => o.Pause());
+	public static void UnpauseSound(string audioID) => Find(o => o.audioID == audioID).ForEach(o => o.Unpause());
 
 	public static void PauseCategory(string name)
 	{
 		AudioCategory c = GetCategory(name);
 		c.IsPaused = true;
-		Instance.playing.Where(o => o.category == c).ToList().ForEach(o => o.Pause());
+		Find(o => o.category == c).ForEach(o => o.Pause());
 	}
 
 	public static void UnpauseCategory(string name)
 	{
 		AudioCategory c = GetCategory(name);
 		c.IsPaused = false;
-		Instance.playing.Where(o => o.category == c).ToList().ForEach(o => o.Unpause());
+		Find(o => o.category == c).ForEach(o => o.Unpause());
 	}
 
 	// Stops every paused sound.
-	public static void ClearPaused() => Instance.playing.Where(o => o.IsPaused()).ToList().ForEach(o => o.Stop());
+	public static void ClearPaused() => Find(o => o.IsPaused()).ForEach(o => o.Stop());
 
 	// Sets the volume at once (no fade without a sound device).
 	public static void SetCategoryVolume(string name, float volume, float fadeTime = 0f, bool persist = false)

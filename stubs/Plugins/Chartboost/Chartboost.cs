@@ -18,6 +18,8 @@ namespace ChartboostSDK
 	{
 		static readonly HashSet<CBLocation> s_cached = new HashSet<CBLocation>();
 
+		internal static void Reset() => s_cached.Clear();
+
 		public static bool hasInterstitial(CBLocation location) => s_cached.Contains(location);
 
 		public static void cacheInterstitial(CBLocation location)

@@ -213,7 +213,7 @@ public class TweenRotationGlobal : UITweener
 	}
 }
 
-// Colour and alpha go to the object's widget, else its panel (alpha), else its renderer's material.
+// Colour goes to the first widget of the object or its children, else to its renderer's material.
 public class TweenColor : UITweener
 {
 	public Color from = Color.white, to = Color.white;
@@ -222,14 +222,14 @@ public class TweenColor : UITweener
 	{
 		get
 		{
-			UIWidget w = GetComponent<UIWidget>();
+			UIWidget w = GetComponentInChildren<UIWidget>();
 			if (w != null) return w.color;
 			Renderer r = GetComponent<Renderer>();
 			return r != null && r.material != null ? r.material.color : Color.white;
 		}
 		set
 		{
-			UIWidget w = GetComponent<UIWidget>();
+			UIWidget w = GetComponentInChildren<UIWidget>();
 			if (w != null) { w.color = value; return; }
 			Renderer r = GetComponent<Renderer>();
 			if (r != null && r.material != null) r.material.color = value;
@@ -247,6 +247,7 @@ public class TweenColor : UITweener
 	}
 }
 
+// Alpha goes to the object's panel, else the first widget of the object or its children, else its renderer's material.
 public class TweenAlpha : UITweener
 {
 	public float from = 1f, to = 1f;
@@ -255,19 +256,19 @@ public class TweenAlpha : UITweener
 	{
 		get
 		{
-			UIWidget w = GetComponent<UIWidget>();
-			if (w != null) return w.alpha;
 			UIPanel p = GetComponent<UIPanel>();
 			if (p != null) return p.alpha;
+			UIWidget w = GetComponentInChildren<UIWidget>();
+			if (w != null) return w.alpha;
 			Renderer r = GetComponent<Renderer>();
 			return r != null && r.material != null ? r.material.color.a : 1f;
 		}
 		set
 		{
-			UIWidget w = GetComponent<UIWidget>();
-			if (w != null) { w.alpha = value; return; }
 			UIPanel p = GetComponent<UIPanel>();
 			if (p != null) { p.alpha = value; return; }
+			UIWidget w = GetComponentInChildren<UIWidget>();
+			if (w != null) { w.alpha = value; return; }
 			Renderer r = GetComponent<Renderer>();
 			if (r != null && r.material != null) { Color c = r.material.color; c.a = value; r.material.color = c; }
 		}

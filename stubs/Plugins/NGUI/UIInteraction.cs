@@ -12,7 +12,8 @@ public class UICamera : MonoBehaviour
 	internal static bool dispatching;
 
 	// Stand-in entry (not NGUI): a touch on the object, as UICamera reports one: OnHover, OnPress(true), OnPress(false)
-	// and OnClick are sent to it. An inactive object, a disabled button or collider, or DisableTouch stops it.
+	// and OnClick are sent to it (hoveredObject is it meanwhile, as with a finger). An inactive object, a disabled
+	// button or collider, or DisableTouch stops it.
 	public static bool Click(GameObject go)
 	{
 		if (DisableTouch || go == null || !go.activeInHierarchy) return false;
@@ -29,7 +30,11 @@ public class UICamera : MonoBehaviour
 			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 			go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 		}
-		finally { dispatching = false; }
+		finally
+		{
+			dispatching = false;
+			hoveredObject = null;
+		}
 		return true;
 	}
 }

@@ -8,6 +8,12 @@ public static class FacebookManager
 
 	public static bool Initialized { get; private set; }
 
+	internal static void Reset()
+	{
+		OnLoginComplete = null;
+		Initialized = false;
+	}
+
 	public static void Initialize()
 	{
 		Initialized = true;

@@ -9,6 +9,12 @@ public static class GPGManager
 	public static bool Initialized { get; private set; }
 	public static bool Authenticated { get; private set; }
 
+	internal static void Reset()
+	{
+		OnLoginComplete = null;
+		Initialized = Authenticated = false;
+	}
+
 	public static void Initialize()
 	{
 		Initialized = true;

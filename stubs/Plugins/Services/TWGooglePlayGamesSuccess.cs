@@ -3,7 +3,7 @@ using UnityEngine;
 
 public static class TWGooglePlayGamesSuccess
 {
-	public static bool Initialized { get; private set; }
+	public static bool Initialized { get; internal set; }
 
 	public static void Initialize()
 	{

@@ -7,6 +7,12 @@ public static class UniBillManager
 
 	public static bool IsReady { get; set; }
 
+	internal static void Reset()
+	{
+		IsReady = false;
+		s_currency = "";
+	}
+
 	public static void Initialize()
 	{
 		IsReady = true;

@@ -35,12 +35,7 @@ public class exSprite : MonoBehaviour
 		useTextureOffset = newUseTextureOffset;
 	}
 
-	public void HFlip()
-	{
-		isHFlipped = !isHFlipped;
-		Vector3 s = transform.localScale;
-		transform.localScale = new Vector3(-s.x, s.y, s.z);
-	}
+	public void HFlip() => isHFlipped = !isHFlipped;
 }
 
 public class exSpriteAnimation : MonoBehaviour

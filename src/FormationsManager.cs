@@ -41,7 +41,7 @@ public static class FormationsManager
 		if (!s_formations.TryGetValue(name, out formation))
 		{
 			Logger.LogError("Unknown formation " + name);
-			return QuadFormation(4);
+			return null;
 		}
 		direction.y = 0f;
 		Quaternion rotation = direction.sqrMagnitude > 0.0001f ? Quaternion.LookRotation(direction) : Quaternion.identity;

@@ -32,6 +32,9 @@ public class LevelCreation : MacroLevelCommon
 	public GameObject ShopMenu;
 	public GameObject WorkshopMenu;
 	public RankingPanelController RankingPanel;
+	public CollectionManagerUI CollectionUI;
+	public GameObject DebriefItemsParent;
+	public DefenderScore Debrief;
 	public CreationCameraUpdater CameraUpdater;
 
 	// Back button on the map leaves the game.
@@ -92,6 +95,18 @@ public class LevelCreation : MacroLevelCommon
 			player.Collection.Initialise(player.CollectionRawData);
 		}
 		Inventory = player.Inventory != null ? new Inventory(player.Inventory) : new Inventory();
+		if (CollectionUI != null)
+			CollectionUI.Initialise(null);
+		if (SuccesManager.Instance != null)
+		{
+			SuccesManager.Instance.ReadDescription();
+			SuccesManager.Instance.PauseSuccesOnly = false;
+		}
+		// Games played against the player's map since he last looked.
+		Debrief = new DefenderScore();
+		Debrief.DebriefItemsParent = DebriefItemsParent;
+		if (DebriefItemsParent != null)
+			Debrief.ReceiveUnviewedGame(player.UnviewedGame);
 		ColorTool.SetColorForCreationMap();
 		MusicsManager.Instance.PlayNormalMusic(Application.loadedLevelName);
 		RefreshLabels();

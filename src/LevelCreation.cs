@@ -60,9 +60,14 @@ public class LevelCreation : MacroLevelCommon
 		tween.delay = delay;
 	}
 
-	void Start()
+	void Awake()
 	{
 		Instance = this;
+		MacroLevelCommon.Instance = this;
+	}
+
+	void Start()
+	{
 		if (ShowFade)
 			CameraFade.ShowFade(CameraFade.AnimationType.UnFade);
 		ShowFade = false;
@@ -95,6 +100,9 @@ public class LevelCreation : MacroLevelCommon
 			player.Collection.Initialise(player.CollectionRawData);
 		}
 		Inventory = player.Inventory != null ? new Inventory(player.Inventory) : new Inventory();
+		LoadMap(new MapDescription(player.LevelDescription));
+		SpawnPillagingPieces(player.PillagingPieces1, 0);
+		SpawnPillagingPieces(player.PillagingPieces2, 1);
 		if (CollectionUI != null)
 			CollectionUI.Initialise(null);
 		if (SuccesManager.Instance != null)
@@ -110,6 +118,50 @@ public class LevelCreation : MacroLevelCommon
 		ColorTool.SetColorForCreationMap();
 		MusicsManager.Instance.PlayNormalMusic(Application.loadedLevelName);
 		RefreshLabels();
+	}
+
+	// Puts the saved items back on their tiles.
+	void LoadMap(MapDescription map)
+	{
+		foreach (AreaBehavior area in Areas)
+		{
+			AreaDescription description = map.GetArea(area.AreaId);
+			if (description == null)
+				continue;
+			for (int i = 0; i < description.Items.Count && i < area.Tiles.Count; ++i)
+			{
+				ItemInfos infos = description.Items[i] == 0 ? null : MacroItemInfos.Instance.Items.Find(item => item.Index == description.Items[i] - 1);
+				if (infos == null)
+					continue;
+				GameObject go = GameObjectExtension.Instantiate("Macro3/MacroDropableItem", Vector3.zero, Quaternion.identity);
+				go.GetComponent<MacroDropableItem>().ItemInfos = infos;
+				infos.CurrentCount++;
+				GenericTool.SetParentNGUI(go, area.Tiles[i].gameObject);
+			}
+			area.UpdateCost();
+		}
+	}
+
+	// Coins left by attackers in the capture circles of each territory (circle 0 and 1), to be picked up.
+	void SpawnPillagingPieces(Dictionary<int, int> pieces, int circleIndex)
+	{
+		if (pieces == null)
+			return;
+		foreach (KeyValuePair<int, int> territory in pieces)
+		{
+			AreaBehavior area = Areas.Find(a => a.AreaId == territory.Key);
+			if (area == null || territory.Value <= 0 || area.Tiles.Count <= circleIndex)
+				continue;
+			TileMacro tile = area.Tiles[circleIndex];
+			GameObject go = GameObjectExtension.Instantiate("Macro3/PillagingPiece", Vector3.zero, Quaternion.identity);
+			PillagingPieceMacro piece = go.GetComponent<PillagingPieceMacro>();
+			piece.PiecesCount = territory.Value;
+			piece.CircleIndex = circleIndex;
+			piece.Area = area;
+			piece.TileID = tile.Index;
+			tile.PillagingPiece = piece;
+			GenericTool.SetParentNGUI(go, tile.gameObject);
+		}
 	}
 
 	void Update()

@@ -7,7 +7,7 @@ public class BossCollectionData
     /// </summary>
     public int GetUpgrades(int id)
     {
-        if (!CollectionManager.HasItem(id))
+        if (!CollectionManager.HasItem(id, false))
             return -1;
         return CollectionManager.GetUpgradeIndex(id);
     }

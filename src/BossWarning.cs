@@ -31,7 +31,7 @@ public class BossWarning : MonoBehaviour
 		if (!m_displayed)
 			return;
 		m_timer += Time.deltaTime;
-		float alpha = Mathf.PingPong(m_timer / BlinkPeriod, 1f);
+		float alpha = Mathf.Abs(m_timer / BlinkPeriod % 2f - 1f);
 		foreach (UIWidget widget in GetComponentsInChildren<UIWidget>())
 			widget.alpha = alpha;
 	}

@@ -228,7 +228,7 @@ public class EquipeModuleButton : MonoBehaviour
             {
                 if (!part.Unlocked)
                 {
-                    GameTools.Player.Collection.UnlockSpecificCard(item.index, part.ID);
+                    GameTools.Player.Collection.UnlockSpecificCard(int.Parse(item.ID), part.ID);
                     GameTools.Player.Collection.CollectPart(item.ID, part.ID);
                     part.JustUnlocked = false;
                 }

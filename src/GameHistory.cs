@@ -83,6 +83,8 @@ public class GameHistory
 		{
 			if (action.ActionType != GameAction.GameActionType.LoseSoldierFromItem || action.Value2 < 0)
 				continue;
+			if (CommonLoader.ItemInfos == null || action.Value2 >= CommonLoader.ItemInfos.Count || CommonLoader.ItemInfos[action.Value2] == null)
+				continue;
 			int item = (int)CommonLoader.ItemInfos[action.Value2].MicroItem;
 			int count;
 			kills.TryGetValue(item, out count);

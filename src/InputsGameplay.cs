@@ -70,7 +70,7 @@ class InputsGameplay
             }
         }
 
-        if (ClassicGameplay.Instance.State == TactileWars.ClassicGameplay.GameState.Playing && !ClassicGameplay.Instance.GameplayPaused)
+        if (ClassicGameplay.Instance.State == ClassicGameplay.GameState.Playing && !ClassicGameplay.Instance.GameplayPaused)
         {
             if (!InputsManager.Instance.InputScreen1.IsUsed)
             {

@@ -28,15 +28,18 @@ public class LevelAttack : MacroLevelCommon
 		ScoringLevel.SetMaxAreaCount(PlayerToAttack != null ? PlayerToAttack.GetTeritoryCount() : 1);
 	}
 
-	void Start()
+	void Awake()
 	{
 		Instance = this;
+		MacroLevelCommon.Instance = this;
 	}
 
 	void OnDestroy()
 	{
 		if (Instance == this)
 			Instance = null;
+		if (MacroLevelCommon.Instance == this)
+			MacroLevelCommon.Instance = null;
 	}
 
 	void Update()

@@ -81,6 +81,8 @@ public class LevelCreation : MacroLevelCommon
 	{
 		if (Instance == this)
 			Instance = null;
+		if (MacroLevelCommon.Instance == this)
+			MacroLevelCommon.Instance = null;
 	}
 
 	void PlayerPulled(HttpServiceJSONCall.ConnectionState state, SimpleJSON.JSONNode node)
@@ -240,11 +242,23 @@ public class LevelCreation : MacroLevelCommon
 		State = LevelCreationState.Idle;
 	}
 
+	// The league's ranking: its elo/rank curve and its best players, then the panel.
 	public IEnumerator AskLeagueRanking(int leagueID)
 	{
-		ShowMenu(RankingPanel != null ? RankingPanel.gameObject : null);
-		if (RankingPanel != null)
-			yield return StartCoroutine(RankingPanel.PopulatePanelEnumerator(leagueID));
+		if (RankingPanel == null)
+			yield break;
+		ShowMenu(RankingPanel.gameObject);
+		RankingPanel.GetCurveElo(leagueID);
+		bool received = false;
+		NetworkWrapper.Instance.GetTopsByLeague((state, node) =>
+		{
+			if (state.Status != HttpServiceJSONCall.ConnectionStateStatus.Error)
+				RankingPanel.PreloadLeague(node["list"].AsArray);
+			received = true;
+		}, leagueID, 50);
+		while (!received)
+			yield return null;
+		yield return StartCoroutine(RankingPanel.PopulatePanelEnumerator(leagueID));
 	}
 
 	public void ShowFriendsRanking(int leagueID)

@@ -233,7 +233,7 @@ public class NetworkWrapperOffline : NetworkWrapper
         OfflineRankingInfo player = null;
         foreach (var elem in data)
         {
-            if (elem.Name == GameTools.GetPlayerPseudo() && CommonLoader.Instance.DifficultyIndex == ((Difficulty)elem.Difficulty))
+            if (elem.Name == GameTools.GetPlayerPseudo() && CommonLoader.Instance.DifficultyIndex == (int)((Difficulty)elem.Difficulty))
             {
                 player = elem;
             }

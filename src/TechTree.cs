@@ -37,11 +37,8 @@ namespace TechTreeSpace
 					m_branches.Add(newBranch);
 				}
 			}
-		}
 
-		void Start()
-		{
-			// Traps defend the attacked player's map, the attacker brings his offensive tree
+			// Before the battle's objects read them: traps defend the attacked player's map, the attacker brings his offensive tree
 			NetworkPlayer defender = LevelAttack.PlayerToAttack != null ? LevelAttack.PlayerToAttack : GameTools.Player;
 			if (defender != null)
 				Apply(defender, true);
@@ -49,7 +46,13 @@ namespace TechTreeSpace
 				Apply(GameTools.Player, false);
 		}
 
-		public static int BranchCount(NetworkPlayer player, string branchId)
+		void OnDestroy()
+		{
+			UnApply(true);
+			UnApply(false);
+		}
+
+		private static int BranchCount(NetworkPlayer player, string branchId)
 		{
 			if (player == null || player.TechTree == null || player.TechTree[branchId] == null)
 				return 0;

@@ -65,6 +65,7 @@ namespace UnityEngine
 		public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
 		public static float Clamp01(float value) => value < 0f ? 0f : value > 1f ? 1f : value;
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+		public static float PingPong(float t, float length) { float r = t % (length * 2f); if (r < 0f) r += length * 2f; return length - Math.Abs(r - length); }
 		public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0f;
 		public static float MoveTowards(float current, float target, float maxDelta)
 			=> Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;

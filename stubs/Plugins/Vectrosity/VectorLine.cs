@@ -39,6 +39,10 @@ namespace Vectrosity
 		public VectorLine(string name, Vector3[] points, Material material, float width, LineType lineType = LineType.Discrete)
 			: this(name, points, null, material, width, lineType) { }
 
+		// One colour for every segment.
+		public VectorLine(string name, Vector3[] points, Color color, Material material, float width, LineType lineType = LineType.Discrete)
+			: this(name, points, null, material, width, lineType) { SetColor(color); }
+
 		public bool active
 		{
 			get => vectorObject != null && vectorObject.activeSelf;

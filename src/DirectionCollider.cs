@@ -1,0 +1,7 @@
+public enum DirectionCollider
+{
+    Down,
+    Left,
+    Right,
+    Up
+}

@@ -1,0 +1,4 @@
+public interface ISceneManager
+{
+	void LoadScene(string sceneName);
+}

@@ -1,0 +1,142 @@
+using UnityEngine;
+using Xunit;
+
+// The behaviour trees: scripts read from XML, the trees that AIManager and the squads tick, and the scripts that
+// triggers, levels and tutorials start.
+[Collection("Engine")]
+public class BehaviorTreeTests
+{
+	static ScriptAsset Parse(string actions, string roots = "")
+	{
+		return new SimpleXmlSerializer().LoadFromString<ScriptAsset>("<ScriptAsset xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance'><Actions>"
+			+ actions + "</Actions><RootSequences>" + roots + "</RootSequences></ScriptAsset>", ScriptAssetsManager.Serializer);
+	}
+
+	static string Node(string type, string fields = "")
+	{
+		return "<BehaviorNode xsi:type='" + type + "'>" + fields + "</BehaviorNode>";
+	}
+
+	static string Seq(params string[] nodes)
+	{
+		return Node("Sequence", "<m_children>" + string.Concat(nodes) + "</m_children>");
+	}
+
+	static string SetVar(string name, float value = 1, string type = "Set")
+	{
+		return Node("SetVariableAction", "<Name>" + name + "</Name><Type>" + type + "</Type><Value>" + value + "</Value>");
+	}
+
+	static float Var(string name)
+	{
+		return AIManager.Instance.GetVariable(name);
+	}
+
+	static ScriptBehavior Script(GameObject go, ScriptAsset asset, string name = null)
+	{
+		ScriptBehavior script = go.AddComponent<ScriptBehavior>();
+		script.Initialize(asset, 0f);
+		script.BehaviorTreeName = name;
+		return script;
+	}
+
+	[Fact]
+	public void ScriptIsLoadedOnceCachedAndCopiedForEachOwner()
+	{
+		TestEngine.Fresh();
+		foreach (string name in new[] { "SquadFollowPlayer", "TankAI1", "TankAI2", "TankAI3", "CanonAI1", "CanonAI2", "CanonAI3",
+			"TurretAI1", "TurretAI2", "TurretAI3", "BossMode", "BossAI", "Level_1", "CaptureDefense", "TutoFight1",
+			"TutoMicroStart_1", "TutoMicroStart_2", "TutoCapture" })
+			Assert.NotNull(ScriptAssetsManager.Precache(name));
+
+		ScriptAsset asset = ScriptAssetsManager.GetScript("Level_1");
+		Assert.Same(asset, ScriptAssetsManager.Precache("Level_1"));
+
+		BehaviorTree first = Script(new GameObject("A"), asset).Execute(null);
+		BehaviorTree second = Script(new GameObject("B"), asset).Execute(null);
+		Sequence a = (Sequence)first.GetActions()[0], b = (Sequence)second.GetActions()[0];
+		Assert.NotSame(a, b);
+		Assert.NotSame(asset.Actions[0], a);
+		Assert.NotSame(a.Children[0], b.Children[0]);
+		Assert.Equal("wave-1", ((SpawnAction)b.Children[0]).NodeDestinationGuid);
+		Assert.Equal("wave-1", b.Children[1].Guid);
+	}
+
+	[Fact]
+	public void DetachedAndParallelTreesRunInAIManager()
+	{
+		TestEngine.Fresh();
+		BehaviorTree main = Script(new GameObject("Script"), Parse(
+			Seq(Node("PlayParalleleBehaviorNode", "<NodeDestinationGuid>side</NodeDestinationGuid>"),
+				Node("WaitVariableAction", "<Name>side</Name><Value>1</Value>"), SetVar("main")),
+			"<RootSequence><Guid>side</Guid><m_children>" + Node("WaitAction", "<TimeToWait>0.5</TimeToWait>") + SetVar("side")
+			+ "</m_children></RootSequence>"), "Main").Execute(null);
+		BehaviorTree detached = new BehaviorTree(null, 0.016f);
+		detached.AddChild(new WaitAction(0.2f));
+		AIManager.Instance.AddBehaviorTree(detached);
+
+		Engine.Run(3);
+		Assert.False(detached.Done);
+		Assert.Equal(0f, Var("side"));
+		Engine.Run(20);
+		Assert.True(detached.Done);
+		Assert.Equal(1f, Var("side"));
+		Assert.Equal(1f, Var("main"));
+		Assert.True(main.Done);
+	}
+
+	[Fact]
+	public void VariablesAndOutObjectsPassBetweenNodes()
+	{
+		TestEngine.Fresh();
+		BehaviorTree tree = Script(new GameObject("Script"), Parse(
+			Seq(SetVar("count", 1, "Add"), SetVar("count", 1, "Add"),
+				Node("CheckVariableCondition", "<Name>count</Name><Value>2</Value>"),
+				Node("PlayParalleleBehaviorNode", "<NodeDestinationGuid>side</NodeDestinationGuid>")),
+			"<RootSequence><Guid>side</Guid><m_children>" + Node("SquadSetAIAction", "<Guid>squads</Guid><AIScript>TankAI1</AIScript>")
+			+ SetVar("done") + "</m_children></RootSequence>")).Execute(null);
+		Squad squad = new Squad(100, 1, true);
+		tree.AddOutObject("squads", squad);
+
+		Engine.Run(5);
+		Assert.Equal(2f, Var("count"));
+		Assert.Equal(1f, Var("done"));
+		Assert.NotNull(squad.AITree);
+		Assert.IsType<Sequence>(squad.AITree.GetActions()[0]);
+	}
+
+	[Fact]
+	public void GeyserStartsItsScriptAfterItsDelay()
+	{
+		TestEngine.Fresh();
+		GameObject geyser = new GameObject("Geyser");
+		Script(geyser, Parse(SetVar("started")));
+		geyser.AddComponent<StartScriptBehavior>().StartDelay = 0.5f;
+
+		Engine.Run(10);
+		Assert.Equal(0f, Var("started"));
+		Engine.Run(10);
+		Assert.Equal(1f, Var("started"));
+	}
+
+	[Fact]
+	public void FailingStepRestartsTheSequenceAndStopsNothingElse()
+	{
+		TestEngine.Fresh();
+		BehaviorTree tree = Script(new GameObject("Script"), Parse(
+			Seq(SetVar("tries", 1, "Add"), Node("CheckVariableCondition", "<Name>open</Name><Value>1</Value>"), SetVar("passed"))
+			+ SetVar("other"))).Execute(null);
+
+		Engine.Run(3);
+		Assert.Equal(3f, Var("tries"));
+		Assert.Equal(0f, Var("passed"));
+		Assert.Equal(1f, Var("other"));
+		Assert.False(tree.Done);
+
+		AIManager.Instance.Variables["open"] = 1;
+		Engine.Run(3);
+		Assert.Equal(4f, Var("tries"));
+		Assert.Equal(1f, Var("passed"));
+		Assert.True(tree.Done);
+	}
+}

@@ -6,7 +6,7 @@ using UnityEngine;
 namespace TactileWarsHost
 {
 	// Does Unity's part: registers the builders of each scene and prefab, loads the first scene and runs the frame loop.
-	// Usage: TactileWarsHost [scene] [frames]   (default: Splash, 600 frames at 30 fps)
+	// Usage: TactileWarsHost [scene] [frames]   (default: Splash, 600 frames at 30 fps, kept to real time)
 	public static class Program
 	{
 		public static void RegisterAll()
@@ -21,10 +21,15 @@ namespace TactileWarsHost
 			int frames = args.Length > 1 ? int.Parse(args[1]) : 600;
 			RegisterAll();
 			Application.LoadLevel(scene);
+			var clock = System.Diagnostics.Stopwatch.StartNew();
 			for (int i = 0; i < frames; i++)
 			{
 				string before = Application.loadedLevelName;
 				Engine.Step(1f / 30f);
+				// Frames keep to real time, as on a device, so that server answers arrive within the frames that wait for them.
+				int ahead = (int)((i + 1) * 1000 / 30 - clock.ElapsedMilliseconds);
+				if (ahead > 0)
+					System.Threading.Thread.Sleep(ahead);
 				if (Application.loadedLevelName != before)
 					Debug.Log("[host] frame " + i + ": scene " + Application.loadedLevelName);
 			}

@@ -16,7 +16,7 @@ public class BossGenericMonoBehavior : UnitMonoBehaviour
     [HideInInspector]
     public BossCannonMonoBehavior LongCannon;
     [HideInInspector]
-    public BossCannonMonoBehavior[] Cannons;
+    public BossCannonMonoBehavior[] Cannons = new BossCannonMonoBehavior[2];
     [HideInInspector]
     public GameObject FrontDeco;
     [HideInInspector]

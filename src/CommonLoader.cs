@@ -62,6 +62,8 @@ public class CommonLoader : MonoBehaviour
 
 	void Start()
 	{
+		m_fireworks = new FireWorksManager();
+		m_fireworks.Initialize();
 		ReadAttackedArea();
 		ClassicGameplay.Instance.Initialize();
 		CreateMapItems();
@@ -79,7 +81,7 @@ public class CommonLoader : MonoBehaviour
 
 	void Update()
 	{
-		if (m_fireworks != null && FireWorksManager.Instance == m_fireworks)
+		if (FireWorksManager.Instance == m_fireworks)
 			m_fireworks.Update();
 	}
 
@@ -102,6 +104,9 @@ public class CommonLoader : MonoBehaviour
 			{
 				if (area.Items[i] > 0)
 					ItemInfos[i] = Items.Find(item => item.Index == area.Items[i] - 1);
+				string script = ItemInfos[i] != null ? AIScriptName(ItemInfos[i].MicroItem, ItemInfos[i].UpgradeIndex) : null;
+				if (script != null && !ScriptsToPrecache.Contains(script))
+					ScriptsToPrecache.Add(script);
 			}
 		}
 		PiecesCircle1 = defender.PillagingPieces1 != null && defender.PillagingPieces1.ContainsKey(TerritoryID) ? defender.PillagingPieces1[TerritoryID] : 0;
@@ -158,6 +163,22 @@ public class CommonLoader : MonoBehaviour
 		}
 	}
 
+	// The behaviour tree script of a defence item's squad.
+	static string AIScriptName(SpecialItem item, int upgrade)
+	{
+		switch (item)
+		{
+			case SpecialItem.Soldiers: return "SquadFollowPlayer";
+			case SpecialItem.Tank:
+			case SpecialItem.Turret:
+			case SpecialItem.Canon:
+			case SpecialItem.Van:
+			case SpecialItem.RotoTank:
+			case SpecialItem.Sniper: return item + "AI" + upgrade;
+			default: return null;
+		}
+	}
+
 	static float SweptCount(SpecialItem item)
 	{
 		switch (item)
@@ -209,7 +230,7 @@ public class CommonLoader : MonoBehaviour
 			case SpecialItem.Soldiers:
 				squad = SoldiersManager.Instance.CreateASquadOf(null, TeamInformations.Instance.CurrentEnemyTeam, position, FormationsManager.QuadFormation(4 + 2 * upgrade));
 				squad.FirstUnit.AreaToDefend = worldTagName;
-				squad.AddAI("SquadFollowPlayer");
+				squad.AddAI(AIScriptName(item, upgrade));
 				return squad;
 			case SpecialItem.Turtle:
 				List<Vector3> formation = FormationsManager.QuadFormation(4, 4f);
@@ -221,7 +242,7 @@ public class CommonLoader : MonoBehaviour
 			case SpecialItem.Sniper:
 				squad = SoldiersManager.Instance.CreateASquadOf(Resources.Load(item.ToString() + upgrade), TeamInformations.TeamEnemyNoIndex, position);
 				squad.FirstUnit.AreaToDefend = worldTagName;
-				squad.AddAI(item + "AI" + upgrade);
+				squad.AddAI(AIScriptName(item, upgrade));
 				return squad;
 			default:
 				// Traps and the helicopter hive: level objects that make their own units.
@@ -239,8 +260,6 @@ public class CommonLoader : MonoBehaviour
 	{
 		if (ClassicGameplay.Instance.FadeFireworks != null)
 			ClassicGameplay.Instance.FadeFireworks.SetActive(true);
-		m_fireworks = new FireWorksManager();
-		m_fireworks.Initialize();
 		m_fireworks.Play();
 	}
 

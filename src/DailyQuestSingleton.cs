@@ -28,6 +28,8 @@ public class DailyQuestSingleton
 		int progress;
 		m_progress.TryGetValue(questId, out progress);
 		m_progress[questId] = progress + count;
+		if (GameTools.Player != null && GameTools.Player.DailyQuestManager != null)
+			GameTools.Player.DailyQuestManager.Advance(questId, count);
 	}
 
 	public void SetSpecificInfo(string questId, int info)

@@ -56,10 +56,13 @@ public class HeliTower : MonoBehaviour
     void Start()
     {
         UpdateTarget();
+        MacroItemInformation tile = GetComponent<MacroItemInformation>();
         for (int i = 0; i < HelicopterCount; i++)
         {
             Squad squad = HeliPigment.Create(Position + new Vector3(-2f * i, 0f, -2f * i));
             ((HeliPigment)squad.FirstUnit).SetRuche(this);
+            if (tile != null)
+                squad.MacroItemInformations.MacroTileIndex = tile.MacroTileIndex;
             if (Squad == null)
                 Squad = squad;
         }

@@ -4,7 +4,7 @@ using UnityEngine;
 // A defence item that a player can place on a tile of his map: what it becomes in the battle (MicroItem, UpgradeIndex)
 // and how the map shows it.
 [Serializable]
-public class ItemInfos
+public class ItemInfos : IComparable<ItemInfos>
 {
 	public int Index;
 	public CommonLoader.SpecialItem MicroItem;
@@ -21,5 +21,11 @@ public class ItemInfos
 	public int GetCost()
 	{
 		return Cost;
+	}
+
+	// Inventory lists the items in index order.
+	public int CompareTo(ItemInfos other)
+	{
+		return other == null ? 1 : Index.CompareTo(other.Index);
 	}
 }

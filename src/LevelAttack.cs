@@ -46,4 +46,15 @@ public class LevelAttack : MacroLevelCommon
 	{
 		InputsManager.Instance.Update();
 	}
+
+	// Fights this area of the attacked map next.
+	public void AttackArea(AreaBehavior area)
+	{
+		CurrentMapToAttackSelected = area.AreaId;
+		CurrentMapWeight = area.CurrentCost;
+		if (!AttackedMapIDs.Contains(area.AreaId))
+			AttackedMapIDs.Add(area.AreaId);
+		PlayerPrefsX.SetColor("EnemyColor", GameTools.EnemyColor);
+		LoadingScreen.LoadLevel("VersusScene");
+	}
 }

@@ -11,9 +11,13 @@ public class ShowDifficultySelector : MonoBehaviour
 			Choices.SetActive(false);
 	}
 
+	// On the attacked map the area is fought; on the player's own map its difficulty choices are shown.
 	void OnClick()
 	{
-		if (Choices != null)
+		AreaBehavior area = GetComponentInParent<AreaBehavior>();
+		if (LevelAttack.Instance != null && area != null && !LevelAttack.ViewOnlyMode)
+			LevelAttack.Instance.AttackArea(area);
+		else if (Choices != null)
 			Choices.SetActive(!Choices.activeSelf);
 	}
 }

@@ -6,16 +6,25 @@ public class SkinMacroBuilder : MonoBehaviour
 	public static bool Reversed = false;
 	public static string SoldierSkin;
 
-	public UITexture Target;
+	public Material RenderToTextureMaterial;
 
-	// Loads the skin texture of this name ("SoldierSkin_xxx") onto the macro soldiers.
-	public void ChangeSkin(string skinName)
+	// Draws the skin's version of this macro texture ("RuntimeModification/Skins/Soldiers/Macro/<skin>/<texture>") over the texture being built.
+	public void ChangeSkin(string textureName)
 	{
-		Texture2D texture = Resources.Load("RuntimeModification/Skins/Soldiers/Macro/" + skinName + "/Soldiers") as Texture2D;
+		string skin = Reversed ? SoldierSkin : (GameTools.Player != null ? GameTools.Player.SoldierSkinName : null);
+		if (string.IsNullOrEmpty(skin))
+			return;
+		Texture2D texture = Resources.Load("RuntimeModification/Skins/Soldiers/Macro/" + skin + "/" + textureName) as Texture2D;
 		if (texture == null)
 			return;
-		UITexture target = Target != null ? Target : GetComponentInChildren<UITexture>();
-		if (target != null)
-			target.mainTexture = texture;
+		Texture2D mask = Resources.Load("RuntimeModification/Skins/Soldiers/Macro/Mask/" + skin + "/" + textureName) as Texture2D;
+		if (RenderToTextureMaterial != null)
+		{
+			RenderToTextureMaterial.SetTexture("_MainTex", texture);
+			RenderToTextureMaterial.SetTexture("_MaskTex", mask);
+		}
+		Graphics.DrawTexture(new Rect(0, 0, texture.width, texture.height), texture, 0, 0, 0, 0, RenderToTextureMaterial);
+		Resources.UnloadAsset(texture);
+		Resources.UnloadAsset(mask);
 	}
 }

@@ -13,7 +13,7 @@ public class TileMacro : MonoBehaviour, IComparable<TileMacro>
 
 	public AreaBehavior GetArea()
 	{
-		return transform.parent != null ? transform.parent.GetComponent<AreaBehavior>() : null;
+		return GetComponentInParent<AreaBehavior>();
 	}
 
 	public GameObject GetTileItem()

@@ -26,6 +26,9 @@ namespace TactileWarsHost.Builders
 			Engine.RegisterPrefab("Resources/Macro3/DebriefItem", BuildDebriefItem);
 			Engine.RegisterPrefab("Resources/Territories/DifficultySelector", () => Child<ShowDifficultySelector>(new GameObject("DifficultySelector"), "Show").transform.parent.gameObject);
 			Engine.RegisterPrefab("Resources/Ranking/RankingEntry", () => RankingEntry(null));
+			Engine.RegisterPrefab("Resources/Macro3/MacroBooster", BuildMacroBooster);
+			Engine.RegisterPrefab("Resources/Macro3/BoosterReward", () => new GameObject("BoosterReward").AddComponent<MapCreationBoosterReward>().gameObject);
+			Engine.RegisterPrefab("Resources/Macro3/PillagingPiece", BuildPillagingPiece);
 			Engine.RegisterPrefab("Resources/Collection/CollectionBoard", () => new GameObject("CollectionBoard").AddComponent<CollectionBoard>().gameObject);
 			Engine.RegisterPrefab("Resources/Shop/ShopBuyKey", () => new GameObject("ShopBuyKey").AddComponent<ShopValidationKey>().gameObject);
 			Engine.RegisterPrefab("Resources/MicroPiece", () => BuildPiece("MicroPiece"));
@@ -70,7 +73,7 @@ namespace TactileWarsHost.Builders
 			intro.ButtonGPGLoggedIn.gameObject.AddComponent<UITexture>();
 
 			intro.TextureModifier = Child(root, "TexturesModifier", false);
-			intro.TextureModifier.AddComponent<TexturesModifier>().DisableModification = true;
+			AroundPart2Builders.TeamColours(intro.TextureModifier.AddComponent<TexturesModifier>());
 		}
 
 		// Headquarters map. Its content waits under CreationMapRoot until the scene loader activates it
@@ -79,7 +82,8 @@ namespace TactileWarsHost.Builders
 		{
 			GameObject root = new GameObject("CreationMapRoot");
 			root.AddComponent<SceneManager>();
-			Persistent<SuccesManager>("SuccesManager", m => m.CSVFiles = new List<TextAsset> { (TextAsset)Resources.Load("Succes/Achievements") });
+			Achievements();
+			Shop();
 			Translations();
 			Camera camera = Child<Camera>(root, "Camera");
 			camera.gameObject.tag = "MainCamera";
@@ -104,8 +108,77 @@ namespace TactileWarsHost.Builders
 			creation.CollectionMenu.AddComponent<CollectionRoot>();
 			creation.CollectionUI.Grid = Child<GridCollection>(creation.CollectionMenu, "Grid");
 			creation.RankingPanel = Ranking(map);
+			Boosters(map);
+			Options(map);
 			for (int areaId = 1; areaId <= 2; areaId++)
 				Area(map, areaId);
+		}
+
+		// Where bought boosters come to be opened.
+		static void Boosters(GameObject map)
+		{
+			GameObject go = Child(map, "BoosterArea");
+			go.tag = "BoosterMacroManager";
+			BoosterArea area = go.AddComponent<BoosterArea>();
+			area.LeftAnchor = Child(go, "LeftAnchor");
+			area.BottomLeftAnchor = Child(go, "BottomLeftAnchor");
+			area.CenterAnchor = Child(go, "CenterAnchor");
+			area.Grey = Child<UITexture>(go, "Grey").gameObject;
+			area.CollectionButton = Child<UISprite>(go, "CollectionButton").gameObject;
+			area.DoubleLabel = Child<UILabel>(go, "DoubleLabel").gameObject;
+			area.DoubleLabel.AddComponent<SpriteAnimable>();
+			area.MacroBoosterPrefab = (GameObject)Resources.Load("Macro3/MacroBooster");
+		}
+
+		static GameObject BuildMacroBooster()
+		{
+			GameObject go = new GameObject("MacroBooster");
+			go.AddComponent<UIButton>();
+			go.AddComponent<BoxCollider>();
+			go.AddComponent<SpriteAnimable>();
+			MacroBooster booster = go.AddComponent<MacroBooster>();
+			booster.Visual = Child<UITexture>(go, "Visual");
+			booster.MacroBoosterRewardPrefab = ((GameObject)Resources.Load("Macro3/BoosterReward")).GetComponent<MapCreationBoosterReward>();
+			return go;
+		}
+
+		// Coins an attacker left in a capture circle of the player's territory; its animations make them jump when picked.
+		static GameObject BuildPillagingPiece()
+		{
+			GameObject go = new GameObject("PillagingPiece");
+			go.AddComponent<BoxCollider>();
+			PillagingPieceMacro piece = go.AddComponent<PillagingPieceMacro>();
+			piece.SpriteAnimable = go.AddComponent<SpriteAnimable>();
+			GameObject group = Child(go, "Visuals");
+			piece.Visuals = new UISprite[5];
+			for (int i = 0; i < piece.Visuals.Length; i++)
+				piece.Visuals[i] = Child<UISprite>(group, "Coin" + i);
+			foreach (string name in new[] { "Click0", "Click1" })
+			{
+				SpriteAnimableAnimation animation = new SpriteAnimableAnimation { Name = name };
+				foreach (UISprite coin in piece.Visuals)
+					animation.AnimableParts.Add(new SpritePartAnimable { Part = coin.gameObject, Angle = new SpritePartCurve() });
+				piece.SpriteAnimable.Animations.Add(animation);
+			}
+			return go;
+		}
+
+		// The options window: sound and music switches, the game's version and the player's gift code.
+		static void Options(GameObject map)
+		{
+			GameObject go = Child(map, "Options", false);
+			OptionMenu options = go.AddComponent<OptionMenu>();
+			options.SoundFXObject = Child(go, "SoundFX");
+			Child<ToogleButtonVisual>(options.SoundFXObject, "Toggle");
+			options.MusicObject = Child(go, "Music");
+			Child<ToogleButtonVisual>(options.MusicObject, "Toggle");
+			options.ReplayObject = Child(go, "Replay");
+			options.CreditsObject = Child(go, "Credits");
+			options.FacebookContainer = Child(go, "Facebook");
+			options.OfflineContainer = Child(go, "Offline", false);
+			options.CloseButton = Child<UIButton>(go, "Close");
+			options.CrossCodeLabel = Child<UILabel>(go, "GiftCode");
+			options.VersionLabel = Child<UILabel>(go, "Version");
 		}
 
 		// The ranking window: the league plates, the list of the league's best players and the player's own line.
@@ -175,8 +248,20 @@ namespace TactileWarsHost.Builders
 			map.SetActive(true);
 		}
 
+		// The achievements manager and its table (Resources/Succes/Achievements.csv), kept from scene to scene.
+		public static void Achievements()
+		{
+			Persistent<SuccesManager>("SuccesManager", m => m.CSVFiles = new List<TextAsset> { (TextAsset)Resources.Load("Succes/Achievements") });
+		}
+
+		// The shop's catalogue, loaded from the shop server once the player is known; kept from scene to scene.
+		public static void Shop()
+		{
+			Persistent<ShopInfo>("ShopInfo", shop => { });
+		}
+
 		// A persistent singleton of the game (DontDestroyOnLoad in its Awake), made once.
-		static void Persistent<T>(string name, System.Action<T> setup) where T : MonoBehaviour
+		public static void Persistent<T>(string name, System.Action<T> setup) where T : MonoBehaviour
 		{
 			if (GameObject.Find(name) != null)
 				return;
@@ -212,7 +297,7 @@ namespace TactileWarsHost.Builders
 		}
 
 		// The items a player can place on his map (inspector data of MacroItemInfos, Resources/Macro/MacroItems.csv).
-		static List<ItemInfos> MacroItems()
+		internal static List<ItemInfos> MacroItems()
 		{
 			List<ItemInfos> items = new List<ItemInfos>();
 			string[] lines = ((TextAsset)Resources.Load("Macro/MacroItems")).text.Split('\n');
@@ -398,6 +483,7 @@ namespace TactileWarsHost.Builders
 		// Scoring screen, loaded over the fight: the walk along the areas, the ranks, the reward chest and the buttons.
 		static void BuildScoring()
 		{
+			Achievements();
 			GameObject root = new GameObject("scoring");
 			root.AddComponent<UIPlayTween>();
 			root.AddComponent<TweenScale>().enabled = false;
@@ -465,7 +551,7 @@ namespace TactileWarsHost.Builders
 		}
 
 		// The ranks' thresholds, inspector values of ScoringDatas kept in Resources/Scoring/ScoringSteps.json.
-		internal static ScoringSteps ScoringStepsData()
+		public static ScoringSteps ScoringStepsData()
 		{
 			ScoringSteps steps = new ScoringSteps();
 			SimpleJSON.JSONNode node = SimpleJSON.JSON.Parse(((TextAsset)Resources.Load("Scoring/ScoringSteps")).text);

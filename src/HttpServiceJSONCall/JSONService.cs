@@ -17,6 +17,8 @@ namespace HttpServiceJSONCall
         // Pas de session_id / device_uid ajoutés (connexion, création...)
         public bool DisableSessionDevice = false;
 
+        private Task<string> m_lastCall = Task.FromResult(string.Empty);
+
         public void Call(string method, Action<ConnectionState, JSONNode> handler, params KeyValuePair<string, object>[] parameters)
         {
             Send(NetworkWrapper.ServerAddress + method, false, !DisableSessionDevice, handler, parameters);
@@ -65,11 +67,14 @@ namespace HttpServiceJSONCall
                 request.Content = new StringContent(body, Encoding.UTF8, "application/json");
             }
 
-            NetworkWrapper.Instance.StartCoroutine(WaitAnswer(Fetch(request), handler, () => Start(url, body, handler)));
+            m_lastCall = Fetch(request, m_lastCall);
+            NetworkWrapper.Instance.StartCoroutine(WaitAnswer(m_lastCall, handler, () => Start(url, body, handler)));
         }
 
-        private static async Task<string> Fetch(HttpRequestMessage request)
+        // Les appels partent l'un après l'autre, dans l'ordre où le jeu les fait
+        private static async Task<string> Fetch(HttpRequestMessage request, Task previous)
         {
+            await previous.ContinueWith(done => { });
             using (request)
             using (HttpResponseMessage response = await s_client.SendAsync(request))
             {

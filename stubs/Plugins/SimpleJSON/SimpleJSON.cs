@@ -154,6 +154,15 @@ namespace SimpleJSON
 					return arr;
 				}
 			}
+			if (c == '"' && i + 2 < s.Length && (s[i + 1] == '{' || s[i + 1] == '[') && s[i + 2] == '"')
+			{
+				// JSON written unescaped inside quotes (the game's canned offline players): kept as its text.
+				int start = ++i;
+				ParseValue(s, ref i);
+				string raw = s.Substring(start, i - start);
+				Expect(s, ref i, '"');
+				return new JSONData(raw);
+			}
 			if (c == '"') return new JSONData(ParseString(s, ref i));
 			string token = ParseToken(s, ref i);
 			if (token.Length == 0) throw new FormatException("JSON Parse: unexpected '" + c + "' at " + i);

@@ -1,0 +1,349 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace TactileWarsHost.Builders
+{
+	// The battle: the level scenes (VersusScene.SceneToLoad, "Level_Easy_0" by default) with their managers, UI and
+	// spawn points, and the prefabs the battle loads by Resources path (soldiers' marks, defence items, feedbacks).
+	public static class BattleBuilders
+	{
+		public const int TileCount = 12;
+
+		public static void Register()
+		{
+			Engine.RegisterScene("Level_Easy_0", () => BuildLevel("Level_1"));
+
+			Engine.RegisterPrefab("Resources/Soldiers/flag", () => Renderered("flag").AddComponent<TweenScale>().gameObject);
+			Engine.RegisterPrefab("Resources/Soldiers/SquadCollider", SquadCollider);
+			Engine.RegisterPrefab("Resources/Cross", () => Mark("Cross"));
+			Engine.RegisterPrefab("Resources/CrossRed", () => Mark("CrossRed"));
+			Engine.RegisterPrefab("Resources/Dead", () => Mark("Dead").AddComponent<DeadSplash>().gameObject);
+			Engine.RegisterPrefab("Resources/Prisonner", () => new GameObject("Prisonner"));
+			Engine.RegisterPrefab("Resources/Feedbacks/Prisonner", () => Ui("Prisonner", typeof(BoxCollider), typeof(PrisonnerSoldier)));
+			Engine.RegisterPrefab("Resources/Feedbacks/PlayerSquadUI", () => Ui("PlayerSquadUI", typeof(PlayerSquadUI), typeof(UILabel)));
+			Engine.RegisterPrefab("Resources/Feedbacks/WarningUI", WarningUI);
+			Engine.RegisterPrefab("Resources/Feedbacks/Warning", () => new GameObject("Warning"));
+			Engine.RegisterPrefab("Resources/Feedbacks/KillFeedback", () => Ui("KillFeedback", typeof(UISprite)));
+			Engine.RegisterPrefab("Resources/Feedbacks/LeadCombo", LeadCombo);
+			Engine.RegisterPrefab("Resources/NewMedal", () => Ui("NewMedal", typeof(UISprite)));
+			Engine.RegisterPrefab("Resources/Collection/CollectionCard", () => Ui("CollectionCard", typeof(InGameCollectionCard)));
+			Engine.RegisterPrefab("Resources/TargetMove", TargetMove);
+			foreach (string effect in new[] { "Feedbacks/Smoke", "Feedbacks/Track", "Feedbacks/ShootLine", "Feedbacks/ShadowLine", "Feedbacks/Explosion",
+				"Feedbacks/TurretHitGround", "Feedbacks/ShadowTurret", "Feedbacks/TankTurret", "Feedbacks/TankDestroyed", "Feedbacks/PasteArrow", "TankLoad",
+				"AvoidCylinder", "clignotant" })
+			{
+				string name = effect;
+				Engine.RegisterPrefab("Resources/" + name, () => Effect(name, 2f));
+			}
+			foreach (string target in new[] { "TargetTank", "TargetTurret" })
+			{
+				string name = target;
+				Engine.RegisterPrefab("Resources/" + name, () => Effect(name, 0f));
+			}
+			Engine.RegisterPrefab("Resources/Feedbacks/TankExplosion", () =>
+			{
+				GameObject go = Effect("TankExplosion", 2f, typeof(TankExplosion));
+				go.GetComponent<TankExplosion>().LittleExplosion = Resources.Load("Feedbacks/LittleExplosion") as GameObject;
+				return go;
+			});
+			Engine.RegisterPrefab("Resources/Feedbacks/LittleExplosion", () => Effect("LittleExplosion", 0f, typeof(LittleExplosion)));
+			Engine.RegisterPrefab("Resources/ShadowCircle", () => Effect("ShadowCircle", 0f, typeof(TweenAlpha), typeof(TweenScale)));
+			Engine.RegisterPrefab("Resources/Soldiers/Shell1", () => Projectile("Shell1", typeof(Shell)));
+			Engine.RegisterPrefab("Resources/Soldiers/CanonBullet", CanonBullet);
+			Engine.RegisterPrefab("Resources/Soldiers/Missile", () => Projectile("Missile", typeof(Missile)));
+			for (int level = 1; level <= 3; level++)
+			{
+				int upgrade = level;
+				Engine.RegisterPrefab("Resources/Tank" + upgrade, () => Tank(upgrade));
+				Engine.RegisterPrefab("Resources/Turret" + upgrade, () => Turret(upgrade));
+				Engine.RegisterPrefab("Resources/Canon" + upgrade, () => Canon(upgrade));
+				Engine.RegisterPrefab("Resources/Bunker" + upgrade, () => Bunker(upgrade));
+			}
+		}
+
+		static GameObject Child(GameObject parent, string name, bool active = true)
+		{
+			return AroundBuilders.Child(parent, name, active);
+		}
+
+		static GameObject Renderered(string name)
+		{
+			GameObject go = new GameObject(name);
+			go.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+			return go;
+		}
+
+		// A sprite on the ground, animated (the crosses where squads appear, the paint splashes).
+		static GameObject Mark(string name)
+		{
+			GameObject go = new GameObject(name);
+			go.AddComponent<exSprite>();
+			go.AddComponent<exSpriteAnimation>();
+			return go;
+		}
+
+		static GameObject Ui(string name, params System.Type[] components)
+		{
+			GameObject go = new GameObject(name);
+			foreach (System.Type type in components)
+				go.AddComponent(type);
+			return go;
+		}
+
+		static GameObject SquadCollider()
+		{
+			GameObject go = new GameObject("SquadCollider");
+			go.AddComponent<BoxCollider>();
+			go.AddComponent<SquadCollider>();
+			return go;
+		}
+
+		static GameObject WarningUI()
+		{
+			GameObject go = Ui("WarningUI", typeof(TweenScale), typeof(RemoveTimer));
+			go.GetComponent<RemoveTimer>().Timer = float.MaxValue;
+			Warning warning = go.AddComponent<Warning>();
+			warning.FrontSprite = AroundBuilders.Child<UISprite>(go, "Front");
+			return go;
+		}
+
+		static GameObject LeadCombo()
+		{
+			GameObject go = Ui("LeadCombo", typeof(UISprite), typeof(RemoveTimer));
+			AroundBuilders.Child<UISprite>(go, "LeadComboNumber");
+			return go;
+		}
+
+		static GameObject TargetMove()
+		{
+			GameObject go = Ui("TargetMove", typeof(TargetScript));
+			for (int i = 0; i < 2; i++)
+				AroundBuilders.Child<SpriteAnimable>(go, "Target" + i);
+			return go;
+		}
+
+		// A short-lived mark or explosion: a sprite with its animations (and the given components), gone after 'life'
+		// seconds unless 0.
+		static GameObject Effect(string name, float life, params System.Type[] components)
+		{
+			GameObject go = Ui(name, components);
+			go.AddComponent<exSprite>();
+			SpriteColorSwitcher colours = go.AddComponent<SpriteColorSwitcher>();
+			colours.listExSprite = new List<exSprite>();
+			colours.listUISprite = new List<UISprite>();
+			colours.previousSpriteNames = new List<string>();
+			colours.newSpriteNames = new List<string>();
+			GameObject sprite = Child(go, "Sprite");
+			sprite.AddComponent<exSprite>();
+			SpriteAnimable animable = sprite.AddComponent<SpriteAnimable>();
+			foreach (string animation in new[] { "Appear", "Idle", "TankShoot", "Shoot", "Spawn", "Disappear", "Hide" })
+				animable.Animations.Add(new SpriteAnimableAnimation { Name = animation, AnimDuration = 0.5f });
+			if (life > 0f)
+				go.AddComponent<RemoveTimer>().Timer = life;
+			return go;
+		}
+
+		static GameObject Projectile(string name, System.Type type)
+		{
+			GameObject go = Ui(name, type);
+			Part(go, "Visual");
+			Part(go, "Shadow");
+			return go;
+		}
+
+		static GameObject CanonBullet()
+		{
+			GameObject go = Projectile("CanonBullet", typeof(CanonBullet));
+			go.GetComponent<CanonBullet>().Visual = go.transform.GetChild(0).gameObject;
+			return go;
+		}
+
+		static GameObject Part(GameObject parent, string name)
+		{
+			GameObject part = Renderered(name);
+			part.transform.parent = parent.transform;
+			return part;
+		}
+
+		static GameObject Tank(int level)
+		{
+			GameObject go = new GameObject("Tank" + level);
+			TankMonoBehavior tank = go.AddComponent<TankMonoBehavior>();
+			tank.InitialLife = 150 * level;
+			tank.TankLevel = level;
+			tank.Speed = 8f;
+			tank.SpeedSlow = 3f;
+			tank.ShootDamage = 6 * level;
+			tank.ShootAreaDamage = 3 * level;
+			tank.ShootRange = 35f;
+			tank.ShootRate = 3f;
+			tank.TankModel = Part(go, "TankModel");
+			tank.Tracks = Part(go, "Tracks");
+			tank.Turret = Part(go, "Turret");
+			tank.Turret_Tube = Part(tank.Turret, "Turret_Tube");
+			tank.CanonPosition = Child(tank.Turret_Tube, "CanonPosition").transform;
+			tank.Smoke1Offset = Child(go, "Smoke1").transform;
+			tank.Smoke2Offset = Child(go, "Smoke2").transform;
+			return go;
+		}
+
+		// The game's internal components (their prefabs' inspector values) are set through reflection.
+		static Component Add(GameObject go, string type, params (string Field, object Value)[] values)
+		{
+			Component component = go.AddComponent(typeof(UI).Assembly.GetType(type));
+			foreach ((string field, object value) in values)
+				component.GetType().GetField(field).SetValue(component, value);
+			return component;
+		}
+
+		static GameObject Turret(int level)
+		{
+			GameObject go = new GameObject("Turret" + level);
+			GameObject turret = Part(go, "Turret");
+			GameObject canon = Part(turret, "Canon");
+			Add(go, "TurretMonoBehavior", ("InitialLife", 120 * level), ("LevelTurret", level), ("ShootDamage", 8 * level), ("ShootAreaDamage", 4 * level),
+				("Base", Part(go, "Base")), ("Turret", turret), ("Canon", canon), ("Cork", Part(canon, "Cork")),
+				("Cog", Child(turret, "Cog").transform), ("Cog2", Child(turret, "Cog2").transform));
+			return go;
+		}
+
+		static GameObject Canon(int level)
+		{
+			GameObject go = new GameObject("Canon" + level);
+			GameObject visual = Part(go, "Visual");
+			GameObject top = Part(visual, "Top");
+			Add(go, "CanonMonoBehavior", ("InitialLife", 100 * level), ("UpgradeLevel", level), ("ShootDamage", 10 * level), ("ShootAreaDamage", 5 * level),
+				("Visual", visual), ("Top", top), ("Canon", Part(top, "Canon")), ("Canon2", Part(top, "Canon2")), ("Canon3", Part(top, "Canon3")),
+				("CanonVectorLineMaterial", new Material((Shader)null)));
+			return go;
+		}
+
+		static GameObject Bunker(int level)
+		{
+			GameObject go = new GameObject("Bunker" + level);
+			Add(go, "BunkerMonoBehavior", ("InitialLife", 200 * level), ("Visual", AroundBuilders.Child<exSprite>(go, "Visual")));
+			return go;
+		}
+
+		// A battle level: the loader and the managers, the cameras, the UI, and the ground with its start, tiles and
+		// spawn points.
+		static void BuildLevel(string levelScript)
+		{
+			AroundBuilders.Achievements();
+			GameObject managers = new GameObject("Managers");
+			managers.AddComponent<SpriteManager>().Batches.Add(new SpriteBatchInfos { Name = "Soldiers", Atlas = SoldierAtlas() });
+			managers.AddComponent<PoolManager>();
+			managers.AddComponent<AIManager>();
+			TeamInformations teams = managers.AddComponent<TeamInformations>();
+			teams.PlayerTeam = new[] { Team("Player", 10, 5), Team("Player", 10, 5), Team("Player", 10, 5) };
+			teams.TeamEnemies = new[] { Team("Soldiers", 10, 4), Team("BlackSquad", 15, 5) };
+			teams.DifficultyModifiers = new TeamInfosDifficultyModifier[0];
+			PowerUpsManager powerUps = managers.AddComponent<PowerUpsManager>();
+			powerUps.PowerUps = new List<PowerUpsManager.PowerUpsInfos>();
+			SoldiersManager soldiers = managers.AddComponent<SoldiersManager>();
+			string[] directions = SoldierDirections();
+			soldiers.TextureTopName = directions[0];
+			soldiers.TextureTopLeftName = directions[1];
+			soldiers.TextureLeftName = directions[2];
+			soldiers.TextureBottomLeftName = directions[3];
+			soldiers.TextureBottomName = directions[4];
+			soldiers.TextureBottomRightName = directions[5];
+			soldiers.TextureRightName = directions[6];
+			soldiers.TextureTopRightName = directions[7];
+
+			GameObject camera = new GameObject("Main Camera");
+			camera.tag = "MainCamera";
+			Camera main = camera.AddComponent<Camera>();
+			main.orthographic = true;
+			main.orthographicSize = 15;
+			camera.transform.rotation = Quaternion.Euler(30f, 45f, 0f);
+			camera.transform.position = new Vector3(-61f, 50f, -101f);
+			new GameObject("TargetCamera");
+
+			GameObject uiRoot = new GameObject("UIRoot");
+			AroundBuilders.Child<Camera>(uiRoot, "CameraUI");
+			UI gameUi = camera.AddComponent<UI>();
+			gameUi.MoveCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+			gameUi.TargetMove = Resources.Load("TargetMove") as GameObject;
+			gameUi.Victory = Child(uiRoot, "Victory", false);
+			gameUi.GameOver = Child(uiRoot, "GameOver", false);
+			gameUi.Warning = Child(uiRoot, "Warning");
+			gameUi.Warning.AddComponent<BossWarning>();
+			gameUi.AnchorTopLeft = Child(uiRoot, "AnchorTopLeft");
+			gameUi.AnchorTopRight = Child(uiRoot, "AnchorTopRight");
+			Child(uiRoot, "WarningsParent");
+			Child(uiRoot, "PrisonnersParent");
+			GameObject reserve = Child(uiRoot, "reserveManager");
+			reserve.AddComponent<ReserveManager>();
+			reserve.AddComponent<UIPanel>();
+			GameObject gauge = Child(reserve, "Reserve2");
+			gauge.AddComponent<UISprite>().spriteName = "Reserve";
+			gauge.AddComponent<TweenScale>();
+			gauge.AddComponent<UseGauge>();
+			Child(gauge, "filled", false);
+
+			GameObject gameplay = Child(uiRoot, "Gameplay");
+			ClassicGameplay classic = gameplay.AddComponent<ClassicGameplay>();
+			classic.MedalsParent = Child(uiRoot, "MedalsParent");
+			classic.ScoringData = gameplay.AddComponent<ScoringDatas>();
+			classic.ScoringData.Steps = AroundBuilders.ScoringStepsData();
+			classic.TimeToCombo = 3f;
+			new GameObject("DropConfig").AddComponent<DropConfig>();
+
+			CommonLoader loader = new GameObject("CommonLoader").AddComponent<CommonLoader>();
+			loader.LevelScript = levelScript;
+			loader.ScriptsToPrecache = new List<string> { levelScript, "SquadFollowPlayer" };
+			loader.Items = AroundBuilders.MacroItems();
+
+			GameObject ground = new GameObject("terrainsParent");
+			GameObject start = Child(ground, "Start");
+			start.transform.position = new Vector3(0f, 0f, -40f);
+			GameObject spawnPoints = Child(ground, "SpawnPoints");
+			for (int i = 0; i < TileCount; i++)
+				Child(spawnPoints, "Tile" + i).transform.position = new Vector3((i % 3 - 1) * 20f, 0f, i / 3 * 15f - 10f);
+			Child(spawnPoints, "Spawn1").transform.position = new Vector3(-20f, 0f, 20f);
+			Child(spawnPoints, "Spawn2").transform.position = new Vector3(20f, 0f, 20f);
+			Child(spawnPoints, "CaptureSpawn").transform.position = new Vector3(0f, 0f, 75f);
+
+			// The point to take: the player's squads in its circle capture it, then its defenders come (CaptureDefense).
+			GameObject point = Child(ground, "CapturePoint");
+			point.transform.position = new Vector3(0f, 0f, 55f);
+			point.layer = LayerMask.NameToLayer("Triggerable");
+			SphereCollider circle = point.AddComponent<SphereCollider>();
+			circle.isTrigger = true;
+			circle.radius = 15f;
+			point.AddComponent<CapturePoint>().Material = new Material((Shader)null);
+			point.AddComponent<ScriptBehavior>().Initialize(ScriptAssetsManager.Precache("CaptureDefense"));
+			Part(point, "Logo");
+			teams.Logos = new Texture[] { new Texture2D(1, 1), new Texture2D(1, 1) };
+
+			for (int column = 0; column < 3; column++)
+				Child(ground, "TargetCanon_" + column).transform.position = new Vector3((column - 1) * 20f, 0f, -40f);
+		}
+
+		static string[] SoldierDirections()
+		{
+			string[] names = new string[8];
+			for (int i = 0; i < 8; i++)
+				names[i] = "soldat_static000" + (i + 1);
+			return names;
+		}
+
+		// The soldiers' sprites: each direction, damage (_a, _d, _b), selection (_s) and team (none, _r, _black).
+		static exAtlas SoldierAtlas()
+		{
+			exAtlas atlas = new exAtlas();
+			foreach (string direction in SoldierDirections())
+				foreach (string damage in new[] { "_a", "_d", "_b" })
+					foreach (string selected in new[] { "", "_s" })
+						foreach (string team in new[] { "", "_r", "_black" })
+							atlas.elementNames.Add(direction + damage + selected + team);
+			return atlas;
+		}
+
+		static TeamInformation Team(string name, int life, int damage)
+		{
+			return new TeamInformation { Name = name, Life = life, ShootDamage = damage };
+		}
+	}
+}

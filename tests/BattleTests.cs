@@ -1,0 +1,129 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// The battle, through the level scene that the host builds ("Level_Easy_0"), against a defender whose map is given.
+[Collection("Engine")]
+public class BattleTests
+{
+	public BattleTests()
+	{
+		Environment.SetEnvironmentVariable("TACTILEWARS_OFFLINE", "1");
+		TestEngine.Fresh();
+		GameTools.Player = new NetworkPlayer("Attacker") { ID = 1, Level = 1, TutorialStep = 50 };
+	}
+
+	// Loads the level against a defender whose area 1 holds these item ids on its tiles (index + 1 in
+	// Resources/Macro/MacroItems.csv, 0: empty) and runs frames until the battle is playing.
+	static void StartBattle(params int[] tiles)
+	{
+		string items = string.Join(",", Array.ConvertAll(tiles, id => "{\"id\":" + id + "}"));
+		LevelAttack.PlayerToAttack = new NetworkPlayer("Defender") { ID = 7, LevelDescription = "{\"1\":{\"difficulty\":2,\"items\":[" + items + "]}}" };
+		LevelAttack.CurrentMapToAttackSelected = 1;
+		Application.LoadLevel("Level_Easy_0");
+		RunUntil(() => ClassicGameplay.Instance != null && ClassicGameplay.Instance.State == ClassicGameplay.GameState.Playing, 300);
+	}
+
+	static void RunUntil(Func<bool> done, int maxFrames)
+	{
+		for (int frame = 0; !done(); frame++)
+		{
+			Assert.True(frame < maxFrames, "timed out");
+			Engine.Step(1f / 30f);
+		}
+	}
+
+	static void Run(int frames)
+	{
+		for (int i = 0; i < frames; i++)
+			Engine.Step(1f / 30f);
+	}
+
+	static Squad Player
+	{
+		get { return SoldiersManager.Instance.CurrentSquad; }
+	}
+
+	// Presses the screen over the first world point, drags it over the others (a frame each) and lets go.
+	static void Drag(params Vector3[] points)
+	{
+		foreach (Vector3 point in points)
+		{
+			Input.SetMousePosition(Camera.main.WorldToScreenPoint(point));
+			Input.SetMouseButton(0, true);
+			Run(2);
+		}
+		Input.SetMouseButton(0, false);
+		Run(2);
+	}
+
+	[Fact]
+	public void BattleStartsWithTheSquadAtStartAndTheDefendersItems()
+	{
+		StartBattle(0, 4, 0, 0, 7, 0, 0, 9, 0, 0, 10, 0);
+
+		Assert.Equal(9, Player.Count);
+		Assert.True(Vector3.Distance(Player.CenterOfMass, GameObject.Find("Start").transform.position) < 5f);
+		Assert.Equal(2, CommonLoader.Instance.DifficultyIndex);
+		Assert.IsType<Tank>(SoldiersManager.Instance.GetSquad(0, 100).FirstUnit);
+		Assert.Equal(1, SoldiersManager.Instance.GetSquad(0, 100).MacroItemInformations.MacroTileIndex);
+		Assert.Equal("Turret", SoldiersManager.Instance.GetSquad(1, 100).FirstUnit.GetType().Name);
+		Assert.Equal("Canon", SoldiersManager.Instance.GetSquad(2, 100).FirstUnit.GetType().Name);
+		Assert.Equal("Bunker", SoldiersManager.Instance.GetSquad(3, 100).FirstUnit.GetType().Name);
+		Assert.True(ClassicGameplay.Instance.Initialized);
+		Assert.NotNull(Camera.main);
+	}
+
+	[Fact]
+	public void DrawnLineMovesTheSquadAlongIt()
+	{
+		StartBattle(0);
+		Vector3 start = Player.CenterOfMass;
+
+		Drag(start, start + new Vector3(0f, 0f, 4f), start + new Vector3(0f, 0f, 8f), start + new Vector3(5f, 0f, 12f), start + new Vector3(10f, 0f, 16f));
+		Run(150);
+
+		// The soldiers stand along the line, from its start to its end.
+		Assert.Contains(Player.Units, unit => Vector3.Distance(unit.Position, start + new Vector3(10f, 0f, 16f)) < 3f);
+		Assert.Contains(Player.Units, unit => Vector3.Distance(unit.Position, start) < 3f);
+		Assert.True(Vector3.Distance(Player.CenterOfMass, start + new Vector3(4f, 0f, 8f)) < 3f, "the squad went to " + Player.CenterOfMass);
+	}
+
+	// Two fingers on the screen over these world points for a few frames, then lifted.
+	static void Pinch(Vector3 first, Vector3 second)
+	{
+		for (int i = 0; i < 3; i++)
+		{
+			Input.SetTouches(new Touch { position = Camera.main.WorldToScreenPoint(first) }, new Touch { position = Camera.main.WorldToScreenPoint(second) });
+			Run(1);
+		}
+		Input.SetTouches();
+		Run(30);
+	}
+
+	[Fact]
+	public void PinchSplitsTheSquadThenJoinsTheHalvesAndATapSelectsOrMoves()
+	{
+		GlobalsVariables.DividEnable = true;
+		StartBattle(0);
+		Vector3 center = Player.CenterOfMass;
+
+		Pinch(center + new Vector3(-2f, 0f, 2f), center + new Vector3(2f, 0f, -2f));
+		Squad first = SoldiersManager.Instance.GetSquad(0, 0);
+		Squad second = SoldiersManager.Instance.GetSquad(1, 0);
+		Assert.NotNull(second);
+		Assert.Equal(9, first.Count + second.Count);
+
+		Squad other = Player == first ? second : first;
+		Drag(other.CenterOfMass);
+		Assert.Same(other, Player);
+		Vector3 target = other.CenterOfMass + new Vector3(-15f, 0f, 10f);
+		Drag(target);
+		Run(120);
+		Assert.True(Vector3.Distance(other.CenterOfMass, target) < 4f, "the squad went to " + other.CenterOfMass);
+
+		Pinch(first.CenterOfMass, second.CenterOfMass);
+		Assert.Null(SoldiersManager.Instance.GetSquad(1, 0));
+		Assert.Equal(9, Player.Count);
+	}
+}

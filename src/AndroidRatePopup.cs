@@ -6,6 +6,6 @@ public static class AndroidRatePopup
 	public static void ShowRatePopup()
 	{
 		PlayerPrefs.SetString("ratePopupLevel", string.Empty);
-		Debug.Log("Rate popup: " + TranslationBase.Instance?.GetTranslationFor("Rate_Popup"));
+		Debug.Log("Rate popup: " + (TranslationBase.Instance != null ? TranslationBase.Instance.GetTranslationFor("Rate_Popup") : "Rate_Popup"));
 	}
 }

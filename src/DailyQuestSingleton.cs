@@ -1,15 +1,11 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Counts what the player does for the daily quests, once the tech tree has enabled them
+/// Passes what the player does to his daily quest, once the tech tree has enabled the daily quests
 /// </summary>
 public class DailyQuestSingleton
 {
 	private static DailyQuestSingleton s_instance;
-
-	private Dictionary<string, int> m_progress = new Dictionary<string, int>();
-	private Dictionary<string, int> m_specificInfos = new Dictionary<string, int>();
 
 	public static DailyQuestSingleton Instance
 	{
@@ -25,20 +21,21 @@ public class DailyQuestSingleton
 	{
 		if (!GlobalsVariables.DailyQuestEnable)
 			return;
-		int progress;
-		m_progress.TryGetValue(questId, out progress);
-		m_progress[questId] = progress + count;
 		if (GameTools.Player != null && GameTools.Player.DailyQuestManager != null)
 			GameTools.Player.DailyQuestManager.Advance(questId, count);
 	}
 
+	// The quest's action was done with a particular one (a mercenary's index): it counts once
 	public void SetSpecificInfo(string questId, int info)
 	{
-		m_specificInfos[questId] = info;
+		PushDailyQuest(questId, 1);
 	}
 
+	// A quest done in a row starts again from zero
 	public void ResetQuest(string questId)
 	{
-		m_progress.Remove(questId);
+		DailyQuestManager quest = GameTools.Player != null ? GameTools.Player.DailyQuestManager : null;
+		if (quest != null && quest.QuestID == questId && quest.State == 0)
+			quest.VariableCount = 0;
 	}
 }

@@ -227,9 +227,14 @@ public class LevelCreation : MacroLevelCommon
 		RefreshLabels();
 	}
 
+	// Items given (achievement rewards...): their entries of the item bar show again.
 	public void UpdateInventoryCount(Dictionary<ItemInfos, int> newItems)
 	{
-		NetworkWrapper.Instance.UpdatePlayerInventory(Inventory.ToNode(), null);
+		foreach (ItemSelector selector in GetComponentsInChildren<ItemSelector>(true))
+		{
+			if (selector.ItemInfos != null && newItems.ContainsKey(selector.ItemInfos))
+				selector.gameObject.SetActive(Inventory.GetRemainingItem(selector.ItemInfos) > 0);
+		}
 	}
 
 	public void StartDragging(GameObject item)

@@ -2,22 +2,19 @@ using UnityEngine;
 
 public class OpenShopButton : MonoBehaviour
 {
-    public GameObject Shop;
+    public ShopRootUI Shop;
     public string PageToOpen;
 
     /// <summary>
-    /// Opens the shop on PageToOpen; false while the shop isn't loaded
+    /// Opens the shop on PageToOpen; false while the shop's catalogue isn't loaded
     /// </summary>
     public bool TryOpenShop()
     {
         if (ShopInfo.Instance == null || !ShopInfo.Instance.IsReady || Shop == null)
             return false;
 
-        Shop.SetActive(true);
-        foreach (Transform page in Shop.transform)
-        {
-            page.gameObject.SetActive(page.name == PageToOpen);
-        }
+        Shop.gameObject.SetActive(true);
+        Shop.ShowPage(PageToOpen);
         return true;
     }
 }

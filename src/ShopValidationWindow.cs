@@ -11,17 +11,11 @@ public class ShopValidationWindow : MonoBehaviour
     public System.Action Validate;
     public System.Action Refuse;
 
+    // Translation keys: the labels show their translation
     public void ChangeText(string title, string text)
     {
-        TitleLabel.text = Translate(title);
-        TextLabel.text = Translate(text);
-    }
-
-    private static string Translate(string key)
-    {
-        if (string.IsNullOrEmpty(key) || TranslationBase.Instance == null)
-            return key;
-        return TranslationBase.Instance.GetTranslationFor(key);
+        TitleLabel.text = title;
+        TextLabel.text = text;
     }
 
     public void SetMoneySprite(bool enable)

@@ -8,10 +8,11 @@ public class SkinMacroBuilder : MonoBehaviour
 
 	public Material RenderToTextureMaterial;
 
-	// Draws the skin's version of this macro texture ("RuntimeModification/Skins/Soldiers/Macro/<skin>/<texture>") over the texture being built.
+	// Draws the skin's version of this macro texture ("RuntimeModification/Skins/Soldiers/Macro/<skin>/<texture>") over the texture
+	// being built: the enemy's skin when reversed, else the player's (the one last saved before he is loaded).
 	public void ChangeSkin(string textureName)
 	{
-		string skin = Reversed ? SoldierSkin : (GameTools.Player != null ? GameTools.Player.SoldierSkinName : null);
+		string skin = Reversed ? SoldierSkin : (GameTools.Player != null ? GameTools.Player.SoldierSkinName : PlayerPrefs.GetString("SoldierSkin"));
 		if (string.IsNullOrEmpty(skin))
 			return;
 		Texture2D texture = Resources.Load("RuntimeModification/Skins/Soldiers/Macro/" + skin + "/" + textureName) as Texture2D;

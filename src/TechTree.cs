@@ -20,6 +20,10 @@ namespace TechTreeSpace
 		public Color AvailableColor = Color.white;
 
 		private List<Branch> m_branches;
+		private NetworkPlayer m_defender;
+		private NetworkPlayer m_attacker;
+		private JSONNode m_defenderTree;
+		private JSONNode m_attackerTree;
 		private List<TechTreeNode> m_appliedDefensive = new List<TechTreeNode>();
 		private List<TechTreeNode> m_appliedOffensive = new List<TechTreeNode>();
 
@@ -38,12 +42,38 @@ namespace TechTreeSpace
 				}
 			}
 
-			// Before the battle's objects read them: traps defend the attacked player's map, the attacker brings his offensive tree
-			NetworkPlayer defender = LevelAttack.PlayerToAttack != null ? LevelAttack.PlayerToAttack : GameTools.Player;
-			if (defender != null)
+			DontDestroyOnLoad(gameObject);
+			Refresh();
+		}
+
+		void Update()
+		{
+			Refresh();
+		}
+
+		// Re-applies a side when its player or his tree changes: in a fight the traps are the attacked player's and the
+		// troops the player's; at the headquarters both are the player's.
+		private void Refresh()
+		{
+			NetworkPlayer attacker = GameTools.Player;
+			NetworkPlayer defender = LevelCreation.Instance == null && LevelAttack.PlayerToAttack != null ? LevelAttack.PlayerToAttack : attacker;
+			if (defender != m_defender || !ReferenceEquals(TreeOf(defender), m_defenderTree))
+			{
+				m_defender = defender;
+				m_defenderTree = TreeOf(defender);
 				Apply(defender, true);
-			if (GameTools.Player != null)
-				Apply(GameTools.Player, false);
+			}
+			if (attacker != m_attacker || !ReferenceEquals(TreeOf(attacker), m_attackerTree))
+			{
+				m_attacker = attacker;
+				m_attackerTree = TreeOf(attacker);
+				Apply(attacker, false);
+			}
+		}
+
+		private static JSONNode TreeOf(NetworkPlayer player)
+		{
+			return player != null ? player.TechTree : null;
 		}
 
 		void OnDestroy()
@@ -59,7 +89,7 @@ namespace TechTreeSpace
 			return player.TechTree[branchId]["count"].AsInt;
 		}
 
-		public void Apply(NetworkPlayer player, bool defensive)
+		private void Apply(NetworkPlayer player, bool defensive)
 		{
 			UnApply(defensive);
 			List<TechTreeNode> applied = defensive ? m_appliedDefensive : m_appliedOffensive;
@@ -76,7 +106,7 @@ namespace TechTreeSpace
 			}
 		}
 
-		public void UnApply(bool defensive)
+		private void UnApply(bool defensive)
 		{
 			List<TechTreeNode> applied = defensive ? m_appliedDefensive : m_appliedOffensive;
 			for (int i = applied.Count - 1; i >= 0; --i)

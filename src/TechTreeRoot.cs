@@ -27,6 +27,8 @@ public class TechTreeRoot : TechTreeNode
 		GlobalsVariables.MineBurstDelay = 1;
 		GlobalsVariables.MineBurstAreaMultiplicator = 1;
 		GlobalsVariables.MineDetectionArea = 1;
+		GlobalsVariables.BunkerSpawnRate = 0;
+		GlobalsVariables.BunkerSpawnDistance = 0;
 	}
 
 	private void UnApplyOffensiveEffect()

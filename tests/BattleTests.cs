@@ -126,4 +126,104 @@ public class BattleTests
 		Assert.Null(SoldiersManager.Instance.GetSquad(1, 0));
 		Assert.Equal(9, Player.Count);
 	}
+
+	[Fact]
+	public void TakingTheCapturePointWinsThenTheScoringShows()
+	{
+		StartBattle(0);
+		ClassicGameplay.Instance.AddSoldiers(Player, 30);
+		SoldiersManager.Instance.MoveCurrentSquad(GameObject.Find("CapturePoint").transform.position);
+
+		// The beaten leaders are captured as their bubbles show (the player taps them).
+		RunUntil(() =>
+		{
+			foreach (PrisonnerSoldier prisonner in UnityEngine.Object.FindObjectsOfType<PrisonnerSoldier>())
+				prisonner.ClickPrisonner();
+			return ClassicGameplay.Instance.State != ClassicGameplay.GameState.Playing;
+		}, 2400);
+		Assert.Equal(ClassicGameplay.GameState.Victory, ClassicGameplay.Instance.State);
+		Assert.True(ScoringLevel.Win);
+		Assert.True(AttackState.Instance.Victory);
+		RunUntil(() => UnityEngine.Object.FindObjectOfType<ScoringLevel>() != null, 300);
+	}
+
+	[Fact]
+	public void LosingEverySoldierIsADefeatThenTheScoringShows()
+	{
+		StartBattle(4, 4, 4);
+
+		RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.GameOver, 600);
+		Assert.Equal(0, SoldiersManager.Instance.GetTeamSoldierCount(0));
+		Assert.False(ScoringLevel.Win);
+		Assert.False(AttackState.Instance.Victory);
+		RunUntil(() => UnityEngine.Object.FindObjectOfType<ScoringLevel>() != null, 300);
+	}
+
+	[Fact]
+	public void SoldiersShootAndKillAndCapturedLeadersMakeCombosThatDropMedals()
+	{
+		StartBattle(1, 0, 1);
+		ClassicGameplay.Instance.AddSoldiers(Player, 30);
+		SoldiersManager.Instance.MoveCurrentSquad(Player.CenterOfMass + new Vector3(0f, 0f, 15f));
+
+		// Fights until two enemy leaders are beaten: their squads wait for the player to take them.
+		RunUntil(() => UnityEngine.Object.FindObjectsOfType<PrisonnerSoldier>().Length >= 2 && ClassicGameplay.Instance.NbKills > 0, 1500);
+		Run(1);
+		Assert.True(GameObject.Find("Reserve2").GetComponent<UISprite>().fillAmount > 0f, "the kills fill the reserve gauge");
+		int enemySquads = SoldiersManager.Instance.SquadCount;
+
+		foreach (PrisonnerSoldier prisonner in UnityEngine.Object.FindObjectsOfType<PrisonnerSoldier>())
+			prisonner.ClickPrisonner();
+		Run(60);
+
+		Assert.True(SoldiersManager.Instance.SquadCount <= enemySquads - 2);
+		Assert.True(ScoringLevel.LocalComboCount >= 1);
+		Assert.NotEmpty(ClassicGameplay.Instance.MedalsParent.transform);
+	}
+
+	[Fact]
+	public void FullReserveGaugeBringsReinforcementsToTheSquad()
+	{
+		StartBattle(0);
+		Assert.False(ClassicGameplay.Instance.UseReserve());
+
+		ClassicGameplay.Instance.AddGauge(10 * ClassicGameplay.Instance.KillToNextStep);
+		GameObject.Find("Reserve2").SendMessage("OnPress", true);
+		Run(2);
+
+		Assert.Equal(9 + 10 + GlobalsVariables.SoldierSupportBoost, Player.Count);
+		Assert.Equal(0, ClassicGameplay.Instance.GetCurrentGauge());
+	}
+
+	[Fact]
+	public void EnemyTouchingAPlayerSoldierKillsHim()
+	{
+		StartBattle(0);
+		Unit soldier = Player.Units[0];
+		Squad enemy = SoldiersManager.Instance.CreateASquadOf(null, 1, soldier.Position, null, 0, false);
+
+		Run(8);
+
+		Assert.True(soldier.IsDead);
+		Assert.True(soldier.HardDeath);
+		Assert.True(ClassicGameplay.Instance.SoldiersLost >= 1);
+	}
+
+	// A defence item on the tile in front of the squad, which walks towards it: tanks and turrets fire on it,
+	// a bunker sends out squads.
+	[Theory]
+	[InlineData(4)]
+	[InlineData(7)]
+	[InlineData(10)]
+	public void EachDefenceItemDoesItsPart(int item)
+	{
+		StartBattle(0, item);
+		Vector3 itemPosition = GameObject.Find("Tile1").transform.position;
+		Drag(Player.CenterOfMass + new Vector3(0f, 0f, 15f));
+
+		if (item == 10)
+			RunUntil(() => SpawnAction.LastCreatedSquad != null && Vector3.Distance(SpawnAction.LastCreatedSquad.CenterOfMass, itemPosition) < 15f, 600);
+		else
+			RunUntil(() => ClassicGameplay.Instance.SoldiersLost > 0, 600);
+	}
 }

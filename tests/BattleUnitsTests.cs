@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using Xunit;
 
@@ -110,5 +111,83 @@ public class BattleUnitsTests
 		Engine.Run(8, 0.1f);
 		Assert.Equal("Idle", animable.GetCurrentAnimation().Name);
 		Assert.Equal(4f, part.transform.localPosition.x, 3);
+	}
+
+	// The level scene of the host, against a defender with an empty map, run until the battle is playing.
+	static void StartBattle()
+	{
+		Environment.SetEnvironmentVariable("TACTILEWARS_OFFLINE", "1");
+		GameTools.Player = new NetworkPlayer("Attacker") { ID = 1, Level = 1, TutorialStep = 50 };
+		LevelAttack.PlayerToAttack = new NetworkPlayer("Defender") { ID = 7, LevelDescription = "{\"1\":{\"difficulty\":2,\"items\":[]}}" };
+		LevelAttack.CurrentMapToAttackSelected = 1;
+		Application.LoadLevel("Level_Easy_0");
+		for (int frame = 0; ClassicGameplay.Instance == null || ClassicGameplay.Instance.State != ClassicGameplay.GameState.Playing; frame++)
+		{
+			Assert.True(frame < 300, "the battle did not start");
+			Engine.Step(1f / 30f);
+		}
+	}
+
+	[Fact]
+	public void SoldierHitLosesLifeThenFadesOutAndLeavesItsSquad()
+	{
+		TestEngine.Fresh();
+		StartBattle();
+		Squad player = SoldiersManager.Instance.CurrentSquad;
+		int count = player.Count;
+		Soldier soldier = (Soldier)player.Units[1];
+
+		soldier.Hit(3);
+		Assert.Equal(soldier.TeamInformation.Life - 3, soldier.Life);
+		soldier.Hit(soldier.Life);
+		Assert.True(soldier.IsDead);
+
+		Engine.Run(5);
+		Assert.InRange(soldier.Sprite.color.a, 0f, 0.9f);
+		Engine.Run(10);
+		Assert.Equal(count - 1, player.Count);
+		Assert.Equal(1, ClassicGameplay.Instance.SoldiersLost);
+	}
+
+	[Fact]
+	public void MercenaryShootsTheEnemyInRangeAndComesBackToLifeOnce()
+	{
+		TestEngine.Fresh();
+		StartBattle();
+		GlobalsVariables.MercsReviveCount = 1;
+		try
+		{
+			GameObject container = new GameObject("Mercenary");
+			MercenaryMonoBehavior mono = container.AddComponent<MercenaryMonoBehavior>();
+			mono.Infos = new MercenariesManager.MercenaryInfos { Index = 2, Type = MercenaryType.GatlingLite, TextureName = "Mercenari_0002" };
+			mono.GatlingLiteInfos.Life = 60;
+			mono.Initialize();
+			Vector3 position = new Vector3(60f, 0f, -40f);
+			Squad squad = SoldiersManager.Instance.CreateASquadOf(container, 0, position, FormationsManager.QuadFormation(1), 1, false, string.Empty, false, false, true, false);
+			Mercenary mercenary = (MercenaryGatlingLite)squad.SpecialUnit;
+			Assert.Equal(60, mercenary.Life);
+
+			Squad enemy = SoldiersManager.Instance.CreateASquadOf(null, 1, position + new Vector3(8f, 0f, 0f), FormationsManager.QuadFormation(1));
+			Unit target = enemy.Units[0];
+			int life = target.Life;
+			Engine.Run(60);
+			Assert.Same(target, mercenary.Target);
+			Assert.True(target.Life < life);
+
+			mercenary.Hit(mercenary.Life);
+			Assert.True(mercenary.IsDead);
+			Assert.Equal(1, ClassicGameplay.Instance.MercenaryLost);
+			Engine.Run(75);
+			Assert.False(mercenary.IsDead);
+			Assert.InRange(mercenary.Life, 50, 60);
+
+			mercenary.Hit(mercenary.Life);
+			Engine.Run(30);
+			Assert.DoesNotContain(mercenary, squad.Units);
+		}
+		finally
+		{
+			GlobalsVariables.MercsReviveCount = 0;
+		}
 	}
 }

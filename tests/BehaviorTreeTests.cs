@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using Xunit;
 
@@ -138,5 +139,130 @@ public class BehaviorTreeTests
 		Assert.Equal(4f, Var("tries"));
 		Assert.Equal(1f, Var("passed"));
 		Assert.True(tree.Done);
+	}
+
+	// The battle level the host builds, playing, with or without its level script.
+	static Squad StartLevel(bool levelScript = true)
+	{
+		Environment.SetEnvironmentVariable("TACTILEWARS_OFFLINE", "1");
+		TestEngine.Fresh();
+		GameTools.Player = null;
+		SpawnAction.LastCreatedSquad = null;
+		LevelAttack.PlayerToAttack = new NetworkPlayer("Defender") { ID = 7, LevelDescription = "{\"1\":{\"items\":[]}}" };
+		LevelAttack.CurrentMapToAttackSelected = 1;
+		Application.LoadLevel("Level_Easy_0");
+		if (!levelScript)
+			CommonLoader.Instance.LevelScript = null;
+		RunUntil(() => ClassicGameplay.Instance != null && ClassicGameplay.Instance.State == ClassicGameplay.GameState.Playing, "the battle did not start");
+		return SoldiersManager.Instance.CurrentSquad;
+	}
+
+	static void RunUntil(Func<bool> done, string what, int frames = 300)
+	{
+		for (int frame = 0; !done(); frame++)
+		{
+			Assert.True(frame < frames, what);
+			Engine.Step(1f / 30f);
+		}
+	}
+
+	// Runs frames until a new enemy squad comes.
+	static Squad NextWave(Squad last, int frames = 300)
+	{
+		RunUntil(() => SpawnAction.LastCreatedSquad != last, "no wave came", frames);
+		return SpawnAction.LastCreatedSquad;
+	}
+
+	static void Kill(Squad squad)
+	{
+		foreach (Unit unit in squad.Units.ToArray())
+			unit.Kill(true);
+	}
+
+	static float Distance(Squad squad, string spawnPoint)
+	{
+		return Vector3.Distance(squad.CenterOfMass, GameObject.Find(spawnPoint).transform.position);
+	}
+
+	[Fact]
+	public void EnemySquadComesToThePlayerAndShootsIt()
+	{
+		Squad player = StartLevel();
+		player.DisableShoot = true;
+		Squad enemy = NextWave(null);
+		float distance = Vector3.Distance(enemy.CenterOfMass, player.CenterOfMass);
+		Assert.NotNull(enemy.AITree);
+
+		Engine.Run(300);
+		Assert.True(Vector3.Distance(enemy.CenterOfMass, player.CenterOfMass) < distance / 2);
+		Assert.True(player.Count < 9 || player.Units.Exists(unit => unit.Life < 10));
+	}
+
+	[Fact]
+	public void LevelScriptSpawnsItsWavesAndEndsInVictory()
+	{
+		StartLevel();
+		Squad first = NextWave(null);
+		Assert.True(Distance(first, "Spawn1") < Distance(first, "Spawn2"));
+		Assert.Equal(4, first.Count);
+
+		Engine.Run(30);
+		Assert.Same(first, SpawnAction.LastCreatedSquad);
+		Kill(first);
+		Squad second = NextWave(first);
+		Assert.True(Distance(second, "Spawn2") < Distance(second, "Spawn1"));
+
+		Kill(second);
+		RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.Victory, "no victory", 100);
+	}
+
+	[Fact]
+	public void CapturedPointStartsItsDefenceAndEndsWhenItsDefendersFall()
+	{
+		Squad player = StartLevel(false);
+		CapturePoint point = UnityEngine.Object.FindObjectOfType<CapturePoint>();
+		SoldiersManager.Instance.MoveSquad(player, point.transform.position);
+
+		Squad defenders = NextWave(null, 900);
+		Assert.True(Distance(defenders, "CaptureSpawn") < 10f);
+		Assert.Same(point, CapturePoint.CurrentPoint);
+		Assert.True(point.Enabled);
+
+		Kill(defenders);
+		RunUntil(() => !point.Enabled, "the capture did not end", 100);
+	}
+
+	[Fact]
+	public void TutorialScriptsRunTheirStepsToVictory()
+	{
+		Squad player = StartLevel(false);
+		UILabel text = new GameObject("TutoTxt").AddComponent<UILabel>();
+		for (int i = 1; i <= 3; i++)
+			new GameObject("TutoSpawn" + i).transform.position = new Vector3(i * 15f - 30f, 0f, 20f);
+		foreach (string name in new[] { "TutoFight1", "TutoMicroStart_1", "TutoCapture", "TutoMicroStart_2" })
+			ScriptAssetsManager.Precache(name);
+		Script(new GameObject("Tuto"), ScriptAssetsManager.GetScript("TutoMicroStart_1"), "TutoMicroStart_1").Execute(null);
+
+		Engine.Run(5);
+		Assert.Equal("Tuto_1", text.text);
+		Assert.True(player.InvulnerableTuto);
+		Engine.Run(70);
+
+		Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(0f, 0f, 20f)));
+		Input.SetMouseButton(0, true);
+		Squad first = NextWave(null);
+		Input.SetMouseButton(0, false);
+		Assert.Equal("Tuto_2", text.text);
+		Assert.True(Distance(first, "TutoSpawn1") < 5f);
+
+		Kill(first);
+		Squad second = NextWave(first);
+		Assert.Equal("Tuto_3", text.text);
+		Kill(second);
+		RunUntil(() => text.text == "Tuto_4", "the fight did not end");
+
+		Script(new GameObject("Capture"), ScriptAssetsManager.GetScript("TutoCapture")).Execute(null);
+		Kill(NextWave(second));
+		RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.Victory, "no victory", 100);
 	}
 }

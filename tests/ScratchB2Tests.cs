@@ -25,12 +25,13 @@ public class ScratchB2Tests
 		for (int i = 0; i < frames; i++)
 		{
 			Engine.Step(1f / 30f);
+			if (i == 95 && Environment.GetEnvironmentVariable("B2_ADD") != null) ClassicGameplay.Instance.AddSoldiers(SoldiersManager.Instance.CurrentSquad, 30);
 			string move = Environment.GetEnvironmentVariable("B2_MOVE");
-			if (move != null && i == 100) { var xz = move.Split(','); SoldiersManager.Instance.MoveCurrentSquad(new Vector3(float.Parse(xz[0]), 0, float.Parse(xz[1]))); }
+			if (move != null && i == 100) { ClassicGameplay.Instance.FirstMoveDone = true; var xz = move.Split(','); SoldiersManager.Instance.MoveCurrentSquad(new Vector3(float.Parse(xz[0]), 0, float.Parse(xz[1]))); }
 			if (i % 30 == 0 && SoldiersManager.Instance != null)
 			{
 				string s = "frame " + i + " state " + ClassicGameplay.Instance?.State + " squads:";
-				for (int k = 0; k < SoldiersManager.Instance.SquadCount; k++) { var q = SoldiersManager.Instance.GetSquad(k); s += " [t" + q.Team + " n" + q.Count + " " + q.FirstUnit?.GetType().Name + " " + q.CenterOfMass + "]"; } s += " scoring=" + (UnityEngine.Object.FindObjectOfType<ScoringLevel>() != null);
+				for (int k = 0; k < SoldiersManager.Instance.SquadCount; k++) { var q = SoldiersManager.Instance.GetSquad(k); s += " [t" + q.Team + " n" + q.Count + " " + q.FirstUnit?.GetType().Name + " " + q.CenterOfMass + " life" + q.FirstUnit?.Life + "]"; } s += " bubbles=" + UnityEngine.Object.FindObjectsOfType<PrisonnerSoldier>().Length + " cp=" + (CapturePoint.CurrentPoint != null) + " idx=" + CapturePoint.CurrentPointIndex + " lost=" + ClassicGameplay.Instance.SoldiersLost + " kills=" + ClassicGameplay.Instance.NbKills + " scoring=" + (UnityEngine.Object.FindObjectOfType<ScoringLevel>() != null);
 				Console.WriteLine(s);
 			}
 		}

@@ -4,8 +4,8 @@ using static TactileWarsHost.Builders.AroundBuilders;
 
 namespace TactileWarsHost.Builders
 {
-	// The team-colour texture modifier of the title screen (which AroundBuilders makes) and the macro soldiers'
-	// skin textures (plain colours) that it draws.
+	// The team-colour texture modifier of the title screen (which AroundBuilders makes), the materials it colours
+	// and the macro soldiers' skin textures (plain colours) that it draws.
 	public static class AroundPart2Builders
 	{
 		public static void Register()
@@ -13,6 +13,8 @@ namespace TactileWarsHost.Builders
 			foreach (var skin in new (string name, Color color)[] { ("SoldierSkin_000", Color.white), ("SoldierSkin_001", Color.red), ("SoldierSkin_002", Color.blue) })
 				Engine.RegisterAsset("Resources/RuntimeModification/Skins/Soldiers/Macro/" + skin.name + "/MacroSoldiers", () => Plain("MacroSoldiers", skin.color));
 			Engine.RegisterAsset("Resources/RuntimeModification/Macro/MacroSoldiers", () => Plain("MacroSoldiers", Color.gray));
+			foreach (string material in new[] { "PlayerUnits", "EnemyUnits", "MacroSoldiers" })
+				Engine.RegisterAsset("Resources/Materials/" + material, () => new Material(Shader.Find("Units")));
 		}
 
 		static Texture2D Plain(string name, Color color)

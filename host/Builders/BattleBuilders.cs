@@ -155,6 +155,7 @@ namespace TactileWarsHost.Builders
 		{
 			GameObject go = Projectile("CanonBullet", typeof(CanonBullet));
 			go.GetComponent<CanonBullet>().Visual = go.transform.GetChild(0).gameObject;
+			Part(go, "TW_CannonBallA");
 			return go;
 		}
 
@@ -169,7 +170,7 @@ namespace TactileWarsHost.Builders
 		{
 			GameObject go = new GameObject("Tank" + level);
 			TankMonoBehavior tank = go.AddComponent<TankMonoBehavior>();
-			tank.InitialLife = 150 * level;
+			tank.InitialLife = 300 * level;
 			tank.TankLevel = level;
 			tank.Speed = 8f;
 			tank.SpeedSlow = 3f;
@@ -199,10 +200,10 @@ namespace TactileWarsHost.Builders
 		static GameObject Turret(int level)
 		{
 			GameObject go = new GameObject("Turret" + level);
-			GameObject turret = Part(go, "Turret");
+			GameObject turret = Part(go, "Tourelle_");
 			GameObject canon = Part(turret, "Canon");
-			Add(go, "TurretMonoBehavior", ("InitialLife", 120 * level), ("LevelTurret", level), ("ShootDamage", 8 * level), ("ShootAreaDamage", 4 * level),
-				("Base", Part(go, "Base")), ("Turret", turret), ("Canon", canon), ("Cork", Part(canon, "Cork")),
+			Add(go, "TurretMonoBehavior", ("InitialLife", 300 * level), ("LevelTurret", level), ("ShootDamage", 8 * level), ("ShootAreaDamage", 4 * level),
+				("Base", Part(go, "Base_")), ("Turret", turret), ("Canon", canon), ("Cork", Part(canon, "Cork")),
 				("Cog", Child(turret, "Cog").transform), ("Cog2", Child(turret, "Cog2").transform));
 			return go;
 		}
@@ -211,8 +212,9 @@ namespace TactileWarsHost.Builders
 		{
 			GameObject go = new GameObject("Canon" + level);
 			GameObject visual = Part(go, "Visual");
+			visual.AddComponent<Animation>();
 			GameObject top = Part(visual, "Top");
-			Add(go, "CanonMonoBehavior", ("InitialLife", 100 * level), ("UpgradeLevel", level), ("ShootDamage", 10 * level), ("ShootAreaDamage", 5 * level),
+			Add(go, "CanonMonoBehavior", ("InitialLife", 300 * level), ("UpgradeLevel", level), ("ShootDamage", 10 * level), ("ShootAreaDamage", 5 * level),
 				("Visual", visual), ("Top", top), ("Canon", Part(top, "Canon")), ("Canon2", Part(top, "Canon2")), ("Canon3", Part(top, "Canon3")),
 				("CanonVectorLineMaterial", new Material((Shader)null)));
 			return go;
@@ -222,6 +224,8 @@ namespace TactileWarsHost.Builders
 		{
 			GameObject go = new GameObject("Bunker" + level);
 			Add(go, "BunkerMonoBehavior", ("InitialLife", 200 * level), ("Visual", AroundBuilders.Child<exSprite>(go, "Visual")));
+			foreach (string smoke in new[] { "Smoke1", "Smoke2", "Smoke4" })
+				Child(go, smoke);
 			return go;
 		}
 
@@ -235,8 +239,8 @@ namespace TactileWarsHost.Builders
 			managers.AddComponent<PoolManager>();
 			managers.AddComponent<AIManager>();
 			TeamInformations teams = managers.AddComponent<TeamInformations>();
-			teams.PlayerTeam = new[] { Team("Player", 10, 5), Team("Player", 10, 5), Team("Player", 10, 5) };
-			teams.TeamEnemies = new[] { Team("Soldiers", 10, 4), Team("BlackSquad", 15, 5) };
+			teams.PlayerTeam = new[] { Team("Player", 10, 5, 0.6f, 20f), Team("Player", 10, 5, 0.6f, 20f), Team("Player", 10, 5, 0.6f, 20f) };
+			teams.TeamEnemies = new[] { Team("Soldiers", 6, 2, 1.5f, 12f), Team("BlackSquad", 10, 3, 1.5f, 12f) };
 			teams.DifficultyModifiers = new TeamInfosDifficultyModifier[0];
 			PowerUpsManager powerUps = managers.AddComponent<PowerUpsManager>();
 			powerUps.PowerUps = new List<PowerUpsManager.PowerUpsInfos>();
@@ -341,9 +345,9 @@ namespace TactileWarsHost.Builders
 			return atlas;
 		}
 
-		static TeamInformation Team(string name, int life, int damage)
+		static TeamInformation Team(string name, int life, int damage, float rate, float range)
 		{
-			return new TeamInformation { Name = name, Life = life, ShootDamage = damage };
+			return new TeamInformation { Name = name, Life = life, LeaderLife = 3 * life, ShootDamage = damage, ShootRate = rate, ShootRange = range };
 		}
 	}
 }

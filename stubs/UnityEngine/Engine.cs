@@ -1,6 +1,7 @@
 // Stand-in engine loop (not Unity API): scene/prefab registries, the frame step (life cycle, coroutines, invokes,
 // destroys, scene loads) and Reset, driven by the host program and the tests.
 using System;
+using System.Runtime.CompilerServices;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -294,24 +295,36 @@ public static class Engine
 		for (var k = src.GetType(); k != typeof(MonoBehaviour) && k != typeof(Behaviour) && k != typeof(Component); k = k.BaseType)
 			foreach (var f in k.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				if (!f.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(f.FieldType))
-					f.SetValue(dst, Remap(f.GetValue(src), map));
+					f.SetValue(dst, Remap(f.GetValue(src), map, f.IsPublic || f.IsDefined(typeof(SerializeField))));
 	}
 
-	static object Remap(object v, Dictionary<object, object> map)
+	// deep: the field is one Unity serializes (public or [SerializeField]), so [Serializable] classes in it are copied by value.
+	static object Remap(object v, Dictionary<object, object> map, bool deep = false)
 	{
 		if (v is null) return null;
 		if (map.TryGetValue(v, out var r)) return r;
 		if (v is Array a)
 		{
 			var b = (Array)a.Clone();
-			if (!a.GetType().GetElementType().IsValueType) for (int i = 0; i < b.Length; i++) b.SetValue(Remap(b.GetValue(i), map), i);
+			if (!a.GetType().GetElementType().IsValueType) for (int i = 0; i < b.Length; i++) b.SetValue(Remap(b.GetValue(i), map, deep), i);
 			return b;
 		}
 		if (v is IList list && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
 		{
 			var l = (IList)Activator.CreateInstance(v.GetType());
-			foreach (var e in list) l.Add(Remap(e, map));
+			foreach (var e in list) l.Add(Remap(e, map, deep));
 			return l;
+		}
+		var t = v.GetType();
+		if (deep && t.IsSerializable && t.IsClass && v is not string && v is not Object && v is not Delegate)
+		{
+			// A [Serializable] class is serialized by value with its component, as Unity does: a deep copy.
+			var copy = RuntimeHelpers.GetUninitializedObject(t);
+			map[v] = copy;
+			for (var k = t; k != null && k != typeof(object); k = k.BaseType)
+				foreach (var f in k.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					f.SetValue(copy, Remap(f.GetValue(v), map, true));
+			return copy;
 		}
 		return v;
 	}

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using SimpleJSON;
 using UnityEngine;
@@ -252,8 +253,18 @@ public class CommonLoader : MonoBehaviour
 				if (terrains != null)
 					go.transform.parent = terrains.transform;
 				go.AddComponent<MacroItemInformation>().MacroTileIndex = tile;
+				if (item == SpecialItem.Ruche)
+					StartCoroutine(MarkHelicopters(go.GetComponent<HeliTower>(), tile));
 				return null;
 		}
+	}
+
+	// The hive makes its helicopters when it starts: their squads stand for its tile.
+	IEnumerator MarkHelicopters(HeliTower hive, int tile)
+	{
+		yield return null;
+		foreach (HeliPigment helicopter in hive.Helicopters)
+			helicopter.Squad.MacroItemInformations.MacroTileIndex = tile;
 	}
 
 	public void PlayFireworks()

@@ -55,7 +55,7 @@ public class ScoringRecommendation : MonoBehaviour
 		return articles;
 	}
 
-	// Buys the cards with prisms; without enough prisms the offer is refused.
+	// Buys the cards with prisms (the retry that follows takes the price off the balance); without enough prisms the offer is refused.
 	public void TryBuy()
 	{
 		if (GameTools.Player == null || GameTools.Player.HardCurrency < m_price)
@@ -72,7 +72,6 @@ public class ScoringRecommendation : MonoBehaviour
 					DenyBuy();
 				return;
 			}
-			GameTools.Player.HardCurrency -= m_price;
 			HidePopup();
 			if (BuyValidate != null)
 				BuyValidate();

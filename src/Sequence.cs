@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Xml.Serialization;
 using UnityEngine;
 
 [Serializable]
@@ -17,17 +16,6 @@ public class Sequence : BehaviorNode, IBehaviorNodeParent
     public Sequence()
     {
         m_children = new List<BehaviorNode>();
-    }
-
-    [XmlIgnore]
-    public List<BehaviorNode> Children
-    {
-        get { return m_children; }
-    }
-
-    public void Add(BehaviorNode node)
-    {
-        m_children.Add(node);
     }
 
     internal void AddRange(IEnumerable<BehaviorNode> nodes)

@@ -16,6 +16,8 @@ public class Turtle : Unit
     public bool ForceFollower;
     public bool WaitLineKilled = true;
 
+    private const float FollowSharpness = 10f;
+
     private TurtleMonoBehavior m_turtleMono;
     private TurtleLine m_line;
 
@@ -67,6 +69,9 @@ public class Turtle : Unit
         m_turtleMono.UpdatePosition = updatePosition;
     }
 
+    /// <summary>
+    /// The place of the unit in its squad's block (TurtleSquad); the unit catches up with it as the block moves.
+    /// </summary>
     public override bool SetDestination(ref Vector3 destination)
     {
         Destination = destination;
@@ -79,6 +84,8 @@ public class Turtle : Unit
 
         if (!m_turtleMono.UpdatePosition)
             Position = GameObject.transform.position;
+        else if (!IsDead && !stopMove)
+            Position = Vector3.Lerp(Position, Destination, Mathf.Min(1f, Time.deltaTime * FollowSharpness));
         if (m_turtleMono.Visual != null)
             m_turtleMono.Visual.localPosition = DrawingOffset;
 

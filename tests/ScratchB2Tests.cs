@@ -35,6 +35,8 @@ public class ScratchB2Tests
 				Console.WriteLine(s);
 			}
 		}
+		var h = GameHistoriesManager.Instance.GetCurentHistory();
+		if (h != null) foreach (var a in h.Actions) Console.WriteLine("action " + a.ActionType + " " + a.Value + " " + a.Value2);
 		writer.Flush();
 	}
 }

@@ -91,6 +91,8 @@ namespace TactileWarsHost.Builders
 
 			GameObject map = Child(root, "Map", false);
 			LevelCreation creation = map.AddComponent<LevelCreation>();
+			TechTreeBuilders.Tree();
+			creation.WorkshopMenu = TechTreeBuilders.Workshop(map);
 			MacroItemInfos items = map.AddComponent<MacroItemInfos>();
 			items.Items = MacroItems();
 			map.AddComponent<DisabledManager>();
@@ -272,7 +274,12 @@ namespace TactileWarsHost.Builders
 		// The translation tables (Resources/Translations/Translations.csv: Key;FR;EN;...), inspector data of TranslationBase.
 		internal static void Translations()
 		{
-			UILabel.Localize = key => TranslationBase.Instance != null ? TranslationBase.Instance.GetTranslationFor(key) : key;
+			UILabel.Localize = (label, key) =>
+			{
+				string text = TranslationBase.Instance != null ? TranslationBase.Instance.GetTranslationFor(key) : key;
+				UILabelParameters parameters = label.GetComponent<UILabelParameters>();
+				return parameters != null && parameters.Parameters.Count > 0 && text != null ? string.Format(text, parameters.Parameters.ToArray()) : text;
+			};
 			if (GameObject.FindGameObjectWithTag("LocalisationPrefab") != null)
 				return;
 			GameObject go = new GameObject("Localisation");
@@ -320,7 +327,7 @@ namespace TactileWarsHost.Builders
 			return items;
 		}
 
-		static List<MercenariesManager.MercenaryInfos> Mercenaries()
+		internal static List<MercenariesManager.MercenaryInfos> Mercenaries()
 		{
 			return new List<MercenariesManager.MercenaryInfos>
 			{

@@ -51,6 +51,18 @@ namespace TactileWarsHost.Builders
 			Engine.RegisterPrefab("Resources/Soldiers/Shell1", () => Projectile("Shell1", typeof(Shell)));
 			Engine.RegisterPrefab("Resources/Soldiers/CanonBullet", CanonBullet);
 			Engine.RegisterPrefab("Resources/Soldiers/Missile", () => Projectile("Missile", typeof(Missile)));
+			Engine.RegisterPrefab("Resources/Bomb", Mine);
+			Engine.RegisterPrefab("Resources/PowerUp/NewPowerUp", () => Ui("NewPowerUp", typeof(PowerUp), typeof(UISprite)));
+			Engine.RegisterPrefab("Resources/PowerUp/PowerUpConsumption", () => Ui("PowerUpConsumption", typeof(PowerUpConsumption)));
+			Engine.RegisterPrefab("Resources/Mercenaries/Mercenary", () =>
+			{
+				MercenaryMonoBehavior mercenary = new GameObject("Mercenary").AddComponent<MercenaryMonoBehavior>();
+				mercenary.InitialLife = 100;
+				return mercenary.gameObject;
+			});
+			Engine.RegisterPrefab("Resources/Ruche1", () => new GameObject("Ruche1").AddComponent<HeliTower>().gameObject);
+			Engine.RegisterPrefab("Resources/HeliPigment", Helicopter);
+			Engine.RegisterPrefab("Resources/Soldiers/HeliShell", HeliShell);
 			for (int level = 1; level <= 3; level++)
 			{
 				int upgrade = level;
@@ -229,21 +241,89 @@ namespace TactileWarsHost.Builders
 			return go;
 		}
 
+		// A mine: stepping on its circle (a trigger of the Triggerable layer) sets off its script, a burst around it.
+		static GameObject Mine()
+		{
+			GameObject go = new GameObject("Bomb");
+			go.layer = LayerMask.NameToLayer("Triggerable");
+			SphereCollider circle = go.AddComponent<SphereCollider>();
+			circle.isTrigger = true;
+			circle.radius = 2f;
+			go.AddComponent<TriggerBehavior>();
+			ScriptAsset burst = new ScriptAsset();
+			burst.Actions.Add(new BurstAction(1000, 6f, true, true) { BurstDelay = 0.5f });
+			go.AddComponent<ScriptBehavior>().Initialize(burst);
+			exSprite sprite = AroundBuilders.Child<exSprite>(go, "Visual");
+			sprite.atlas = new exAtlas("Mine_On_0", "Mine_On_1", "Mine_On_2", "Mine_On_3", "Mine_Off_0", "Mine_Off_1", "Mine_Off_2", "Mine_Off_3");
+			MineFieldBehavior mine = go.AddComponent<MineFieldBehavior>();
+			mine.TexturesOn = new List<string> { "Mine_On_0", "Mine_On_1", "Mine_On_2", "Mine_On_3" };
+			mine.TexturesOff = new List<string> { "Mine_Off_0", "Mine_Off_1", "Mine_Off_2", "Mine_Off_3" };
+			return go;
+		}
+
+		// A helicopter of a hive: its body and propeller sprites (one texture per direction), its shadow, and where its
+		// bomb hangs.
+		static GameObject Helicopter()
+		{
+			GameObject go = new GameObject("HeliPigment");
+			HeliPigmentMonoBehavior heli = go.AddComponent<HeliPigmentMonoBehavior>();
+			heli.InitialLife = 60;
+			heli.TextureName = "Heli_";
+			heli.PropellerTextureNames = new[] { "Propeller_0", "Propeller_1" };
+			heli.BombTrajectoryY = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f));
+			GameObject flying = Child(go, "Flying");
+			heli.FlyingObjectsParent = flying.transform;
+			heli.VisualSprite = AroundBuilders.Child<exSprite>(flying, "Visual");
+			heli.VisualSprite.atlas = new exAtlas();
+			for (int direction = 0; direction < 8; direction++)
+				heli.VisualSprite.atlas.elementNames.Add(heli.TextureName + direction);
+			heli.PropellerSprite = AroundBuilders.Child<exSprite>(flying, "Propeller");
+			heli.PropellerSprite.atlas = new exAtlas(heli.PropellerTextureNames);
+			heli.ShellParent = Child(flying, "Shell").transform;
+			heli.Shadow = AroundBuilders.Child<exSprite>(go, "Shadow").gameObject;
+			return go;
+		}
+
+		// The paint bomb a helicopter drops: it blinks on the ground, then bursts.
+		static GameObject HeliShell()
+		{
+			GameObject go = new GameObject("HeliShell");
+			ShellFieldBehavior shell = go.AddComponent<ShellFieldBehavior>();
+			shell.Damage = 20;
+			shell.DamagingArea = 4f;
+			shell.GroundAtlas = new exAtlas("Shell_On", "Shell_Off");
+			shell.TexturesOn = "Shell_On";
+			shell.TexturesOff = "Shell_Off";
+			shell.Visual = AroundBuilders.Child<exSprite>(go, "Visual");
+			shell.Shadow = AroundBuilders.Child<exSprite>(go, "Shadow").gameObject;
+			shell.HitGround = Child(go, "HitGround", false);
+			return go;
+		}
+
 		// A battle level: the loader and the managers, the cameras, the UI, and the ground with its start, tiles and
 		// spawn points.
-		static void BuildLevel(string levelScript)
+		internal static void BuildLevel(string levelScript)
 		{
+			TechTreeBuilders.Tree();
 			AroundBuilders.Achievements();
 			GameObject managers = new GameObject("Managers");
 			managers.AddComponent<SpriteManager>().Batches.Add(new SpriteBatchInfos { Name = "Soldiers", Atlas = SoldierAtlas() });
 			managers.AddComponent<PoolManager>();
 			managers.AddComponent<AIManager>();
+			managers.AddComponent<UnitEventsManager>();
+			managers.AddComponent<MercenariesManager>().Mercenaries = AroundBuilders.Mercenaries();
 			TeamInformations teams = managers.AddComponent<TeamInformations>();
 			teams.PlayerTeam = new[] { Team("Player", 10, 5, 0.6f, 20f), Team("Player", 10, 5, 0.6f, 20f), Team("Player", 10, 5, 0.6f, 20f) };
 			teams.TeamEnemies = new[] { Team("Soldiers", 6, 2, 1.5f, 12f), Team("BlackSquad", 10, 3, 1.5f, 12f) };
 			teams.DifficultyModifiers = new TeamInfosDifficultyModifier[0];
 			PowerUpsManager powerUps = managers.AddComponent<PowerUpsManager>();
-			powerUps.PowerUps = new List<PowerUpsManager.PowerUpsInfos>();
+			powerUps.PowerUps = new List<PowerUpsManager.PowerUpsInfos>
+			{
+				new PowerUpsManager.PowerUpsInfos { Name = "ShootFrequency", PowerUpType = PowerUpsManager.PowerUpsType.ShootFrequency, Value = 2f, Durability = 8f },
+				new PowerUpsManager.PowerUpsInfos { Name = "Invincibility", PowerUpType = PowerUpsManager.PowerUpsType.Invincibility, Durability = 6f },
+				new PowerUpsManager.PowerUpsInfos { Name = "Logistic", PowerUpType = PowerUpsManager.PowerUpsType.Logistic, Durability = 1f },
+			};
+			powerUps.ConsumptionReference = Resources.Load("PowerUp/PowerUpConsumption") as GameObject;
 			SoldiersManager soldiers = managers.AddComponent<SoldiersManager>();
 			string[] directions = SoldierDirections();
 			soldiers.TextureTopName = directions[0];

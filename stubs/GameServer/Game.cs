@@ -54,7 +54,9 @@ public sealed class Game
 						["last_news"] = Shop.News.DeepClone(),
 					});
 				case "Player/Pull":
-					return View(player);
+					var pulled = View(player);
+					player.Fields["unviewed"] = new JsonArray(); // the defender has now seen the games played against him
+					return pulled;
 				case "Player/Update":
 					foreach (var field in (q["fields"] as JsonObject ?? new JsonObject()).ToList())
 						if (!ReadOnly.Contains(field.Key))
@@ -100,6 +102,13 @@ public sealed class Game
 					var defender = players.Find(p => p.Id == Json.Int(q["defender"]));
 					if (attacker != null) attacker.Fields["elo"] = attacker.Elo + Json.Int(q["elo_offset_attacker"]);
 					if (defender != null) defender.Fields["elo"] = defender.Elo + Json.Int(q["elo_offset_defender"]);
+					if (defender != null && attacker != null)
+						(defender.Fields["unviewed"] as JsonArray)?.Add(new JsonObject
+						{
+							["informations"] = q["informations"]?.DeepClone(), ["date"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
+							["game_elo_offset_defender"] = Json.Int(q["elo_offset_defender"]).ToString(),
+							["destructions"] = q["destructions"]?.DeepClone(), ["version"] = attacker.Fields["version"]?.DeepClone(),
+						});
 					return Json.Ok();
 			}
 			return Acknowledged.Contains(route) ? Json.Ok() : Json.Error("UNKNOWN_ROUTE");

@@ -57,9 +57,9 @@ public class UILabel : UIWidget
 {
 	public enum Effect { None, Shadow, Outline }
 
-	// Stand-in hook (not NGUI): how a localisation key becomes text; set by the host to the game's TranslationBase.
-	// Without it, or when it has no translation, the key itself is shown.
-	public static Func<string, string> Localize;
+	// Stand-in hook (not NGUI): how a label's localisation key becomes text; set by the host to the game's TranslationBase
+	// and the label's parameters. Without it, or when it has no translation, the key itself is shown.
+	public static Func<UILabel, string, string> Localize;
 
 	public UIFont font;
 	public Effect effectStyle = Effect.None;
@@ -90,10 +90,10 @@ public class UILabel : UIWidget
 		}
 	}
 
-	static string Translate(string key)
+	string Translate(string key)
 	{
 		if (Localize == null || key.Length == 0) return key;
-		string t = Localize(key);
+		string t = Localize(this, key);
 		return string.IsNullOrEmpty(t) ? key : t;
 	}
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -6,7 +8,8 @@ using UnityEngine;
 namespace TactileWarsHost
 {
 	// Does Unity's part: registers the builders of each scene and prefab, loads the first scene and runs the frame loop.
-	// Usage: TactileWarsHost [scene] [frames]   (default: Splash, 600 frames at 30 fps, kept to real time)
+	// Usage: TactileWarsHost [scene] [frames] [--play]   (default: Splash, 600 frames at 30 fps, kept to real time;
+	// --play: the input of a player, given by Play, until its path ends)
 	public static class Program
 	{
 		public static void RegisterAll()
@@ -17,10 +20,14 @@ namespace TactileWarsHost
 
 		public static int Main(string[] args)
 		{
+			bool play = args.Contains("--play");
+			args = args.Where(a => a != "--play").ToArray();
 			string scene = args.Length > 0 ? args[0] : "Splash";
 			int frames = args.Length > 1 ? int.Parse(args[1]) : 600;
 			RegisterAll();
 			Application.LoadLevel(scene);
+			if (play)
+				Play.Start();
 			var clock = System.Diagnostics.Stopwatch.StartNew();
 			for (int i = 0; i < frames; i++)
 			{
@@ -32,9 +39,156 @@ namespace TactileWarsHost
 					System.Threading.Thread.Sleep(ahead);
 				if (Application.loadedLevelName != before)
 					Debug.Log("[host] frame " + i + ": scene " + Application.loadedLevelName);
+				if (play && !Play.Step())
+				{
+					Debug.Log("[host] frame " + i + ": " + (Play.Failure ?? "the player's path is done"));
+					return Play.Failure == null ? 0 : 1;
+				}
 			}
 			Debug.Log("[host] ran " + frames + " frames, last scene " + Application.loadedLevelName);
 			return 0;
+		}
+	}
+
+	// Scripted input, as a player gives it (taps on the title's Start, the tutorial's tap and lines, button presses
+	// through UICamera.Click), down the chain: a new player's title, video and micro tutorial; then, as a returning
+	// player, the headquarters map, an attack (continue, retry, quit) and a lost boss challenge.
+	public static class Play
+	{
+		public static string Failure;
+		static readonly Stack<IEnumerator> s_stack = new Stack<IEnumerator>();
+		static readonly HashSet<string> s_shown = new HashSet<string>();
+
+		// Scenes loaded over others (additively), seen by what they hold.
+		static readonly (string Scene, Func<bool> Shown)[] s_overlays =
+		{
+			("CreationMap", () => LevelCreation.Instance != null && LevelCreation.Instance.gameObject.activeInHierarchy),
+			("Loading", () => UnityEngine.Object.FindObjectOfType<LoadingScreen>() != null),
+			("Scoring", () => UnityEngine.Object.FindObjectOfType<ScoringLevel>() != null),
+			("BossRetry", () => GameObject.Find("BossRetryRoot") != null),
+		};
+
+		public static void Start()
+		{
+			Failure = null;
+			s_stack.Clear();
+			s_shown.Clear();
+			s_stack.Push(Script());
+		}
+
+		// One frame of input: false once the path is done or a wait failed (Failure says which).
+		public static bool Step()
+		{
+			foreach (var overlay in s_overlays)
+				if (overlay.Shown() ? s_shown.Add(overlay.Scene) : s_shown.Remove(overlay.Scene) && false)
+					Debug.Log("[play] scene " + overlay.Scene + " shown over " + Application.loadedLevelName);
+			try
+			{
+				while (s_stack.Count > 0)
+				{
+					IEnumerator top = s_stack.Peek();
+					if (!top.MoveNext())
+						s_stack.Pop();
+					else if (top.Current is IEnumerator inner)
+						s_stack.Push(inner);
+					else
+						return true;
+				}
+			}
+			catch (TimeoutException e)
+			{
+				Failure = e.Message;
+			}
+			return false;
+		}
+
+		static IEnumerator Until(string what, Func<bool> done, float seconds = 60f)
+		{
+			for (int frame = 0; !done(); frame++)
+			{
+				if (frame > seconds * 30)
+					throw new TimeoutException("waited in vain for " + what + " (scene " + Application.loadedLevelName + ")");
+				yield return null;
+			}
+			Debug.Log("[play] " + what);
+		}
+
+		static IEnumerator Scene(string name, float seconds = 60f)
+		{
+			return Until("scene " + name, () => Application.loadedLevelName == name, seconds);
+		}
+
+		static T Find<T>() where T : UnityEngine.Object
+		{
+			return UnityEngine.Object.FindObjectOfType<T>();
+		}
+
+		// A button press, once the button shows.
+		static IEnumerator Press(string button, Func<GameObject> find = null)
+		{
+			find = find ?? (() => GameObject.Find(button));
+			yield return Until("button " + button + " shows", () => find() != null && find().activeInHierarchy);
+			UICamera.Click(find());
+		}
+
+		// A finger on the screen over these world points, a frame on each, then lifted: a tap, or a drawn line.
+		static IEnumerator Touch(params Vector3[] points)
+		{
+			foreach (Vector3 point in points)
+			{
+				Input.SetMousePosition(Camera.main.WorldToScreenPoint(point));
+				Input.SetMouseButton(0, true);
+				yield return null;
+				yield return null;
+			}
+			Input.SetMouseButton(0, false);
+			yield return null;
+		}
+
+		static bool Fighting => ClassicGameplay.Instance != null && ClassicGameplay.Instance.State == ClassicGameplay.GameState.Playing;
+
+		// A fight: a line drawn from the squad to the point to take, leaders' bubbles tapped as they show, to its end.
+		static IEnumerator Fight()
+		{
+			yield return Until("the fight starts", () => Fighting);
+			for (int frame = 0; Fighting; frame++)
+			{
+				Squad squad = SoldiersManager.Instance.CurrentSquad;
+				if (frame % 90 == 0 && squad != null)
+				{
+					Vector3 from = squad.CenterOfMass, to = GameObject.Find("CapturePoint").transform.position;
+					yield return Touch(from, Vector3.Lerp(from, to, 0.5f), to);
+				}
+				foreach (PrisonnerSoldier prisonner in UnityEngine.Object.FindObjectsOfType<PrisonnerSoldier>())
+					prisonner.ClickPrisonner();
+				if (frame > 30 * 240)
+					throw new TimeoutException("the fight went on for four minutes");
+				yield return null;
+			}
+			Debug.Log("[play] fight ended: " + ClassicGameplay.Instance.State);
+		}
+
+		static IEnumerator Script()
+		{
+			// A new player: the title screen's Start, the intro video, the micro tutorial to its end.
+			yield return Until("title screen shows", () => Find<SceneIntro>() != null && Find<SceneIntro>().UIRoot.activeInHierarchy);
+			yield return Press("Start");
+			yield return Scene("Video");
+			yield return Scene("scene_tuto_micro");
+			// Its first step waits for a tap near (0, 0, 20); the squad goes there.
+			Vector3 tap = new Vector3(0f, 0f, 20f);
+			for (int i = 0; SoldiersManager.Instance == null || SoldiersManager.Instance.CurrentSquad == null
+				|| Vector3.Distance(SoldiersManager.Instance.CurrentSquad.CenterOfMass, tap) > 5f; i++)
+			{
+				if (i > 60)
+					throw new TimeoutException("the tutorial's squad never went where tapped");
+				yield return Touch(tap);
+				for (int frame = 0; frame < 30; frame++)
+					yield return null;
+			}
+			Debug.Log("[play] tutorial's squad moved where tapped");
+			yield return Fight();
+			yield return Until("tutorial's end (victory)", () => ClassicGameplay.Instance.State == ClassicGameplay.GameState.Victory, 5f);
 		}
 	}
 }

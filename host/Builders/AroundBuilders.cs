@@ -61,7 +61,7 @@ namespace TactileWarsHost.Builders
 
 			intro.UIRoot = Child(root, "UIRoot", false);
 			intro.UIRoot.AddComponent<Animator>();
-			Child(intro.UIRoot, "Start");
+			FlowBuilders.Message(Child(intro.UIRoot, "Start"), code, "StartClicked");
 			intro.ToolTips = Child(root, "ToolTips");
 			Child<UILabel>(intro.ToolTips, "Label");
 			intro.ToolTipTimer = Child(root, "ToolTipTimer");
@@ -532,6 +532,9 @@ namespace TactileWarsHost.Builders
 			scoring.ContinueButton = Button(root, "ContinueButton");
 			scoring.RetryMercsButton = Button(root, "RetryMercsButton");
 			scoring.RetryMercsButton.AddComponent<UIButton>();
+			FlowBuilders.Message(scoring.RetryButton, go, "OnRetry");
+			FlowBuilders.Message(scoring.QuitButton, go, "OnScoringLevelOK");
+			FlowBuilders.Message(scoring.ContinueButton, go, "OnContinue");
 			scoring.FacebookButton = Child(root, "FacebookButton");
 			scoring.VideoAdButtonParent = Child(root, "VideoAdButtonParent");
 			scoring.VideoAdButton = Child<UIButton>(scoring.VideoAdButtonParent, "VideoAdButton");

@@ -1,0 +1,285 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// The battle, through the level scene that the host builds ("Level_Easy_0"), against a defender whose map is given.
+[Collection("Engine")]
+public class BattleTests
+{
+	public BattleTests()
+	{
+		Environment.SetEnvironmentVariable("TACTILEWARS_OFFLINE", "1");
+		TestEngine.Fresh();
+		GameTools.Player = new NetworkPlayer("Attacker") { ID = 1, Level = 1, TutorialStep = 50 };
+	}
+
+	// Loads the level against a defender whose area 1 holds these item ids on its tiles (index + 1 in
+	// Resources/Macro/MacroItems.csv, 0: empty) and runs frames until the battle is playing.
+	static void StartBattle(params int[] tiles)
+	{
+		string items = string.Join(",", Array.ConvertAll(tiles, id => "{\"id\":" + id + "}"));
+		LevelAttack.PlayerToAttack = new NetworkPlayer("Defender") { ID = 7, LevelDescription = "{\"1\":{\"difficulty\":2,\"items\":[" + items + "]}}" };
+		LevelAttack.CurrentMapToAttackSelected = 1;
+		Application.LoadLevel("Level_Easy_0");
+		RunUntil(() => ClassicGameplay.Instance != null && ClassicGameplay.Instance.State == ClassicGameplay.GameState.Playing, 300);
+	}
+
+	static void RunUntil(Func<bool> done, int maxFrames)
+	{
+		for (int frame = 0; !done(); frame++)
+		{
+			Assert.True(frame < maxFrames, "timed out");
+			Engine.Step(1f / 30f);
+		}
+	}
+
+	static void Run(int frames)
+	{
+		for (int i = 0; i < frames; i++)
+			Engine.Step(1f / 30f);
+	}
+
+	static Squad Player
+	{
+		get { return SoldiersManager.Instance.CurrentSquad; }
+	}
+
+	// Presses the screen over the first world point, drags it over the others (a frame each) and lets go.
+	static void Drag(params Vector3[] points)
+	{
+		foreach (Vector3 point in points)
+		{
+			Input.SetMousePosition(Camera.main.WorldToScreenPoint(point));
+			Input.SetMouseButton(0, true);
+			Run(2);
+		}
+		Input.SetMouseButton(0, false);
+		Run(2);
+	}
+
+	[Fact]
+	public void BattleStartsWithTheSquadAtStartAndTheDefendersItems()
+	{
+		StartBattle(0, 4, 0, 0, 7, 0, 0, 9, 0, 0, 10, 0);
+
+		Assert.Equal(9, Player.Count);
+		Assert.True(Vector3.Distance(Player.CenterOfMass, GameObject.Find("Start").transform.position) < 5f);
+		Assert.Equal(2, CommonLoader.Instance.DifficultyIndex);
+		Assert.IsType<Tank>(SoldiersManager.Instance.GetSquad(0, 100).FirstUnit);
+		Assert.Equal(1, SoldiersManager.Instance.GetSquad(0, 100).MacroItemInformations.MacroTileIndex);
+		Assert.Equal("Turret", SoldiersManager.Instance.GetSquad(1, 100).FirstUnit.GetType().Name);
+		Assert.Equal("Canon", SoldiersManager.Instance.GetSquad(2, 100).FirstUnit.GetType().Name);
+		Assert.Equal("Bunker", SoldiersManager.Instance.GetSquad(3, 100).FirstUnit.GetType().Name);
+		Assert.True(ClassicGameplay.Instance.Initialized);
+		Assert.NotNull(Camera.main);
+	}
+
+	[Fact]
+	public void DrawnLineMovesTheSquadAlongIt()
+	{
+		StartBattle(0);
+		Vector3 start = Player.CenterOfMass;
+
+		Drag(start, start + new Vector3(0f, 0f, 4f), start + new Vector3(0f, 0f, 8f), start + new Vector3(5f, 0f, 12f), start + new Vector3(10f, 0f, 16f));
+		Run(150);
+
+		// The soldiers stand along the line, from its start to its end.
+		Assert.Contains(Player.Units, unit => Vector3.Distance(unit.Position, start + new Vector3(10f, 0f, 16f)) < 3f);
+		Assert.Contains(Player.Units, unit => Vector3.Distance(unit.Position, start) < 3f);
+		Assert.True(Vector3.Distance(Player.CenterOfMass, start + new Vector3(4f, 0f, 8f)) < 3f, "the squad went to " + Player.CenterOfMass);
+	}
+
+	// Two fingers on the screen over these world points for a few frames, then lifted.
+	static void Pinch(Vector3 first, Vector3 second)
+	{
+		for (int i = 0; i < 3; i++)
+		{
+			Input.SetTouches(new Touch { position = Camera.main.WorldToScreenPoint(first) }, new Touch { position = Camera.main.WorldToScreenPoint(second) });
+			Run(1);
+		}
+		Input.SetTouches();
+		Run(30);
+	}
+
+	[Fact]
+	public void PinchSplitsTheSquadThenJoinsTheHalvesAndATapSelectsOrMoves()
+	{
+		GlobalsVariables.DividEnable = true;
+		try
+		{
+			StartBattle(0);
+			Vector3 center = Player.CenterOfMass;
+
+			Pinch(center + new Vector3(-2f, 0f, 2f), center + new Vector3(2f, 0f, -2f));
+			Squad first = SoldiersManager.Instance.GetSquad(0, 0);
+			Squad second = SoldiersManager.Instance.GetSquad(1, 0);
+			Assert.NotNull(second);
+			Assert.Equal(9, first.Count + second.Count);
+
+			Squad other = Player == first ? second : first;
+			Drag(other.CenterOfMass);
+			Assert.Same(other, Player);
+			Vector3 target = other.CenterOfMass + new Vector3(-15f, 0f, 10f);
+			Drag(target);
+			Run(120);
+			Assert.True(Vector3.Distance(other.CenterOfMass, target) < 4f, "the squad went to " + other.CenterOfMass);
+
+			Pinch(first.CenterOfMass, second.CenterOfMass);
+			Assert.Null(SoldiersManager.Instance.GetSquad(1, 0));
+			Assert.Equal(9, Player.Count);
+		}
+		finally
+		{
+			GlobalsVariables.DividEnable = false;
+		}
+	}
+
+	[Fact]
+	public void TakingTheCapturePointWinsThenTheScoringShows()
+	{
+		StartBattle(0);
+		ClassicGameplay.Instance.AddSoldiers(Player, 30);
+		SoldiersManager.Instance.MoveCurrentSquad(GameObject.Find("CapturePoint").transform.position);
+
+		// The beaten leaders are captured as their bubbles show (the player taps them).
+		RunUntil(() =>
+		{
+			foreach (PrisonnerSoldier prisonner in UnityEngine.Object.FindObjectsOfType<PrisonnerSoldier>())
+				prisonner.ClickPrisonner();
+			return ClassicGameplay.Instance.State != ClassicGameplay.GameState.Playing;
+		}, 2400);
+		Assert.Equal(ClassicGameplay.GameState.Victory, ClassicGameplay.Instance.State);
+		Assert.True(ScoringLevel.Win);
+		Assert.True(AttackState.Instance.Victory);
+		Assert.Equal(39, ScoringLevel.LocalTotalSoldier);
+		Assert.Equal(SoldiersManager.Instance.GetTeamSoldierCount(0), ScoringLevel.LocalCurrentSolidier);
+		RunUntil(() => UnityEngine.Object.FindObjectOfType<ScoringLevel>() != null, 300);
+	}
+
+	[Fact]
+	public void LosingEverySoldierIsADefeatThenTheScoringShows()
+	{
+		StartBattle(4, 4, 4);
+
+		RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.GameOver, 600);
+		Assert.Equal(0, SoldiersManager.Instance.GetTeamSoldierCount(0));
+		Assert.False(ScoringLevel.Win);
+		Assert.False(AttackState.Instance.Victory);
+		RunUntil(() => UnityEngine.Object.FindObjectOfType<ScoringLevel>() != null, 300);
+	}
+
+	[Fact]
+	public void SoldiersShootAndKillAndCapturedLeadersMakeCombosThatDropMedals()
+	{
+		StartBattle(1, 0, 1);
+		ClassicGameplay.Instance.AddSoldiers(Player, 30);
+		SoldiersManager.Instance.MoveCurrentSquad(Player.CenterOfMass + new Vector3(0f, 0f, 15f));
+
+		// Fights until two enemy leaders are beaten: their squads wait for the player to take them.
+		RunUntil(() => UnityEngine.Object.FindObjectsOfType<PrisonnerSoldier>().Length >= 2 && ClassicGameplay.Instance.NbKills > 0, 1500);
+		Run(1);
+		Assert.True(GameObject.Find("Reserve2").GetComponent<UISprite>().fillAmount > 0f, "the kills fill the reserve gauge");
+		int enemySquads = SoldiersManager.Instance.SquadCount;
+
+		foreach (PrisonnerSoldier prisonner in UnityEngine.Object.FindObjectsOfType<PrisonnerSoldier>())
+			prisonner.ClickPrisonner();
+		Run(60);
+
+		Assert.True(SoldiersManager.Instance.SquadCount <= enemySquads - 2);
+		Assert.True(ScoringLevel.LocalComboCount >= 1);
+		Assert.NotEmpty(ClassicGameplay.Instance.MedalsParent.transform);
+	}
+
+	[Fact]
+	public void FullReserveGaugeBringsReinforcementsToTheSquad()
+	{
+		StartBattle(0);
+		Assert.False(ClassicGameplay.Instance.UseReserve());
+
+		ClassicGameplay.Instance.AddGauge(10 * ClassicGameplay.Instance.KillToNextStep);
+		GameObject.Find("Reserve2").SendMessage("OnPress", true);
+		Run(2);
+
+		Assert.Equal(9 + 10 + GlobalsVariables.SoldierSupportBoost, Player.Count);
+		Assert.Equal(0, ClassicGameplay.Instance.GetCurrentGauge());
+	}
+
+	[Fact]
+	public void EnemyTouchingAPlayerSoldierKillsHim()
+	{
+		StartBattle(0);
+		Unit soldier = Player.Units[0];
+		Squad enemy = SoldiersManager.Instance.CreateASquadOf(null, 1, soldier.Position, null, 0, false);
+
+		Run(8);
+
+		Assert.True(soldier.IsDead);
+		Assert.True(soldier.HardDeath);
+		Assert.True(ClassicGameplay.Instance.SoldiersLost >= 1);
+	}
+
+	// A defence item on the tile in front of the squad, which walks to it: tanks and turrets fire on it, a mine blows
+	// up under it, helicopters bomb it, a bunker sends out squads.
+	[Theory]
+	[InlineData(4)]
+	[InlineData(6)]
+	[InlineData(7)]
+	[InlineData(10)]
+	[InlineData(19)]
+	public void EachDefenceItemDoesItsPart(int item)
+	{
+		StartBattle(0, item);
+		Vector3 itemPosition = GameObject.Find("Tile1").transform.position;
+		Drag(itemPosition + new Vector3(0f, 0f, 5f));
+
+		if (item == 10)
+			RunUntil(() => SpawnAction.LastCreatedSquad != null && Vector3.Distance(SpawnAction.LastCreatedSquad.CenterOfMass, itemPosition) < 15f, 600);
+		else
+			RunUntil(() => GameHistoriesManager.Instance.GetCurentHistory().Actions.Exists(action => action.ActionType == GameAction.GameActionType.LoseSoldierFromItem && action.Value2 == 1), 600);
+	}
+
+	[Fact]
+	public void ChosenMercenaryFightsInThePlayersSquad()
+	{
+		MercenariesManager.MercenarySelected = 2;
+		try
+		{
+			StartBattle(0);
+			Mercenary mercenary = SoldiersManager.Instance.GetCurrentMercenary();
+			Assert.NotNull(mercenary);
+			Assert.Same(Player, mercenary.Squad);
+			Assert.Equal(9, Player.Count);
+
+			Squad enemy = SoldiersManager.Instance.CreateASquadOf(null, 1, mercenary.Position + new Vector3(8f, 0f, 8f), FormationsManager.QuadFormation(4), 0, false);
+			RunUntil(() => enemy.Units.Exists(unit => unit.Life < unit.TeamInformation.Life), 300);
+		}
+		finally
+		{
+			MercenariesManager.MercenarySelected = -1;
+		}
+	}
+
+	[Fact]
+	public void TakenPowerUpDoublesTheSquadsShootRateForItsTime()
+	{
+		GlobalsVariables.PowerUpsLevel[(int)PowerUpsManager.PowerUpsType.ShootFrequency] = 1;
+		try
+		{
+			StartBattle(0);
+			float rate = Player.TeamInformation.ShootRate;
+
+			ClassicGameplay.Instance.SpawnPowerUp(Player.CenterOfMass).ClickMedal();
+			Run(2);
+			Assert.Equal(PowerUpsManager.PowerUpsType.ShootFrequency, PowerUpsManager.Instance.PowerUpActual);
+			Assert.Equal(rate / 2f, Player.TeamInformation.ShootRate);
+
+			Run(9 * 30);
+			Assert.Equal(PowerUpsManager.PowerUpsType.None, PowerUpsManager.Instance.PowerUpActual);
+			Assert.Equal(rate, Player.TeamInformation.ShootRate);
+		}
+		finally
+		{
+			GlobalsVariables.PowerUpsLevel[(int)PowerUpsManager.PowerUpsType.ShootFrequency] = 0;
+		}
+	}
+}

@@ -47,7 +47,7 @@ public class BehaviorTreeTests
 		TestEngine.Fresh();
 		foreach (string name in new[] { "SquadFollowPlayer", "TankAI1", "TankAI2", "TankAI3", "CanonAI1", "CanonAI2", "CanonAI3",
 			"TurretAI1", "TurretAI2", "TurretAI3", "BossMode", "BossAI", "Level_1", "CaptureDefense", "TutoFight1",
-			"TutoMicroStart_1", "TutoMicroStart_2", "TutoCapture" })
+			"TutoMicroStart_1", "TutoMicroStart_2", "TutoCapture", "Def", "Crazy" })
 			Assert.NotNull(ScriptAssetsManager.Precache(name));
 
 		ScriptAsset asset = ScriptAssetsManager.GetScript("Level_1");

@@ -16,7 +16,13 @@ namespace TactileWarsHost.Builders
 			Engine.RegisterScene("VersusScene", BuildVersus);
 			Engine.RegisterScene("Loading", BuildLoading);
 			Engine.RegisterScene("Empty_Scene", () => new GameObject("EmptySceneControler").AddComponent<EmptySceneControler>());
-			Engine.RegisterPrefab("Resources/RootLoading", () => new GameObject("RootLoading").AddComponent<RootLoading>().gameObject);
+			Engine.RegisterPrefab("Resources/RootLoading", () =>
+			{
+				GameObject go = new GameObject("RootLoading");
+				Child(go, "loadArrow");
+				Child(go, "TurretDady");
+				return go.AddComponent<RootLoading>().gameObject;
+			});
 			Engine.RegisterPrefab("Resources/Feedbacks/newItemPastille", () => new GameObject("newItemPastille").AddComponent<NewPastilleBehavior>().gameObject);
 			Engine.RegisterScene("Scoring", BuildScoring);
 			Engine.RegisterScene("LevelAttack", BuildLevelAttack);

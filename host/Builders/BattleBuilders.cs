@@ -388,6 +388,9 @@ namespace TactileWarsHost.Builders
 			Child(spawnPoints, "Spawn1").transform.position = new Vector3(-20f, 0f, 20f);
 			Child(spawnPoints, "Spawn2").transform.position = new Vector3(20f, 0f, 20f);
 			Child(spawnPoints, "CaptureSpawn").transform.position = new Vector3(0f, 0f, 75f);
+			// Where a beaten boss's loot crates fall.
+			for (int i = 1; i < 12; i++)
+				Child(ground, "Crate" + i).transform.position = new Vector3((i % 4 - 1.5f) * 8f, 0f, -30f + i / 4 * 8f);
 
 			// The point to take: the player's squads in its circle capture it, then its defenders come (CaptureDefense).
 			GameObject point = Child(ground, "CapturePoint");

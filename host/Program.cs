@@ -189,6 +189,70 @@ namespace TactileWarsHost
 			Debug.Log("[play] tutorial's squad moved where tapped");
 			yield return Fight();
 			yield return Until("tutorial's end (victory)", () => ClassicGameplay.Instance.State == ClassicGameplay.GameState.Victory, 5f);
+
+			// The player names himself (offline, the device keeps the name as the offline account does), then starts
+			// the game again: a returning player, whom the title screen sends to his headquarters map.
+			string name = "Recruit" + DateTime.Now.ToString("HHmmss");
+			if (OfflineVersion.IsOffline)
+			{
+				OfflineVersion.UserName = name;
+				OfflineVersion.Hash = "OFFLINE_SECURITY_HASH_PLACEHOLDER";
+			}
+			else
+			{
+				bool named = false;
+				NetworkWrapper.Instance.FinalizeAccount(name, 0, (state, node) => { PlayerPrefs.SetString("Pseudo", name); named = true; });
+				yield return Until("account named " + name, () => named, 20f);
+			}
+			Application.LoadLevel("Splash");
+			yield return Scene("Intro");
+			yield return Until("title screen shows", () => Find<SceneIntro>().UIRoot.activeInHierarchy);
+			yield return Press("Start");
+			yield return Until("headquarters map (CreationMap) active", () => s_shown.Contains("CreationMap") && GameTools.Player != null);
+
+			// An attack on his own map (the area's training button), fought, then continued from the scoring.
+			yield return Attack(true);
+			yield return Press("ContinueButton");
+			yield return Scene("LevelAttack");
+			yield return AttackArea();
+			// Retried (bought with prisms), then quit back to the map.
+			yield return Press("RetryButton");
+			yield return Until("VersusScene again or the retry left unanswered", () => Application.loadedLevelName == "VersusScene" || GameObject.Find("OpenShopCurrencyPack") != null, 20f);
+			if (Application.loadedLevelName == "VersusScene")
+				yield return Fought();
+			else
+				Debug.Log("[play] the retry was not bought (no prisms, or no shop offline): scoring stays");
+			yield return Press("QuitButton");
+			yield return Scene("Empty_Scene");
+			yield return Scene("CreationMap");
+
+			// A boss challenge, lost: the boss retry screen shows over the fight.
+			ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.Challenge;
+			yield return Attack(false);
+			yield return Until("BossRetry shown", () => s_shown.Contains("BossRetry"), 30f);
+		}
+
+		// From the headquarters map: the training button of the first area, then an area of the attacked map.
+		static IEnumerator Attack(bool scoring)
+		{
+			yield return Press("TrainingButton");
+			yield return Scene("LevelAttack");
+			yield return AttackArea(scoring);
+		}
+
+		static IEnumerator AttackArea(bool scoring = true)
+		{
+			yield return Press("Show");
+			yield return Scene("VersusScene");
+			yield return Fought(scoring);
+		}
+
+		static IEnumerator Fought(bool scoring = true)
+		{
+			yield return Scene(VersusScene.SceneToLoad);
+			yield return Fight();
+			if (scoring)
+				yield return Until("Scoring shown", () => s_shown.Contains("Scoring"), 30f);
 		}
 	}
 }

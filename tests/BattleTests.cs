@@ -138,6 +138,8 @@ public class BattleTests
 	public void TakingTheCapturePointWinsThenTheScoringShows()
 	{
 		StartBattle(0);
+		int total = ScoringLevel.LocalTotalSoldier;
+		int current = ScoringLevel.LocalCurrentSolidier;
 		ClassicGameplay.Instance.AddSoldiers(Player, 30);
 		SoldiersManager.Instance.MoveCurrentSquad(GameObject.Find("CapturePoint").transform.position);
 
@@ -151,8 +153,8 @@ public class BattleTests
 		Assert.Equal(ClassicGameplay.GameState.Victory, ClassicGameplay.Instance.State);
 		Assert.True(ScoringLevel.Win);
 		Assert.True(AttackState.Instance.Victory);
-		Assert.Equal(39, ScoringLevel.LocalTotalSoldier);
-		Assert.Equal(SoldiersManager.Instance.GetTeamSoldierCount(0), ScoringLevel.LocalCurrentSolidier);
+		Assert.Equal(total + 30, ScoringLevel.LocalTotalSoldier);
+		Assert.Equal(current + 30 - ClassicGameplay.Instance.SoldiersLost, ScoringLevel.LocalCurrentSolidier);
 		RunUntil(() => UnityEngine.Object.FindObjectOfType<ScoringLevel>() != null, 300);
 	}
 

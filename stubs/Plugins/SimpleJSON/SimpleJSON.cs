@@ -149,7 +149,7 @@ namespace SimpleJSON
 				{
 					arr.Add(ParseValue(s, ref i));
 					SkipSpace(s, ref i);
-					if (i < s.Length && s[i] == ',') { i++; continue; }
+					if (i < s.Length && s[i] == ',') { i++; SkipSpace(s, ref i); if (i < s.Length && s[i] == ']') { i++; return arr; } continue; } // a trailing comma is allowed
 					Expect(s, ref i, ']');
 					return arr;
 				}

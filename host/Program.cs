@@ -252,7 +252,10 @@ namespace TactileWarsHost
 			yield return Scene(VersusScene.SceneToLoad);
 			yield return Fight();
 			if (scoring)
+			{
 				yield return Until("Scoring shown", () => s_shown.Contains("Scoring"), 30f);
+				Debug.Log("[play] DEBUG win=" + ScoringLevel.Win + " areas=" + ScoringLevel.MaxAreaCount + "/" + ScoringLevel.CurrentAreaCount + " self=" + (LevelAttack.PlayerToAttack == GameTools.Player) + " map=" + LevelAttack.PlayerToAttack.LevelDescription);
+			}
 		}
 	}
 }

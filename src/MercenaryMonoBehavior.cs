@@ -7,8 +7,8 @@ using UnityEngine;
 public class MercenaryMonoBehavior : UnitMonoBehaviour
 {
     public MercenariesManager.MercenaryInfos Infos;
-    public MercenaryGatlingLiteInfos GatlingInfos = new MercenaryGatlingLiteInfos();
-    public MercenaryGatlingLiteInfos GatlingLiteInfos = new MercenaryGatlingLiteInfos();
+    public MercenaryGatlingLiteInfos GatlingInfos = new MercenaryGatlingLiteInfos { Life = 250, SleepAfterShoot = 1.5f, DamagePerShot = 30, RangePerShot = 2f };
+    public MercenaryGatlingLiteInfos GatlingLiteInfos = new MercenaryGatlingLiteInfos { Life = 150, SleepAfterShoot = 1.5f, DamagePerShot = 15, RangePerShot = 2f };
     public MercenaryPsychoInfos PsychoInfos = new MercenaryPsychoInfos();
     public MercenaryUFOZInfos UFOZInfos = new MercenaryUFOZInfos();
     public MercenaryBehaviorInfos TerminatorInfos = new MercenaryBehaviorInfos();

@@ -148,13 +148,13 @@ namespace TactileWarsHost
 		static bool Fighting => ClassicGameplay.Instance != null && ClassicGameplay.Instance.State == ClassicGameplay.GameState.Playing;
 
 		// A fight: a line drawn from the squad to the point to take, leaders' bubbles tapped as they show, to its end.
-		static IEnumerator Fight()
+		static IEnumerator Fight(bool win)
 		{
 			yield return Until("the fight starts", () => Fighting);
 			for (int frame = 0; Fighting; frame++)
 			{
 				Squad squad = SoldiersManager.Instance.CurrentSquad;
-				if (frame % 90 == 0 && squad != null)
+				if (win && frame % 90 == 0 && squad != null)
 				{
 					Vector3 from = squad.CenterOfMass, to = GameObject.Find("CapturePoint").transform.position;
 					yield return Touch(from, Vector3.Lerp(from, to, 0.5f), to);
@@ -170,6 +170,7 @@ namespace TactileWarsHost
 
 		static IEnumerator Script()
 		{
+			yield return Scene("Splash");
 			// A new player: the title screen's Start, the intro video, the micro tutorial to its end.
 			yield return Until("title screen shows", () => Find<SceneIntro>() != null && Find<SceneIntro>().UIRoot.activeInHierarchy);
 			yield return Press("Start");
@@ -187,7 +188,7 @@ namespace TactileWarsHost
 					yield return null;
 			}
 			Debug.Log("[play] tutorial's squad moved where tapped");
-			yield return Fight();
+			yield return Fight(true);
 			yield return Until("tutorial's end (victory)", () => ClassicGameplay.Instance.State == ClassicGameplay.GameState.Victory, 5f);
 
 			// The player names himself (offline, the device keeps the name as the offline account does), then starts
@@ -210,47 +211,66 @@ namespace TactileWarsHost
 			yield return Press("Start");
 			yield return Until("headquarters map (CreationMap) active", () => s_shown.Contains("CreationMap") && GameTools.Player != null);
 
-			// An attack on his own map (the area's training button), fought, then continued from the scoring.
-			yield return Attack(true);
-			yield return Press("ContinueButton");
-			yield return Scene("LevelAttack");
-			yield return AttackArea();
-			// Retried (bought with prisms), then quit back to the map.
-			yield return Press("RetryButton");
-			yield return Until("VersusScene again or the retry left unanswered", () => Application.loadedLevelName == "VersusScene" || GameObject.Find("OpenShopCurrencyPack") != null, 20f);
-			if (Application.loadedLevelName == "VersusScene")
-				yield return Fought();
-			else
-				Debug.Log("[play] the retry was not bought (no prisms, or no shop offline): scoring stays");
+			// A training attack on his own map (the area's training button), fought, then quit back to the map.
+			yield return Press("TrainingButton");
+			yield return AttackArea(true);
 			yield return Press("QuitButton");
 			yield return Scene("Empty_Scene");
 			yield return Scene("CreationMap");
 
-			// A boss challenge, lost: the boss retry screen shows over the fight.
+			// An attack on another player, started as the debrief's revenge button starts one (the first commit's opponent
+			// search, FindOpponentButton, never asks for one): Captain-Pink, the new player's first opponent, whose map
+			// gets a second area held by three tanks.
+			Opponent();
+			// Its first area won, then continued from the scoring to the second.
+			yield return AttackArea(true);
+			yield return Press("ContinueButton");
+			// The second area lost (the squad stays at its start, the tanks come), retried (bought with prisms), then quit.
+			yield return AttackArea(false);
+			yield return Press("RetryButton");
+			yield return Until("VersusScene again, or the retry unanswered", () => Application.loadedLevelName == "VersusScene" || GameObject.Find("OpenShopCurrencyPack") != null, 20f);
+			if (Application.loadedLevelName == "VersusScene")
+				yield return Fought(false);
+			else
+				Debug.Log("[play] the retry was not bought (no prisms, or no shop answer offline): the scoring stays");
+			yield return Press("QuitButton");
+			yield return Scene("Empty_Scene");
+			yield return Scene("CreationMap");
+
+			// A boss challenge on that second area, lost: the boss retry screen shows over the fight.
+			Opponent();
 			ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.Challenge;
-			yield return Attack(false);
+			yield return Scene("LevelAttack");
+			LevelAttack.CurrentMapToAttackSelected = 2;
+			yield return Press("Show", () => GameObject.Find("Area2") != null ? GameObject.Find("Area2").transform.Find("DifficultySelector/Show")?.gameObject : null);
+			yield return Fought(false, false);
 			yield return Until("BossRetry shown", () => s_shown.Contains("BossRetry"), 30f);
 		}
 
-		// From the headquarters map: the training button of the first area, then an area of the attacked map.
-		static IEnumerator Attack(bool scoring)
+		static void Opponent()
 		{
-			yield return Press("TrainingButton");
+			NetworkPlayer enemy = new NetworkPlayer("Captain-Pink", ((TextAsset)Resources.Load("FakePlayer/FakePlayerReceivedDef")).text);
+			string area = enemy.LevelDescription.Substring(5, enemy.LevelDescription.Length - 6);
+			enemy.LevelDescription = "{\"1\":" + area + ",\"2\":{\"difficulty\":1,\"items\":[{\"id\":5},{\"id\":5},{\"id\":5}]}}";
+			GameTools.EnemyColor = enemy.Color;
+			LevelAttack.PlayerToAttack = enemy;
+			LevelAttack.StartNewAttack();
+			LoadingScreen.LoadLevel("LevelAttack");
+		}
+
+		// On the attacked map: the next area's selector, the versus splash, the fight, the scoring.
+		static IEnumerator AttackArea(bool win)
+		{
 			yield return Scene("LevelAttack");
-			yield return AttackArea(scoring);
-		}
-
-		static IEnumerator AttackArea(bool scoring = true)
-		{
 			yield return Press("Show");
-			yield return Scene("VersusScene");
-			yield return Fought(scoring);
+			yield return Fought(win);
 		}
 
-		static IEnumerator Fought(bool scoring = true)
+		static IEnumerator Fought(bool win, bool scoring = true)
 		{
+			yield return Scene("VersusScene");
 			yield return Scene(VersusScene.SceneToLoad);
-			yield return Fight();
+			yield return Fight(win);
 			if (scoring)
 			{
 				yield return Until("Scoring shown", () => s_shown.Contains("Scoring"), 30f);

@@ -134,6 +134,8 @@ public class CommonLoader : MonoBehaviour
 
 	void CreateMapItems()
 	{
+		TeslaFieldBehavior.ResetPositions();
+		DalleTrapFieldBehavior.ResetList();
 		Dictionary<SpecialItem, int> swept = new Dictionary<SpecialItem, int>();
 		for (int tile = 0; tile < ItemInfos.Count; tile++)
 		{
@@ -253,6 +255,9 @@ public class CommonLoader : MonoBehaviour
 				if (terrains != null)
 					go.transform.parent = terrains.transform;
 				go.AddComponent<MacroItemInformation>().MacroTileIndex = tile;
+				// The teslas of the map make one group, each arcing to the one of the next tile.
+				if (item == SpecialItem.Tesla && terrains != null)
+					go.GetComponent<TeslaFieldBehavior>().SetGroup(terrains.transform, tile);
 				if (item == SpecialItem.Ruche)
 					StartCoroutine(MarkHelicopters(go.GetComponent<HeliTower>(), tile));
 				return null;

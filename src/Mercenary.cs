@@ -105,6 +105,8 @@ public class Mercenary : Soldier
 
         if (!HasReviveCount)
         {
+            if (Squad.SpecialUnit == this)
+                Squad.SpecialUnit = null;
             base.InternalKill();
             return;
         }

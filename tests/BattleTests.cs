@@ -4,7 +4,7 @@ using Xunit;
 
 // The battle, through the level scene that the host builds ("Level_Easy_0"), against a defender whose map is given.
 [Collection("Engine")]
-public class BattleTests
+public class BattleTests : IDisposable
 {
 	public BattleTests()
 	{
@@ -13,12 +13,20 @@ public class BattleTests
 		GameTools.Player = new NetworkPlayer("Attacker") { ID = 1, Level = 1, TutorialStep = 50 };
 	}
 
+	public void Dispose()
+	{
+		Environment.SetEnvironmentVariable("TACTILEWARS_OFFLINE", null);
+		GameTools.Player = null;
+		LevelAttack.PlayerToAttack = null;
+	}
+
 	// Loads the level against a defender whose area 1 holds these item ids on its tiles (index + 1 in
 	// Resources/Macro/MacroItems.csv, 0: empty) and runs frames until the battle is playing.
 	static void StartBattle(params int[] tiles)
 	{
 		string items = string.Join(",", Array.ConvertAll(tiles, id => "{\"id\":" + id + "}"));
 		LevelAttack.PlayerToAttack = new NetworkPlayer("Defender") { ID = 7, LevelDescription = "{\"1\":{\"difficulty\":2,\"items\":[" + items + "]}}" };
+		LevelAttack.PlayerToAttack.TechTree = SimpleJSON.JSON.Parse("{\"id0\":{\"count\":1},\"DalleTrapRoot\":{\"count\":1}}");
 		LevelAttack.CurrentMapToAttackSelected = 1;
 		Application.LoadLevel("Level_Easy_0");
 		RunUntil(() => ClassicGameplay.Instance != null && ClassicGameplay.Instance.State == ClassicGameplay.GameState.Playing, 300);
@@ -221,10 +229,11 @@ public class BattleTests
 	}
 
 	// A defence item on the tile in front of the squad, which walks to it: tanks and turrets fire on it, a mine blows
-	// up under it, helicopters bomb it, a bunker sends out squads.
+	// up and a slab trap throws it in the air, helicopters bomb it, a bunker sends out squads.
 	[Theory]
 	[InlineData(4)]
 	[InlineData(6)]
+	[InlineData(11)]
 	[InlineData(7)]
 	[InlineData(10)]
 	[InlineData(19)]

@@ -1,3 +1,4 @@
+using static TestEngine;
 using System;
 using UnityEngine;
 using Xunit;
@@ -157,14 +158,6 @@ public class BehaviorTreeTests
 		return SoldiersManager.Instance.CurrentSquad;
 	}
 
-	static void RunUntil(Func<bool> done, string what, int frames = 300)
-	{
-		for (int frame = 0; !done(); frame++)
-		{
-			Assert.True(frame < frames, what);
-			Engine.Step(1f / 30f);
-		}
-	}
 
 	// Runs frames until a new enemy squad comes.
 	static Squad NextWave(Squad last, int frames = 300)

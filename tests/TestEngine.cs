@@ -1,4 +1,8 @@
+using System;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -14,5 +18,17 @@ public static class TestEngine
 		StandIns.Reset();
 		Application.persistentDataPath = Directory.CreateTempSubdirectory("tw").FullName;
 		TactileWarsHost.Program.RegisterAll();
+	}
+
+	// Runs frames until done, at most maxFrames and 20 s, leaving a moment each frame for server answers.
+	public static void RunUntil(Func<bool> done, string what = "timed out", int maxFrames = 900)
+	{
+		var clock = Stopwatch.StartNew();
+		for (int frame = 0; !done(); frame++)
+		{
+			Assert.True(frame < maxFrames && clock.ElapsedMilliseconds < 20000, what + "\n" + string.Join("\n", Engine.Errors.Take(3)));
+			Engine.Step(1f / 30f);
+			Thread.Sleep(1);
+		}
 	}
 }

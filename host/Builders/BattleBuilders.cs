@@ -52,6 +52,8 @@ namespace TactileWarsHost.Builders
 			Engine.RegisterPrefab("Resources/Soldiers/CanonBullet", CanonBullet);
 			Engine.RegisterPrefab("Resources/Soldiers/Missile", () => Projectile("Missile", typeof(Missile)));
 			Engine.RegisterPrefab("Resources/Bomb", Mine);
+			Engine.RegisterPrefab("Resources/DalleTrap", DalleTrap);
+			Engine.RegisterPrefab("Resources/Tesla", Tesla);
 			Engine.RegisterPrefab("Resources/PowerUp/NewPowerUp", () => Ui("NewPowerUp", typeof(PowerUp), typeof(UISprite)));
 			Engine.RegisterPrefab("Resources/PowerUp/PowerUpConsumption", () => Ui("PowerUpConsumption", typeof(PowerUpConsumption)));
 			Engine.RegisterPrefab("Resources/Mercenaries/Mercenary", () =>
@@ -258,6 +260,57 @@ namespace TactileWarsHost.Builders
 			MineFieldBehavior mine = go.AddComponent<MineFieldBehavior>();
 			mine.TexturesOn = new List<string> { "Mine_On_0", "Mine_On_1", "Mine_On_2", "Mine_On_3" };
 			mine.TexturesOff = new List<string> { "Mine_Off_0", "Mine_Off_1", "Mine_Off_2", "Mine_Off_3" };
+			return go;
+		}
+
+		// A slab trap: the soldiers inside its hexagon (ReferencePositions1) are thrown in the air, and crushed when it
+		// comes down.
+		static GameObject DalleTrap()
+		{
+			GameObject go = new GameObject("DalleTrap");
+			go.layer = LayerMask.NameToLayer("Triggerable");
+			SphereCollider circle = go.AddComponent<SphereCollider>();
+			circle.isTrigger = true;
+			circle.radius = 4f;
+			DalleTrapFieldBehavior dalle = go.AddComponent<DalleTrapFieldBehavior>();
+			dalle.AreaEffectSize = 4f;
+			dalle.UnderTextureName = "Dalle_Under";
+			dalle.OnGroundTextureName = "Dalle_OnGround";
+			dalle.OnTextureName = "Dalle_On";
+			exAtlas atlas = new exAtlas(dalle.UnderTextureName, dalle.OnGroundTextureName, dalle.OnTextureName);
+			dalle.UnderSprite = AroundBuilders.Child<exSprite>(go, "Under");
+			dalle.UnderSprite.atlas = atlas;
+			dalle.OnSprite = AroundBuilders.Child<exSprite>(go, "On");
+			dalle.OnSprite.atlas = atlas;
+			dalle.SpriteAnimableScript = AroundBuilders.Child<SpriteAnimable>(go, "Animation");
+			foreach (string animation in new[] { "Jump", "GoingDown", "Shake", "Transition" })
+				dalle.SpriteAnimableScript.Animations.Add(new SpriteAnimableAnimation { Name = animation, AnimDuration = 0.5f });
+			dalle.SkullUnder = Part(go, "SkullUnder");
+			dalle.SkullOn = Part(go, "SkullOn");
+			dalle.RivetAnimation = AroundBuilders.Child<SpriteAnimable>(go, "Rivet");
+			dalle.BurstSprite = Child(go, "Burst", false).transform;
+			dalle.BurstHole = Child(go, "BurstHole", false);
+			dalle.ReferencePositions1 = new Transform[6];
+			for (int i = 0; i < 6; i++)
+			{
+				float angle = Mathf.PI / 3f * i;
+				dalle.ReferencePositions1[i] = Child(go, "Corner" + i).transform;
+				dalle.ReferencePositions1[i].localPosition = new Vector3(Mathf.Cos(angle) * 4f, 0f, Mathf.Sin(angle) * 4f);
+			}
+			return go;
+		}
+
+		// A tesla pylon: lightning runs from its top to the next pylon's and strikes the soldiers under it.
+		static GameObject Tesla()
+		{
+			GameObject go = new GameObject("Tesla");
+			go.AddComponent<SpriteAnimable>().Animations.AddRange(new[] { new SpriteAnimableAnimation { Name = "Hit" }, new SpriteAnimableAnimation { Name = "Burst" } });
+			TeslaFieldBehavior tesla = go.AddComponent<TeslaFieldBehavior>();
+			tesla.HighPoint = Child(go, "HighPoint").transform;
+			tesla.HighPoint.localPosition = new Vector3(0f, 4f, 0f);
+			tesla.BurstRoot = Child(go, "BurstRoot").transform;
+			tesla.ThunderPerMeter = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(30f, 10f));
+			Part(go, "Visual");
 			return go;
 		}
 

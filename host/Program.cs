@@ -213,7 +213,7 @@ namespace TactileWarsHost
 
 			// A training attack on his own map (the area's training button), fought, then quit back to the map.
 			yield return Press("TrainingButton");
-			yield return AttackArea(true);
+			yield return AttackArea(true, 1);
 			yield return Press("QuitButton");
 			yield return Scene("Empty_Scene");
 			yield return Scene("CreationMap");
@@ -223,10 +223,10 @@ namespace TactileWarsHost
 			// gets a second area held by three tanks.
 			Opponent();
 			// Its first area won, then continued from the scoring to the second.
-			yield return AttackArea(true);
+			yield return AttackArea(true, 1);
 			yield return Press("ContinueButton");
 			// The second area lost (the squad stays at its start, the tanks come), retried (bought with prisms), then quit.
-			yield return AttackArea(false);
+			yield return AttackArea(false, 2);
 			yield return Press("RetryButton");
 			yield return Until("VersusScene again, or the retry unanswered", () => Application.loadedLevelName == "VersusScene" || GameObject.Find("OpenShopCurrencyPack") != null, 20f);
 			if (Application.loadedLevelName == "VersusScene")
@@ -240,10 +240,7 @@ namespace TactileWarsHost
 			// A boss challenge on that second area, lost: the boss retry screen shows over the fight.
 			Opponent();
 			ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.Challenge;
-			yield return Scene("LevelAttack");
-			LevelAttack.CurrentMapToAttackSelected = 2;
-			yield return Press("Show", () => GameObject.Find("Area2") != null ? GameObject.Find("Area2").transform.Find("DifficultySelector/Show")?.gameObject : null);
-			yield return Fought(false, false);
+			yield return AttackArea(false, 2, false);
 			yield return Until("BossRetry shown", () => s_shown.Contains("BossRetry"), 30f);
 		}
 
@@ -259,11 +256,11 @@ namespace TactileWarsHost
 		}
 
 		// On the attacked map: the next area's selector, the versus splash, the fight, the scoring.
-		static IEnumerator AttackArea(bool win)
+		static IEnumerator AttackArea(bool win, int area, bool scoring = true)
 		{
 			yield return Scene("LevelAttack");
-			yield return Press("Show");
-			yield return Fought(win);
+			yield return Press("Show", () => GameObject.Find("Level" + area)?.transform.Find("DifficultyViewer/Show")?.gameObject);
+			yield return Fought(win, scoring);
 		}
 
 		static IEnumerator Fought(bool win, bool scoring = true)

@@ -1,0 +1,467 @@
+using static TestEngine;
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Http;
+using System.Threading;
+using SimpleJSON;
+using TactileWarsHost.Builders;
+using UnityEngine;
+using Xunit;
+
+// The game around the battle, through its scenes (host builders) and the game-server stand-in.
+[Collection("Engine")]
+public class AroundTests : IClassFixture<GameServerFixture>, IDisposable
+{
+	readonly GameServerFixture m_server;
+
+	public AroundTests(GameServerFixture server)
+	{
+		m_server = server;
+		Environment.SetEnvironmentVariable("TACTILEWARS_SERVER", server.Url);
+		Environment.SetEnvironmentVariable("TACTILEWARS_OFFLINE", null);
+		Environment.SetEnvironmentVariable("GAMESERVER_MAINTENANCE", null);
+		TestEngine.Fresh();
+		GameTools.Player = null;
+		LevelAttack.PlayerToAttack = null;
+		MenusManager.Instance.IsUsed = false;
+	}
+
+	// Leaves no offline mode nor player behind for the other tests.
+	public void Dispose()
+	{
+		Environment.SetEnvironmentVariable("TACTILEWARS_OFFLINE", null);
+		GameTools.Player = null;
+		LevelAttack.PlayerToAttack = null;
+		MenusManager.Instance.IsUsed = false;
+	}
+
+	static void Offline()
+	{
+		Environment.SetEnvironmentVariable("TACTILEWARS_OFFLINE", "1");
+	}
+
+
+	static void NoErrors()
+	{
+		Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
+	}
+
+	static T Find<T>() where T : UnityEngine.Object
+	{
+		return UnityEngine.Object.FindObjectOfType<T>();
+	}
+
+	static NetworkPlayer FakePlayer(string file, string name)
+	{
+		return new NetworkPlayer(name, ((TextAsset)Resources.Load("FakePlayer/" + file)).text);
+	}
+
+	// A player made on the server, saved as the device's player and pulled as the game does.
+	NetworkPlayer ServerPlayer(int color = 2)
+	{
+		string name = "T" + Guid.NewGuid().ToString("N").Substring(0, 8), hash = Guid.NewGuid().ToString("N");
+		using var http = new HttpClient();
+		string answer = http.PostAsync(m_server.Url + "/json/TactileWars/v1/Player/Create",
+			new StringContent("{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\",\"color\":" + color + "}")).Result.Content.ReadAsStringAsync().Result;
+		PlayerPrefs.SetString("Pseudo", name);
+		PlayerPrefs.SetString("Hash", hash);
+		PlayerPrefs.SetInt("PlayerID", JSON.Parse(answer)["id"].AsInt);
+		NetworkWrapper.Instance.ConnectPlayer(name, hash);
+		RunUntil(() => NetworkWrapper.Instance.Connected);
+		return Pull(name, hash);
+	}
+
+	static NetworkPlayer Pull(string name, string hash)
+	{
+		JSONNode node = null;
+		NetworkWrapper.Instance.PullPlayer(name, hash, (s, n) => node = n);
+		RunUntil(() => node != null);
+		return new NetworkPlayer(name, node);
+	}
+
+	// What the fight leaves for the scoring: its history, the ranks' steps, the counts, the rank; then the scoring screen.
+	static ScoringLevel ScoreAFight(bool win)
+	{
+		// The collection, built when the player was on his map before the fight.
+		GameTools.Player.Collection = new CollectionManager();
+		GameTools.Player.Collection.Initialise(GameTools.Player.CollectionRawData);
+		new GameObject("Collection").AddComponent<CollectionManagerUI>().Initialise(null);
+		// The fight under the scoring screen (its gameplay and loader, stopped).
+		GameTools.Player.TutorialStep = 20;
+		GameObject fight = new GameObject("Fight");
+		fight.SetActive(false);
+		ClassicGameplay gameplay = fight.AddComponent<ClassicGameplay>();
+		gameplay.enabled = false;
+		gameplay.ScoringData = fight.AddComponent<ScoringDatas>();
+		gameplay.ScoringData.Steps = AroundBuilders.ScoringStepsData();
+		fight.AddComponent<CommonLoader>().enabled = false;
+		fight.AddComponent<TexturesModifier>().DisableModification = true;
+		fight.SetActive(true);
+		LevelAttack.StartNewAttack();
+		LevelAttack.CurrentMapToAttackSelected = 1;
+		LevelAttack.AttackedMapIDs.Add(1);
+		GameHistoriesManager.Instance.CleanHistory();
+		GameHistoriesManager.Instance.CreateNewHistory();
+		GameHistoriesManager.Instance.AddCapturePointStart(0);
+		ScoringLevel.Win = win;
+		ScoringLevel.LocalTotalSoldier = 9;
+		ScoringLevel.LocalCurrentSolidier = win ? 9 : 0;
+		ScoringLevel.LocalComboCount = 20;
+		ScoringLevel.AssaultDuration = 60;
+		ScoringLevel.LocalMedalCount = 40;
+		ScoringLevel.SetRank(true);
+		Application.LoadLevelAdditive("Scoring");
+		return Find<ScoringLevel>();
+	}
+
+	// The player's headquarters map, loaded on its own (as after a fight) for a player saved on this device.
+	LevelCreation OpenCreationMap()
+	{
+		ServerPlayer();
+		GameTools.Player = null;
+		SceneManager.ForcedAwake = true;
+		Application.LoadLevel("CreationMap");
+		RunUntil(() => LevelCreation.Instance != null && GameTools.Player != null && GameTools.Player.Collection != null);
+		Engine.Run(5);
+		return LevelCreation.Instance;
+	}
+
+	static CollectionBoard Board(string itemID)
+	{
+		return Array.Find(LevelCreation.Instance.CollectionUI.GetComponentsInChildren<CollectionBoard>(true), b => b.Item.ID == itemID);
+	}
+
+	static SceneIntro TitleScreenReady()
+	{
+		Application.LoadLevel("Intro");
+		SceneIntro intro = Find<SceneIntro>();
+		RunUntil(() => intro.Preload);
+		Engine.Run(60);
+		intro.StartClicked();
+		return intro;
+	}
+
+	[Fact]
+	public void TitleScreen_SendsANewPlayerToTheIntroVideo()
+	{
+		Offline();
+		TitleScreenReady();
+		RunUntil(() => Application.loadedLevelName == "Video");
+		Assert.Equal("Captain-Pink", LevelAttack.PlayerToAttack.Name);
+	}
+
+	[Fact]
+	public void TitleScreen_SendsAReturningPlayerToTheCreationMap()
+	{
+		Offline();
+		OfflineVersion.UserName = "Bob";
+		OfflineVersion.Hash = "OFFLINE_SECURITY_HASH_PLACEHOLDER";
+		TitleScreenReady();
+		RunUntil(() => LevelCreation.Instance != null && GameTools.Player != null);
+		Assert.Equal("Intro", Application.loadedLevelName);
+		Assert.Equal("Bob", GameTools.Player.Name);
+	}
+
+	[Fact]
+	public void VersusSplash_ShowsBothPlayers_ThenLoadsTheFight_ThroughTheLoadingScreen()
+	{
+		GameTools.Player = FakePlayer("FakePlayerReceived", "Sergent-Orange");
+		LevelAttack.PlayerToAttack = FakePlayer("FakePlayerReceivedDef", "Captain-Pink");
+		VersusScene.SceneToLoad = "Empty_Scene";
+		EmptySceneControler.SceneToLoad = "Intro";
+		LoadingScreen.LoadLevel("VersusScene");
+		RunUntil(() => Application.loadedLevelName == "VersusScene");
+		Assert.Equal("Captain-Pink", Find<VersusScene>().OpponentInfos.LabelLogin.text);
+		Assert.Equal(PlayerProgression.GetLife(3).ToString(), Find<VersusScene>().OpponentInfos.LabelLife.text);
+		RunUntil(() => Application.loadedLevelName == "Intro");
+	}
+
+	[Fact]
+	public void FinishedAttack_IsRanked_AndStoredOnTheServer_WithTheEloChange()
+	{
+		GameTools.Player = ServerPlayer();
+		LevelAttack.PlayerToAttack = FakePlayer("FakePlayerReceivedDef", "Captain-Pink");
+		ScoringLevel scoring = ScoreAFight(true);
+		NoErrors();
+		Assert.True(scoring.ProgressArea.transform.Find("AreaDetails/NoteContainer/NoteS").gameObject.activeSelf);
+		NetworkPlayer after = null;
+		RunUntil(() => (after = Pull(GameTools.Player.Name, GameTools.GetPlayerHash())).Elo > 500);
+	}
+
+	[Fact]
+	public void FinishedAttack_Offline_GoesToTheScoresFile()
+	{
+		Offline();
+		OfflineVersion.UserName = "Bob";
+		GameTools.Player = FakePlayer("FakePlayerReceived", "Bob");
+		LevelAttack.PlayerToAttack = FakePlayer("FakePlayerReceivedDef", "Captain-Pink");
+		ScoreAFight(true);
+		NoErrors();
+		string scores = Path.Combine(Application.persistentDataPath, "scores.txt");
+		Assert.True(File.Exists(scores));
+		Assert.StartsWith("Bob/-/1/-/" + ScoringLevel.MapScoringData.TotalPoints, File.ReadAllText(scores));
+	}
+
+	[Fact]
+	public void RewardChest_OpensWithAKey_AndWithoutOneOffersToBuyOne()
+	{
+		GameTools.Player = ServerPlayer();
+		LevelAttack.PlayerToAttack = FakePlayer("FakePlayerReceivedDef", "Captain-Pink");
+		ScoringLevel scoring = ScoreAFight(true);
+		Assert.Equal(1, GameTools.Player.Keys);
+		scoring.OpenChest();
+		Assert.Equal("0", scoring.LabelKeysCount.text);
+		RunUntil(() => Pull(GameTools.Player.Name, GameTools.GetPlayerHash()).Keys == 0);
+		scoring.OpenChest();
+		ShopValidationKey buyKey = Find<ShopValidationKey>();
+		Assert.NotNull(buyKey);
+		buyKey.OnCancelClicked();
+		Assert.Null(Find<ShopValidationKey>());
+		NoErrors();
+	}
+
+	[Fact]
+	public void RewardedVideo_GivesItsGold()
+	{
+		GameTools.Player = ServerPlayer();
+		LevelAttack.PlayerToAttack = FakePlayer("FakePlayerReceivedDef", "Captain-Pink");
+		ScoringLevel scoring = ScoreAFight(true);
+		int before = ScoringLevel.MedalToAdd;
+		scoring.OnVideoAd();
+		Engine.Run(30);
+		Assert.Equal(before + 10, ScoringLevel.MedalToAdd);
+	}
+
+	[Fact]
+	public void AfterScoring_QuitGoesBackToTheCreationMap_AndContinueToTheAttackedMap()
+	{
+		GameTools.Player = ServerPlayer();
+		LevelAttack.PlayerToAttack = FakePlayer("FakePlayerReceivedDef", "Captain-Pink");
+		ScoreAFight(true).OnScoringLevelOK();
+		RunUntil(() => Application.loadedLevelName == "CreationMap");
+
+		LevelAttack.PlayerToAttack.LevelDescription = "{\"1\":{\"difficulty\":1,\"items\":[]},\"2\":{\"difficulty\":1,\"items\":[]}}";
+		ScoreAFight(true).OnContinue();
+		RunUntil(() => Application.loadedLevelName == "LevelAttack");
+	}
+
+	[Fact]
+	public void Shop_LoadsItsCatalogue_ThenALostFightIsRetriedWithPrisms()
+	{
+		GameTools.Player = ServerPlayer();
+		AroundBuilders.Shop();
+		RunUntil(() => ShopInfo.Instance.IsReady);
+		Assert.Equal(10, ShopInfo.Instance.GetRetryArticlePriceByIndex(1));
+		Assert.Contains(ShopInfo.Instance.Boosters, b => b.ArticleID == 7697);
+
+		LevelAttack.PlayerToAttack = FakePlayer("FakePlayerReceivedDef", "Captain-Pink");
+		int prisms = GameTools.Player.HardCurrency;
+		ScoringLevel scoring = ScoreAFight(false);
+		RunUntil(() => scoring.RetryButton.activeSelf);
+		scoring.OnRetry();
+		RunUntil(() => Application.loadedLevelName == "VersusScene");
+		Assert.Equal(prisms - 10, GameTools.Player.HardCurrency);
+		Assert.Equal(prisms - 10, Pull(GameTools.Player.Name, GameTools.GetPlayerHash()).HardCurrency);
+	}
+
+	[Fact]
+	public void BoughtBooster_OpensItsCards_IntoTheCollection()
+	{
+		LevelCreation creation = OpenCreationMap();
+		int money = GameTools.Player.Money;
+		string reward = "{\"drop\":[{\"item_id\":13,\"card_id\":0,\"prisms_given\":0,\"gold_given\":0},{\"item_id\":13,\"card_id\":1,\"prisms_given\":0,\"gold_given\":5},{\"KEYS\":1}]}";
+		Find<BoosterArea>().CreateBoosterFromRewardHander(JSON.Parse(reward), MacroBooster.SilverArticle);
+		Assert.Equal(2, GameTools.Player.Keys);
+		Engine.Run(10);
+		Find<MacroBooster>().OnClic();
+		RunUntil(() => Find<MacroBooster>() == null);
+		Assert.True(GameTools.Player.Collection.GetPartState("13_0"));
+		Assert.False(GameTools.Player.Collection.GetPartState("13_1"));
+		Assert.Equal(money + 5, (int)GameTools.Player.Money);
+		NoErrors();
+	}
+
+	[Fact]
+	public void Collection_ShowsCategories_CollectsNewCards_AndEquipsATitleAndAMedal()
+	{
+		OpenCreationMap();
+		GameTools.Player.Collection.UnlockSpecificCard(200, 0);
+		GameTools.Player.Collection.UnlockSpecificCard(250, 0);
+		Assert.True(CollectionManager.HasJustUnlockedCard(CollectionCategory.Fame));
+		LevelCreation.Instance.CollectionMenu.SetActive(true);
+		Find<GridCollection>().ShowCategory(CollectionCategory.Fame);
+		Assert.True(Board("200").gameObject.activeSelf);
+		Assert.False(Board("13").gameObject.activeSelf);
+
+		Board("200").ClicEquipButton();
+		Board("250").ClicEquipButton();
+		Assert.True(Board("200").GetEquipState());
+		Engine.Run(5);
+		NetworkPlayer saved = null;
+		RunUntil(() => (saved = Pull(GameTools.Player.Name, GameTools.GetPlayerHash())).CurrentTitle == 200);
+		Assert.Contains(250, saved.GetAllMedals());
+
+		LevelCreation.Instance.StartCoroutine(Find<CollectionRoot>().OnClose());
+		Engine.Run(5);
+		Assert.False(CollectionManager.HasJustUnlockedCard(CollectionCategory.Fame));
+		NoErrors();
+	}
+
+	[Fact]
+	public void Achievement_Progresses_Unlocks_GivesItsReward_AndIsSaved()
+	{
+		OpenCreationMap();
+		Success maps = SuccesManager.Instance.Successes.Find(x => x.ID == "AA016");
+		Assert.Equal(SuccesState.Locked, maps.State);
+		SuccesManager.Instance.AddVarData("AA016", 1);
+		RunUntil(() => maps.State == SuccesState.Unlocked);
+		int medals = ScoringLevel.MedalToAdd;
+		maps.OnCollectReward();
+		Assert.Equal(medals + 20, ScoringLevel.MedalToAdd);
+		Assert.Equal(1, maps.CurrentStep);
+		SuccesManager.Instance.PushToDataBase();
+		RunUntil(() => JSON.Parse(Pull(GameTools.Player.Name, GameTools.GetPlayerHash()).UnlockedSuccesDescription)?["AA016"]?["current_step"]?.AsInt == 1);
+	}
+
+	[Fact]
+	public void DailyQuest_Advances_UntilItsCountIsReached()
+	{
+		Offline();
+		new DailyQuestEnableNode().ApplyEffect();
+		GameTools.Player = new NetworkPlayer("Bob", JSON.Parse("{\"id\":939,\"color\":1,\"chosen_quest\":{\"id\":\"M2014\",\"variable_count\":0,\"state\":0},\"daily_quest\":{\"count\":100}}"));
+		DailyQuestSingleton.Instance.PushDailyQuest("M2014", 60);
+		DailyQuestSingleton.Instance.PushDailyQuest("M1046", 1);
+		Assert.Equal(60, GameTools.Player.DailyQuestManager.VariableCount);
+		Assert.Equal(0, GameTools.Player.DailyQuestManager.State);
+		DailyQuestSingleton.Instance.PushDailyQuest("M2014", 50);
+		Assert.Equal(100, GameTools.Player.DailyQuestManager.VariableCount);
+		Assert.Equal(1, GameTools.Player.DailyQuestManager.State);
+		new DailyQuestEnableNode().UnApplyEffect();
+	}
+
+	[Fact]
+	public void Ranking_ShowsTheLeagueTops()
+	{
+		OpenCreationMap();
+		RankingPanelController panel = LevelCreation.Instance.RankingPanel;
+		panel.CallAwake();
+		RankingUIEntryContainer first = panel.Grid.transform.Find("Entry_001").GetComponent<RankingUIEntryContainer>();
+		RunUntil(() => panel.ListPanel.gameObject.activeSelf && !string.IsNullOrEmpty(first.GetPlayerName()));
+		Assert.Equal("1", first.RankLabel.text);
+		Assert.Equal(first.GetPlayerName(), first.NameLabel.text);
+		NoErrors();
+	}
+
+	[Fact]
+	public void DefenceDebrief_ListsTheUnviewedGames_WithARevengeButton()
+	{
+		Offline();
+		string infos = "{\"name\":\"Captain-Pink\",\"id\":948,\"color\":3,\"win\":true,\"results\":\"A\",\"SoldierSkin\":\"SoldierSkin_000\","
+			+ "\"defender_score\":\"X\",\"attacker_step\":3,\"attacker_elo\":900,\"maps\":{\"1\":{\"difficulty\":1,\"items\":[{\"id\":6}]}},\"map_attacked\":1,"
+			+ "\"history\":\"5 1 0;6 1 0;\"}";
+		string unviewed = "[{\"informations\":" + infos + ",\"date\":\"2026-12-10 10:00:00\",\"game_elo_offset_defender\":\"-12\",\"destructions\":\"1 1 0 \",\"version\":\"3\"}]";
+		GameTools.Player = new NetworkPlayer("Bob", JSON.Parse("{\"id\":939,\"color\":1,\"unviewed\":" + unviewed + "}"));
+		SceneManager.ForcedAwake = true;
+		Application.LoadLevel("CreationMap");
+		RunUntil(() => Find<DebriefItem>() != null);
+		DebriefItem item = Find<DebriefItem>();
+		Assert.Equal("Captain-Pink", item.LabelPseudo.text);
+		Assert.Equal("12", item.LabelRank.text);
+		Assert.True(item.RevengeButton.activeSelf);
+		Assert.Equal(948, item.RevengeButton.GetComponent<ButtonRevenge>().PlayerID);
+		Assert.Equal(new[] { 0 }, LevelCreation.Instance.Debrief.DestroyedTileItems[1].ToArray());
+		Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "GamePlayedInformations.json")));
+	}
+
+	[Fact]
+	public void DefenceItem_DroppedOnATile_IsSavedWithTheMap()
+	{
+		OpenCreationMap();
+		AreaBehavior area = LevelCreation.Instance.Areas.Find(a => a.AreaId == 1);
+		ItemInfos mine = MacroItemInfos.Instance.Items.Find(i => i.MicroItem == CommonLoader.SpecialItem.Bomb);
+		MacroDropableItem item = GameObjectExtension.Instantiate("Macro3/MacroDropableItem", Vector3.zero, Quaternion.identity).GetComponent<MacroDropableItem>();
+		item.ItemInfos = mine;
+		item.SetDrag(area.GetTileMacro(3));
+		Assert.Equal(area.GetTileMacro(3).transform, item.transform.parent);
+		RunUntil(() => new MapDescription(Pull(GameTools.Player.Name, GameTools.GetPlayerHash()).LevelDescription).GetArea(1)?.Items[3] == mine.Index + 1);
+	}
+
+	[Fact]
+	public void PillagedCoins_LeftOnTheMap_AreCollected()
+	{
+		Offline();
+		OfflineVersion.UserName = "Bob";
+		OfflineVersion.Hash = "OFFLINE_SECURITY_HASH_PLACEHOLDER";
+		SceneManager.ForcedAwake = true;
+		Application.LoadLevel("CreationMap");
+		RunUntil(() => Find<PillagingPieceMacro>() != null);
+		PillagingPieceMacro coins = Find<PillagingPieceMacro>();
+		int money = GameTools.Player.Money;
+		coins.OnClick();
+		RunUntil(() => GameTools.Player.Money == money + coins.PiecesCount);
+		RunUntil(() => coins == null);
+		Assert.False(MenusManager.Instance.IsUsed);
+	}
+
+	[Fact]
+	public void Territory_UnlockedDifficulty_IsOwnedAndSaved()
+	{
+		GameTools.Player = ServerPlayer();
+		Assert.True(GameTools.Player.OwnTerritoryDifficulty(2, 1));
+		Assert.False(GameTools.Player.OwnTerritoryDifficulty(2, 3));
+		GameTools.Player.UnlockNewTerritory(2, 3);
+		Assert.True(GameTools.Player.OwnTerritoryDifficulty(2, 3));
+		Assert.False(GameTools.Player.OwnTerritoryDifficulty(2, 2));
+		NetworkPlayer saved = null;
+		RunUntil(() => (saved = Pull(GameTools.Player.Name, GameTools.GetPlayerHash())).OwnTerritoryDifficulty(2, 3));
+		Assert.False(saved.OwnTerritoryDifficulty(3, 3));
+	}
+
+	LevelCreation OpenCreationMapOffline()
+	{
+		Offline();
+		OfflineVersion.UserName = "Bob";
+		OfflineVersion.Hash = "OFFLINE_SECURITY_HASH_PLACEHOLDER";
+		SceneManager.ForcedAwake = true;
+		Application.LoadLevel("CreationMap");
+		RunUntil(() => LevelCreation.Instance != null && GameTools.Player != null);
+		return LevelCreation.Instance;
+	}
+
+	[Fact]
+	public void Language_ChangesTheTranslatedTexts()
+	{
+		LevelCreation creation = OpenCreationMapOffline();
+		UILabel label = creation.MoneyLabel.gameObject.AddComponent<UILabel>();
+		label.text = "JUST_NOW";
+		Assert.Equal("Just now", label.text);
+		LangageManager french = new GameObject("French").AddComponent<LangageManager>();
+		french.extention = "FR";
+		french.ChangeLangage();
+		label.text = "JUST_NOW";
+		Assert.Equal("A l'instant", label.text);
+		Assert.Equal("FR", PlayerPrefs.GetString("Lang"));
+	}
+
+	[Fact]
+	public void Options_SetTheVolumes_AndShowTheVersionAndGiftCode()
+	{
+		LevelCreation creation = OpenCreationMapOffline();
+		GameTools.Player.GiftCode = "TW00ABCD";
+		OptionMenu options = creation.GetComponentInChildren<OptionMenu>(true);
+		options.gameObject.SetActive(true);
+		Engine.Run(2);
+		Assert.Equal("v " + CurrentBundleVersion.Version, options.VersionLabel.text);
+		Assert.Equal("TW00ABCD", options.CrossCodeLabel.text);
+		Assert.True(options.SoundFXObject.GetComponentInChildren<ToogleButtonVisual>().IsOn());
+
+		options.OnSoundFXValueChanged();
+		Engine.Run(10);
+		Assert.Equal(0f, PlayerPrefs.GetFloat("FXVolume", 1f));
+		Assert.Equal(0f, AudioController.GetCategory("fight").Volume);
+		options.OnMusicValueChanged();
+		Assert.Equal(0f, PlayerPrefs.GetFloat("MusicVolume", 1f));
+		Assert.Equal(0f, AudioController.GetCategory("musics").Volume);
+	}
+}

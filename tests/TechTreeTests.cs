@@ -1,0 +1,238 @@
+using static TestEngine;
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Net.Http;
+using System.Threading;
+using SimpleJSON;
+using TactileWarsHost.Builders;
+using TechTreeSpace;
+using UnityEngine;
+using Xunit;
+
+// The tech tree (host prefab TechTree/TechTree) and the boss workshop (Workshop/BossWorkshop), with the game-server stand-in.
+[Collection("Engine")]
+public class TechTreeTests : IClassFixture<GameServerFixture>, IDisposable
+{
+	readonly GameServerFixture m_server;
+
+	public TechTreeTests(GameServerFixture server)
+	{
+		m_server = server;
+		Environment.SetEnvironmentVariable("TACTILEWARS_SERVER", server.Url);
+		Environment.SetEnvironmentVariable("TACTILEWARS_OFFLINE", null);
+		TestEngine.Fresh();
+		LevelAttack.PlayerToAttack = null;
+	}
+
+	// Leaves GlobalsVariables as the tree found them, for the other tests.
+	public void Dispose()
+	{
+		foreach (TechTree tree in UnityEngine.Object.FindObjectsOfType<TechTree>())
+			UnityEngine.Object.DestroyImmediate(tree.gameObject);
+		Environment.SetEnvironmentVariable("TACTILEWARS_SERVER", null);
+		Environment.SetEnvironmentVariable("TACTILEWARS_OFFLINE", null);
+	}
+
+
+	// The player as the server sends him, with his tech tree ("techtree": branch id -> count of nodes owned).
+	static NetworkPlayer Player(int level, string techtree)
+	{
+		return new NetworkPlayer("Tester", JSON.Parse("{\"level\":" + level + ",\"tutorial_step\":50,\"techtree\":\"" + techtree.Replace("\"", "\\\"") + "\"}"));
+	}
+
+	static TechTree LoadTree()
+	{
+		TechTree tree = TechTreeBuilders.Tree();
+		Engine.Step(1f / 30f);
+		return tree;
+	}
+
+	const string Tree = "{\"id0\":{\"count\":\"2\"},\"DalleTrapRoot\":{\"count\":\"1\"},\"Bunker\":{\"count\":\"1\"},\"Support\":{\"count\":\"1\"},\"PowerUps\":{\"count\":\"1\"}}";
+
+	[Fact]
+	public void PlayerTrees_ApplyTheFirstNodesOfEachBranch_AndTheFightReadsThem()
+	{
+		Environment.SetEnvironmentVariable("TACTILEWARS_OFFLINE", "1");
+		GameTools.Player = Player(5, Tree);
+		LoadTree();
+		Assert.Equal(5, GlobalsVariables.SoldierSupportBoost);
+		Assert.Equal(1.5f, GlobalsVariables.MineBurstAreaMultiplicator);
+
+		// Against a player whose tree has the bigger slab traps: his defensive nodes, the attacker's offensive ones
+		LevelAttack.PlayerToAttack = new NetworkPlayer("Defender") { ID = 7, LevelDescription = "{\"1\":{\"difficulty\":1,\"items\":[{\"id\":10}]}}",
+			TechTree = JSON.Parse("{\"DalleTrapRoot\":{\"count\":\"1\"}}") };
+		LevelAttack.CurrentMapToAttackSelected = 1;
+		Engine.Step(1f / 30f);
+		Application.LoadLevel("Level_Easy_0");
+		RunUntil(() => ClassicGameplay.Instance != null && ClassicGameplay.Instance.State == ClassicGameplay.GameState.Playing);
+
+		Assert.Equal(2f, GlobalsVariables.DalleTrapSize);
+		Assert.Equal(1f, GlobalsVariables.MineBurstAreaMultiplicator);
+		Assert.Equal(0f, GlobalsVariables.BunkerSpawnRate);
+		Assert.Equal(5, GlobalsVariables.SoldierSupportBoost);
+		Assert.Contains(PowerUpsManager.PowerUpsType.ShootFrequency, PowerUpsManager.Instance.AvailablePowerUps);
+	}
+
+	[Fact]
+	public void TreeChange_UnAppliesTheNodes_BackToTheDefaults()
+	{
+		GameTools.Player = Player(5, Tree);
+		LoadTree();
+
+		GameTools.Player.TechTree = JSON.Parse("{}");
+		Engine.Step(1f / 30f);
+
+		Assert.Equal(1.5f, GlobalsVariables.DalleTrapSize);
+		Assert.Equal(1f, GlobalsVariables.MineBurstDelay);
+		Assert.Equal(1f, GlobalsVariables.MineBurstAreaMultiplicator);
+		Assert.Equal(0, GlobalsVariables.SoldierSupportBoost);
+		Assert.Equal(0, GlobalsVariables.PowerUpsLevel[(int)PowerUpsManager.PowerUpsType.ShootFrequency]);
+	}
+
+	[Fact]
+	public void LevelUpFeedback_ShowsTheNodesNewAtTheLevel_ThatThePlayerCanUnlock()
+	{
+		GameTools.Player = Player(5, Tree);
+		TechTree tree = LoadTree();
+		new GameObject("AnchorLeft");
+		GameObject feedback = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Feedbacks/LevelUpFeedback"));
+		feedback.GetComponent<LevelUpFeedbackManager>().Initialize(4, tree, null);
+		Engine.Step(1f / 30f);
+
+		// New at level 5: three are next in their branch; IncreaseTrackersShootRangeNode and MapCostNode wait (red)
+		Assert.Equal(5, tree.GetNewNodesAtLevel(5).Count);
+		Assert.Equal(new[] { "TT_DalleTrapActivationSpeed", "TT_BunkerSpawnRateUp", "TT_PUpSpawnRate" },
+			new[] { 0, 1, 2 }.Select(i => feedback.transform.Find("NewNodes/Slot" + i + "/Icon").GetChild(2).name).ToArray());
+		Assert.Equal(0, feedback.transform.Find("NewNodes/Slot3/Icon").childCount);
+	}
+
+	[Fact]
+	public void Unlock_TheNextNodeOfABranch_AppliesAndSavesIt_ALockedOneIsRefused()
+	{
+		GameTools.Player = ServerPlayer();
+		GameTools.Player.Level = 5;
+		TechTree tree = LoadTree();
+		TechTreeNode support = tree.GetNewNodesAtLevel(2).Find(node => node is SupportSoldierCountBoostNode);
+		TechTreeNode emergency = tree.GetNewNodesAtLevel(4).Find(node => node is EmergencySupportBoostNode);
+
+		Assert.False(tree.Unlock(emergency));
+		Assert.True(tree.Unlock(support));
+		Assert.Equal(5, GlobalsVariables.SoldierSupportBoost);
+		RunUntil(() => Pull().TechTreeBranchLevel("Support") == 1);
+		Assert.True(tree.Unlock(emergency));
+	}
+
+	[Fact]
+	public void MapSave_SendsEachTilesItem_KeepingTheAreasDifficulty()
+	{
+		GameTools.Player = ServerPlayer();
+		GameTools.Player.LevelDescription = "{\"1\":{\"difficulty\":3,\"items\":[]}}";
+		Application.LoadLevel("CreationMap");
+		RunUntil(() => LevelCreation.Instance != null);
+		TileItem item = new GameObject("DalleTrap").AddComponent<TileItem>();
+		item.ItemInfos = MacroItemInfos.Instance.GetItemFromType(CommonLoader.SpecialItem.DalleTrap, 1);
+		item.transform.parent = MacroLevelCommon.Instance.GetTile(1, 2).transform;
+
+		bool saved = false;
+		MacroLevelCommon.Instance.SaveLevel(false, () => saved = true);
+		RunUntil(() => saved);
+		MapDescription map = new MapDescription(Pull().LevelDescription);
+		Assert.Equal(new[] { 3, 1 }, new[] { map.GetArea(1).Difficulty, map.GetArea(2).Difficulty });
+		Assert.Equal(new[] { 0, 0, item.ItemInfos.Index + 1, 0 }, map.GetArea(1).Items.GetRange(0, 4));
+	}
+
+	// A player made on the server, connected (session for the shop) and pulled as the game does.
+	NetworkPlayer ServerPlayer()
+	{
+		string name = "Boss" + Guid.NewGuid().ToString("N").Substring(0, 6), hash = Guid.NewGuid().ToString("N");
+		using (var http = new HttpClient())
+			http.PostAsync(m_server.Url + "/json/TactileWars/v1/Player/Create", new StringContent("{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\"}")).Wait();
+		PlayerPrefs.SetString("Pseudo", name);
+		PlayerPrefs.SetString("Hash", hash);
+		NetworkWrapper.Instance.ConnectPlayer(name, hash);
+		RunUntil(() => NetworkWrapper.Instance.Connected);
+		return Pull();
+	}
+
+	static NetworkPlayer Pull()
+	{
+		NetworkPlayer player = null;
+		NetworkWrapper.Instance.PullPlayer(GameTools.GetPlayerPseudo(), GameTools.GetPlayerHash(), (state, node) => player = new NetworkPlayer(GameTools.GetPlayerPseudo(), node));
+		RunUntil(() => player != null);
+		return player;
+	}
+
+	// The workshop in the headquarters (the creation map, with the shop's catalogue), the player owning these cards.
+	GameObject Workshop(string ownedCards)
+	{
+		GameTools.Player = ServerPlayer();
+		GameTools.Player.Collection = new CollectionManager();
+		GameTools.Player.Collection.Initialise(ownedCards);
+		Application.LoadLevel("CreationMap");
+		RunUntil(() => LevelCreation.Instance != null && ShopInfo.Instance != null && ShopInfo.Instance.IsReady);
+		GameObject workshop = TechTreeBuilders.Workshop(GameObject.Find("Map"));
+		LevelCreation.Instance.WorkshopMenu = workshop;
+		workshop.SetActive(true);
+		Engine.Step(1f / 30f);
+		return workshop;
+	}
+
+	static void Pick(GameObject workshop, ModuleSlot slot, int moduleId)
+	{
+		slot.OnClic();
+		workshop.GetComponentInChildren<BossInventory>().GetModule(moduleId, slot.ModuleType).GetComponent<ModuleSelector>().OnSingleClick();
+	}
+
+	const string Cards = "{\"800\":{\"unlocked\":[{\"id\":\"0\"},{\"id\":\"1\"}],\"not_collected\":[]},\"850\":{\"unlocked\":[{\"id\":\"0\"}],\"not_collected\":[]},"
+		+ "\"851\":{\"unlocked\":[{\"id\":\"0\"}],\"not_collected\":[]},\"900\":{\"unlocked\":[{\"id\":\"0\"}],\"not_collected\":[],\"upgrade\":[1]}}";
+
+	[Fact]
+	public void Workshop_PickedModulesAndUpgradesAreSavedOnTheServer_AndBossGenericBuildsThatBoss()
+	{
+		GameObject workshop = Workshop(Cards);
+		BossModuleRoot modules = workshop.GetComponentInChildren<BossModuleRoot>();
+		Pick(workshop, modules.MoveModule, 800);
+		Pick(workshop, modules.ShortModuleRight, 850);
+		Pick(workshop, modules.ShortModuleLeft, 851);
+		Pick(workshop, modules.LongModule, 900);
+		workshop.GetComponentInChildren<ModuleUpgradeRoot>().Upgrade01.OnClic();
+
+		BossSaveData saved = null;
+		RunUntil(() => (saved = Pull().SaveBossData) != null && saved.LongCannon.Upgrade == BossMonoBehavior.BossPartCannonType.UpgradeA);
+		Assert.Equal(new[] { 800, 850, 851, 900 }, new[] { saved.Legs.Id, saved.Cannon0.Id, saved.Cannon1.Id, saved.LongCannon.Id });
+
+		GameObject boss = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("BossGeneric/BossGeneric"));
+		BossGeneric.BuildBossModel(boss, saved, false);
+		BossGenericMonoBehavior parts = boss.GetComponent<BossGenericMonoBehavior>();
+		Assert.Equal("CaterpillarTracks(Clone)", parts.Legs.name);
+		Assert.Equal(new[] { "LightCannon(Clone)", "HeavyCannon(Clone)", "MissileLauncher(Clone)" },
+			new[] { parts.Cannons[0].name, parts.Cannons[1].name, parts.LongCannon.name });
+		Assert.Equal(BossMonoBehavior.BossPartCannonType.UpgradeA, parts.UpgradeLongCannon);
+	}
+
+	[Fact]
+	public void Workshop_MissingModule_ShortBalanceOpensTheCurrencyPopup_ElseIsBoughtWithPrisms()
+	{
+		GameObject workshop = Workshop(Cards);
+		BossModuleRoot modules = workshop.GetComponentInChildren<BossModuleRoot>();
+		EquipeModuleButton buy = workshop.GetComponentInChildren<EquipeModuleButton>(true);
+		Pick(workshop, modules.MoveModule, 801);
+		Assert.Equal("30", buy.PriceLabel.text);
+
+		GameTools.Player.HardCurrency = 20;
+		buy.OnClic();
+		Engine.Step(1f / 30f);
+		Assert.NotNull(GameObject.Find("OpenShopCurrencyPack"));
+		GameObject.Find("Popup").GetComponent<ShopValidationWindow>().OnRefuse();
+		Engine.Step(1f / 30f);
+		Assert.Null(GameObject.Find("OpenShopCurrencyPack"));
+
+		GameTools.Player.HardCurrency = 30;
+		buy.OnClic();
+		UnityEngine.Object.FindObjectsOfType<ShopValidationWindow>().Single(w => w.gameObject.activeInHierarchy).OnValidate();
+		RunUntil(() => new BossCollectionData().GetUpgrades(801) >= 0);
+		Assert.Equal(0, Pull().HardCurrency);
+		Assert.Equal(801, Pull().SaveBossData.Legs.Id);
+	}
+}

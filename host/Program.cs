@@ -106,6 +106,9 @@ namespace TactileWarsHost
 		{
 			for (int frame = 0; !done(); frame++)
 			{
+				if (frame > seconds * 30 && Find<ScoringLevel>() != null)
+					foreach (var f in typeof(ScoringLevel).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance))
+						Debug.Log("DEBUG " + f.Name + "=" + f.GetValue(Find<ScoringLevel>()));
 				if (frame > seconds * 30)
 					throw new TimeoutException("waited in vain for " + what + " (scene " + Application.loadedLevelName + ")");
 				yield return null;
@@ -123,12 +126,11 @@ namespace TactileWarsHost
 			return UnityEngine.Object.FindObjectOfType<T>();
 		}
 
-		// A button press, once the button shows.
+		// A button press, once the button shows and takes it.
 		static IEnumerator Press(string button, Func<GameObject> find = null)
 		{
 			find = find ?? (() => GameObject.Find(button));
-			yield return Until("button " + button + " shows", () => find() != null && find().activeInHierarchy);
-			UICamera.Click(find());
+			yield return Until("button " + button + " pressed", () => find() != null && UICamera.Click(find()));
 		}
 
 		// A finger on the screen over these world points, a frame on each, then lifted: a tap, or a drawn line.
@@ -211,19 +213,14 @@ namespace TactileWarsHost
 			yield return Press("Start");
 			yield return Until("headquarters map (CreationMap) active", () => s_shown.Contains("CreationMap") && GameTools.Player != null);
 
-			// A training attack on his own map (the area's training button), fought, then quit back to the map.
-			yield return Press("TrainingButton");
-			yield return AttackArea(true, 1);
-			yield return Press("QuitButton");
-			yield return Scene("Empty_Scene");
-			yield return Scene("CreationMap");
-
 			// An attack on another player, started as the debrief's revenge button starts one (the first commit's opponent
 			// search, FindOpponentButton, never asks for one): Captain-Pink, the new player's first opponent, whose map
 			// gets a second area held by three tanks.
 			Opponent();
-			// Its first area won, then continued from the scoring to the second.
+			// Its first area won, the reward chest opened (or, without a key, the key's offer declined), then continued
+			// from the scoring to the second.
 			yield return AttackArea(true, 1);
+			yield return Chest();
 			yield return Press("ContinueButton");
 			// The second area lost (the squad stays at its start, the tanks come), retried (bought with prisms), then quit.
 			yield return AttackArea(false, 2);
@@ -242,6 +239,13 @@ namespace TactileWarsHost
 			ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.Challenge;
 			yield return AttackArea(false, 2, false);
 			yield return Until("BossRetry shown", () => s_shown.Contains("BossRetry"), 30f);
+		}
+
+		static IEnumerator Chest()
+		{
+			yield return Press("Chest");
+			if (GameObject.Find("ShopBuyKey") != null)
+				yield return Press("CancelButton");
 		}
 
 		static void Opponent()

@@ -8,10 +8,7 @@ public class ShadowBehavior : MonoBehaviour
 	void LateUpdate()
 	{
 		if (ParentToFollow == null)
-		{
-			Destroy(gameObject);
 			return;
-		}
 		Vector3 position = ParentToFollow.transform.position;
 		transform.position = new Vector3(position.x, 0.05f, position.z);
 	}

@@ -239,7 +239,7 @@ public class TeslaFieldBehavior : MonoBehaviour, ITrapDestroyabe
 								string shootObject = "Shoot_0006_0003";
 								if (m_disabled)
 										shootObject = "Shoot_0006_0002";
-								var shoot = ShootManager.Instance.AddSpecialShoot(m_thunder.StartPosition, shootObject, null, 3000, 50, m_thunder.Distance, m_thunder.Direction, TeslaFieldBehavior.Speed, 0, 3, DamageRadius);
+								var shoot = ShootManager.Instance.AddSpecialShoot(m_thunder.StartPosition, shootObject, null, 3000, 50, m_thunder.Distance, m_thunder.Direction, TeslaFieldBehavior.Speed, 0, 3, DamageRadius, true);
 
 								ShootManager.Instance.AddShadow(m_thunder.ShadowPosition, m_thunder.ShadowDistance, m_thunder.ShadowDirection, TeslaFieldBehavior.Speed, 20, 0.4f, 3);
 						}	

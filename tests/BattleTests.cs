@@ -237,16 +237,29 @@ public class BattleTests : IDisposable
 	[InlineData(7)]
 	[InlineData(10)]
 	[InlineData(19)]
+	[InlineData(9)]
+	[InlineData(13)]
+	[InlineData(12)]
+	[InlineData(16)]
+	[InlineData(17)]
+	[InlineData(18)]
+	[InlineData(20)]
 	public void EachDefenceItemDoesItsPart(int item)
 	{
-		StartBattle(0, item);
+		StartBattle(0, item, item == 13 ? item : 0);
 		Vector3 itemPosition = GameObject.Find("Tile1").transform.position;
-		Drag(itemPosition + new Vector3(0f, 0f, 5f));
+		Squad itemSquad = SoldiersManager.Instance.GetSquad(0, 100);
+		// In front of the item; on the canon's line of fire; between two teslas.
+		Drag(itemPosition + (item == 9 ? new Vector3(0f, 0f, -10f) : item == 13 ? new Vector3(10f, 0f, 7f) : new Vector3(0f, 0f, 5f)));
 
 		if (item == 10)
-			RunUntil(() => SpawnAction.LastCreatedSquad != null && Vector3.Distance(SpawnAction.LastCreatedSquad.CenterOfMass, itemPosition) < 15f, 600);
+			TestEngine.RunUntil(() => SpawnAction.LastCreatedSquad != null && Vector3.Distance(SpawnAction.LastCreatedSquad.CenterOfMass, itemPosition) < 15f, "no squad out of the bunker", 600);
+		else if (item == 13)
+			TestEngine.RunUntil(() => Player.Count < 9, "the lightning hit no one", 600);
 		else
-			RunUntil(() => GameHistoriesManager.Instance.GetCurentHistory().Actions.Exists(action => action.ActionType == GameAction.GameActionType.LoseSoldierFromItem && action.Value2 == 1), 600);
+			TestEngine.RunUntil(() => GameHistoriesManager.Instance.GetCurentHistory().Actions.Exists(action => action.ActionType == GameAction.GameActionType.LoseSoldierFromItem && action.Value2 == 1), "the item hit no one", 600);
+		if (item == 4 || item == 16 || item == 17)
+			Assert.True(Vector3.Distance(itemSquad.FirstUnit.Position, itemPosition) > 3f, "the vehicle drives to the squad");
 	}
 
 	[Fact]

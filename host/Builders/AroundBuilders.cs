@@ -36,7 +36,13 @@ namespace TactileWarsHost.Builders
 			Engine.RegisterPrefab("Resources/Macro3/BoosterReward", () => new GameObject("BoosterReward").AddComponent<MapCreationBoosterReward>().gameObject);
 			Engine.RegisterPrefab("Resources/Macro3/PillagingPiece", BuildPillagingPiece);
 			Engine.RegisterPrefab("Resources/Collection/CollectionBoard", () => new GameObject("CollectionBoard").AddComponent<CollectionBoard>().gameObject);
-			Engine.RegisterPrefab("Resources/Shop/ShopBuyKey", () => new GameObject("ShopBuyKey").AddComponent<ShopValidationKey>().gameObject);
+			Engine.RegisterPrefab("Resources/Shop/ShopBuyKey", () =>
+			{
+				GameObject go = new GameObject("ShopBuyKey");
+				FlowBuilders.Message(Child(go, "ValidateButton"), go, "OnValidateClicked");
+				FlowBuilders.Message(Child(go, "CancelButton"), go, "OnCancelClicked");
+				return go.AddComponent<ShopValidationKey>().gameObject;
+			});
 			Engine.RegisterPrefab("Resources/MicroPiece", () => BuildPiece("MicroPiece"));
 			Engine.RegisterPrefab("Resources/MicroXP", () => BuildPiece("MicroXP"));
 			Engine.RegisterPrefab("Resources/Collection/ScoreCollectionCard", () => Child<InGameCollectionCard>(new GameObject("ScoreCollectionCard"), "Card").transform.parent.gameObject);
@@ -545,6 +551,7 @@ namespace TactileWarsHost.Builders
 			scoring.VideoAdButtonParent = Child(root, "VideoAdButtonParent");
 			scoring.VideoAdButton = Child<UIButton>(scoring.VideoAdButtonParent, "VideoAdButton");
 			scoring.Chest = Button(root, "Chest");
+			FlowBuilders.Message(scoring.Chest, go, "OpenChest");
 			scoring.Chest.AddComponent<SpriteAnimable>();
 			Path<UISprite>(scoring.Chest, "Visual/Sprites/Base");
 			Path<UISprite>(scoring.Chest, "Visual/Sprites/Closed");

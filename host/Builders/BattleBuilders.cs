@@ -72,7 +72,14 @@ namespace TactileWarsHost.Builders
 				Engine.RegisterPrefab("Resources/Turret" + upgrade, () => Turret(upgrade));
 				Engine.RegisterPrefab("Resources/Canon" + upgrade, () => Canon(upgrade));
 				Engine.RegisterPrefab("Resources/Bunker" + upgrade, () => Bunker(upgrade));
+				Engine.RegisterPrefab("Resources/Van" + upgrade, () => Vehicle("Van", upgrade, 400, 10f, "ShooterLeft_00", "ShooterRight_00", (upgrade + 1) * (upgrade + 1)));
+				Engine.RegisterPrefab("Resources/RotoTank" + upgrade, () => Vehicle("RotoTank", upgrade, 500, 8f, "Cannon", null, 2 + 2 * upgrade));
+				Engine.RegisterPrefab("Resources/Sniper" + upgrade, () => Vehicle("Sniper", upgrade, 200, 0f, "GunLeft_00", "GunRight_00", 1));
+				Engine.RegisterPrefab("Resources/Turtle" + upgrade, () => Turtle(upgrade));
 			}
+			Engine.RegisterPrefab("Resources/FakeTurtle", () => new GameObject("FakeTurtle"));
+			Engine.RegisterPrefab("Resources/GenericUnit/RafaleShooter", () => Ui("RafaleShooter", typeof(ShooterRafale)));
+			Engine.RegisterPrefab("Resources/Geyser", Geyser);
 		}
 
 		static GameObject Child(GameObject parent, string name, bool active = true)
@@ -190,7 +197,7 @@ namespace TactileWarsHost.Builders
 			tank.SpeedSlow = 3f;
 			tank.ShootDamage = 6 * level;
 			tank.ShootAreaDamage = 3 * level;
-			tank.ShootRange = 35f;
+			tank.ShootRange = 20f;
 			tank.ShootRate = 3f;
 			tank.TankModel = Part(go, "TankModel");
 			tank.Tracks = Part(go, "Tracks");
@@ -228,7 +235,7 @@ namespace TactileWarsHost.Builders
 			GameObject visual = Part(go, "Visual");
 			visual.AddComponent<Animation>();
 			GameObject top = Part(visual, "Top");
-			Add(go, "CanonMonoBehavior", ("InitialLife", 300 * level), ("UpgradeLevel", level), ("ShootDamage", 10 * level), ("ShootAreaDamage", 5 * level),
+			Add(go, "CanonMonoBehavior", ("InitialLife", 300 * level), ("UpgradeLevel", level), ("ShootDamage", 10 * level),
 				("Visual", visual), ("Top", top), ("Canon", Part(top, "Canon")), ("Canon2", Part(top, "Canon2")), ("Canon3", Part(top, "Canon3")),
 				("CanonVectorLineMaterial", new Material((Shader)null)));
 			return go;
@@ -353,6 +360,52 @@ namespace TactileWarsHost.Builders
 			return go;
 		}
 
+		// A vehicle of a behaviour tree (its <name>AI script): its hull, and its guns (refs, e.g. "Cannon01" or "ShooterLeft_001"),
+		// those of 'left' on its left (or all around it without 'right'), those of 'right' on its right.
+		static GameObject Vehicle(string name, int level, int life, float speed, string left, string right, int guns)
+		{
+			GameObject go = new GameObject(name + level);
+			GenericUnitMonoBehavior vehicle = go.AddComponent<GenericUnitMonoBehavior>();
+			vehicle.InitialLife = life * level;
+			vehicle.Level = level;
+			vehicle.Speed = speed;
+			Part(go, "Visual");
+			for (int i = 1; i <= guns; i++)
+			{
+				float angle = Mathf.PI * 2f * i / guns;
+				if (right == null)
+					Child(go, left + i.ToString("00")).transform.localPosition = new Vector3(Mathf.Cos(angle), 0.5f, Mathf.Sin(angle)) * 2f;
+				else
+				{
+					Child(go, left + i).transform.localPosition = new Vector3(-1.5f, 1f, (i - guns / 2f) * 3f / guns);
+					Child(go, right + i).transform.localPosition = new Vector3(1.5f, 1f, (i - guns / 2f) * 3f / guns);
+				}
+			}
+			return go;
+		}
+
+		// A block of a turtle squad: its shell (Visual) and the door it opens to shoot.
+		static GameObject Turtle(int level)
+		{
+			GameObject go = new GameObject("Turtle" + level);
+			TurtleMonoBehavior turtle = go.AddComponent<TurtleMonoBehavior>();
+			turtle.InitialLife = 100 * level;
+			turtle.Visual = Part(go, "Visual").transform;
+			turtle.Door = Part(turtle.Visual.gameObject, "Door").transform;
+			turtle.TurtleDoorAnimationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+			return go;
+		}
+
+		// A geyser: its script bursts around it every few seconds (GeyserBurst), until an anti-geyser mercenary stops it.
+		static GameObject Geyser()
+		{
+			GameObject go = new GameObject("Geyser");
+			go.AddComponent<ScriptBehavior>().Initialize(ScriptAssetsManager.Precache("GeyserBurst"));
+			go.AddComponent<StartScriptBehavior>();
+			AroundBuilders.Child<exSprite>(go, "Visual").gameObject.AddComponent<exSpriteAnimation>();
+			return go;
+		}
+
 		// A battle level: the loader and the managers, the cameras, the UI, and the ground with its start, tiles and
 		// spawn points.
 		internal static void BuildLevel(string levelScript)
@@ -426,6 +479,7 @@ namespace TactileWarsHost.Builders
 			classic.ScoringData.Steps = AroundBuilders.ScoringStepsData();
 			classic.TimeToCombo = 3f;
 			new GameObject("DropConfig").AddComponent<DropConfig>();
+			AroundPart2Builders.TeamColours(new GameObject("TexturesModifier").AddComponent<TexturesModifier>());
 
 			CommonLoader loader = new GameObject("CommonLoader").AddComponent<CommonLoader>();
 			loader.LevelScript = levelScript;

@@ -18,11 +18,24 @@ namespace TactileWarsHost.Builders
 			Engine.RegisterPrefab("Resources/BossGeneric/BossGeneric", BuildBoss);
 			Engine.RegisterPrefab("Resources/BossGeneric/Body2", BuildBody);
 			Engine.RegisterPrefab("Resources/BossGeneric/BossLoot", BuildBossLoot);
-			Engine.RegisterPrefab("Resources/BossGeneric/Legs/CaterpillarTracks", () => Legs<LegsCaterpillarTrack>("CaterpillarTracks"));
-			Engine.RegisterPrefab("Resources/BossGeneric/Legs/Wheels", () => Legs<LegsWheels>("Wheels"));
-			Engine.RegisterPrefab("Resources/BossGeneric/Cannon/LightCannon", () => Cannon<CannonBombard>("LightCannon"));
-			Engine.RegisterPrefab("Resources/BossGeneric/Cannon/HeavyCannon", () => Cannon<CannonBombard>("HeavyCannon"));
-			Engine.RegisterPrefab("Resources/BossGeneric/LongCannon/MissileLauncher", () => Cannon<CannonAirstrip>("MissileLauncher"));
+			Engine.RegisterPrefab("Resources/BossGeneric/Legs/CaterpillarTracks", () => Legs<LegsCaterpillarTrack>("CaterpillarTracks", l => l.Tracks = Rendered(l.gameObject, "Tracks")));
+			Engine.RegisterPrefab("Resources/BossGeneric/Legs/Wheels", () => Legs<LegsWheels>("Wheels", l =>
+			{
+				l.Tracks = Rendered(l.gameObject, "Tracks");
+				l.ClignoLeft = new[] { AroundBuilders.Child(l.gameObject, "ClignoLeft") };
+				l.ClignoRight = new[] { AroundBuilders.Child(l.gameObject, "ClignoRight") };
+				l.LeftPipeFX = AroundBuilders.Child<ParticleSystem>(l.gameObject, "LeftPipeFX");
+				l.RightPipeFX = AroundBuilders.Child<ParticleSystem>(l.gameObject, "RightPipeFX");
+				l.RushCurve = l.BreakCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f));
+			}));
+			Engine.RegisterPrefab("Resources/BossGeneric/Cannon/LightCannon", () => Bombard("LightCannon", 30f, 4));
+			Engine.RegisterPrefab("Resources/BossGeneric/Cannon/HeavyCannon", () => Bombard("HeavyCannon", 40f, 8));
+			Engine.RegisterPrefab("Resources/BossGeneric/LongCannon/MissileLauncher", () =>
+			{
+				GameObject go = Cannon<CannonAirstrip>("MissileLauncher");
+				go.GetComponent<CannonAirstrip>().Antenna = AroundBuilders.Child(go, "Antenna");
+				return go;
+			});
 			Engine.RegisterPrefab("Resources/BossGeneric/Deco_front/FrontDeco_01", () => Visual(new GameObject("FrontDeco_01")));
 			Engine.RegisterPrefab("Resources/BossGeneric/Deco_back/BackDeco_01", () => Visual(new GameObject("BackDeco_01")));
 		}
@@ -225,12 +238,13 @@ namespace TactileWarsHost.Builders
 			return go;
 		}
 
-		static GameObject Legs<T>(string name) where T : BossLegsMonoBehavior
+		static GameObject Legs<T>(string name, Action<T> parts) where T : BossLegsMonoBehavior
 		{
 			GameObject go = new GameObject(name);
 			T legs = go.AddComponent<T>();
 			legs.Visual = Rendered(go, "Visual");
 			legs.PositionBody = AroundBuilders.Child(go, "PositionBody").transform;
+			parts(legs);
 			return go;
 		}
 
@@ -241,11 +255,28 @@ namespace TactileWarsHost.Builders
 			return go;
 		}
 
+		// A rocket launcher on the boss's side: it raises its launcher and fires its rockets at the target.
+		static GameObject Bombard(string name, float range, int rockets)
+		{
+			GameObject go = Cannon<CannonBombard>(name);
+			CannonBombard cannon = go.GetComponent<CannonBombard>();
+			cannon.Range = range;
+			cannon.BulletCount = rockets;
+			cannon.LeftWing = AroundBuilders.Child(go, "LeftWing");
+			cannon.RightWing = AroundBuilders.Child(go, "RightWing");
+			cannon.Fin = AroundBuilders.Child(go, "Fin");
+			cannon.Launcher = AroundBuilders.Child(go, "Launcher");
+			cannon.MissileOut = AroundBuilders.Child(cannon.Launcher, "MissileOut").transform;
+			cannon.PrefabSmoke = (GameObject)Resources.Load("Feedbacks/Smoke");
+			return go;
+		}
+
 		// The boss (BossGeneric.BuildBossModel puts the modules on its body), in the fight and in the workshop.
 		static GameObject BuildBoss()
 		{
 			GameObject go = new GameObject("BossGeneric");
 			BossGenericMonoBehavior boss = go.AddComponent<BossGenericMonoBehavior>();
+			boss.InitialLife = 3000;
 			boss.PrefabBody = (GameObject)Resources.Load("BossGeneric/Body2");
 			boss.PrefabBossLoot = (GameObject)Resources.Load("BossGeneric/BossLoot");
 			return go;
@@ -268,6 +299,8 @@ namespace TactileWarsHost.Builders
 			BossBodyMonoBehavior parts = body.AddComponent<BossBodyMonoBehavior>();
 			parts.Visual = Rendered(body, "Visual");
 			parts.Shadow = Rendered(body, "Shadow");
+			parts.Shadow.AddComponent<ShadowBehavior>();
+			parts.Particles = new[] { AroundBuilders.Child<ParticleSystem>(body, "Smoke0"), AroundBuilders.Child<ParticleSystem>(body, "Smoke1") };
 			parts.PositionMainCanon = AroundBuilders.Child(body, "PositionMainCanon").transform;
 			parts.PositionCanons = new[] { AroundBuilders.Child(body, "PositionCanon0").transform, AroundBuilders.Child(body, "PositionCanon1").transform };
 			parts.PositionFrontDeco = AroundBuilders.Child(body, "PositionFrontDeco").transform;

@@ -56,6 +56,9 @@ namespace TactileWarsHost
 	public static class Play
 	{
 		public static string Failure;
+		// The scenes reached, in order: each scene loaded, and each scene shown over another.
+		public static readonly List<string> Reached = new List<string>();
+		static string s_level;
 		static readonly Stack<IEnumerator> s_stack = new Stack<IEnumerator>();
 		static readonly HashSet<string> s_shown = new HashSet<string>();
 
@@ -73,15 +76,27 @@ namespace TactileWarsHost
 			Failure = null;
 			s_stack.Clear();
 			s_shown.Clear();
+			Reached.Clear();
+			s_level = null;
 			s_stack.Push(Script());
 		}
 
 		// One frame of input: false once the path is done or a wait failed (Failure says which).
 		public static bool Step()
 		{
+			if (Application.loadedLevelName != s_level)
+				Reached.Add(s_level = Application.loadedLevelName);
 			foreach (var overlay in s_overlays)
-				if (overlay.Shown() ? s_shown.Add(overlay.Scene) : s_shown.Remove(overlay.Scene) && false)
+			{
+				bool shown = overlay.Shown();
+				if (shown && s_shown.Add(overlay.Scene))
+				{
+					Reached.Add(overlay.Scene);
 					Debug.Log("[play] scene " + overlay.Scene + " shown over " + Application.loadedLevelName);
+				}
+				else if (!shown)
+					s_shown.Remove(overlay.Scene);
+			}
 			try
 			{
 				while (s_stack.Count > 0)
@@ -106,9 +121,6 @@ namespace TactileWarsHost
 		{
 			for (int frame = 0; !done(); frame++)
 			{
-				if (frame > seconds * 30 && Find<ScoringLevel>() != null)
-					foreach (var f in typeof(ScoringLevel).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance))
-						Debug.Log("DEBUG " + f.Name + "=" + f.GetValue(Find<ScoringLevel>()));
 				if (frame > seconds * 30)
 					throw new TimeoutException("waited in vain for " + what + " (scene " + Application.loadedLevelName + ")");
 				yield return null;
@@ -204,14 +216,27 @@ namespace TactileWarsHost
 			else
 			{
 				bool named = false;
-				NetworkWrapper.Instance.FinalizeAccount(name, 0, (state, node) => { PlayerPrefs.SetString("Pseudo", name); named = true; });
+				NetworkWrapper.Instance.FinalizeAccount(name, 0, (state, node) =>
+				{
+					named = state.Status != HttpServiceJSONCall.ConnectionStateStatus.Error;
+					if (named)
+						PlayerPrefs.SetString("Pseudo", name);
+				});
 				yield return Until("account named " + name, () => named, 20f);
 			}
 			Application.LoadLevel("Splash");
+			yield return Scene("Splash");
 			yield return Scene("Intro");
 			yield return Until("title screen shows", () => Find<SceneIntro>().UIRoot.activeInHierarchy);
 			yield return Press("Start");
 			yield return Until("headquarters map (CreationMap) active", () => s_shown.Contains("CreationMap") && GameTools.Player != null);
+			// The macro tutorial that the map leads a new player through (steps up to 17) is not this path: the player is
+			// taken past it, at the step the offline account starts at.
+			if (GameTools.Player.TutorialStep < 50)
+			{
+				GameTools.Player.TutorialStep = 50;
+				Debug.Log("[play] tutorial steps passed (50)");
+			}
 
 			// An attack on another player, started as the debrief's revenge button starts one (the first commit's opponent
 			// search, FindOpponentButton, never asks for one): Captain-Pink, the new player's first opponent, whose map
@@ -225,11 +250,12 @@ namespace TactileWarsHost
 			// The second area lost (the squad stays at its start, the tanks come), retried (bought with prisms), then quit.
 			yield return AttackArea(false, 2);
 			yield return Press("RetryButton");
-			yield return Until("VersusScene again, or the retry unanswered", () => Application.loadedLevelName == "VersusScene" || GameObject.Find("OpenShopCurrencyPack") != null, 20f);
+			for (int frame = 0; frame < 30 * 15 && Application.loadedLevelName != "VersusScene" && GameObject.Find("OpenShopCurrencyPack") == null; frame++)
+				yield return null;
 			if (Application.loadedLevelName == "VersusScene")
 				yield return Fought(false);
 			else
-				Debug.Log("[play] the retry was not bought (no prisms, or no shop answer offline): the scoring stays");
+				Debug.Log("[play] the retry was not bought (prisms short, or no answer to the purchase): the scoring stays");
 			yield return Press("QuitButton");
 			yield return Scene("Empty_Scene");
 			yield return Scene("CreationMap");
@@ -244,7 +270,7 @@ namespace TactileWarsHost
 		static IEnumerator Chest()
 		{
 			yield return Press("Chest");
-			if (GameObject.Find("ShopBuyKey") != null)
+			if (Find<ShopValidationKey>() != null)
 				yield return Press("CancelButton");
 		}
 
@@ -273,10 +299,7 @@ namespace TactileWarsHost
 			yield return Scene(VersusScene.SceneToLoad);
 			yield return Fight(win);
 			if (scoring)
-			{
 				yield return Until("Scoring shown", () => s_shown.Contains("Scoring"), 30f);
-				Debug.Log("[play] DEBUG win=" + ScoringLevel.Win + " areas=" + ScoringLevel.MaxAreaCount + "/" + ScoringLevel.CurrentAreaCount + " self=" + (LevelAttack.PlayerToAttack == GameTools.Player) + " map=" + LevelAttack.PlayerToAttack.LevelDescription);
-			}
 		}
 	}
 }

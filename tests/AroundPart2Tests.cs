@@ -18,11 +18,7 @@ public class AroundPart2Tests : IClassFixture<GameServerFixture>
 	public AroundPart2Tests(GameServerFixture server)
 	{
 		m_server = server;
-		Environment.SetEnvironmentVariable("TACTILEWARS_SERVER", server.Url);
-		Environment.SetEnvironmentVariable("TACTILEWARS_OFFLINE", null);
-		TestEngine.Fresh();
-		GameTools.Player = null;
-		LevelAttack.PlayerToAttack = null;
+		TestEngine.FreshOnline(server.Url);
 	}
 
 

@@ -18,12 +18,7 @@ public class AroundTests : IClassFixture<GameServerFixture>, IDisposable
 	public AroundTests(GameServerFixture server)
 	{
 		m_server = server;
-		Environment.SetEnvironmentVariable("TACTILEWARS_SERVER", server.Url);
-		Environment.SetEnvironmentVariable("TACTILEWARS_OFFLINE", null);
-		Environment.SetEnvironmentVariable("GAMESERVER_MAINTENANCE", null);
-		TestEngine.Fresh();
-		GameTools.Player = null;
-		LevelAttack.PlayerToAttack = null;
+		TestEngine.FreshOnline(server.Url);
 		MenusManager.Instance.IsUsed = false;
 	}
 

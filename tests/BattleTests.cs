@@ -228,8 +228,9 @@ public class BattleTests : IDisposable
 		Assert.True(ClassicGameplay.Instance.SoldiersLost >= 1);
 	}
 
-	// A defence item on the tile in front of the squad, which walks to it: tanks and turrets fire on it, a mine blows
-	// up and a slab trap throws it in the air, helicopters bomb it, a bunker sends out squads.
+	// A defence item on tile 1 and the squad walking to it (onto the canon's line of fire, between two teslas): each item
+	// kills soldiers (tank, turret, canon, mine, slab, geyser, helicopters, van, rototank, sniper, turtles), the lightning
+	// strikes, a bunker sends out squads, and the tank and vehicles drive to the squad. A helicopter's bomb may miss.
 	[Theory]
 	[InlineData(4)]
 	[InlineData(6)]
@@ -257,7 +258,7 @@ public class BattleTests : IDisposable
 		else if (item == 13)
 			TestEngine.RunUntil(() => Player.Count < 9, "the lightning hit no one", 600);
 		else
-			TestEngine.RunUntil(() => GameHistoriesManager.Instance.GetCurentHistory().Actions.Exists(action => action.ActionType == GameAction.GameActionType.LoseSoldierFromItem && action.Value2 == 1), "the item hit no one", 600);
+			TestEngine.RunUntil(() => GameHistoriesManager.Instance.GetCurentHistory().Actions.Exists(action => action.ActionType == GameAction.GameActionType.LoseSoldierFromItem && (action.Value > 0 || item == 19) && action.Value2 == 1), "the item killed no one");
 		if (item == 4 || item == 16 || item == 17)
 			Assert.True(Vector3.Distance(itemSquad.FirstUnit.Position, itemPosition) > 3f, "the vehicle drives to the squad");
 	}
@@ -280,6 +281,26 @@ public class BattleTests : IDisposable
 		finally
 		{
 			MercenariesManager.MercenarySelected = -1;
+		}
+	}
+
+	[Fact]
+	public void TankStrikePowerUpShellsTheEnemiesInView()
+	{
+		GlobalsVariables.PowerUpsLevel[(int)PowerUpsManager.PowerUpsType.Logistic] = 1;
+		try
+		{
+			StartBattle(0);
+			// On screen, out of the soldiers' range.
+			Squad enemy = SoldiersManager.Instance.CreateASquadOf(null, 1, Player.CenterOfMass + new Vector3(16f, 0f, -16f), FormationsManager.QuadFormation(4), 0, false);
+
+			ClassicGameplay.Instance.SpawnPowerUp(Player.CenterOfMass).ClickMedal();
+			TestEngine.RunUntil(() => enemy.Units.TrueForAll(unit => unit.IsDead), "the strike spared the enemies", 60);
+			Assert.Equal(9, Player.Count);
+		}
+		finally
+		{
+			GlobalsVariables.PowerUpsLevel[(int)PowerUpsManager.PowerUpsType.Logistic] = 0;
 		}
 	}
 

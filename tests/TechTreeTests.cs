@@ -19,10 +19,7 @@ public class TechTreeTests : IClassFixture<GameServerFixture>, IDisposable
 	public TechTreeTests(GameServerFixture server)
 	{
 		m_server = server;
-		Environment.SetEnvironmentVariable("TACTILEWARS_SERVER", server.Url);
-		Environment.SetEnvironmentVariable("TACTILEWARS_OFFLINE", null);
-		TestEngine.Fresh();
-		LevelAttack.PlayerToAttack = null;
+		TestEngine.FreshOnline(server.Url);
 	}
 
 	// Leaves GlobalsVariables as the tree found them, for the other tests.

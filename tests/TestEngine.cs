@@ -20,6 +20,17 @@ public static class TestEngine
 		TactileWarsHost.Program.RegisterAll();
 	}
 
+	// Fresh, against the game server at url, online, with no player loaded nor attacked.
+	public static void FreshOnline(string url)
+	{
+		Environment.SetEnvironmentVariable("TACTILEWARS_SERVER", url);
+		Environment.SetEnvironmentVariable("TACTILEWARS_OFFLINE", null);
+		Environment.SetEnvironmentVariable("GAMESERVER_MAINTENANCE", null);
+		Fresh();
+		GameTools.Player = null;
+		LevelAttack.PlayerToAttack = null;
+	}
+
 	// Runs frames until done, at most maxFrames and 20 s, leaving a moment each frame for server answers.
 	public static void RunUntil(Func<bool> done, string what = "timed out", int maxFrames = 900)
 	{

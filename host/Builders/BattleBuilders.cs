@@ -80,6 +80,9 @@ namespace TactileWarsHost.Builders
 			Engine.RegisterPrefab("Resources/FakeTurtle", () => new GameObject("FakeTurtle"));
 			Engine.RegisterPrefab("Resources/GenericUnit/RafaleShooter", () => Ui("RafaleShooter", typeof(ShooterRafale)));
 			Engine.RegisterPrefab("Resources/Geyser", Geyser);
+			Engine.RegisterPrefab("Resources/Mercenaries/PsychoShield", PsychoShield);
+			Engine.RegisterPrefab("Resources/Mercenaries/PsychoHead", PsychoHead);
+			Engine.RegisterPrefab("Resources/Mercenaries/BulletAntiGeyser", BulletAntiGeyser);
 		}
 
 		static GameObject Child(GameObject parent, string name, bool active = true)
@@ -300,7 +303,8 @@ namespace TactileWarsHost.Builders
 			dalle.ReferencePositions1 = new Transform[6];
 			for (int i = 0; i < 6; i++)
 			{
-				float angle = Mathf.PI / 3f * i;
+				// Clockwise from the top corner, as IsUnitInTrap reads them.
+				float angle = Mathf.PI / 2f - Mathf.PI / 3f * i;
 				dalle.ReferencePositions1[i] = Child(go, "Corner" + i).transform;
 				dalle.ReferencePositions1[i].localPosition = new Vector3(Mathf.Cos(angle) * 4f, 0f, Mathf.Sin(angle) * 4f);
 			}
@@ -390,6 +394,8 @@ namespace TactileWarsHost.Builders
 			GameObject go = new GameObject("Turtle" + level);
 			TurtleMonoBehavior turtle = go.AddComponent<TurtleMonoBehavior>();
 			turtle.InitialLife = 100 * level;
+			turtle.CanBackToDefense = false;
+			turtle.TimeToCloseDoor = 3f;
 			turtle.Visual = Part(go, "Visual").transform;
 			turtle.Door = Part(turtle.Visual.gameObject, "Door").transform;
 			turtle.TurtleDoorAnimationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
@@ -406,6 +412,52 @@ namespace TactileWarsHost.Builders
 			return go;
 		}
 
+		static SpriteAnimable Animated(GameObject go, params string[] animations)
+		{
+			SpriteAnimable animable = go.AddComponent<SpriteAnimable>();
+			foreach (string animation in animations)
+				animable.Animations.Add(new SpriteAnimableAnimation { Name = animation, AnimDuration = 0.5f });
+			return animable;
+		}
+
+		// The anti-canon mercenary's shield (it stops the canon balls on its line) and head.
+		static GameObject PsychoShield()
+		{
+			GameObject go = new GameObject("PsychoShield");
+			Animated(go, "Idle", "Bump");
+			PsychoShield shield = go.AddComponent<PsychoShield>();
+			shield.Shadow = Part(go, "Shadow");
+			shield.Visual = AroundBuilders.Child<exSprite>(go, "Visual").gameObject;
+			return go;
+		}
+
+		static GameObject PsychoHead()
+		{
+			GameObject go = new GameObject("PsychoHead");
+			Animated(go, "Idle", "Walk");
+			PsychoHead head = go.AddComponent<PsychoHead>();
+			head.Visual = Child(go, "Visual");
+			exSprite eye = AroundBuilders.Child<exSprite>(head.Visual, "Eye");
+			eye.atlas = new exAtlas();
+			for (int direction = 0; direction < 8; direction++)
+				eye.atlas.elementNames.Add("Mercenari_0013_Eye_000" + direction);
+			head.Eye = eye.gameObject;
+			head.Offset = new Vector3(0f, 1.5f, 0f);
+			return go;
+		}
+
+		// The anti-geyser mercenary's bullet: it flies from him onto the geyser and stops it.
+		static GameObject BulletAntiGeyser()
+		{
+			GameObject go = new GameObject("BulletAntiGeyser");
+			BulletAntiGeyser bullet = go.AddComponent<BulletAntiGeyser>();
+			exSprite visual = AroundBuilders.Child<exSprite>(go, "Visual");
+			visual.atlas = new exAtlas("Shoot_0009_0001", "Shoot_0009_0002");
+			bullet.Visual = visual.gameObject;
+			bullet.VisualTop = AroundBuilders.Child<exSprite>(go, "VisualTop").gameObject;
+			return go;
+		}
+
 		// A battle level: the loader and the managers, the cameras, the UI, and the ground with its start, tiles and
 		// spawn points.
 		internal static void BuildLevel(string levelScript)
@@ -416,7 +468,16 @@ namespace TactileWarsHost.Builders
 			managers.AddComponent<SpriteManager>().Batches.Add(new SpriteBatchInfos { Name = "Soldiers", Atlas = SoldierAtlas() });
 			managers.AddComponent<PoolManager>();
 			managers.AddComponent<AIManager>();
-			managers.AddComponent<UnitEventsManager>();
+			// The shakes the vehicles play on their Visual: a bounce on landing, the van's roll, pitch and run.
+			AnimationCurve bump = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f));
+			managers.AddComponent<UnitEventsManager>().Events.AddRange(new[]
+			{
+				new UnitEvent { Name = "CommonAmortisseur", Duration = 0.3f, Curve = bump, Scale = new Vector3(0.1f, -0.2f, 0.1f) },
+				new UnitEvent { Name = "VanRoulisLeft", Duration = 0.6f, Loop = true, Curve = bump, Rotation = new Vector3(0f, 0f, 6f) },
+				new UnitEvent { Name = "VanRoulisRight", Duration = 0.6f, Loop = true, Curve = bump, Rotation = new Vector3(0f, 0f, -6f) },
+				new UnitEvent { Name = "VanTangage", Duration = 0.4f, Curve = bump, Rotation = new Vector3(5f, 0f, 0f) },
+				new UnitEvent { Name = "VanRunLow", Duration = 0.2f, Loop = true, Curve = bump, Position = new Vector3(0f, 0.05f, 0f), SoundName = "Fol_Veh_Van01_Run_Lp" },
+			});
 			managers.AddComponent<MercenariesManager>().Mercenaries = AroundBuilders.Mercenaries();
 			TeamInformations teams = managers.AddComponent<TeamInformations>();
 			teams.PlayerTeam = new[] { Team("Player", 10, 5, 0.6f, 20f), Team("Player", 10, 5, 0.6f, 20f), Team("Player", 10, 5, 0.6f, 20f) };
@@ -430,6 +491,11 @@ namespace TactileWarsHost.Builders
 				new PowerUpsManager.PowerUpsInfos { Name = "Logistic", PowerUpType = PowerUpsManager.PowerUpsType.Logistic, Durability = 1f },
 			};
 			powerUps.ConsumptionReference = Resources.Load("PowerUp/PowerUpConsumption") as GameObject;
+			// The tank strike (Logistic): copied under the UI's AnchorCenter when the power-up is taken.
+			powerUps.TankInvokationReference = new GameObject("TankInvokation");
+			powerUps.TankInvokationReference.AddComponent<LaunchTankInvocationAnimation>();
+			powerUps.TankInvokationReference.SetActive(false);
+			powerUps.TankInvokationInformationsRef = new PowerUpsManager.TankInvokationInformations();
 			SoldiersManager soldiers = managers.AddComponent<SoldiersManager>();
 			string[] directions = SoldierDirections();
 			soldiers.TextureTopName = directions[0];
@@ -461,6 +527,7 @@ namespace TactileWarsHost.Builders
 			gameUi.Warning.AddComponent<BossWarning>();
 			gameUi.AnchorTopLeft = Child(uiRoot, "AnchorTopLeft");
 			gameUi.AnchorTopRight = Child(uiRoot, "AnchorTopRight");
+			Child(uiRoot, "AnchorCenter");
 			Child(uiRoot, "WarningsParent");
 			Child(uiRoot, "PrisonnersParent");
 			GameObject reserve = Child(uiRoot, "reserveManager");

@@ -33,7 +33,9 @@ namespace TactileWarsHost.Builders
 			Engine.RegisterPrefab("Resources/BossGeneric/LongCannon/MissileLauncher", () =>
 			{
 				GameObject go = Cannon<CannonAirstrip>("MissileLauncher");
-				go.GetComponent<CannonAirstrip>().Antenna = AroundBuilders.Child(go, "Antenna");
+				GameObject antenna = AroundBuilders.Child(go, "Antenna");
+				foreach (CannonAirstrip cannon in go.GetComponents<CannonAirstrip>())
+					cannon.Antenna = antenna;
 				return go;
 			});
 			Engine.RegisterPrefab("Resources/BossGeneric/Deco_front/FrontDeco_01", () => Visual(new GameObject("FrontDeco_01")));
@@ -251,7 +253,9 @@ namespace TactileWarsHost.Builders
 		static GameObject Cannon<T>(string name) where T : BossCannonMonoBehavior
 		{
 			GameObject go = Visual(new GameObject(name));
-			go.AddComponent<T>().CannonType = BossMonoBehavior.BossPartCannonType.Basic;
+			// One cannon per upgrade: phase 2 brings the upgrade that the player chose.
+			foreach (BossMonoBehavior.BossPartCannonType type in Enum.GetValues<BossMonoBehavior.BossPartCannonType>())
+				go.AddComponent<T>().CannonType = type;
 			return go;
 		}
 
@@ -259,15 +263,20 @@ namespace TactileWarsHost.Builders
 		static GameObject Bombard(string name, float range, int rockets)
 		{
 			GameObject go = Cannon<CannonBombard>(name);
-			CannonBombard cannon = go.GetComponent<CannonBombard>();
-			cannon.Range = range;
-			cannon.BulletCount = rockets;
-			cannon.LeftWing = AroundBuilders.Child(go, "LeftWing");
-			cannon.RightWing = AroundBuilders.Child(go, "RightWing");
-			cannon.Fin = AroundBuilders.Child(go, "Fin");
-			cannon.Launcher = AroundBuilders.Child(go, "Launcher");
-			cannon.MissileOut = AroundBuilders.Child(cannon.Launcher, "MissileOut").transform;
-			cannon.PrefabSmoke = (GameObject)Resources.Load("Feedbacks/Smoke");
+			GameObject launcher = AroundBuilders.Child(go, "Launcher");
+			GameObject[] wings = { AroundBuilders.Child(go, "LeftWing"), AroundBuilders.Child(go, "RightWing"), AroundBuilders.Child(go, "Fin") };
+			Transform missileOut = AroundBuilders.Child(launcher, "MissileOut").transform;
+			foreach (CannonBombard cannon in go.GetComponents<CannonBombard>())
+			{
+				cannon.Range = range;
+				cannon.BulletCount = rockets * (1 + (int)cannon.CannonType);
+				cannon.LeftWing = wings[0];
+				cannon.RightWing = wings[1];
+				cannon.Fin = wings[2];
+				cannon.Launcher = launcher;
+				cannon.MissileOut = missileOut;
+				cannon.PrefabSmoke = (GameObject)Resources.Load("Feedbacks/Smoke");
+			}
 			return go;
 		}
 

@@ -62,6 +62,12 @@ public sealed class Game
 						if (!ReadOnly.Contains(field.Key))
 							player.Fields[field.Key] = field.Value is JsonValue or null ? field.Value?.DeepClone() : field.Value.ToJsonString();
 					return Json.Ok();
+				case "Player/FinalizeAccount":
+					string finalName = Json.Str(q["final_name"]);
+					if (players.Exists(p => p != player && p.Name == finalName)) return Json.Error("NAME_TAKEN");
+					player.Fields["name"] = finalName;
+					player.Fields["color"] = Json.Int(q["final_color"]);
+					return Json.Ok();
 				case "Player/SetData":
 					player.Fields["data"]![Json.Str(q["key"])] = q["value"]?.DeepClone();
 					return Json.Ok();

@@ -103,6 +103,8 @@ public sealed class Game
 				case "Player/TryBossOfTheDay":
 				case "Player/BeatBoss":
 					return Json.Ok(new JsonObject { ["drop"] = new JsonArray() });
+				case "Player/StartAttack": // one card to find on a tile of the attacked area
+					return Json.Ok(new JsonObject { ["current_drop"] = new JsonObject { [Random.Shared.Next(12).ToString()] = new JsonObject { ["rarity"] = 2, ["item_id"] = "02", ["card_id"] = 2 } } });
 				case "Game/Store":
 					var attacker = players.Find(p => p.Id == Json.Int(q["attacker"]));
 					var defender = players.Find(p => p.Id == Json.Int(q["defender"]));

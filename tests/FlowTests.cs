@@ -1,0 +1,47 @@
+using System;
+using System.Linq;
+using TactileWarsHost;
+using UnityEngine;
+using Xunit;
+
+// The game run end to end from the host's start, offline, with the input the host's --play mode gives.
+[Collection("Engine")]
+public class FlowTests : IDisposable
+{
+	public FlowTests()
+	{
+		Environment.SetEnvironmentVariable("TACTILEWARS_OFFLINE", "1");
+		TestEngine.Fresh();
+	}
+
+	public void Dispose()
+	{
+		Environment.SetEnvironmentVariable("TACTILEWARS_OFFLINE", null);
+		ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
+		GameTools.Player = null;
+		LevelAttack.PlayerToAttack = null;
+	}
+
+	[Fact]
+	public void FromTheSplash_ANewPlayerEndsTheTutorial_ThenAttacksContinuesQuitsAndLosesABossChallenge()
+	{
+		Application.LoadLevel("Splash");
+		Play.Start();
+		for (int frame = 0; Play.Step(); frame++)
+		{
+			Assert.True(frame < 9000, "stuck in " + Application.loadedLevelName);
+			Engine.Step(1f / 30f);
+		}
+		Assert.True(Play.Failure == null, Play.Failure);
+
+		string[] path = { "Splash", "Intro", "Video", "scene_tuto_micro", "Splash", "Intro", "CreationMap", "Loading", "LevelAttack",
+			"VersusScene", "Level_Easy_0", "Scoring", "Loading", "LevelAttack", "VersusScene", "Level_Easy_0", "Scoring",
+			"Empty_Scene", "CreationMap", "LevelAttack", "VersusScene", "Level_Easy_0", "BossRetry" };
+		int next = 0;
+		foreach (string scene in Play.Reached)
+			if (next < path.Length && scene == path[next])
+				next++;
+		Assert.True(next == path.Length, "reached " + string.Join(" > ", Play.Reached) + ", missing " + path.ElementAtOrDefault(next));
+		Assert.True(ScoringLevel.Win == false && ClassicGameplay.Instance.State == ClassicGameplay.GameState.GameOver);
+	}
+}

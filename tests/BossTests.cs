@@ -1,0 +1,96 @@
+using System;
+using UnityEngine;
+using Xunit;
+using static TestEngine;
+
+// The boss fight, in the boss level that the host builds ("Level_Boss"): its VictoryAction runs BossMode.
+[Collection("Engine")]
+public class BossTests : IDisposable
+{
+	public BossTests()
+	{
+		Environment.SetEnvironmentVariable("TACTILEWARS_OFFLINE", "1");
+		Fresh();
+		GameTools.Player = new NetworkPlayer("Attacker") { ID = 1, Level = 10, TutorialStep = 50 };
+	}
+
+	public void Dispose()
+	{
+		Environment.SetEnvironmentVariable("TACTILEWARS_OFFLINE", null);
+		ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
+		GameTools.Player = null;
+		LevelAttack.PlayerToAttack = null;
+	}
+
+	// The defender's boss as the server sends it (wheels, two cannons, the missile launcher upgraded): in the
+	// fight, BossMode spawns it and its AI starts.
+	static BossGeneric StartFight(ClassicGameplay.BossModeState mode)
+	{
+		BossSaveData saved = new BossSaveData();
+		saved.Load(SimpleJSON.JSON.Parse("{\"Leg\":{\"id\":801},\"Cannon0\":{\"id\":850},\"Cannon1\":{\"id\":851},\"Long\":{\"id\":900,\"upgrade\":1}}"));
+		// A fight is an attack on the defender who owns the boss; a challenge is against the player's own boss.
+		if (mode == ClassicGameplay.BossModeState.Challenge)
+			BossGeneric.BossData = saved;
+		else
+			LevelAttack.PlayerToAttack = new NetworkPlayer("Defender") { ID = 7, LevelDescription = "{\"1\":{\"difficulty\":1,\"items\":[]}}", SaveBossData = saved };
+		LevelAttack.CurrentMapToAttackSelected = 1;
+		ClassicGameplay.BossModeActive = mode;
+		Application.LoadLevel("Level_Boss");
+		// The player's squad gets out from under the falling boss.
+		RunUntil(() => SoldiersManager.Instance?.CurrentSquad != null, "the squad", 100);
+		SoldiersManager.Instance.MoveCurrentSquad(GameObject.Find("Start").transform.position + new Vector3(0f, 0f, 25f));
+		SpawnAction.LastCreatedSquad = null;
+		RunUntil(() => SpawnAction.LastCreatedSquad?.FirstUnit is BossGeneric && SpawnAction.LastCreatedSquad.AITree != null
+			&& !SpawnAction.LastCreatedSquad.Paused && ClassicGameplay.Instance.State == ClassicGameplay.GameState.Playing, "the boss comes", 300);
+		return (BossGeneric)SpawnAction.LastCreatedSquad.FirstUnit;
+	}
+
+	[Fact]
+	public void DefendersSavedBossIsBuiltFromItsModulesInTheFight()
+	{
+		BossGeneric boss = StartFight(ClassicGameplay.BossModeState.None);
+
+		Assert.Equal(ClassicGameplay.BossModeState.Fight, ClassicGameplay.BossModeActive);
+		BossGenericMonoBehavior parts = boss.BossMonoBehavior;
+		Assert.IsType<LegsWheels>(parts.Legs);
+		Assert.Equal(new[] { "LightCannon(Clone)", "HeavyCannon(Clone)", "MissileLauncher(Clone)" },
+			new[] { parts.Cannons[0].name, parts.Cannons[1].name, parts.LongCannon.name });
+		Assert.Equal(BossMonoBehavior.BossPartCannonType.UpgradeA, parts.UpgradeLongCannon);
+	}
+
+	[Fact]
+	public void BossMovesGoesToPhase2DropsLootAndDies()
+	{
+		BossGeneric boss = StartFight(ClassicGameplay.BossModeState.None);
+		ClassicGameplay.Instance.AddSoldiers(SoldiersManager.Instance.CurrentSquad, 60);
+		Vector3 spawn = boss.Position;
+
+		RunUntil(() => (boss.Position - spawn).magnitude > 3f, "the boss moves", 900);
+		// Phase 2 begins where the boss stops: it is hit then.
+		RunUntil(() => boss.GetAnimationState() == BossGeneric.AnimationState.None, "the boss stops", 900);
+
+		boss.Hit(boss.InitialLife);
+		Assert.Equal(boss.InitialLife / 2, boss.Life);
+		RunUntil(() => boss.GetAnimationState() == BossGeneric.AnimationState.PhaseAnimation, "phase 2", 900);
+		RunUntil(() => boss.GetAnimationState() == BossGeneric.AnimationState.None && boss.MinimumLife == -1, "phase 2 ends", 900);
+
+		// A loot crate falls on one of the level's crate points.
+		RunUntil(() => UnityEngine.Object.FindObjectOfType<BossLootMonobehavior>() != null, "loot", 1500);
+		boss.Hit(boss.InitialLife);
+		RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.Victory, "victory", 300);
+		Assert.Equal(BossGeneric.AnimationState.Dead, boss.GetAnimationState());
+		Assert.Null(LevelAttack.PlayerToAttack.SaveBossData);
+		Assert.DoesNotContain(Engine.Errors, e => e.Contains("Exception") || e.Contains("can't find"));
+	}
+
+	[Fact]
+	public void LostBossChallengeLoadsBossRetry()
+	{
+		StartFight(ClassicGameplay.BossModeState.Challenge);
+
+		ClassicGameplay.Instance.GameOver();
+		RunUntil(() => GameObject.Find("BossRetryRoot") != null, "BossRetry", 600);
+		Assert.False(ScoringLevel.Win);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<ScoringLevel>());
+	}
+}

@@ -36,8 +36,9 @@ public class BossTests : IDisposable
 		LevelAttack.CurrentMapToAttackSelected = 1;
 		ClassicGameplay.BossModeActive = mode;
 		Application.LoadLevel("Level_Boss");
-		// The player's squad gets out from under the falling boss.
+		// The player's squad, which nothing kills here, walks off from under the falling boss.
 		RunUntil(() => SoldiersManager.Instance?.CurrentSquad != null, "the squad", 100);
+		SoldiersManager.Instance.CurrentSquad.Invulnerable = true;
 		SoldiersManager.Instance.MoveCurrentSquad(GameObject.Find("Start").transform.position + new Vector3(0f, 0f, 25f));
 		SpawnAction.LastCreatedSquad = null;
 		RunUntil(() => SpawnAction.LastCreatedSquad?.FirstUnit is BossGeneric && SpawnAction.LastCreatedSquad.AITree != null
@@ -62,7 +63,6 @@ public class BossTests : IDisposable
 	public void BossMovesGoesToPhase2DropsLootAndDies()
 	{
 		BossGeneric boss = StartFight(ClassicGameplay.BossModeState.None);
-		ClassicGameplay.Instance.AddSoldiers(SoldiersManager.Instance.CurrentSquad, 60);
 		Vector3 spawn = boss.Position;
 
 		RunUntil(() => (boss.Position - spawn).magnitude > 3f, "the boss moves", 900);

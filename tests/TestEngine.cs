@@ -9,13 +9,15 @@ using Xunit;
 [CollectionDefinition("Engine", DisableParallelization = true)]
 public class EngineCollection { }
 
-// Each test starts from an empty engine with every host builder registered and its own data folder.
+// Each test starts from an empty engine with every host builder registered, its own data folder and one random seed,
+// so that a test plays the same each run.
 public static class TestEngine
 {
 	public static void Fresh()
 	{
 		Engine.Reset();
 		StandIns.Reset();
+		UnityEngine.Random.seed = 1;
 		Application.persistentDataPath = Directory.CreateTempSubdirectory("tw").FullName;
 		TactileWarsHost.Program.RegisterAll();
 	}

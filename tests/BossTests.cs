@@ -36,9 +36,10 @@ public class BossTests : IDisposable
 		LevelAttack.CurrentMapToAttackSelected = 1;
 		ClassicGameplay.BossModeActive = mode;
 		Application.LoadLevel("Level_Boss");
-		// The player's squad, which nothing kills here, walks off from under the falling boss.
+		// The player's squad, which nothing kills here and which holds its fire (the test hits the boss), walks off from under the falling boss.
 		RunUntil(() => SoldiersManager.Instance?.CurrentSquad != null, "the squad", 100);
 		SoldiersManager.Instance.CurrentSquad.Invulnerable = true;
+		SoldiersManager.Instance.CurrentSquad.DisableShoot = true;
 		SoldiersManager.Instance.MoveCurrentSquad(GameObject.Find("Start").transform.position + new Vector3(0f, 0f, 25f));
 		SpawnAction.LastCreatedSquad = null;
 		RunUntil(() => SpawnAction.LastCreatedSquad?.FirstUnit is BossGeneric && SpawnAction.LastCreatedSquad.AITree != null
@@ -81,6 +82,33 @@ public class BossTests : IDisposable
 		Assert.Equal(BossGeneric.AnimationState.Dead, boss.GetAnimationState());
 		Assert.Null(LevelAttack.PlayerToAttack.SaveBossData);
 		Assert.DoesNotContain(Engine.Errors, e => e.Contains("Exception") || e.Contains("can't find"));
+	}
+
+	// The player's squad, made vulnerable again, stands at 'distance' from where the boss landed; runs until the boss hits one of its soldiers.
+	static void BossHitsTheSquadAt(float distance, Func<bool> fired, string weapon)
+	{
+		Squad squad = SoldiersManager.Instance.CurrentSquad;
+		SoldiersManager.Instance.MoveCurrentSquad(GameObject.Find("Start").transform.position + new Vector3(0f, 0f, distance));
+		squad.Invulnerable = false;
+		RunUntil(fired, weapon, 900);
+		int soldiers = squad.Count;
+		RunUntil(() => squad.Count < soldiers || squad.Units.Exists(u => u.Life < u.InitialLife), "a soldier hit", 900);
+		Assert.DoesNotContain(Engine.Errors, e => e.Contains("Exception"));
+	}
+
+	[Fact]
+	public void BossRocketsHitTheSquadNearIt()
+	{
+		StartFight(ClassicGameplay.BossModeState.None);
+		BossHitsTheSquadAt(25f, () => UnityEngine.Object.FindObjectOfType<Missile>() != null, "a rocket");
+	}
+
+	// Out of its side cannons' range, the boss's long cannon sends planes that bomb the squad.
+	[Fact]
+	public void BossPlanesBombTheSquadFarFromIt()
+	{
+		StartFight(ClassicGameplay.BossModeState.None);
+		BossHitsTheSquadAt(60f, () => UnityEngine.Object.FindObjectOfType<BossPlane>() != null && UnityEngine.Object.FindObjectOfType<Missile>() == null, "a plane");
 	}
 
 	[Fact]

@@ -46,7 +46,7 @@ namespace TactileWarsHost.Builders
 				go.GetComponent<TankExplosion>().LittleExplosion = Resources.Load("Feedbacks/LittleExplosion") as GameObject;
 				return go;
 			});
-			Engine.RegisterPrefab("Resources/Feedbacks/LittleExplosion", () => Effect("LittleExplosion", 0f, typeof(LittleExplosion)));
+			Engine.RegisterPrefab("Resources/Feedbacks/LittleExplosion", () => Effect("LittleExplosion", 0.5f, typeof(LittleExplosion)));
 			Engine.RegisterPrefab("Resources/ShadowCircle", () => Effect("ShadowCircle", 0f, typeof(TweenAlpha), typeof(TweenScale)));
 			Engine.RegisterPrefab("Resources/Soldiers/Shell1", () => Projectile("Shell1", typeof(Shell)));
 			Engine.RegisterPrefab("Resources/Soldiers/CanonBullet", CanonBullet);

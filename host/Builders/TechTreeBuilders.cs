@@ -34,8 +34,47 @@ namespace TactileWarsHost.Builders
 			{
 				GameObject go = Cannon<CannonAirstrip>("MissileLauncher");
 				GameObject antenna = AroundBuilders.Child(go, "Antenna");
+				Transform spawn = AroundBuilders.Child(go, "SpawnPosition").transform, launch = AroundBuilders.Child(go, "LaunchPosition").transform;
+				launch.localPosition = new Vector3(0f, 0f, 8f);
 				foreach (CannonAirstrip cannon in go.GetComponents<CannonAirstrip>())
+				{
 					cannon.Antenna = antenna;
+					cannon.Range = 80f;
+					cannon.PlanePrefab = (GameObject)Resources.Load("BossGeneric/LongCannon/BossPlane");
+					cannon.PlaneCount = 3;
+					cannon.SpawnPosition = spawn;
+					cannon.LaunchPosition = launch;
+				}
+				return go;
+			});
+			// The airstrip's plane: it takes off, flies over the player's squad and drops its bombs there.
+			Engine.RegisterPrefab("Resources/BossGeneric/LongCannon/BossPlane", () =>
+			{
+				BossPlane plane = new GameObject("BossPlane").AddComponent<BossPlane>();
+				plane.Visual = Rendered(plane.gameObject, "Visual");
+				plane.Renderer = plane.Visual.GetComponent<MeshRenderer>();
+				plane.Propoller = AroundBuilders.Child(plane.Visual, "Propeller");
+				plane.FallCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+				plane.FlySpeed = 40f;
+				plane.TurnLimite = 3f;
+				plane.LaunchDistance = 10f;
+				return plane.gameObject;
+			});
+			// Upgrade C's bombs that do not burst on the squad become bombs that run at it.
+			Engine.RegisterPrefab("Resources/BossGeneric/LongCannon/Adds/WalkingBomb", () =>
+			{
+				WalkingBombMonobehavior bomb = new GameObject("WalkingBomb").AddComponent<WalkingBombMonobehavior>();
+				bomb.TextureName = "WalkingBomb_";
+				bomb.VisualSprite = AroundBuilders.Child<exSprite>(bomb.gameObject, "Visual");
+				bomb.VisualSprite.atlas = new exAtlas(Array.ConvertAll(new[] { 1, 2, 5, 6, 8 }, d => bomb.TextureName + d));
+				bomb.gameObject.AddComponent<SpriteAnimable>().Animations.Add(new SpriteAnimableAnimation { Name = "Spawn", AnimDuration = 0.5f });
+				return bomb.gameObject;
+			});
+			// Upgrade B's plane drops one big bomb that bursts into eight.
+			Engine.RegisterPrefab("Resources/Soldiers/HeliShell_Maxi", () =>
+			{
+				GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Soldiers/HeliShell"));
+				go.GetComponent<ShellFieldBehavior>().MaxiShellField = true;
 				return go;
 			});
 			Engine.RegisterPrefab("Resources/BossGeneric/Deco_front/FrontDeco_01", () => Visual(new GameObject("FrontDeco_01")));

@@ -14,7 +14,7 @@ public class HeliTower : MonoBehaviour
     public float DelayBetweenHelicoptersReloading = 0.3f;
     public float PercentFirstCorner = 0.25f;
     public float PercentTargetPlayerOnCurve = 0.5f;
-    public float CurveWidth = 15f;
+    public float CurveWidth = 10f;
 
     [HideInInspector]
     public Squad Squad;
@@ -40,8 +40,8 @@ public class HeliTower : MonoBehaviour
     public float SpaceBetweenHelicoptersCoefficient = 1f;
 
     private Vector3 m_target;
-    private Vector3[] m_curve = new Vector3[4];
-    private float m_curveLength = 1f;
+    private Vector3[] m_curve = new Vector3[5];
+    private float[] m_segmentLengths = new float[4];
 
     public Vector3 Position
     {
@@ -119,7 +119,8 @@ public class HeliTower : MonoBehaviour
     }
 
     /// <summary>
-    /// The attack curve: a loop from the hive, around the target and back to the hive.
+    /// The attack curve, four legs of a quarter each: from the hive to its first corner, CurveWidth before the target, on
+    /// straight over the target (the helicopters drop their bombs ahead of them there), to its side and back to the hive.
     /// </summary>
     public void UpdatePath()
     {
@@ -130,19 +131,12 @@ public class HeliTower : MonoBehaviour
         Vector3 side = new Vector3(-direction.z, 0f, direction.x).normalized * CurveWidth;
 
         m_curve[0] = start;
-        m_curve[1] = m_target + side + direction.normalized * CurveWidth;
-        m_curve[2] = m_target - side + direction.normalized * CurveWidth;
-        m_curve[3] = start;
-
-        m_curveLength = 0f;
-        Vector3 previous = m_curve[0];
-        for (int i = 1; i <= 20; i++)
-        {
-            Vector3 point = EvaluateCurve(i / 20f);
-            m_curveLength += (point - previous).magnitude;
-            previous = point;
-        }
-        m_curveLength = Mathf.Max(m_curveLength, 1f);
+        m_curve[1] = m_target - direction.normalized * Mathf.Min(CurveWidth, direction.magnitude);
+        m_curve[2] = m_target;
+        m_curve[3] = m_target + side;
+        m_curve[4] = start;
+        for (int i = 0; i < 4; i++)
+            m_segmentLengths[i] = Mathf.Max((m_curve[i + 1] - m_curve[i]).magnitude, 1f);
     }
 
     public Vector3 GetCurvePosition(HeliPigment helicopter, float offset)
@@ -151,13 +145,14 @@ public class HeliTower : MonoBehaviour
     }
 
     /// <summary>
-    /// The leading helicopter reached its point of the curve: its point moves on, except at the hive, where it waits for its new bomb.
+    /// The leading helicopter reached its point of the curve: its point moves on, except at the hive, where it waits for its new
+    /// bomb and to climb back to its height.
     /// </summary>
     public void IncrementCurvePercent(HeliPigment helicopter)
     {
-        if (helicopter.CurvePercent <= 0f && helicopter.BombLaunched)
+        if (helicopter.CurvePercent <= 0f && (helicopter.BombLaunched || helicopter.FlyingObject.localPosition.y < HighPositionReloading - 0.5f))
             return;
-        helicopter.CurvePercent = Mathf.Min(1f, helicopter.CurvePercent + CurveStep / m_curveLength);
+        helicopter.CurvePercent = Mathf.Min(1f, helicopter.CurvePercent + CurveStep / (4f * m_segmentLengths[Segment(helicopter.CurvePercent)]));
     }
 
     public void StartAttacking()
@@ -178,9 +173,14 @@ public class HeliTower : MonoBehaviour
         SpaceBetweenHelicoptersCoefficient = 1f;
     }
 
+    private int Segment(float t)
+    {
+        return Mathf.Min((int)(t * 4f), 3);
+    }
+
     private Vector3 EvaluateCurve(float t)
     {
-        float u = 1f - t;
-        return u * u * u * m_curve[0] + 3f * u * u * t * m_curve[1] + 3f * u * t * t * m_curve[2] + t * t * t * m_curve[3];
+        int segment = Segment(t);
+        return Vector3.Lerp(m_curve[segment], m_curve[segment + 1], t * 4f - segment);
     }
 }

@@ -22,7 +22,7 @@ public class BattleTests : IDisposable
 
 	// Loads the level against a defender whose area 1 holds these item ids on its tiles (index + 1 in
 	// Resources/Macro/MacroItems.csv, 0: empty) and runs frames until the battle is playing.
-	static void StartBattle(params int[] tiles)
+	internal static void StartBattle(params int[] tiles)
 	{
 		string items = string.Join(",", Array.ConvertAll(tiles, id => "{\"id\":" + id + "}"));
 		LevelAttack.PlayerToAttack = new NetworkPlayer("Defender") { ID = 7, LevelDescription = "{\"1\":{\"difficulty\":2,\"items\":[" + items + "]}}" };
@@ -53,7 +53,7 @@ public class BattleTests : IDisposable
 	}
 
 	// Presses the screen over the first world point, drags it over the others (a frame each) and lets go.
-	static void Drag(params Vector3[] points)
+	internal static void Drag(params Vector3[] points)
 	{
 		foreach (Vector3 point in points)
 		{

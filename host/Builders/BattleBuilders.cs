@@ -226,6 +226,9 @@ namespace TactileWarsHost.Builders
 			GameObject go = new GameObject("Turret" + level);
 			GameObject turret = Part(go, "Tourelle_");
 			GameObject canon = Part(turret, "Canon");
+			// Its death: the TurretDie animation, and the canon thrown off, crushing the soldiers where it falls.
+			go.AddComponent<Animation>();
+			canon.AddComponent<TurretDead>();
 			Add(go, "TurretMonoBehavior", ("InitialLife", 300 * level), ("LevelTurret", level), ("ShootDamage", 8 * level), ("ShootAreaDamage", 4 * level),
 				("Base", Part(go, "Base_")), ("Turret", turret), ("Canon", canon), ("Cork", Part(canon, "Cork")),
 				("Cog", Child(turret, "Cog").transform), ("Cog2", Child(turret, "Cog2").transform));
@@ -248,7 +251,12 @@ namespace TactileWarsHost.Builders
 		{
 			GameObject go = new GameObject("Bunker" + level);
 			Add(go, "BunkerMonoBehavior", ("InitialLife", 200 * level), ("Visual", AroundBuilders.Child<exSprite>(go, "Visual")));
-			foreach (string smoke in new[] { "Smoke1", "Smoke2", "Smoke4" })
+			// Its death: it sinks into the ground (the tween it enables), then smokes.
+			TweenScale sink = go.AddComponent<TweenScale>();
+			sink.to = new Vector3(1f, 0.2f, 1f);
+			sink.duration = 1.35f;
+			sink.enabled = false;
+			foreach (string smoke in new[] { "Smoke1", "Smoke2", "Smoke3", "Smoke4" })
 				Child(go, smoke);
 			return go;
 		}
@@ -291,7 +299,10 @@ namespace TactileWarsHost.Builders
 			dalle.UnderSprite = AroundBuilders.Child<exSprite>(go, "Under");
 			dalle.UnderSprite.atlas = atlas;
 			dalle.OnSprite = AroundBuilders.Child<exSprite>(go, "On");
-			dalle.OnSprite.atlas = atlas;
+			// At rest: the slab on the ground, its raised sprite hidden.
+			dalle.UnderSprite.SetSprite(atlas, 1);
+			dalle.OnSprite.SetSprite(atlas, 2);
+			dalle.OnSprite.enabled = false;
 			dalle.SpriteAnimableScript = AroundBuilders.Child<SpriteAnimable>(go, "Animation");
 			foreach (string animation in new[] { "Jump", "GoingDown", "Shake", "Transition" })
 				dalle.SpriteAnimableScript.Animations.Add(new SpriteAnimableAnimation { Name = animation, AnimDuration = 0.5f });
@@ -334,7 +345,7 @@ namespace TactileWarsHost.Builders
 			heli.InitialLife = 60;
 			heli.TextureName = "Heli_";
 			heli.PropellerTextureNames = new[] { "Propeller_0", "Propeller_1" };
-			heli.BombTrajectoryY = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f));
+			heli.BombTrajectoryY = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
 			GameObject flying = Child(go, "Flying");
 			heli.FlyingObjectsParent = flying.transform;
 			heli.VisualSprite = AroundBuilders.Child<exSprite>(flying, "Visual");
@@ -353,6 +364,8 @@ namespace TactileWarsHost.Builders
 		{
 			GameObject go = new GameObject("HeliShell");
 			ShellFieldBehavior shell = go.AddComponent<ShellFieldBehavior>();
+			// Off until it lands (its callers enable it there).
+			shell.enabled = false;
 			shell.Damage = 20;
 			shell.DamagingArea = 4f;
 			shell.GroundAtlas = new exAtlas("Shell_On", "Shell_Off");

@@ -228,18 +228,9 @@ public class BattleTests : IDisposable
 		Assert.True(ClassicGameplay.Instance.SoldiersLost >= 1);
 	}
 
-	// A defence item on tile 1 and the squad walking to it (onto the canon's line of fire, between two teslas): each item
-	// kills soldiers (tank, turret, canon, mine, slab, geyser, helicopters, van, rototank, sniper, turtles), the lightning
-	// strikes, a bunker sends out squads, and the tank and vehicles drive to the squad. A helicopter's bomb may miss.
+	// The defence items that DefenceTests and TrapTests leave out, on tile 1, and the squad walking up to it: each kills
+	// soldiers (geyser, van, rototank, sniper, turtles), and the vehicles drive to the squad.
 	[Theory]
-	[InlineData(4)]
-	[InlineData(6)]
-	[InlineData(11)]
-	[InlineData(7)]
-	[InlineData(10)]
-	[InlineData(19)]
-	[InlineData(9)]
-	[InlineData(13)]
 	[InlineData(12)]
 	[InlineData(16)]
 	[InlineData(17)]
@@ -247,19 +238,13 @@ public class BattleTests : IDisposable
 	[InlineData(20)]
 	public void EachDefenceItemDoesItsPart(int item)
 	{
-		StartBattle(0, item, item == 13 ? item : 0);
+		StartBattle(0, item);
 		Vector3 itemPosition = GameObject.Find("Tile1").transform.position;
 		Squad itemSquad = SoldiersManager.Instance.GetSquad(0, 100);
-		// In front of the item; on the canon's line of fire; between two teslas.
-		Drag(itemPosition + (item == 9 ? new Vector3(0f, 0f, -10f) : item == 13 ? new Vector3(10f, 0f, 7f) : new Vector3(0f, 0f, 5f)));
+		Drag(itemPosition + new Vector3(0f, 0f, 5f));
 
-		if (item == 10)
-			TestEngine.RunUntil(() => SpawnAction.LastCreatedSquad != null && Vector3.Distance(SpawnAction.LastCreatedSquad.CenterOfMass, itemPosition) < 15f, "no squad out of the bunker", 600);
-		else if (item == 13)
-			TestEngine.RunUntil(() => Player.Count < 9, "the lightning hit no one", 600);
-		else
-			TestEngine.RunUntil(() => GameHistoriesManager.Instance.GetCurentHistory().Actions.Exists(action => action.ActionType == GameAction.GameActionType.LoseSoldierFromItem && (action.Value > 0 || item == 19) && action.Value2 == 1), "the item killed no one");
-		if (item == 4 || item == 16 || item == 17)
+		TestEngine.RunUntil(() => GameHistoriesManager.Instance.GetCurentHistory().Actions.Exists(action => action.ActionType == GameAction.GameActionType.LoseSoldierFromItem && action.Value > 0 && action.Value2 == 1), "the item killed no one");
+		if (item == 16 || item == 17)
 			Assert.True(Vector3.Distance(itemSquad.FirstUnit.Position, itemPosition) > 3f, "the vehicle drives to the squad");
 	}
 

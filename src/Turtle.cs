@@ -61,7 +61,6 @@ public class Turtle : Unit
     public override void Initialize()
     {
         m_turtleMono = GameObject.GetComponent<TurtleMonoBehavior>();
-        KillOnTouch = false;
     }
 
     public override void ChangeUnitMonoBehaviorUpdatePosition(bool updatePosition)

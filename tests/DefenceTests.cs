@@ -125,4 +125,17 @@ public class DefenceTests : IDisposable
 		TestEngine.RunUntil(() => GameHistoriesManager.Instance.GetCurentHistory().Actions.Exists(action =>
 			action.ActionType == GameAction.GameActionType.LoseSoldierFromItem && action.Value > 0 && action.Value2 == 1), "no bomb killed a soldier", 300);
 	}
+
+	// The turtles come at the squad, which shoots them (it can't be killed here) until their block falls.
+	[Fact]
+	public void TurtlesComeAtTheSquadAndFallToItsFire()
+	{
+		BattleTests.StartBattle(0, 20);
+		Squad turtles = SoldiersManager.Instance.GetSquad(0, 102);
+		Player.Invulnerable = true;
+		int life = turtles.Units.Sum(unit => unit.Life);
+
+		TestEngine.RunUntil(() => turtles.Units.Sum(unit => unit.Life) < life, "no turtle hit", 120);
+		TestEngine.RunUntil(() => turtles.Count == 0, "the turtles stand", 600);
+	}
 }

@@ -25,8 +25,10 @@ public class GameHistoriesManager
 		return GameHistories.Count > 0 ? GameHistories[GameHistories.Count - 1] : null;
 	}
 
+	// A fight's history replaces the last fight's: the scoring reads it as the first.
 	public void CreateNewHistory()
 	{
+		GameHistories.Clear();
 		GameHistories.Add(new GameHistory());
 		DisableLoseSoldier = false;
 	}

@@ -225,6 +225,20 @@ public class BehaviorTreeTests
 		RunUntil(() => !point.Enabled, "the capture did not end", 100);
 	}
 
+	// Once taken, the point is lost to its defenders when they stand in it: the battle is lost.
+	[Fact]
+	public void CapturedPointRetakenByItsDefendersIsADefeat()
+	{
+		Squad player = StartLevel(levelScript: false);
+		SoldiersManager.Instance.MoveSquad(player, UnityEngine.Object.FindObjectOfType<CapturePoint>().transform.position);
+		NextWave(null, 900);
+		player.DisableShoot = true;
+		player.Invulnerable = true;
+
+		RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.GameOver, "the point was not retaken", 900);
+		Assert.True(GameHistoriesManager.Instance.ContainsCapturePointGameOver());
+	}
+
 	[Fact]
 	public void TutorialScriptsRunTheirStepsToVictory()
 	{

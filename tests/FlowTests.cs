@@ -43,5 +43,7 @@ public class FlowTests : IDisposable
 				next++;
 		Assert.True(next == path.Length, "reached " + string.Join(" > ", Play.Reached) + ", missing " + path.ElementAtOrDefault(next));
 		Assert.True(ScoringLevel.Win == false && ClassicGameplay.Instance.State == ClassicGameplay.GameState.GameOver);
+		// Each fight's scoring read that fight's history alone.
+		Assert.DoesNotContain(Engine.Errors, e => e.Contains("GameHistories.Count > 1"));
 	}
 }

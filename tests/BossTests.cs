@@ -24,10 +24,11 @@ public class BossTests : IDisposable
 
 	// The defender's boss as the server sends it (wheels, two cannons, the missile launcher upgraded): in the
 	// fight, BossMode spawns it and its AI starts.
-	static BossGeneric StartFight(ClassicGameplay.BossModeState mode)
+	static BossGeneric StartFight(ClassicGameplay.BossModeState mode,
+		string modules = "{\"Leg\":{\"id\":801},\"Cannon0\":{\"id\":850},\"Cannon1\":{\"id\":851},\"Long\":{\"id\":900,\"upgrade\":1}}")
 	{
 		BossSaveData saved = new BossSaveData();
-		saved.Load(SimpleJSON.JSON.Parse("{\"Leg\":{\"id\":801},\"Cannon0\":{\"id\":850},\"Cannon1\":{\"id\":851},\"Long\":{\"id\":900,\"upgrade\":1}}"));
+		saved.Load(SimpleJSON.JSON.Parse(modules));
 		// A fight is an attack on the defender who owns the boss; a challenge is against the player's own boss.
 		if (mode == ClassicGameplay.BossModeState.Challenge)
 			BossGeneric.BossData = saved;
@@ -109,6 +110,25 @@ public class BossTests : IDisposable
 	{
 		StartFight(ClassicGameplay.BossModeState.None);
 		BossHitsTheSquadAt(60f, () => UnityEngine.Object.FindObjectOfType<BossPlane>() != null && UnityEngine.Object.FindObjectOfType<Missile>() == null, "a plane");
+	}
+
+	// A boss whose only weapon is the paint brush sweeps it round over the squad. Then, the boss held still (as in its
+	// phase change) and the squad vulnerable, the poison trail alone kills the soldiers out of the boss's reach.
+	[Fact]
+	public void BossPaintBrushTrailPoisonsTheSquad()
+	{
+		BossGeneric boss = StartFight(ClassicGameplay.BossModeState.None, "{\"Leg\":{\"id\":801},\"Cannon0\":{\"id\":852}}");
+		Assert.IsType<CannonPaintBrush>(boss.BossMonoBehavior.Cannons[0]);
+		Squad squad = SoldiersManager.Instance.CurrentSquad;
+		SoldiersManager.Instance.MoveCurrentSquad(GameObject.Find("Start").transform.position + new Vector3(0f, 0f, 9f));
+		bool swept = false;
+		RunUntil(() => (swept |= boss.GetAnimationState() == BossGeneric.AnimationState.Shooting) && boss.GetAnimationState() == BossGeneric.AnimationState.None, "the sweep", 600);
+		boss.Squad.Paused = true;
+		Func<int> outOfReach = () => squad.Units.FindAll(u => (u.Position - boss.Position).magnitude > boss.Radius).Count;
+		int soldiers = outOfReach();
+		squad.Invulnerable = false;
+		RunUntil(() => outOfReach() < soldiers, "poisoned", 30);
+		Assert.DoesNotContain(Engine.Errors, e => e.Contains("Exception"));
 	}
 
 	[Fact]

@@ -30,6 +30,9 @@ namespace TactileWarsHost.Builders
 			}));
 			Engine.RegisterPrefab("Resources/BossGeneric/Cannon/LightCannon", () => Bombard("LightCannon", 30f, 4));
 			Engine.RegisterPrefab("Resources/BossGeneric/Cannon/HeavyCannon", () => Bombard("HeavyCannon", 40f, 8));
+			Engine.RegisterPrefab("Resources/BossGeneric/Cannon/PaintBrush", PaintBrush);
+			// Upgrade C's brush leaves the field's geysers on its trail.
+			Engine.RegisterPrefab("Resources/Field/geyser", () => (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Geyser")));
 			Engine.RegisterPrefab("Resources/BossGeneric/LongCannon/MissileLauncher", () =>
 			{
 				GameObject go = Cannon<CannonAirstrip>("MissileLauncher");
@@ -250,7 +253,7 @@ namespace TactileWarsHost.Builders
 			GameObject go = new GameObject("BossModuleInfo") { tag = "BossInfo" };
 			BossModuleInfo infos = go.AddComponent<BossModuleInfo>();
 			infos.MoveInfos = new List<ModuleInfo> { Module(800, "CaterpillarTracks", ModuleType.MOVE), Module(801, "Wheels", ModuleType.MOVE) };
-			infos.ShortRangeInfos = new List<ModuleInfo> { Module(850, "LightCannon", ModuleType.SHORT), Module(851, "HeavyCannon", ModuleType.SHORT) };
+			infos.ShortRangeInfos = new List<ModuleInfo> { Module(850, "LightCannon", ModuleType.SHORT), Module(851, "HeavyCannon", ModuleType.SHORT), Module(852, "PaintBrush", ModuleType.SHORT) };
 			infos.LongRangeInfos = new List<ModuleInfo> { Module(900, "MissileLauncher", ModuleType.LONG) };
 			infos.FrontDecoInfos = new List<ModuleInfo> { Module(950, "FrontDeco_01", ModuleType.FRONT_DECO, false) };
 			infos.BackDecoInfos = new List<ModuleInfo> { Module(960, "BackDeco_01", ModuleType.BACK_DECO, false) };
@@ -315,6 +318,47 @@ namespace TactileWarsHost.Builders
 				cannon.Launcher = launcher;
 				cannon.MissileOut = missileOut;
 				cannon.PrefabSmoke = (GameObject)Resources.Load("Feedbacks/Smoke");
+			}
+			return go;
+		}
+
+		// A side cannon (its aim turns the body, each side its own way): its arms unfold, the brush flips down to the
+		// ground 12 away and the body makes a full turn, the spinning roller painting a poison trail.
+		static GameObject PaintBrush()
+		{
+			GameObject go = Cannon<CannonPaintBrush>("PaintBrush");
+			GameObject brush = AroundBuilders.Child(go, "Brush"), arm0 = AroundBuilders.Child(brush, "BrushArm0");
+			GameObject arm1 = AroundBuilders.Child(arm0, "BrushArm1"), arm2 = AroundBuilders.Child(arm1, "BrushArm2");
+			GameObject arm4 = AroundBuilders.Child(arm2, "BrushArm4"), arm3 = AroundBuilders.Child(arm4, "BrushArm3");
+			GameObject arm3Bis = AroundBuilders.Child(arm3, "BrushArm3Bis");
+			GameObject[] rollers = { AroundBuilders.Child(arm3Bis, "BrushChild"), AroundBuilders.Child(arm3Bis, "BrushChildEvolved") };
+			// Up at rest: arm 2 turns arm 4's x axis down, so arms 3 (x -2.45, -1.7) stand above it until arm 4 flips.
+			brush.transform.localPosition = new Vector3(0f, 4.15f, 0f);
+			arm1.transform.localPosition = arm2.transform.localPosition = new Vector3(0f, 0f, 1f);
+			arm2.transform.localRotation = Quaternion.Euler(0f, 0f, -90f);
+			arm3.transform.localPosition = new Vector3(-2.45f, 0f, 0f);
+			arm3Bis.transform.localPosition = new Vector3(-1.7f, 0f, 0f);
+			foreach (GameObject roller in rollers)
+			{
+				CapsuleCollider capsule = roller.AddComponent<CapsuleCollider>();
+				capsule.direction = 2;
+				capsule.radius = 1.5f;
+				capsule.height = 6f;
+			}
+			foreach (CannonPaintBrush cannon in go.GetComponents<CannonPaintBrush>())
+			{
+				cannon.Range = 15f;
+				cannon.OffsetAngle = -90f; // arm 0 turns -90° from the cannon: the arms then point at the target
+				cannon.RotationSpeed = 90f;
+				cannon.Brush = brush;
+				cannon.BrushArm0 = arm0;
+				cannon.BrushArm1 = arm1;
+				cannon.BrushArm2 = arm2;
+				cannon.BrushArm3 = arm3;
+				cannon.BrushArm3Bis = arm3Bis;
+				cannon.BrushArm4 = arm4;
+				cannon.BrushChild = rollers[0];
+				cannon.BrushChildEvolved = rollers[1];
 			}
 			return go;
 		}

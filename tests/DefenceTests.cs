@@ -7,18 +7,12 @@ using Xunit;
 [Collection("Engine")]
 public class DefenceTests : IDisposable
 {
-	public DefenceTests()
-	{
-		Environment.SetEnvironmentVariable("TACTILEWARS_OFFLINE", "1");
-		TestEngine.Fresh();
-		GameTools.Player = new NetworkPlayer("Attacker") { ID = 1, Level = 1, TutorialStep = 50 };
-	}
+	// The battle tests' set-up: offline, an attacker player.
+	readonly BattleTests battle = new BattleTests();
 
 	public void Dispose()
 	{
-		Environment.SetEnvironmentVariable("TACTILEWARS_OFFLINE", null);
-		GameTools.Player = null;
-		LevelAttack.PlayerToAttack = null;
+		battle.Dispose();
 	}
 
 	static Squad Player

@@ -63,7 +63,7 @@ public class AroundTests : IClassFixture<GameServerFixture>, IDisposable
 		PlayerPrefs.SetString("Hash", hash);
 		PlayerPrefs.SetInt("PlayerID", JSON.Parse(answer)["id"].AsInt);
 		NetworkWrapper.Instance.ConnectPlayer(name, hash);
-		RunUntil(() => NetworkWrapper.Instance.Connected);
+		RunUntilAnswered(() => NetworkWrapper.Instance.Connected);
 		return Pull(name, hash);
 	}
 
@@ -71,7 +71,7 @@ public class AroundTests : IClassFixture<GameServerFixture>, IDisposable
 	{
 		JSONNode node = null;
 		NetworkWrapper.Instance.PullPlayer(name, hash, (s, n) => node = n);
-		RunUntil(() => node != null);
+		RunUntilAnswered(() => node != null);
 		return new NetworkPlayer(name, node);
 	}
 

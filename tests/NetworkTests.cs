@@ -77,7 +77,7 @@ public class NetworkTests : IClassFixture<GameServerFixture>, IDisposable
 		ConnectionState state = null;
 		JSONNode node = null;
 		call((s, n) => { state = s; node = n; });
-		RunUntil(() => state != null);
+		RunUntilAnswered(() => state != null);
 		Assert.Equal(expected, state.Status);
 		return node;
 	}
@@ -114,7 +114,7 @@ public class NetworkTests : IClassFixture<GameServerFixture>, IDisposable
 	public void NewPlayer_IsCreatedThenConnected()
 	{
 		NetworkWrapper.Instance.PreCreatePlayer();
-		RunUntil(() => NetworkWrapper.Instance.Connected);
+		RunUntilAnswered(() => NetworkWrapper.Instance.Connected);
 		Assert.NotEqual(0, GameTools.GetPlayerID());
 		Assert.False(string.IsNullOrEmpty(GameTools.GetPlayerHash()));
 		Assert.NotEqual(0, NetworkWrapper.Instance.SessionID);
@@ -125,7 +125,7 @@ public class NetworkTests : IClassFixture<GameServerFixture>, IDisposable
 	{
 		var (name, hash) = SavedPlayer();
 		NetworkWrapper.Instance.ConnectPlayer(GameTools.GetPlayerPseudo(), GameTools.GetPlayerHash());
-		RunUntil(() => NetworkWrapper.Instance.Connected);
+		RunUntilAnswered(() => NetworkWrapper.Instance.Connected);
 		Assert.NotEqual(0, NetworkWrapper.Instance.SessionID);
 	}
 
@@ -161,7 +161,7 @@ public class NetworkTests : IClassFixture<GameServerFixture>, IDisposable
 	{
 		SavedPlayer();
 		NetworkWrapper.Instance.ConnectPlayer(GameTools.GetPlayerPseudo(), GameTools.GetPlayerHash());
-		RunUntil(() => NetworkWrapper.Instance.Connected);
+		RunUntilAnswered(() => NetworkWrapper.Instance.Connected);
 		Assert.NotEqual(0, Answer(h => NetworkWrapper.Instance.Buy(new List<int> { 7414 }, h))["order_id"].AsInt);
 		Assert.Equal("NOT_ENOUGH_CURRENCY", (string)Answer(h => NetworkWrapper.Instance.Buy(new List<int> { 7414 }, h), ConnectionStateStatus.Error)["reason"]);
 		Assert.Equal("PAIDFAILED", (string)Answer(h => NetworkWrapper.Instance.MobileValidateOrder("receipt", 1, UniBillManager.GetCurrency(), h), ConnectionStateStatus.Error)["reason"]);

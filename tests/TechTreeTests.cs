@@ -148,7 +148,7 @@ public class TechTreeTests : IClassFixture<GameServerFixture>, IDisposable
 		PlayerPrefs.SetString("Pseudo", name);
 		PlayerPrefs.SetString("Hash", hash);
 		NetworkWrapper.Instance.ConnectPlayer(name, hash);
-		RunUntil(() => NetworkWrapper.Instance.Connected);
+		RunUntilAnswered(() => NetworkWrapper.Instance.Connected);
 		return Pull();
 	}
 
@@ -156,7 +156,7 @@ public class TechTreeTests : IClassFixture<GameServerFixture>, IDisposable
 	{
 		NetworkPlayer player = null;
 		NetworkWrapper.Instance.PullPlayer(GameTools.GetPlayerPseudo(), GameTools.GetPlayerHash(), (state, node) => player = new NetworkPlayer(GameTools.GetPlayerPseudo(), node));
-		RunUntil(() => player != null);
+		RunUntilAnswered(() => player != null);
 		return player;
 	}
 

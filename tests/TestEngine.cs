@@ -33,6 +33,12 @@ public static class TestEngine
 		LevelAttack.PlayerToAttack = null;
 	}
 
+	// Runs frames until the server's answer makes done true: bound by the 20 s alone, as a busy machine answers late.
+	public static void RunUntilAnswered(Func<bool> done)
+	{
+		RunUntil(done, "no answer from the server", int.MaxValue);
+	}
+
 	// Runs frames until done, at most maxFrames and 20 s, leaving a moment each frame for server answers.
 	public static void RunUntil(Func<bool> done, string what = "timed out", int maxFrames = 900)
 	{

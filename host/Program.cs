@@ -51,7 +51,7 @@ namespace TactileWarsHost
 	}
 
 	// Scripted input, as a player gives it (taps on the title's Start, the tutorial's tap and lines, button presses
-	// through UICamera.Click), down the chain: a new player's title, video and micro tutorial; then, as a returning
+	// through UICamera.Click), down the chain: a new player's title, video, micro tutorial and login screen; then, as a returning
 	// player, the headquarters map, an attack (continue, retry, quit) and a lost boss challenge.
 	public static class Play
 	{
@@ -69,6 +69,7 @@ namespace TactileWarsHost
 			("Loading", () => UnityEngine.Object.FindObjectOfType<LoadingScreen>() != null),
 			("Scoring", () => UnityEngine.Object.FindObjectOfType<ScoringLevel>() != null),
 			("BossRetry", () => GameObject.Find("BossRetryRoot") != null),
+			("Login", () => GameObject.Find("LoginRoot") != null),
 		};
 
 		public static void Start()
@@ -205,9 +206,16 @@ namespace TactileWarsHost
 			yield return Fight(true);
 			yield return Until("tutorial's end (victory)", () => ClassicGameplay.Instance.State == ClassicGameplay.GameState.Victory, 5f);
 
-			// The player names himself (offline, the device keeps the name as the offline account does), then starts
-			// the game again: a returning player, whom the title screen sends to his headquarters map.
+			// The login screen over the tutorial's end: the player picks his colour and his name, and joins, which names his
+			// account and takes him to his headquarters map. Offline the account is the device's (NetworkWrapperOffline's
+			// FinalizeAccount never answers), so the name is kept as the offline account keeps it.
+			yield return Until("login screen shows", () => Find<LoginSceneController>() != null && Find<LoginSceneController>().LoginPanel.activeInHierarchy, 10f);
+			LoginSceneController login = Find<LoginSceneController>();
+			if (!login.JoinButton.activeInHierarchy)
+				yield return Press("Color2");
 			string name = "Recruit" + DateTime.Now.ToString("HHmmss");
+			login.LoginInput.text = name;
+			yield return Press("JoinButton");
 			if (OfflineVersion.IsOffline)
 			{
 				OfflineVersion.UserName = name;
@@ -215,15 +223,10 @@ namespace TactileWarsHost
 			}
 			else
 			{
-				bool named = false;
-				NetworkWrapper.Instance.FinalizeAccount(name, 0, (state, node) =>
-				{
-					named = state.Status != HttpServiceJSONCall.ConnectionStateStatus.Error;
-					if (named)
-						PlayerPrefs.SetString("Pseudo", name);
-				});
-				yield return Until("account named " + name, () => named, 20f);
+				yield return Scene("CreationMap", 20f);
+				yield return Until("the new player's headquarters map", () => LevelCreation.Instance != null && LevelCreation.Instance.gameObject.activeInHierarchy && GameTools.Player != null, 20f);
 			}
+			// The game started again: a returning player, whom the title screen sends to his headquarters map.
 			Application.LoadLevel("Splash");
 			yield return Scene("Splash");
 			yield return Scene("Intro");

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Logger = UnityEngine.Logger;
+using Logger = DebugLogger.Logger;
 
 
 using System;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using static CommonLoader;
 using SimpleJSON;
 using System;
-using Logger = UnityEngine.Logger;
+using Logger = DebugLogger.Logger;
 
 public class SuccesManager : UnityEngine.MonoBehaviour
 {

@@ -36,7 +36,7 @@ public class TriggerEnableAction : BehaviorNode
         GameObject triggers = GameObject.Find("Triggers");
         if (triggers == null)
         {
-            UnityEngine.Logger.LogError("Triggers == null", LogLevel.Error, "NONE");
+            DebugLogger.Logger.LogError("Triggers == null", LogLevel.Error, "NONE");
             return NodeState.Success;
         }
 

@@ -35,7 +35,7 @@ public class VictoryAction : BehaviorNode
                 m_bossScript = scriptBehavior.Execute(null);
                 if(m_bossScript == null)
                 {
-                    UnityEngine.Logger.LogError("bossScript is null", LogLevel.Error, "NONE");
+                    DebugLogger.Logger.LogError("bossScript is null", LogLevel.Error, "NONE");
                 }
             }
             if(!m_bossScript.Done)

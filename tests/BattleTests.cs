@@ -179,25 +179,36 @@ public class BattleTests : IDisposable
 	}
 
 	[Fact]
-	public void SoldiersShootAndKillAndCapturedLeadersMakeCombosThatDropMedals()
+	public void SoldiersShootAndKillAndCapturedLeadersMakeCombosThatDropMedalsAndAPowerUp()
 	{
-		StartBattle(1, 0, 1);
-		ClassicGameplay.Instance.AddSoldiers(Player, 30);
-		SoldiersManager.Instance.MoveCurrentSquad(Player.CenterOfMass + new Vector3(0f, 0f, 15f));
+		GlobalsVariables.PowerUpsLevel[(int)PowerUpsManager.PowerUpsType.ShootFrequency] = 1;
+		try
+		{
+			StartBattle(1, 0, 1);
+			ClassicGameplay.Instance.AddSoldiers(Player, 30);
+			SoldiersManager.Instance.MoveCurrentSquad(Player.CenterOfMass + new Vector3(0f, 0f, 15f));
 
-		// Fights until two enemy leaders are beaten: their squads wait for the player to take them.
-		RunUntil(() => UnityEngine.Object.FindObjectsOfType<PrisonnerSoldier>().Length >= 2 && ClassicGameplay.Instance.NbKills > 0, 1500);
-		Run(1);
-		Assert.True(GameObject.Find("Reserve2").GetComponent<UISprite>().fillAmount > 0f, "the kills fill the reserve gauge");
-		int enemySquads = SoldiersManager.Instance.SquadCount;
+			// Fights until two enemy leaders are beaten: their squads wait for the player to take them.
+			RunUntil(() => UnityEngine.Object.FindObjectsOfType<PrisonnerSoldier>().Length >= 2 && ClassicGameplay.Instance.NbKills > 0, 1500);
+			Run(1);
+			Assert.True(GameObject.Find("Reserve2").GetComponent<UISprite>().fillAmount > 0f, "the kills fill the reserve gauge");
+			int enemySquads = SoldiersManager.Instance.SquadCount;
 
-		foreach (PrisonnerSoldier prisonner in UnityEngine.Object.FindObjectsOfType<PrisonnerSoldier>())
-			prisonner.ClickPrisonner();
-		Run(60);
+			PowerUpsManager.Instance.DropChance = 100;
+			foreach (PrisonnerSoldier prisonner in UnityEngine.Object.FindObjectsOfType<PrisonnerSoldier>())
+				prisonner.ClickPrisonner();
+			Run(60);
 
-		Assert.True(SoldiersManager.Instance.SquadCount <= enemySquads - 2);
-		Assert.True(ScoringLevel.LocalComboCount >= 1);
-		Assert.NotEmpty(ClassicGameplay.Instance.MedalsParent.transform);
+			Assert.True(SoldiersManager.Instance.SquadCount <= enemySquads - 2);
+			Assert.True(ScoringLevel.LocalComboCount >= 1);
+			Assert.True(PowerUpsManager.Instance.DroppedPowerUp);
+			Assert.Single(ClassicGameplay.Instance.MedalsParent.GetComponentsInChildren<PowerUp>());
+			Assert.True(ClassicGameplay.Instance.MedalsParent.transform.childCount > 1, "medals beside the power-up");
+		}
+		finally
+		{
+			GlobalsVariables.PowerUpsLevel[(int)PowerUpsManager.PowerUpsType.ShootFrequency] = 0;
+		}
 	}
 
 	[Fact]

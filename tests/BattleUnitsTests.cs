@@ -173,6 +173,7 @@ public class BattleUnitsTests : IDisposable
 			mercenary.Hit(life);
 			Assert.True(mercenary.IsDead);
 			Assert.Equal(1, ClassicGameplay.Instance.MercenaryLost);
+			Assert.True(UnityEngine.Object.FindObjectOfType<MercenaryDeathBeam>().Revive);
 			Engine.Run(75);
 			Assert.False(mercenary.IsDead);
 			Assert.Equal(life, mercenary.Life);
@@ -191,7 +192,7 @@ public class BattleUnitsTests : IDisposable
 	}
 
 	[Fact]
-	public void ShootRatePowerUpSpeedsTheSquadUpUntilAnotherPowerUpReplacesIt()
+	public void ShootRatePowerUpSpeedsTheSquadUpUntilInvincibilityReplacesIt()
 	{
 		TestEngine.Fresh();
 		StartBattle();
@@ -214,5 +215,12 @@ public class BattleUnitsTests : IDisposable
 		Assert.Equal(rate, player.TeamInformation.ShootRate, 4);
 		Assert.Equal(player.FirstUnit.UnitDefaultSizeX, player.FirstUnit.UnitSizeX, 4);
 		Assert.True(player.PowerUpConsumed);
+
+		// While invincible, a shell bursting on the squad kills no one.
+		GameObject bomb = new GameObject("Bomb");
+		bomb.transform.position = player.CenterOfMass;
+		Shell.ShellExplosion(bomb.AddComponent<RemoveTimer>(), 10000, 20f, 0f, true, noExplosion: true);
+		Engine.Run(2);
+		Assert.DoesNotContain(player.Units, unit => unit.IsDead);
 	}
 }

@@ -113,7 +113,7 @@ public class NetworkTests : IClassFixture<GameServerFixture>, IDisposable
 	[Fact]
 	public void NewPlayer_IsCreatedThenConnected()
 	{
-		NetworkWrapper.Instance.PreCreatePlayer();
+		Application.LoadLevel("Splash");
 		RunUntilAnswered(() => NetworkWrapper.Instance.Connected);
 		Assert.NotEqual(0, GameTools.GetPlayerID());
 		Assert.False(string.IsNullOrEmpty(GameTools.GetPlayerHash()));
@@ -124,9 +124,11 @@ public class NetworkTests : IClassFixture<GameServerFixture>, IDisposable
 	public void ReturningPlayer_IsConnectedWithTheSavedPseudoAndHash()
 	{
 		var (name, hash) = SavedPlayer();
-		NetworkWrapper.Instance.ConnectPlayer(GameTools.GetPlayerPseudo(), GameTools.GetPlayerHash());
+		int id = GameTools.GetPlayerID();
+		Application.LoadLevel("Splash");
 		RunUntilAnswered(() => NetworkWrapper.Instance.Connected);
 		Assert.NotEqual(0, NetworkWrapper.Instance.SessionID);
+		Assert.Equal(id, GameTools.GetPlayerID());
 	}
 
 	[Fact]

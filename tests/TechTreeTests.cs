@@ -57,7 +57,7 @@ public class TechTreeTests : IClassFixture<GameServerFixture>, IDisposable
 		Assert.Equal(1.5f, GlobalsVariables.MineBurstAreaMultiplicator);
 
 		// Against a player whose tree has the bigger slab traps: his defensive nodes, the attacker's offensive ones
-		LevelAttack.PlayerToAttack = new NetworkPlayer("Defender") { ID = 7, LevelDescription = "{\"1\":{\"difficulty\":1,\"items\":[{\"id\":10}]}}",
+		LevelAttack.PlayerToAttack = new NetworkPlayer("Defender") { ID = 7, LevelDescription = "{\"1\":{\"difficulty\":1,\"items\":[{\"id\":11}]}}",
 			TechTree = JSON.Parse("{\"DalleTrapRoot\":{\"count\":\"1\"}}") };
 		LevelAttack.CurrentMapToAttackSelected = 1;
 		Engine.Step(1f / 30f);
@@ -69,6 +69,13 @@ public class TechTreeTests : IClassFixture<GameServerFixture>, IDisposable
 		Assert.Equal(0f, GlobalsVariables.BunkerSpawnRate);
 		Assert.Equal(5, GlobalsVariables.SoldierSupportBoost);
 		Assert.Contains(PowerUpsManager.PowerUpsType.ShootFrequency, PowerUpsManager.Instance.AvailablePowerUps);
+		Assert.Equal(Vector3.one * 2f, UnityEngine.Object.FindObjectOfType<DalleTrapFieldBehavior>().transform.localScale);
+		Squad squad = SoldiersManager.Instance.CurrentSquad;
+		int count = squad.Count;
+		ClassicGameplay.Instance.AddGauge(10 * ClassicGameplay.Instance.KillToNextStep);
+		Assert.True(ClassicGameplay.Instance.UseReserve());
+		Engine.Run(2);
+		Assert.Equal(count + 10 + 5, squad.Count);
 	}
 
 	[Fact]

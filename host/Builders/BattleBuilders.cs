@@ -83,6 +83,7 @@ namespace TactileWarsHost.Builders
 			Engine.RegisterPrefab("Resources/Mercenaries/PsychoShield", PsychoShield);
 			Engine.RegisterPrefab("Resources/Mercenaries/PsychoHead", PsychoHead);
 			Engine.RegisterPrefab("Resources/Mercenaries/BulletAntiGeyser", BulletAntiGeyser);
+			Engine.RegisterPrefab("Resources/Mercenaries/DeathBeam", DeathBeam);
 		}
 
 		static GameObject Child(GameObject parent, string name, bool active = true)
@@ -441,6 +442,20 @@ namespace TactileWarsHost.Builders
 			PsychoShield shield = go.AddComponent<PsychoShield>();
 			shield.Shadow = Part(go, "Shadow");
 			shield.Visual = AroundBuilders.Child<exSprite>(go, "Visual").gameObject;
+			return go;
+		}
+
+		// The light ray where a mercenary falls and comes back to life.
+		static GameObject DeathBeam()
+		{
+			GameObject go = new GameObject("DeathBeam");
+			Animated(go, "BeamOut", "BeamIn");
+			MercenaryDeathBeam beam = go.AddComponent<MercenaryDeathBeam>();
+			beam.LightRay = Part(go, "LightRay");
+			beam.Shadow = Part(go, "Shadow");
+			beam.fadeIn = 0.2f;
+			beam.fadeOut = 2f;
+			go.AddComponent<RemoveTimer>().Timer = 3f;
 			return go;
 		}
 

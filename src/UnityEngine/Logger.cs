@@ -1,6 +1,6 @@
 namespace UnityEngine
 {
-	// The older place of the game's log: files that name UnityEngine.Logger, or Logger under `using UnityEngine;`, reach DebugLogger.Logger.
+	// The older place of the game's log: files that name Logger under `using UnityEngine;` reach DebugLogger.Logger.
 	public class Logger : DebugLogger.Logger
 	{
 	}

@@ -18,7 +18,7 @@ public sealed class Game
 	// Fields the client may not set through Player/Update.
 	static readonly string[] ReadOnly = { "id", "name", "hard_currency", "elo", "data" };
 	// Routes the client sends whose answer it does not read.
-	static readonly string[] Acknowledged = { "Player/PillagePieces", "Player/GetPieces", "Player/CollectCard" };
+	static readonly string[] Acknowledged = { "Player/PillagePieces", "Player/GetPieces", "Player/CollectCard", "Player/UpdateDailyQuest" };
 
 	readonly List<Player> players = new();
 	readonly Dictionary<int, Player> sessions = new();
@@ -146,6 +146,8 @@ public sealed class Game
 			["level"] = 1, ["xp"] = 0, ["money"] = Shop.StartMoney, ["hard_currency"] = Shop.StartHardCurrency, ["elo"] = 500,
 			["player_keys"] = 1, ["tutorial_step"] = 0, ["data"] = new JsonObject(), ["unviewed"] = new JsonArray(),
 			["current_boost"] = new JsonArray(), ["time_added"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
+			["success"] = new JsonObject(Shop.Achievements.Select(id => KeyValuePair.Create(id, (JsonNode?)new JsonObject
+				{ ["current_step"] = 0, ["state_id"] = 0, ["local_variable"] = 0 }))).ToJsonString(),
 		};
 		players.Add(player);
 		int fewest = counts.Values.Min();

@@ -125,6 +125,12 @@ public class TechTreeTests : IClassFixture<GameServerFixture>, IDisposable
 		Assert.Equal(5, GlobalsVariables.SoldierSupportBoost);
 		RunUntil(() => Pull().TechTreeBranchLevel("Support") == 1);
 		Assert.True(tree.Unlock(emergency));
+
+		// A node's first unlock does its one-off part: the map cost node's pushes the daily quest of unlocking it.
+		GameTools.Player.DailyQuestManager.Create(JSON.Parse("{\"id\":\"M1044\",\"variable_count\":0,\"state\":0}"), 0, JSON.Parse("{\"count\":2}"));
+		foreach (int level in new[] { 2, 3, 5 })
+			Assert.True(tree.Unlock(tree.GetNewNodesAtLevel(level).Find(node => node is UnlockFirstTiles || node is DailyQuestEnableNode || node is MapCostNode)));
+		Assert.Equal(1, GameTools.Player.DailyQuestManager.VariableCount);
 	}
 
 	[Fact]

@@ -47,7 +47,7 @@ public class BattleTests : IDisposable
 			Engine.Step(1f / 30f);
 	}
 
-	static Squad Player
+	internal static Squad Player
 	{
 		get { return SoldiersManager.Instance.CurrentSquad; }
 	}

@@ -15,11 +15,6 @@ public class DefenceTests : IDisposable
 		battle.Dispose();
 	}
 
-	static Squad Player
-	{
-		get { return SoldiersManager.Instance.CurrentSquad; }
-	}
-
 	static Vector3 Tile1
 	{
 		get { return GameObject.Find("Tile1").transform.position; }
@@ -27,7 +22,7 @@ public class DefenceTests : IDisposable
 
 	static int PlayerLife()
 	{
-		return Player.Units.Sum(unit => unit.Life);
+		return BattleTests.Player.Units.Sum(unit => unit.Life);
 	}
 
 	[Fact]
@@ -40,7 +35,7 @@ public class DefenceTests : IDisposable
 		TestEngine.RunUntil(() => GameObject.Find("TankBullet") != null, "the tank never fired", 300);
 		Shell shell = GameObject.Find("TankBullet").GetComponent<Shell>();
 		Assert.True(Vector3.Distance(tank.Position, Tile1) > 5f, "the tank stayed on its tile");
-		Assert.True(Player.Units.Exists(unit => Vector3.Distance(unit.Position, shell.Target) < 1f), "the tank aims at " + shell.Target);
+		Assert.True(BattleTests.Player.Units.Exists(unit => Vector3.Distance(unit.Position, shell.Target) < 1f), "the tank aims at " + shell.Target);
 		Assert.Equal(life, PlayerLife());
 
 		TestEngine.RunUntil(() => shell == null, "the shell never burst", 60);
@@ -60,8 +55,8 @@ public class DefenceTests : IDisposable
 		// Its first shell falls where its warning stands, on the soldiers.
 		TestEngine.RunUntil(() => UnityEngine.Object.FindObjectOfType<Shell>() != null, "the turret never fired", 300);
 		Shell shell = UnityEngine.Object.FindObjectOfType<Shell>();
-		Assert.True(Player.Units.Exists(unit => Vector3.Distance(unit.Position, shell.PathInfos.PositionEnd) < 2f), "the shell falls at " + shell.PathInfos.PositionEnd);
-		Vector3 toSquad = Player.CenterOfMass - Tile1;
+		Assert.True(BattleTests.Player.Units.Exists(unit => Vector3.Distance(unit.Position, shell.PathInfos.PositionEnd) < 2f), "the shell falls at " + shell.PathInfos.PositionEnd);
+		Vector3 toSquad = BattleTests.Player.CenterOfMass - Tile1;
 		toSquad.y = 0f;
 		Assert.True(Vector3.Angle(turret.forward, toSquad) < 20f, "the turret looks at " + turret.forward);
 		TestEngine.RunUntil(() => PlayerLife() < life, "the shell hurt no one", 60);
@@ -89,16 +84,16 @@ public class DefenceTests : IDisposable
 	{
 		BattleTests.StartBattle(0, 10);
 		int squads = SoldiersManager.Instance.SquadCount;
-		BattleTests.Drag(Player.CenterOfMass + new Vector3(-5f, 0f, 0f));
+		BattleTests.Drag(BattleTests.Player.CenterOfMass + new Vector3(-5f, 0f, 0f));
 
 		Squad first = SpawnAction.LastCreatedSquad;
 		Assert.Equal(squads + 1, SoldiersManager.Instance.SquadCount);
 		Assert.True(Vector3.Distance(first.CenterOfMass, Tile1) < 5f);
 		Assert.Equal(1, first.MacroItemInformations.MacroTileIndex);
-		float distance = Vector3.Distance(first.CenterOfMass, Player.CenterOfMass);
+		float distance = Vector3.Distance(first.CenterOfMass, BattleTests.Player.CenterOfMass);
 
 		TestEngine.RunUntil(() => SpawnAction.LastCreatedSquad != first, "no second squad", 400);
-		Assert.True(first.Count == 0 || Vector3.Distance(first.CenterOfMass, Player.CenterOfMass) < distance - 5f, "the squad stayed by the bunker");
+		Assert.True(first.Count == 0 || Vector3.Distance(first.CenterOfMass, BattleTests.Player.CenterOfMass) < distance - 5f, "the squad stayed by the bunker");
 	}
 
 	[Fact]
@@ -126,7 +121,7 @@ public class DefenceTests : IDisposable
 	{
 		BattleTests.StartBattle(0, 20);
 		Squad turtles = SoldiersManager.Instance.GetSquad(0, 102);
-		Player.Invulnerable = true;
+		BattleTests.Player.Invulnerable = true;
 		int life = turtles.Units.Sum(unit => unit.Life);
 
 		TestEngine.RunUntil(() => turtles.Units.Sum(unit => unit.Life) < life, "no turtle hit", 120);

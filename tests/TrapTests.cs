@@ -14,11 +14,6 @@ public class TrapTests : IDisposable
 		battle.Dispose();
 	}
 
-	static Squad Player
-	{
-		get { return SoldiersManager.Instance.CurrentSquad; }
-	}
-
 	static bool LostFromTile(int tile)
 	{
 		return GameHistoriesManager.Instance.GetCurentHistory().Actions.Exists(action => action.ActionType == GameAction.GameActionType.LoseSoldierFromItem && action.Value > 0 && action.Value2 == tile);
@@ -31,7 +26,7 @@ public class TrapTests : IDisposable
 		BattleTests.StartBattle(0, 6);
 		MineFieldBehavior mine = UnityEngine.Object.FindObjectOfType<MineFieldBehavior>();
 		exSprite sprite = mine.GetComponentInChildren<exSprite>();
-		Squad squad = Player;
+		Squad squad = BattleTests.Player;
 		SoldiersManager.Instance.MoveCurrentSquad(mine.transform.position);
 
 		TestEngine.RunUntil(() => sprite.spriteName == "Mine_Off_0", "the mine never went off");
@@ -51,7 +46,7 @@ public class TrapTests : IDisposable
 		try
 		{
 			DalleTrapFieldBehavior dalle = UnityEngine.Object.FindObjectOfType<DalleTrapFieldBehavior>();
-			Squad squad = Player;
+			Squad squad = BattleTests.Player;
 			Assert.False(dalle.OnSprite.enabled);
 			SoldiersManager.Instance.MoveCurrentSquad(dalle.transform.position);
 
@@ -97,7 +92,7 @@ public class TrapTests : IDisposable
 	public void HelicopterBombBurstsOnLandingAmongSoldiersElseBlinksUntilItsTime()
 	{
 		BattleTests.StartBattle(0);
-		Squad squad = Player;
+		Squad squad = BattleTests.Player;
 		ShellFieldBehavior aside = DropBomb(squad.CenterOfMass + new Vector3(7f, 0f, 0f));
 		ShellFieldBehavior onto = DropBomb(squad.CenterOfMass + new Vector3(-3f, 0f, -3f));
 

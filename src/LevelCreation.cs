@@ -102,6 +102,7 @@ public class LevelCreation : MacroLevelCommon
 			player.Collection.Initialise(player.CollectionRawData);
 		}
 		Inventory = player.Inventory != null ? new Inventory(player.Inventory) : new Inventory();
+		UpdateInventoryCount(Inventory.inventoryTotalCount);
 		LoadMap(new MapDescription(player.LevelDescription));
 		SpawnPillagingPieces(player.PillagingPieces1, 0);
 		SpawnPillagingPieces(player.PillagingPieces2, 1);
@@ -128,6 +129,7 @@ public class LevelCreation : MacroLevelCommon
 		foreach (AreaBehavior area in Areas)
 		{
 			AreaDescription description = map.GetArea(area.AreaId);
+			area.SubId = description != null ? description.Difficulty : 1;
 			if (description == null)
 				continue;
 			for (int i = 0; i < description.Items.Count && i < area.Tiles.Count; ++i)
@@ -171,6 +173,11 @@ public class LevelCreation : MacroLevelCommon
 		InputsManager.Instance.Update();
 		if (CameraUpdater != null)
 			CameraUpdater.ManualUpdate();
+		// Once the tech tree allows it, each area shows its difficulty selector.
+		if (GlobalsVariables.EnableDifficultyChange && GameTools.Player != null)
+			foreach (AreaBehavior area in Areas)
+				if (area.DifficultySelector == null)
+					area.CreateTerritoryButtons(true);
 		if (GameTools.Player != null && GameTools.Player.Collection != null)
 			GameTools.Player.Collection.Update();
 		CheckApplicationQuit();

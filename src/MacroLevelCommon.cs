@@ -61,7 +61,7 @@ public class MacroLevelCommon : MonoBehaviour
 				items.Add(item);
 			}
 			JSONClass node = new JSONClass();
-			node.Add("difficulty", new JSONData(areaDescription != null ? areaDescription.Difficulty : 1));
+			node.Add("difficulty", new JSONData(area.SubId > 0 ? area.SubId : areaDescription != null ? areaDescription.Difficulty : 1));
 			node.Add("items", items);
 			map.Add(area.AreaId.ToString(), node);
 		}
@@ -70,7 +70,7 @@ public class MacroLevelCommon : MonoBehaviour
 		if (checkSucces)
 			SuccesManager.Instance.SaveLevelHandler();
 
-		NetworkWrapper.Instance.UpdatePlayerMap(GameTools.Player.UnlockedExtension, map, (state, result) =>
+		NetworkWrapper.Instance.UpdatePlayerMap(GameTools.Player.GetExtensionString(), map, (state, result) =>
 		{
 			if (handler != null)
 				handler();

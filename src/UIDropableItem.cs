@@ -31,7 +31,9 @@ public class UIDropableItem : MonoBehaviour
 			MacroDropableItem item = mapItem.GetComponent<MacroDropableItem>();
 			item.ItemInfos = ItemInfos;
 			ItemInfos.CurrentCount++;
+			tile.GetArea().UpdateCost(ItemInfos.GetCost());
 			item.SetDrag(tile);
+			tile.GetArea().UpdateCost();
 		}
 		else if (LevelCreation.Instance != null)
 			LevelCreation.Instance.EndDragging();

@@ -205,15 +205,12 @@ public class NetworkTests : IClassFixture<GameServerFixture>, IDisposable
 	}
 
 	[Fact]
-	public void Logout_ClearsTheDataAndReturnsToSplash()
+	public void Logout_FromTheMapsOptions_ClearsTheDataAndReturnsToSplash()
 	{
 		SavedPlayer();
-		var successes = new GameObject("SuccesManager");
-		successes.SetActive(false);
-		successes.AddComponent<SuccesManager>().CSVFiles = new List<TextAsset>();
-		successes.SetActive(true);
-		new GameObject("Logout").AddComponent<LogoutButton>().OnClick();
-		Engine.Step(1f / 30f);
+		HeadquartersTests.OpenMap();
+		HeadquartersTests.Press("OptionsButton");
+		HeadquartersTests.Press("Options/Logout");
 		Assert.Equal("", GameTools.GetPlayerPseudo());
 		Assert.Equal("Splash", Application.loadedLevelName);
 	}

@@ -30,7 +30,7 @@ namespace TactileWarsHost.Builders
 			Engine.RegisterPrefab("Resources/Macro3/MacroDropableItem", BuildMacroItem);
 			Engine.RegisterPrefab("Resources/Macro3/UIDropableItem", () => Child<UISprite>(new GameObject("UIDropableItem"), "Sprite").transform.parent.gameObject.AddComponent<UIDropableItem>().gameObject);
 			Engine.RegisterPrefab("Resources/Macro3/DebriefItem", BuildDebriefItem);
-			Engine.RegisterPrefab("Resources/Territories/DifficultySelector", () => Child<ShowDifficultySelector>(new GameObject("DifficultySelector"), "Show").transform.parent.gameObject);
+			Engine.RegisterPrefab("Resources/Territories/DifficultySelector", HeadquartersBuilders.DifficultySelector);
 			Engine.RegisterPrefab("Resources/Ranking/RankingEntry", () => RankingEntry(null));
 			Engine.RegisterPrefab("Resources/Macro3/MacroBooster", BuildMacroBooster);
 			Engine.RegisterPrefab("Resources/Macro3/BoosterReward", () => new GameObject("BoosterReward").AddComponent<MapCreationBoosterReward>().gameObject);
@@ -126,6 +126,7 @@ namespace TactileWarsHost.Builders
 			Options(map);
 			for (int areaId = 1; areaId <= 2; areaId++)
 				Area(map, areaId);
+			HeadquartersBuilders.Build(root, map, creation);
 		}
 
 		// Where bought boosters come to be opened.
@@ -354,7 +355,6 @@ namespace TactileWarsHost.Builders
 		static AreaBehavior Area(GameObject map, int areaId)
 		{
 			GameObject go = Child(map, "Level" + areaId, false);
-			go.transform.localPosition = new Vector3(areaId * 600, 0, 0);
 			go.AddComponent<WildArea>();
 			AreaBehavior area = go.AddComponent<AreaBehavior>();
 			area.AreaId = areaId;
@@ -367,7 +367,7 @@ namespace TactileWarsHost.Builders
 				TileMacro tile = Child<TileMacro>(points, "Tile" + i);
 				tile.Index = i;
 				tile.transform.localPosition = new Vector3((i % 4) * 100, -(i / 4) * 90, 0);
-				tile.gameObject.AddComponent<BoxCollider>();
+				tile.gameObject.AddComponent<BoxCollider>().size = new Vector3(90, 80, 10);
 				tile.gameObject.AddComponent<UISprite>();
 			}
 			Child(go, "Center");
@@ -378,6 +378,7 @@ namespace TactileWarsHost.Builders
 			cost.AddComponent<CostSprite>();
 			Child<UILabel>(cost, "LabelCost");
 			Child<UILabel>(cost, "LabelCostMax");
+			go.transform.localPosition = new Vector3(areaId * 600, 0, 0);
 			go.SetActive(true);
 			return area;
 		}

@@ -19,6 +19,8 @@ public sealed class Shop
 	public int Version => Json.Int(data["version"]);
 	public int StartMoney => Json.Int(data["start_money"]);
 	public int StartHardCurrency => Json.Int(data["start_hard_currency"]);
+	// The defence items each new player owns ("id<item index>": {"count": n}), kept as the client's inventory text.
+	public string StartItems => data["start_items"]!.ToJsonString();
 	public JsonArray News => (JsonArray)data["news"];
 	// The achievements each new player starts with, not begun.
 	public IEnumerable<string> Achievements => ((JsonArray)data["achievements"]).Select(id => Json.Str(id));

@@ -1,18 +1,26 @@
 // Stand-in for NGUI's event and layout parts (UICamera, UIButton, UIButtonMessage, UIGrid, UIDraggablePanel,
-// UIDragPanelContents, UIPlayTween, NGUITools), with this game's UICamera.DisableTouch and public UIButton.OnPress.
+// UIDragPanelContents, UIPlayTween, UIButtonActivate, NGUITools), with this game's UICamera.DisableTouch and public UIButton.OnPress.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
 {
-	public static GameObject hoveredObject;
+	static GameObject s_hovered;
+	static int s_press;
+
+	// The object under the finger: the one a Click pressed, for as long as the finger that was down then stays down.
+	public static GameObject hoveredObject
+	{
+		get => dispatching || (s_press == Input.pressCount && (Input.GetMouseButton(0) || Input.touchCount > 0)) ? s_hovered : null;
+		set { s_hovered = value; s_press = Input.pressCount; }
+	}
 	// Game addition: input on the UI is switched off.
 	public static bool DisableTouch;
 	internal static bool dispatching;
 
 	// Stand-in entry (not NGUI): a touch on the object, as UICamera reports one: OnHover, OnPress(true), OnPress(false)
-	// and OnClick are sent to it (hoveredObject is it meanwhile, as with a finger). An inactive object, a disabled
+	// and OnClick are sent to it (hoveredObject is it meanwhile, and after while a finger down then stays down). An inactive object, a disabled
 	// button or collider, or DisableTouch stops it.
 	public static bool Click(GameObject go)
 	{
@@ -33,9 +41,20 @@ public class UICamera : MonoBehaviour
 		finally
 		{
 			dispatching = false;
-			hoveredObject = null;
 		}
 		return true;
+	}
+}
+
+// Activates (or deactivates) its target when clicked.
+public class UIButtonActivate : MonoBehaviour
+{
+	public GameObject target;
+	public bool state = true;
+
+	void OnClick()
+	{
+		if (target != null) target.SetActive(state);
 	}
 }
 

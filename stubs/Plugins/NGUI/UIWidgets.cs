@@ -67,15 +67,16 @@ public class UILabel : UIWidget
 	// Game addition: when true (the default), text set on the label is a localisation key.
 	public bool LocalisationAvailable = true;
 	string m_key = "";
-	string m_text = "";
+	bool m_localised;
 
+	// A localised label shows its key's translation in the language of the moment, so a change of language shows at once.
 	public string text
 	{
-		get => m_text;
+		get => m_localised ? Translate(m_key) : m_key;
 		set
 		{
 			m_key = value ?? "";
-			m_text = LocalisationAvailable ? Translate(m_key) : m_key;
+			m_localised = LocalisationAvailable;
 		}
 	}
 
@@ -86,7 +87,7 @@ public class UILabel : UIWidget
 		set
 		{
 			m_key = value ?? "";
-			m_text = Translate(m_key);
+			m_localised = true;
 		}
 	}
 

@@ -52,7 +52,7 @@ namespace TactileWarsHost
 
 	// Scripted input, as a player gives it (taps on the title's Start, the tutorial's tap and lines, button presses
 	// through UICamera.Click), down the chain: a new player's title, video, micro tutorial and login screen; then, as a returning
-	// player, the headquarters map, an attack (continue, retry, quit) and a lost boss challenge.
+	// player, the headquarters map (options, item bar, camera), an attack (continue, retry, quit), a lost boss challenge and a logout.
 	public static class Play
 	{
 		public static string Failure;
@@ -227,12 +227,7 @@ namespace TactileWarsHost
 				yield return Until("the new player's headquarters map", () => LevelCreation.Instance != null && LevelCreation.Instance.gameObject.activeInHierarchy && GameTools.Player != null, 20f);
 			}
 			// The game started again: a returning player, whom the title screen sends to his headquarters map.
-			Application.LoadLevel("Splash");
-			yield return Scene("Splash");
-			yield return Scene("Intro");
-			yield return Until("title screen shows", () => Find<SceneIntro>().UIRoot.activeInHierarchy);
-			yield return Press("Start");
-			yield return Until("headquarters map (CreationMap) active", () => s_shown.Contains("CreationMap") && GameTools.Player != null);
+			yield return Restart();
 			// The macro tutorial that the map leads a new player through (steps up to 17) is not this path: the player is
 			// taken past it, at the step the offline account starts at.
 			if (GameTools.Player.TutorialStep < 50)
@@ -240,6 +235,8 @@ namespace TactileWarsHost
 				GameTools.Player.TutorialStep = 50;
 				Debug.Log("[play] tutorial steps passed (50)");
 			}
+
+			yield return Headquarters();
 
 			// An attack on another player, started as the debrief's revenge button starts one (the first commit's opponent
 			// search, FindOpponentButton, never asks for one): Captain-Pink, the new player's first opponent, whose map
@@ -268,6 +265,127 @@ namespace TactileWarsHost
 			ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.Challenge;
 			yield return AttackArea(false, 2, false);
 			yield return Until("BossRetry shown", () => s_shown.Contains("BossRetry"), 30f);
+			yield return Logout();
+		}
+
+		// The game started again by a returning player, up to his headquarters map.
+		static IEnumerator Restart()
+		{
+			Application.LoadLevel("Splash");
+			yield return Scene("Splash");
+			yield return Scene("Intro");
+			yield return Until("title screen shows", () => Find<SceneIntro>().UIRoot.activeInHierarchy);
+			yield return Press("Start");
+			yield return Until("headquarters map (CreationMap) active", () => s_shown.Contains("CreationMap") && GameTools.Player != null);
+		}
+
+		// A finger put down at a screen point (pressing what is there, if given), moved to another over a few frames, lifted.
+		static IEnumerator Drag(Vector3 from, Vector3 to, GameObject pressed = null)
+		{
+			Input.SetMousePosition(from);
+			Input.SetMouseButton(0, true);
+			if (pressed != null)
+				UICamera.Click(pressed);
+			for (int i = 0; i <= 5; i++)
+			{
+				Input.SetMousePosition(Vector3.Lerp(from, to, i / 5f));
+				yield return null;
+				yield return null;
+			}
+			Input.SetMouseButton(0, false);
+			for (int frame = 0; frame < 3; frame++)
+				yield return null;
+		}
+
+		static Vector3 OnScreen(string path) => Camera.main.WorldToScreenPoint(GameObject.Find(path).transform.position);
+
+		static string Label(string path) => GameObject.Find(path).GetComponent<UILabel>().text;
+
+		static string ItemOn(int tile)
+		{
+			MacroDropableItem item = GameObject.Find("Level1/Points/Tile" + tile).GetComponentInChildren<MacroDropableItem>();
+			return item != null ? item.ItemInfos.MicroItem.ToString() : "nothing";
+		}
+
+		// On the headquarters map: the options (volumes, version, gift code, language), an area's difficulty, two items
+		// dragged from the bar onto tiles, the camera panned and zoomed; then, the game started again, what was saved.
+		static IEnumerator Headquarters()
+		{
+			yield return Press("OptionsButton");
+			OptionMenu options = Find<OptionMenu>();
+			yield return null;
+			Debug.Log("[play] options open: version '" + options.VersionLabel.text + "', gift code '" + options.CrossCodeLabel.text + "'");
+			yield return Press("SoundFX", () => GameObject.Find("Options/SoundFX"));
+			yield return Press("Music", () => GameObject.Find("Options/Music"));
+			yield return Until("sound and music volumes off", () => PlayerPrefs.GetFloat("FXVolume", 1f) == 0f && PlayerPrefs.GetFloat("MusicVolume", 1f) == 0f, 5f);
+			string sound = Label("Options/SoundFX/Label");
+			yield return Press("Lang_FR");
+			Debug.Log("[play] language FR: the sound switch reads '" + Label("Options/SoundFX/Label") + "' (was '" + sound + "')");
+			yield return Press("Lang_EN");
+			yield return Press("Close", () => GameObject.Find("Options/Close"));
+
+			int money = GameTools.Player.Money;
+			if (GameObject.Find("Level1/DifficultySelector/Show") == null)
+				Debug.Log("[play] no difficulty selector: the tech tree's difficulty change (headquarters branch, level 11) is not the player's");
+			else
+			{
+				yield return Press("Show", () => GameObject.Find("Level1/DifficultySelector/Show"));
+				yield return Press("Difficulty2", () => GameObject.Find("Level1/DifficultySelector/Choices/Difficulty2"));
+				Debug.Log("[play] area 1 difficulty 2 bought: money " + money + " -> " + (int)GameTools.Player.Money);
+			}
+
+			ItemSelector[] entries = UnityEngine.Object.FindObjectsOfType<ItemSelector>();
+			if (entries.Length < 2)
+				Debug.Log("[play] the item bar has " + entries.Length + " entries (offline the player owns no items): nothing placed");
+			else
+			{
+				yield return Drag(Camera.main.WorldToScreenPoint(entries[0].transform.position), OnScreen("Level1/Points/Tile5"), entries[0].gameObject);
+				yield return Drag(Camera.main.WorldToScreenPoint(entries[1].transform.position), OnScreen("Level1/Points/Tile6"), entries[1].gameObject);
+				Debug.Log("[play] dragged from the item bar: Tile5 holds " + ItemOn(5) + ", Tile6 " + ItemOn(6) + "; area 1 costs " + Label("Level1/CostSpriteArea/LabelCost"));
+			}
+
+			Camera camera = Camera.main;
+			Vector3 centre = new Vector3(Screen.width / 2, Screen.height / 2, 0);
+			yield return Drag(centre, centre - new Vector3(500, 0, 0));
+			for (int frame = 0; frame < 60; frame++)
+				yield return null;
+			Debug.Log("[play] map panned by a drag: camera x 0 -> " + camera.transform.position.x.ToString("0.00"));
+			foreach (float[] pinch in new[] { new[] { 100f, 500f }, new[] { 500f, 100f } })
+			{
+				for (int i = 0; i <= 5; i++)
+				{
+					float half = Mathf.Lerp(pinch[0], pinch[1], i / 5f) / 2;
+					Input.SetTouches(new Touch { position = new Vector2(centre.x - half, centre.y) }, new Touch { position = new Vector2(centre.x + half, centre.y) });
+					yield return null;
+					yield return null;
+				}
+				Input.SetTouches();
+				for (int frame = 0; frame < 90; frame++)
+					yield return null;
+				Debug.Log("[play] map pinched " + (pinch[0] < pinch[1] ? "open" : "shut") + ": zoom (orthographic size) " + camera.orthographicSize.ToString("0.00")
+					+ ", bounds " + CreationCameraUpdater.ZoomMin + " to " + CreationCameraUpdater.ZoomMax);
+			}
+
+			if (OfflineVersion.IsOffline)
+				yield break;
+			yield return Restart();
+			Debug.Log("[play] after the restart: Tile5 holds " + ItemOn(5) + ", Tile6 " + ItemOn(6) + "; area 1 difficulty " + MacroLevelCommon.Instance.Areas[0].SubId
+				+ (GameTools.Player.OwnTerritoryDifficulty(1, 2) ? " (difficulty 2 owned)" : ""));
+			SimpleJSON.JSONNode saved = null;
+			NetworkWrapper.Instance.PullPlayer(GameTools.GetPlayerPseudo(), GameTools.GetPlayerHash(), (state, node) => saved = node);
+			yield return Until("the server's record of the player", () => saved != null, 20f);
+			Debug.Log("[play] on the server: map " + (string)saved["map_informations"] + ", territories '" + (string)saved["map_unlocked"] + "', money " + (string)saved["money"]);
+		}
+
+		// Logs out from the options of the map, as a returning player: the saved player is wiped and the game goes back to Splash.
+		static IEnumerator Logout()
+		{
+			yield return Restart();
+			yield return Press("OptionsButton");
+			yield return Press("Logout");
+			yield return Scene("Splash");
+			yield return null;
+			Debug.Log("[play] logged out: the saved player's name is now '" + GameTools.GetPlayerPseudo() + "'");
 		}
 
 		static IEnumerator Chest()

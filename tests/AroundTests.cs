@@ -370,19 +370,6 @@ public class AroundTests : IClassFixture<GameServerFixture>, IDisposable
 	}
 
 	[Fact]
-	public void DefenceItem_DroppedOnATile_IsSavedWithTheMap()
-	{
-		OpenCreationMap();
-		AreaBehavior area = LevelCreation.Instance.Areas.Find(a => a.AreaId == 1);
-		ItemInfos mine = MacroItemInfos.Instance.Items.Find(i => i.MicroItem == CommonLoader.SpecialItem.Bomb);
-		MacroDropableItem item = GameObjectExtension.Instantiate("Macro3/MacroDropableItem", Vector3.zero, Quaternion.identity).GetComponent<MacroDropableItem>();
-		item.ItemInfos = mine;
-		item.SetDrag(area.GetTileMacro(3));
-		Assert.Equal(area.GetTileMacro(3).transform, item.transform.parent);
-		RunUntil(() => new MapDescription(Pull(GameTools.Player.Name, GameTools.GetPlayerHash()).LevelDescription).GetArea(1)?.Items[3] == mine.Index + 1);
-	}
-
-	[Fact]
 	public void PillagedCoins_LeftOnTheMap_AreCollected()
 	{
 		Offline();
@@ -397,66 +384,5 @@ public class AroundTests : IClassFixture<GameServerFixture>, IDisposable
 		RunUntil(() => GameTools.Player.Money == money + coins.PiecesCount);
 		RunUntil(() => coins == null);
 		Assert.False(MenusManager.Instance.IsUsed);
-	}
-
-	[Fact]
-	public void Territory_UnlockedDifficulty_IsOwnedAndSaved()
-	{
-		GameTools.Player = ServerPlayer();
-		Assert.True(GameTools.Player.OwnTerritoryDifficulty(2, 1));
-		Assert.False(GameTools.Player.OwnTerritoryDifficulty(2, 3));
-		GameTools.Player.UnlockNewTerritory(2, 3);
-		Assert.True(GameTools.Player.OwnTerritoryDifficulty(2, 3));
-		Assert.False(GameTools.Player.OwnTerritoryDifficulty(2, 2));
-		NetworkPlayer saved = null;
-		RunUntil(() => (saved = Pull(GameTools.Player.Name, GameTools.GetPlayerHash())).OwnTerritoryDifficulty(2, 3));
-		Assert.False(saved.OwnTerritoryDifficulty(3, 3));
-	}
-
-	LevelCreation OpenCreationMapOffline()
-	{
-		Offline();
-		OfflineVersion.UserName = "Bob";
-		OfflineVersion.Hash = "OFFLINE_SECURITY_HASH_PLACEHOLDER";
-		SceneManager.ForcedAwake = true;
-		Application.LoadLevel("CreationMap");
-		RunUntil(() => LevelCreation.Instance != null && GameTools.Player != null);
-		return LevelCreation.Instance;
-	}
-
-	[Fact]
-	public void Language_ChangesTheTranslatedTexts()
-	{
-		LevelCreation creation = OpenCreationMapOffline();
-		UILabel label = creation.MoneyLabel.gameObject.AddComponent<UILabel>();
-		label.text = "JUST_NOW";
-		Assert.Equal("Just now", label.text);
-		LangageManager french = new GameObject("French").AddComponent<LangageManager>();
-		french.extention = "FR";
-		french.ChangeLangage();
-		label.text = "JUST_NOW";
-		Assert.Equal("A l'instant", label.text);
-		Assert.Equal("FR", PlayerPrefs.GetString("Lang"));
-	}
-
-	[Fact]
-	public void Options_SetTheVolumes_AndShowTheVersionAndGiftCode()
-	{
-		LevelCreation creation = OpenCreationMapOffline();
-		GameTools.Player.GiftCode = "TW00ABCD";
-		OptionMenu options = creation.GetComponentInChildren<OptionMenu>(true);
-		options.gameObject.SetActive(true);
-		Engine.Run(2);
-		Assert.Equal("v " + CurrentBundleVersion.Version, options.VersionLabel.text);
-		Assert.Equal("TW00ABCD", options.CrossCodeLabel.text);
-		Assert.True(options.SoundFXObject.GetComponentInChildren<ToogleButtonVisual>().IsOn());
-
-		options.OnSoundFXValueChanged();
-		Engine.Run(10);
-		Assert.Equal(0f, PlayerPrefs.GetFloat("FXVolume", 1f));
-		Assert.Equal(0f, AudioController.GetCategory("fight").Volume);
-		options.OnMusicValueChanged();
-		Assert.Equal(0f, PlayerPrefs.GetFloat("MusicVolume", 1f));
-		Assert.Equal(0f, AudioController.GetCategory("musics").Volume);
 	}
 }

@@ -36,13 +36,15 @@ public class FlowTests : IDisposable
 
 		string[] path = { "Splash", "Intro", "Video", "scene_tuto_micro", "Login", "Splash", "Intro", "CreationMap", "Loading", "LevelAttack",
 			"VersusScene", "Level_Easy_0", "Scoring", "Loading", "LevelAttack", "VersusScene", "Level_Easy_0", "Scoring",
-			"Empty_Scene", "CreationMap", "LevelAttack", "VersusScene", "Level_Easy_0", "BossRetry" };
+			"Empty_Scene", "CreationMap", "LevelAttack", "VersusScene", "Level_Easy_0", "BossRetry", "Splash", "Intro", "CreationMap", "Splash" };
 		int next = 0;
 		foreach (string scene in Play.Reached)
 			if (next < path.Length && scene == path[next])
 				next++;
 		Assert.True(next == path.Length, "reached " + string.Join(" > ", Play.Reached) + ", missing " + path.ElementAtOrDefault(next));
-		Assert.True(ScoringLevel.Win == false && ClassicGameplay.Instance.State == ClassicGameplay.GameState.GameOver);
+		// The boss challenge was lost (BossRetry), then the player logged out from the map's options.
+		Assert.False(ScoringLevel.Win);
+		Assert.Equal("", GameTools.GetPlayerPseudo());
 		// Each fight's scoring read that fight's history alone.
 		Assert.DoesNotContain(Engine.Errors, e => e.Contains("GameHistories.Count > 1"));
 	}

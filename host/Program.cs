@@ -262,12 +262,57 @@ namespace TactileWarsHost
 			yield return Press("QuitButton");
 			yield return Scene("Empty_Scene");
 			yield return Scene("CreationMap");
+			yield return MapWindows();
 
 			// A boss challenge on that second area, lost: the boss retry screen shows over the fight.
 			Opponent();
 			ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.Challenge;
 			yield return AttackArea(false, 2, false);
 			yield return Until("BossRetry shown", () => s_shown.Contains("BossRetry"), 30f);
+		}
+
+		// Back on the map: the collection (the won cards collected as it closes), the achievements (an unlocked one's reward
+		// collected) and the ranking (the league's best, then the friends' plate), each opened from the front menu and closed.
+		static IEnumerator MapWindows()
+		{
+			yield return Until("headquarters map active", () => LevelCreation.Instance != null && LevelCreation.Instance.gameObject.activeInHierarchy && GameTools.Player != null);
+			if (GameTools.Player.Collection.UnlockedPartCount() > 0)
+			{
+				yield return Press("CollectionMenuButton");
+				yield return Press("TabFame");
+				yield return Press("TabAttack");
+				yield return Press("CollectionCloseButton");
+				yield return Until("the won cards collected", () => !CollectionManager.HasJustUnlockedCard(CollectionCategory.Attack));
+			}
+			else
+				Debug.Log("[play] no card won: the collection's button stays off");
+
+			yield return Press("SuccesMenuButton");
+			List<SuccessUIContainer> boards = LevelCreation.Instance.SuccesMenu.GetComponentInChildren<SuccesGridManager>().Containers;
+			Func<IEnumerable<SuccessUIContainer>> shown = () => boards.Where(b => b.gameObject.activeInHierarchy).Take(2);
+			yield return Until("achievements listed with their progress", () => shown().Count() == 2 && shown().All(b => !string.IsNullOrEmpty(b.ProgressLabel.text)));
+			foreach (SuccessUIContainer board in shown())
+				Debug.Log("[play] achievement " + board.SuccesComponent.ID + ": " + board.SuccesComponent.State + ", progress \"" + board.ProgressLabel.text + "\"");
+			SuccessUIContainer unlocked = boards.Find(b => b.gameObject.activeInHierarchy && b.SuccesComponent.State == SuccesState.Unlocked);
+			if (unlocked != null)
+			{
+				yield return Press("RewardButton", () => unlocked.RewardButton.gameObject);
+				Debug.Log("[play] achievement " + unlocked.SuccesComponent.ID + " reward collected: " + unlocked.SuccesComponent.State);
+			}
+			yield return Press("SuccesCloseButton");
+
+			RankingPanelController ranking = LevelCreation.Instance.RankingPanel;
+			RankingUIEntryContainer first = null;
+			yield return Press("RankingMenuButton");
+			yield return Until("the league's best players", () => ranking.ListPanel.gameObject.activeInHierarchy
+				&& (first = ranking.Grid.transform.Find("Entry_001").GetComponent<RankingUIEntryContainer>()).gameObject.activeSelf && !string.IsNullOrEmpty(first.GetPlayerName()));
+			Debug.Log("[play] ranking: " + first.RankLabel.text + ". " + first.NameLabel.text + " " + first.EloLabel.text);
+			for (int frame = 0; frame < 70; frame++)
+				yield return null;
+			yield return Press("Plate4");
+			yield return Until("the friends' plate", () => first.NameLabel.text == "Invite_Friends", 5f);
+			yield return Press("CloseButton", () => ranking.CloseButton.gameObject);
+			yield return Until("the map's front menu back", () => LevelCreation.Instance.FrontMenu.activeSelf, 5f);
 		}
 
 		static IEnumerator Chest()

@@ -32,6 +32,7 @@ public class LevelCreation : MacroLevelCommon
 	public GameObject ShopMenu;
 	public GameObject WorkshopMenu;
 	public RankingPanelController RankingPanel;
+	public UIPanel SuccesMenu;
 	public CollectionManagerUI CollectionUI;
 	public GameObject DebriefItemsParent;
 	public DefenderScore Debrief;
@@ -295,6 +296,54 @@ public class LevelCreation : MacroLevelCommon
 	{
 		SetActive(CollectionMenu, false);
 		State = LevelCreationState.Idle;
+	}
+
+	// The front menu's collection button.
+	public void ShowCollection()
+	{
+		ShowMenu(CollectionMenu);
+	}
+
+	// The front menu's achievements button: the list is made on the first opening, on the category with an unlocked one.
+	public void ShowSucces()
+	{
+		ShowMenu(SuccesMenu.gameObject);
+		SuccesGridManager grid = SuccesMenu.GetComponentInChildren<SuccesGridManager>();
+		if (grid.Containers == null)
+			SuccesMenu.GetComponent<SuccesManagerUI>().PopulatePanel(SuccesMenu);
+		grid.ShowCategory(SuccesManager.Instance.GetUnlockedInCategory());
+	}
+
+	public void HideSucces()
+	{
+		HideMenu(SuccesMenu.gameObject);
+	}
+
+	// The front menu's ranking button: once its plates have started, the player's league is asked for.
+	public void ShowRanking()
+	{
+		ShowMenu(RankingPanel.gameObject);
+		StartCoroutine(SelectPlayerLeague());
+	}
+
+	IEnumerator SelectPlayerLeague()
+	{
+		yield return null;
+		PlateButton.TimerRankingOpen = Time.realtimeSinceStartup;
+		RankingPanel.InitializePlates();
+		RankingPanel.CallAwake();
+	}
+
+	public void HideRanking()
+	{
+		HideMenu(RankingPanel.gameObject);
+	}
+
+	void HideMenu(GameObject menu)
+	{
+		SetActive(menu, false);
+		State = LevelCreationState.Idle;
+		OnHideFrontMenu();
 	}
 
 	public void OnHideFrontMenu()

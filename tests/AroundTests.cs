@@ -122,11 +122,6 @@ public class AroundTests : IClassFixture<GameServerFixture>, IDisposable
 		return LevelCreation.Instance;
 	}
 
-	static CollectionBoard Board(string itemID)
-	{
-		return Array.Find(LevelCreation.Instance.CollectionUI.GetComponentsInChildren<CollectionBoard>(true), b => b.Item.ID == itemID);
-	}
-
 	static SceneIntro TitleScreenReady()
 	{
 		Application.LoadLevel("Intro");
@@ -278,48 +273,6 @@ public class AroundTests : IClassFixture<GameServerFixture>, IDisposable
 	}
 
 	[Fact]
-	public void Collection_ShowsCategories_CollectsNewCards_AndEquipsATitleAndAMedal()
-	{
-		OpenCreationMap();
-		GameTools.Player.Collection.UnlockSpecificCard(200, 0);
-		GameTools.Player.Collection.UnlockSpecificCard(250, 0);
-		Assert.True(CollectionManager.HasJustUnlockedCard(CollectionCategory.Fame));
-		LevelCreation.Instance.CollectionMenu.SetActive(true);
-		Find<GridCollection>().ShowCategory(CollectionCategory.Fame);
-		Assert.True(Board("200").gameObject.activeSelf);
-		Assert.False(Board("13").gameObject.activeSelf);
-
-		Board("200").ClicEquipButton();
-		Board("250").ClicEquipButton();
-		Assert.True(Board("200").GetEquipState());
-		Engine.Run(5);
-		NetworkPlayer saved = null;
-		RunUntil(() => (saved = Pull(GameTools.Player.Name, GameTools.GetPlayerHash())).CurrentTitle == 200);
-		Assert.Contains(250, saved.GetAllMedals());
-
-		LevelCreation.Instance.StartCoroutine(Find<CollectionRoot>().OnClose());
-		Engine.Run(5);
-		Assert.False(CollectionManager.HasJustUnlockedCard(CollectionCategory.Fame));
-		NoErrors();
-	}
-
-	[Fact]
-	public void Achievement_Progresses_Unlocks_GivesItsReward_AndIsSaved()
-	{
-		OpenCreationMap();
-		Success maps = SuccesManager.Instance.Successes.Find(x => x.ID == "AA016");
-		Assert.Equal(SuccesState.Locked, maps.State);
-		SuccesManager.Instance.AddVarData("AA016", 1);
-		RunUntil(() => maps.State == SuccesState.Unlocked);
-		int medals = ScoringLevel.MedalToAdd;
-		maps.OnCollectReward();
-		Assert.Equal(medals + 20, ScoringLevel.MedalToAdd);
-		Assert.Equal(1, maps.CurrentStep);
-		SuccesManager.Instance.PushToDataBase();
-		RunUntil(() => JSON.Parse(Pull(GameTools.Player.Name, GameTools.GetPlayerHash()).UnlockedSuccesDescription)?["AA016"]?["current_step"]?.AsInt == 1);
-	}
-
-	[Fact]
 	public void DailyQuest_Advances_UntilItsCountIsReached()
 	{
 		Offline();
@@ -333,19 +286,6 @@ public class AroundTests : IClassFixture<GameServerFixture>, IDisposable
 		Assert.Equal(100, GameTools.Player.DailyQuestManager.VariableCount);
 		Assert.Equal(1, GameTools.Player.DailyQuestManager.State);
 		new DailyQuestEnableNode().UnApplyEffect();
-	}
-
-	[Fact]
-	public void Ranking_ShowsTheLeagueTops()
-	{
-		OpenCreationMap();
-		RankingPanelController panel = LevelCreation.Instance.RankingPanel;
-		panel.CallAwake();
-		RankingUIEntryContainer first = panel.Grid.transform.Find("Entry_001").GetComponent<RankingUIEntryContainer>();
-		RunUntil(() => panel.ListPanel.gameObject.activeSelf && !string.IsNullOrEmpty(first.GetPlayerName()));
-		Assert.Equal("1", first.RankLabel.text);
-		Assert.Equal(first.GetPlayerName(), first.NameLabel.text);
-		NoErrors();
 	}
 
 	[Fact]

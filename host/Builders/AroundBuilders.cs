@@ -35,7 +35,7 @@ namespace TactileWarsHost.Builders
 			Engine.RegisterPrefab("Resources/Macro3/MacroBooster", BuildMacroBooster);
 			Engine.RegisterPrefab("Resources/Macro3/BoosterReward", () => new GameObject("BoosterReward").AddComponent<MapCreationBoosterReward>().gameObject);
 			Engine.RegisterPrefab("Resources/Macro3/PillagingPiece", BuildPillagingPiece);
-			Engine.RegisterPrefab("Resources/Collection/CollectionBoard", () => new GameObject("CollectionBoard").AddComponent<CollectionBoard>().gameObject);
+			Engine.RegisterPrefab("Resources/Collection/CollectionBoard", MapWindowsBuilders.CollectionBoard);
 			Engine.RegisterPrefab("Resources/Shop/ShopBuyKey", () =>
 			{
 				GameObject go = new GameObject("ShopBuyKey");
@@ -117,11 +117,10 @@ namespace TactileWarsHost.Builders
 			foreach (string pastille in new[] { "DebriefPastilleRoot", "CollecPastilleRoot", "SuccesPastilleRoot" })
 				Child(front, pastille);
 			creation.DebriefItemsParent = Child(map, "DebriefItems");
-			creation.CollectionMenu = Child(map, "Collection", false);
-			creation.CollectionUI = creation.CollectionMenu.AddComponent<CollectionManagerUI>();
-			creation.CollectionMenu.AddComponent<CollectionRoot>();
-			creation.CollectionUI.Grid = Child<GridCollection>(creation.CollectionMenu, "Grid");
+			MapWindowsBuilders.Collection(creation, map, front);
+			MapWindowsBuilders.Succes(creation, map, front);
 			creation.RankingPanel = Ranking(map);
+			MapWindowsBuilders.RankingOpener(map, front);
 			Boosters(map);
 			Options(map);
 			for (int areaId = 1; areaId <= 2; areaId++)
@@ -195,7 +194,8 @@ namespace TactileWarsHost.Builders
 			options.VersionLabel = Child<UILabel>(go, "Version");
 		}
 
-		// The ranking window: the league plates, the list of the league's best players and the player's own line.
+		// The ranking window, closed until the front menu opens it: the league plates (the last one the friends'), the list
+		// of the league's best players, the player's own line and the close button.
 		static RankingPanelController Ranking(GameObject map)
 		{
 			GameObject go = Child(map, "RankingTweenPanel", false);
@@ -208,11 +208,13 @@ namespace TactileWarsHost.Builders
 			panel.OutOfListPersoContainer = Child(go, "OutOfList");
 			RankingEntry(panel.OutOfListPersoContainer);
 			panel.CloseButton = Child<UIButton>(go, "CloseButton");
+			FlowBuilders.Message(panel.CloseButton.gameObject, map, "HideRanking");
 			panel.PlateLeague = new List<PlateButton>();
 			for (int league = 0; league < 5; league++)
 			{
 				PlateButton plate = Child<PlateButton>(go, "Plate" + league);
 				plate.gameObject.AddComponent<UISprite>();
+				FlowBuilders.Message(plate.gameObject, plate.gameObject, "OnClic");
 				Child(plate.gameObject, "outline_BG", false);
 				plate.Indicator = Child(plate.gameObject, "Indicator");
 				plate.Indicator.AddComponent<UISprite>();
@@ -227,7 +229,6 @@ namespace TactileWarsHost.Builders
 				plate.Plate4 = panel.PlateLeague[3];
 				plate.Plate5 = panel.PlateLeague[4];
 			}
-			go.SetActive(true);
 			return panel;
 		}
 

@@ -1,0 +1,164 @@
+using static TestEngine;
+using System;
+using System.Linq;
+using System.Net.Http;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+
+// The headquarters map's windows (collection, achievements, ranking), reached from the Splash by a returning player's
+// presses, against the game-server stand-in.
+[Collection("Engine")]
+public class MapWindowsTests : IClassFixture<GameServerFixture>, IDisposable
+{
+	readonly GameServerFixture m_server;
+	string m_name, m_hash;
+
+	public MapWindowsTests(GameServerFixture server)
+	{
+		m_server = server;
+		FreshOnline(server.Url);
+	}
+
+	public void Dispose()
+	{
+		GameTools.Player = null;
+	}
+
+	JSONNode Post(string route, string body)
+	{
+		using var http = new HttpClient();
+		return JSON.Parse(http.PostAsync(m_server.Url + "/json/TactileWars/v1/" + route, new StringContent(body)).Result.Content.ReadAsStringAsync().Result);
+	}
+
+	// A player past the tutorial, saved on the server and on this device, with his achievements' records changed as given.
+	void ReturningPlayer(params (string id, int step, int state, int variable)[] achievements)
+	{
+		m_name = "W" + Guid.NewGuid().ToString("N").Substring(0, 8);
+		m_hash = Guid.NewGuid().ToString("N");
+		int id = Post("Player/Create", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\",\"color\":2}")["id"].AsInt;
+		JSONNode success = JSON.Parse(Post("Player/Get", "{\"player_to_get\":\"" + m_name + "\"}")["success"]);
+		foreach (var a in achievements)
+			success[a.id] = JSON.Parse("{\"current_step\":" + a.step + ",\"state_id\":" + a.state + ",\"local_variable\":" + a.variable + "}");
+		JSONClass fields = new JSONClass { ["tutorial_step"] = new JSONData(50), ["success"] = new JSONData(success.ToString()) };
+		Post("Player/Update", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\",\"fields\":" + fields + "}");
+		PlayerPrefs.SetString("Pseudo", m_name);
+		PlayerPrefs.SetString("Hash", m_hash);
+		PlayerPrefs.SetInt("PlayerID", id);
+	}
+
+	JSONNode Saved() => Post("Player/Get", "{\"player_to_get\":\"" + m_name + "\"}");
+
+	// The game started: the title screen's Start, then the headquarters map.
+	static void FromTheSplash()
+	{
+		GameTools.Player = null;
+		Application.LoadLevel("Splash");
+		RunUntilAnswered(() => UnityEngine.Object.FindObjectOfType<SceneIntro>()?.UIRoot.activeInHierarchy == true);
+		Press("Start");
+		RunUntilAnswered(() => LevelCreation.Instance != null && LevelCreation.Instance.gameObject.activeInHierarchy
+			&& GameTools.Player != null && GameTools.Player.Collection != null);
+		Engine.Run(5);
+	}
+
+	static void Press(string name, Func<GameObject> find = null)
+	{
+		find = find ?? (() => GameObject.Find(name));
+		RunUntil(() => UICamera.Click(find()), "no button " + name);
+	}
+
+	static GameObject BoardPart(string itemID, string part)
+	{
+		return Array.Find(LevelCreation.Instance.CollectionUI.GetComponentsInChildren<CollectionBoard>(true), b => b.Item.ID == itemID).transform.Find(part).gameObject;
+	}
+
+	[Fact]
+	public void Collection_OpensOnceACardIsOwned_ShowsACategory_CollectsTheWonCards_AndEquipsATitleAndAMedal_KeptAfterARestart()
+	{
+		ReturningPlayer();
+		FromTheSplash();
+		Engine.Run(10);
+		Assert.False(UICamera.Click(GameObject.Find("CollectionMenuButton")));
+		// Cards a fight or a booster won him: a title, a medal and a mercenary's.
+		foreach (int item in new[] { 200, 250, 2 })
+			GameTools.Player.Collection.UnlockSpecificCard(item, 0);
+		Press("CollectionMenuButton");
+		Assert.True(LevelCreation.Instance.CollectionMenu.activeInHierarchy);
+		Assert.False(LevelCreation.Instance.FrontMenu.activeSelf);
+
+		Press("TabFame");
+		Assert.True(BoardPart("200", "EquipSwitch").activeInHierarchy);
+		Assert.False(BoardPart("02", "EquipSwitch").activeInHierarchy);
+		Press("TabAttack");
+		Assert.False(BoardPart("200", "EquipSwitch").activeInHierarchy);
+		Press("TabFame");
+		Press("EquipSwitch", () => BoardPart("200", "EquipSwitch"));
+		Press("EquipSwitch", () => BoardPart("250", "EquipSwitch"));
+		Assert.Equal(200, GameTools.Player.CurrentTitle);
+
+		Assert.True(CollectionManager.HasJustUnlockedCard(CollectionCategory.Fame));
+		Press("CollectionCloseButton");
+		RunUntil(() => !CollectionManager.HasJustUnlockedCard(CollectionCategory.Fame) && !CollectionManager.HasJustUnlockedCard(CollectionCategory.Attack));
+		Assert.False(LevelCreation.Instance.CollectionMenu.activeSelf);
+		Assert.True(LevelCreation.Instance.FrontMenu.activeSelf);
+
+		RunUntilAnswered(() => Saved()["current_title"].AsInt == 200 && Saved()["current_grade_medals"].Value.Contains("250"));
+		FromTheSplash();
+		Assert.Equal(200, GameTools.Player.CurrentTitle);
+		Assert.Contains(250, GameTools.Player.GetAllMedals());
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void Achievements_ShowTheirProgress_ByCategory_TheUnlockedOnesRewardIsCollectedAndSaved_AndAnUnlockPopsUp()
+	{
+		// AA016 and AD004 on their way to their second step; AA000 unlocked; AP018's count reached, unlocked on the map.
+		ReturningPlayer(("AA016", 1, 0, 4), ("AD004", 1, 0, 2), ("AA000", 0, 1, 1), ("AP018", 0, 0, 1));
+		FromTheSplash();
+		SuccesPanelEventListener popup = UnityEngine.Object.FindObjectOfType<SuccesPanelEventListener>();
+		RunUntil(() => popup.SuccesTitle.text == "AP018T");
+
+		Press("SuccesMenuButton");
+		var boards = LevelCreation.Instance.SuccesMenu.GetComponentInChildren<SuccesGridManager>().Containers;
+		Func<string, SuccessUIContainer> board = id => boards.FirstOrDefault(b => b.SuccesComponent.ID == id && b.gameObject.activeInHierarchy);
+		RunUntil(() => board("AA016") != null && board("AA016").ProgressLabel.text == "4/10");
+		Assert.Null(board("AD004"));
+		Press("TabDefence");
+		RunUntil(() => board("AD004") != null && board("AD004").ProgressLabel.text == "2/5");
+		Press("TabAttack");
+
+		int medals = ScoringLevel.MedalToAdd;
+		Press("RewardButton", () => board("AA000").RewardButton.gameObject);
+		Assert.Equal(medals + 20, ScoringLevel.MedalToAdd);
+		Assert.False(UICamera.Click(board("AA000").RewardButton.gameObject));
+		RunUntilAnswered(() => JSON.Parse(Saved()["success"])["AA000"]["state_id"].AsInt == 2);
+		Press("SuccesCloseButton");
+		Assert.False(LevelCreation.Instance.SuccesMenu.gameObject.activeSelf);
+		Assert.True(LevelCreation.Instance.FrontMenu.activeSelf);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void Ranking_ShowsTheLeaguesTopPlayersWithTheirElo_SwitchesToTheFriends_AndCloses()
+	{
+		ReturningPlayer();
+		FromTheSplash();
+		RankingPanelController panel = LevelCreation.Instance.RankingPanel;
+		Assert.False(panel.gameObject.activeSelf);
+		Press("RankingMenuButton");
+		JSONNode top = Post("Ladder/GetTopsByLeague", "{\"league\":0,\"limit\":50}")["list"][0];
+		Func<RankingUIEntryContainer> first = () => panel.Grid.transform.Find("Entry_001").GetComponent<RankingUIEntryContainer>();
+		RunUntilAnswered(() => panel.ListPanel.gameObject.activeSelf && first().gameObject.activeSelf && !string.IsNullOrEmpty(first().GetPlayerName()));
+		Assert.Equal("1", first().RankLabel.text);
+		Assert.Equal(top["player_name"].Value, first().NameLabel.text);
+		Assert.Equal(top["player_elo"].Value, first().EloLabel.text);
+
+		Engine.Run(60); // the plates take no press in the ranking's first 2 s
+		Press("Plate4");
+		Assert.Equal("Invite_Friends", first().NameLabel.text);
+		Press("CloseButton", () => panel.CloseButton.gameObject);
+		Assert.False(panel.gameObject.activeSelf);
+		Assert.True(LevelCreation.Instance.FrontMenu.activeSelf);
+		Assert.Empty(Engine.Errors);
+	}
+}

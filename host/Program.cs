@@ -206,26 +206,7 @@ namespace TactileWarsHost
 			yield return Fight(true);
 			yield return Until("tutorial's end (victory)", () => ClassicGameplay.Instance.State == ClassicGameplay.GameState.Victory, 5f);
 
-			// The login screen over the tutorial's end: the player picks his colour and his name, and joins, which names his
-			// account and takes him to his headquarters map. Offline the account is the device's (NetworkWrapperOffline's
-			// FinalizeAccount never answers), so the name is kept as the offline account keeps it.
-			yield return Until("login screen shows", () => Find<LoginSceneController>() != null && Find<LoginSceneController>().LoginPanel.activeInHierarchy, 10f);
-			LoginSceneController login = Find<LoginSceneController>();
-			if (!login.JoinButton.activeInHierarchy)
-				yield return Press("Color2");
-			string name = "Recruit" + DateTime.Now.ToString("HHmmss");
-			login.LoginInput.text = name;
-			yield return Press("JoinButton");
-			if (OfflineVersion.IsOffline)
-			{
-				OfflineVersion.UserName = name;
-				OfflineVersion.Hash = "OFFLINE_SECURITY_HASH_PLACEHOLDER";
-			}
-			else
-			{
-				yield return Scene("CreationMap", 20f);
-				yield return Until("the new player's headquarters map", () => LevelCreation.Instance != null && LevelCreation.Instance.gameObject.activeInHierarchy && GameTools.Player != null, 20f);
-			}
+			yield return Join();
 			// The game started again: a returning player, whom the title screen sends to his headquarters map.
 			Application.LoadLevel("Splash");
 			yield return Scene("Splash");
@@ -268,6 +249,46 @@ namespace TactileWarsHost
 			ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.Challenge;
 			yield return AttackArea(false, 2, false);
 			yield return Until("BossRetry shown", () => s_shown.Contains("BossRetry"), 30f);
+		}
+
+		// The login screen over the tutorial's end: the player picks his colour as soon as the panel shows, types names that
+		// the screen refuses (each shows its label; the join sends nothing) and, online, one another player already has
+		// (the server's reason shows), then his own, and joins, which names his account and takes him to his headquarters
+		// map, in the colour saved with it.
+		static IEnumerator Join()
+		{
+			yield return Until("login screen shows", () => Find<LoginSceneController>() != null && Find<LoginSceneController>().LoginPanel.activeInHierarchy, 10f);
+			LoginSceneController login = Find<LoginSceneController>();
+			yield return Press("Color2");
+			yield return Until("join button shows", () => login.JoinButton.activeInHierarchy);
+			foreach (string wrong in new[] { "Q", "Bad Name", "Abcdefghijklmn", "" })
+			{
+				login.LoginInput.text = wrong;
+				yield return Press("JoinButton");
+				for (int frame = 0; frame < 30; frame++)
+					yield return null;
+				if (Find<LoadingScreen>() != null || GameTools.GetPlayerPseudo() != "")
+					throw new TimeoutException("the name \"" + wrong + "\" was sent");
+				Debug.Log("[play] name \"" + wrong + "\" refused: LabelError \"" + login.LabelError.text + "\", nothing sent");
+			}
+			string name = "Recruit" + DateTime.Now.ToString("HHmmss");
+			if (!OfflineVersion.IsOffline)
+			{
+				// Another player, on another device, has already taken a name.
+				string taken = "Taken" + DateTime.Now.ToString("HHmmss");
+				using (var http = new System.Net.Http.HttpClient())
+					http.PostAsync(Environment.GetEnvironmentVariable("TACTILEWARS_SERVER") + "/json/TactileWars/v1/Player/Create",
+						new System.Net.Http.StringContent("{\"name\":\"" + taken + "\"}")).Wait();
+				login.LoginInput.text = taken;
+				yield return Press("JoinButton");
+				yield return Until("the server's answer to \"" + taken + "\"", () => login.LabelError.text != "", 20f);
+				Debug.Log("[play] name \"" + taken + "\" refused by the server: LabelError \"" + login.LabelError.text + "\"");
+			}
+			login.LoginInput.text = name;
+			yield return Press("JoinButton");
+			yield return Scene("CreationMap", 20f);
+			yield return Until("the new player's headquarters map", () => LevelCreation.Instance != null && LevelCreation.Instance.gameObject.activeInHierarchy && GameTools.Player != null, 20f);
+			Debug.Log("[play] " + GameTools.GetPlayerPseudo() + " joined in colour 2; his account's colour: " + GameTools.Player.ColorID);
 		}
 
 		static IEnumerator Chest()

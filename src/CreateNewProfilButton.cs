@@ -19,7 +19,11 @@ public class CreateNewProfilButton : MonoBehaviour
 		NetworkWrapper.Instance.FinalizeAccount(name, ColorSelector.SelectedColorIndex, (state, node) =>
 		{
 			if (state.Status == HttpServiceJSONCall.ConnectionStateStatus.Error)
+			{
+				if (node != null)
+					GetComponentInParent<LoginSceneController>().SendMessage("NewProfileError", node["reason"].Value);
 				return;
+			}
 			PlayerPrefs.SetString("Pseudo", name);
 			LoadingScreen.LoadLevel("CreationMap");
 		});

@@ -54,6 +54,7 @@ public class NetworkWrapperOffline : NetworkWrapper
 
     public override void FinalizeAccount(string username, int colorID, Action<HttpServiceJSONCall.ConnectionState, JSONNode> handler)
     {
+        OldCreateAccount(username, colorID, handler);
     }
 
     public override void GetArticleID(List<int> iList, Action<HttpServiceJSONCall.ConnectionState, JSONNode> handler)

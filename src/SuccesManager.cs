@@ -845,7 +845,7 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 				NeedUpdateSuccesPastille = true;
 			}
 			int asInt2 = jSONNode["local_variable"].AsInt;
-			SuccesVarDico.Add(succesByID.ID, asInt2);
+			SuccesVarDico[succesByID.ID] = asInt2;
 			CallVerifySucces(succesByID.ID, asInt2);
 			succesByID.NeedRefreshVisual = true;
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using TactileWarsHost;
 using UnityEngine;
@@ -34,7 +35,7 @@ public class FlowTests : IDisposable
 		}
 		Assert.True(Play.Failure == null, Play.Failure);
 
-		string[] path = { "Splash", "Intro", "Video", "scene_tuto_micro", "Login", "Splash", "Intro", "CreationMap", "Loading", "LevelAttack",
+		string[] path = { "Splash", "Intro", "Video", "scene_tuto_micro", "Login", "CreationMap", "Splash", "Intro", "CreationMap", "LevelAttack",
 			"VersusScene", "Level_Easy_0", "Scoring", "Loading", "LevelAttack", "VersusScene", "Level_Easy_0", "Scoring",
 			"Empty_Scene", "CreationMap", "LevelAttack", "VersusScene", "Level_Easy_0", "BossRetry" };
 		int next = 0;
@@ -43,6 +44,11 @@ public class FlowTests : IDisposable
 				next++;
 		Assert.True(next == path.Length, "reached " + string.Join(" > ", Play.Reached) + ", missing " + path.ElementAtOrDefault(next));
 		Assert.True(ScoringLevel.Win == false && ClassicGameplay.Instance.State == ClassicGameplay.GameState.GameOver);
+		// The name joined with came back after the restart, his map read his achievements again, and the won attack's
+		// score is written under his name.
+		Assert.StartsWith("Recruit", OfflineVersion.UserName);
+		Assert.DoesNotContain(Engine.Errors, e => e.Contains("SuccesManager.ReadDescription"));
+		Assert.StartsWith(OfflineVersion.UserName + "/-/", File.ReadAllText(Path.Combine(Application.persistentDataPath, "scores.txt")));
 		// Each fight's scoring read that fight's history alone.
 		Assert.DoesNotContain(Engine.Errors, e => e.Contains("GameHistories.Count > 1"));
 	}

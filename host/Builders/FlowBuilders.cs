@@ -17,7 +17,8 @@ namespace TactileWarsHost.Builders
 		static void BuildLogin()
 		{
 			LoginSceneController login = new GameObject("LoginRoot").AddComponent<LoginSceneController>();
-			login.LoginPanel = AroundBuilders.Child(login.gameObject, "LoginPanel");
+			// The panel and the join button are hidden in the scene: Start hides them, StartDelay and Update show them.
+			login.LoginPanel = AroundBuilders.Child(login.gameObject, "LoginPanel", false);
 			login.SelectorGrid = AroundBuilders.Child<UIGrid>(login.LoginPanel, "SelectorGrid");
 			for (int i = 0; i < 6; i++)
 				AroundBuilders.Child<ColorSelector>(login.SelectorGrid.gameObject, "Color" + i).ColorIndex = i;
@@ -25,9 +26,13 @@ namespace TactileWarsHost.Builders
 			login.LabelError = AroundBuilders.Child<UILabel>(login.LoginPanel, "LabelError");
 			login.NameTextField = AroundBuilders.Child(login.LoginPanel, "NameTextField");
 			login.LoginInput = login.NameTextField.AddComponent<UIInput>();
+			// The name field tells the controller of each change of its text.
+			login.LoginInput.eventReceiver = login.gameObject;
+			login.LoginInput.changeFunctionName = "OnTextChanged";
 			login.NewProfilButton = AroundBuilders.Child<CreateNewProfilButton>(login.LoginPanel, "JoinButton");
 			login.NewProfilButton.LoginInput = login.LoginInput;
 			login.JoinButton = login.NewProfilButton.gameObject;
+			login.JoinButton.SetActive(false);
 		}
 
 		// Ties a button to its handler, as the scenes do in the inspector: a click sends 'function' to 'target'.

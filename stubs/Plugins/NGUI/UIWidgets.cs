@@ -1,6 +1,6 @@
 // Stand-in for NGUI's widgets and panels (UIWidget, UISprite, UIAtlas, UILabel, UIFont, UITexture, UIPanel, UIRoot,
 // UISlider, UIInput, UIPopupList, UIScrollBar) with this game's UILabel additions: they hold their text, sprite,
-// colour, alpha, depth and size; nothing is drawn.
+// colour, alpha, depth and size; UIInput tells its receiver of each change of its text; nothing is drawn.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -130,6 +130,9 @@ public class UISlider : MonoBehaviour
 public class UIInput : MonoBehaviour
 {
 	public UILabel label;
+	// Told of each change of the text: changeFunctionName is sent to eventReceiver with the text as it was.
+	public GameObject eventReceiver;
+	public string changeFunctionName;
 	string m_text = "";
 
 	public string text
@@ -137,8 +140,11 @@ public class UIInput : MonoBehaviour
 		get => m_text;
 		set
 		{
+			string old = m_text;
 			m_text = value ?? "";
 			if (label != null) label.text = m_text;
+			if (m_text != old && eventReceiver != null && !string.IsNullOrEmpty(changeFunctionName))
+				eventReceiver.SendMessage(changeFunctionName, old, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }

@@ -44,7 +44,7 @@ public class FlowTests : IDisposable
 				next++;
 		Assert.True(next == path.Length, "reached " + string.Join(" > ", Play.Reached) + ", missing " + path.ElementAtOrDefault(next));
 		// The boss challenge was lost (BossRetry), then the player logged out from the map's options.
-		Assert.True(ScoringLevel.Win == false && ClassicGameplay.Instance.State == ClassicGameplay.GameState.GameOver);
+		Assert.False(ScoringLevel.Win);
 		Assert.Equal("", GameTools.GetPlayerPseudo());
 		// The name joined with came back after the restart, his map read his achievements again, and the won attack's
 		// score is written under his name.

@@ -122,6 +122,9 @@ public class LevelCreation : MacroLevelCommon
 		ColorTool.SetColorForCreationMap();
 		MusicsManager.Instance.PlayNormalMusic(Application.loadedLevelName);
 		RefreshLabels();
+		// The loading screen that brought the map (LoadingScreen.LoadLevel("CreationMap")) waits for it to be ready.
+		if (LoadingScreen.Instance != null)
+			StartCoroutine(LoadingScreen.Instance.EndLoading());
 	}
 
 	// Puts the saved items back on their tiles.

@@ -35,7 +35,7 @@ public class FlowTests : IDisposable
 		}
 		Assert.True(Play.Failure == null, Play.Failure);
 
-		string[] path = { "Splash", "Intro", "Video", "scene_tuto_micro", "Login", "CreationMap", "Splash", "Intro", "CreationMap", "LevelAttack",
+		string[] path = { "Splash", "Intro", "Video", "scene_tuto_micro", "Login", "CreationMap", "Splash", "Intro", "CreationMap", "Loading", "LevelAttack",
 			"VersusScene", "Level_Easy_0", "Scoring", "Loading", "LevelAttack", "VersusScene", "Level_Easy_0", "Scoring",
 			"Empty_Scene", "CreationMap", "LevelAttack", "VersusScene", "Level_Easy_0", "BossRetry", "Splash", "Intro", "CreationMap", "Splash" };
 		int next = 0;

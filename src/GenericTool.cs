@@ -84,11 +84,10 @@ public static class GenericTool
 		return null;
 	}
 
-	// Puts an NGUI widget under parent, keeping the parent's layer and unit scale.
+	// Puts an NGUI widget under parent where it stands, keeping the parent's layer and unit scale.
 	public static void SetParentNGUI(GameObject child, GameObject parent)
 	{
 		child.transform.parent = parent.transform;
-		child.transform.localPosition = Vector3.zero;
 		child.transform.localRotation = Quaternion.identity;
 		child.transform.localScale = Vector3.one;
 		child.layer = parent.layer;

@@ -65,6 +65,24 @@ public class BattleTests : IDisposable
 		Run(2);
 	}
 
+	// A tap on a widget of the battle's UI (a leader's bubble, a medal, a power-up) where it shows on the screen.
+	internal static void Tap(Component widget)
+	{
+		Input.SetMousePosition(UI.Instance.CameraUI.WorldToScreenPoint(widget.transform.position));
+		Input.SetMouseButton(0, true);
+		Run(2);
+		Input.SetMouseButton(0, false);
+		Run(1);
+	}
+
+	// The beaten leaders' bubbles that show, each tapped.
+	internal static void TapBubbles()
+	{
+		foreach (PrisonnerSoldier bubble in UnityEngine.Object.FindObjectsOfType<PrisonnerSoldier>())
+			if (bubble != null)
+				Tap(bubble);
+	}
+
 	[Fact]
 	public void BattleStartsWithTheSquadAtStartAndTheDefendersItems()
 	{
@@ -127,7 +145,9 @@ public class BattleTests : IDisposable
 			Squad other = Player == first ? second : first;
 			Drag(other.CenterOfMass);
 			Assert.Same(other, Player);
-			Vector3 target = other.CenterOfMass + new Vector3(-15f, 0f, 10f);
+			Vector3 away = other.CenterOfMass - (other == first ? second : first).CenterOfMass;
+			away.y = 0f;
+			Vector3 target = other.CenterOfMass + away.normalized * 15f;
 			Drag(target);
 			Run(120);
 			Assert.True(Vector3.Distance(other.CenterOfMass, target) < 4f, "the squad went to " + other.CenterOfMass);
@@ -149,16 +169,17 @@ public class BattleTests : IDisposable
 		int total = ScoringLevel.LocalTotalSoldier;
 		int current = ScoringLevel.LocalCurrentSolidier;
 		ClassicGameplay.Instance.AddSoldiers(Player, 30);
-		SoldiersManager.Instance.MoveCurrentSquad(GameObject.Find("CapturePoint").transform.position);
+		Vector3 point = GameObject.Find("CapturePoint").transform.position;
+		Drag(Player.CenterOfMass, Vector3.Lerp(Player.CenterOfMass, point, 0.5f), point);
 
 		// The beaten leaders are captured as their bubbles show (the player taps them).
 		RunUntil(() =>
 		{
-			foreach (PrisonnerSoldier prisonner in UnityEngine.Object.FindObjectsOfType<PrisonnerSoldier>())
-				prisonner.ClickPrisonner();
+			TapBubbles();
 			return ClassicGameplay.Instance.State != ClassicGameplay.GameState.Playing;
 		}, 2400);
 		Assert.Equal(ClassicGameplay.GameState.Victory, ClassicGameplay.Instance.State);
+		Assert.Contains(GameObject.Find("TotalRank").GetComponent<UILabel>().text, new[] { "S", "A", "B", "C", "D" });
 		Assert.True(ScoringLevel.Win);
 		Assert.True(AttackState.Instance.Victory);
 		Assert.Equal(total + 30, ScoringLevel.LocalTotalSoldier);
@@ -176,6 +197,8 @@ public class BattleTests : IDisposable
 		Assert.False(ScoringLevel.Win);
 		Assert.False(AttackState.Instance.Victory);
 		RunUntil(() => UnityEngine.Object.FindObjectOfType<ScoringLevel>() != null, 300);
+		// No retry while the score counts: the walk shows it at its end.
+		Assert.False(UICamera.Click(UnityEngine.Object.FindObjectOfType<ScoringLevel>().RetryButton));
 	}
 
 	[Fact]
@@ -195,15 +218,24 @@ public class BattleTests : IDisposable
 			int enemySquads = SoldiersManager.Instance.SquadCount;
 
 			PowerUpsManager.Instance.DropChance = 100;
-			foreach (PrisonnerSoldier prisonner in UnityEngine.Object.FindObjectsOfType<PrisonnerSoldier>())
-				prisonner.ClickPrisonner();
+			TapBubbles();
 			Run(60);
 
 			Assert.True(SoldiersManager.Instance.SquadCount <= enemySquads - 2);
 			Assert.True(ScoringLevel.LocalComboCount >= 1);
 			Assert.True(PowerUpsManager.Instance.DroppedPowerUp);
-			Assert.Single(ClassicGameplay.Instance.MedalsParent.GetComponentsInChildren<PowerUp>());
-			Assert.True(ClassicGameplay.Instance.MedalsParent.transform.childCount > 1, "medals beside the power-up");
+			PowerUp powerUp = Assert.Single(ClassicGameplay.Instance.MedalsParent.GetComponentsInChildren<PowerUp>());
+			Medal medal = ClassicGameplay.Instance.MedalsParent.GetComponentInChildren<Medal>();
+			Assert.NotNull(medal);
+
+			// The medal and the power-up taken by a tap where they show: the power-up speeds the squad's fire.
+			Tap(medal);
+			Assert.False(medal.GetComponent<Collider>().enabled, "the medal was not taken");
+			float rate = Player.TeamInformation.ShootRate;
+			Tap(powerUp);
+			Assert.True(powerUp == null, "the power-up was not taken");
+			Assert.Equal(PowerUpsManager.PowerUpsType.ShootFrequency, PowerUpsManager.Instance.PowerUpActual);
+			Assert.Equal(rate / 2f, Player.TeamInformation.ShootRate);
 		}
 		finally
 		{
@@ -290,7 +322,7 @@ public class BattleTests : IDisposable
 			// On screen, out of the soldiers' range.
 			Squad enemy = SoldiersManager.Instance.CreateASquadOf(null, 1, Player.CenterOfMass + new Vector3(16f, 0f, -16f), FormationsManager.QuadFormation(4), 0, false);
 
-			ClassicGameplay.Instance.SpawnPowerUp(Player.CenterOfMass).ClickMedal();
+			Tap(ClassicGameplay.Instance.SpawnPowerUp(Player.CenterOfMass));
 			TestEngine.RunUntil(() => enemy.Units.TrueForAll(unit => unit.IsDead), "the strike spared the enemies", 60);
 			Assert.Equal(9, Player.Count);
 		}
@@ -309,8 +341,7 @@ public class BattleTests : IDisposable
 			StartBattle(0);
 			float rate = Player.TeamInformation.ShootRate;
 
-			ClassicGameplay.Instance.SpawnPowerUp(Player.CenterOfMass).ClickMedal();
-			Run(2);
+			Tap(ClassicGameplay.Instance.SpawnPowerUp(Player.CenterOfMass));
 			Assert.Equal(PowerUpsManager.PowerUpsType.ShootFrequency, PowerUpsManager.Instance.PowerUpActual);
 			Assert.Equal(rate / 2f, Player.TeamInformation.ShootRate);
 

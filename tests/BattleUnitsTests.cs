@@ -203,8 +203,7 @@ public class BattleUnitsTests : IDisposable
 		Squad player = SoldiersManager.Instance.CurrentSquad;
 		float rate = player.TeamInformation.ShootRate;
 
-		ClassicGameplay.Instance.SpawnPowerUp(player.CenterOfMass, true).ClickMedal();
-		Engine.Step(1f / 30f);
+		BattleTests.Tap(ClassicGameplay.Instance.SpawnPowerUp(player.CenterOfMass, true));
 		Assert.Equal(PowerUpsManager.PowerUpsType.ShootFrequency, manager.PowerUpActual);
 		Assert.Equal(rate / shootRate.Value, player.TeamInformation.ShootRate, 4);
 		Assert.Equal(player.FirstUnit.UnitDefaultSizeX * 1.5f, player.FirstUnit.UnitSizeX, 4);

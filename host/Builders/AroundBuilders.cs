@@ -496,6 +496,7 @@ namespace TactileWarsHost.Builders
 			go.AddComponent<SpriteAnimable>();
 			go.AddComponent<Piece>();
 			Child<UISprite>(go, "Sprite");
+			BattleBuilders.Tappable(go, 40f);
 			return go;
 		}
 
@@ -506,7 +507,7 @@ namespace TactileWarsHost.Builders
 			GameObject root = new GameObject("scoring");
 			root.AddComponent<UIPlayTween>();
 			root.AddComponent<TweenScale>().enabled = false;
-			foreach (string label in new[] { "XPCount", "MedalCount", "EloCount", "EloSign", "TotalRank" })
+			foreach (string label in new[] { "XPCount", "MedalCount", "EloCount", "EloSign" })
 				Child<UILabel>(root, label);
 			Child(root, "ProgressFlou");
 
@@ -539,7 +540,9 @@ namespace TactileWarsHost.Builders
 			scoring.DefeatSprite = Child(root, "DefeatSprite");
 			Child<UILabel>(scoring.DefeatSprite, "Label");
 			scoring.WinSprite = Child(root, "WinSprite");
+			// Hidden until the end of the walk, where ScoringLevel shows it after a defeat that a retry can follow.
 			scoring.RetryButton = Button(root, "RetryButton");
+			scoring.RetryButton.SetActive(false);
 			scoring.QuitButton = Button(root, "QuitButton");
 			scoring.ContinueButton = Button(root, "ContinueButton");
 			scoring.RetryMercsButton = Button(root, "RetryMercsButton");

@@ -19,13 +19,13 @@ namespace TactileWarsHost.Builders
 			Engine.RegisterPrefab("Resources/CrossRed", () => Mark("CrossRed"));
 			Engine.RegisterPrefab("Resources/Dead", () => Mark("Dead").AddComponent<DeadSplash>().gameObject);
 			Engine.RegisterPrefab("Resources/Prisonner", () => new GameObject("Prisonner"));
-			Engine.RegisterPrefab("Resources/Feedbacks/Prisonner", () => Ui("Prisonner", typeof(BoxCollider), typeof(PrisonnerSoldier)));
+			Engine.RegisterPrefab("Resources/Feedbacks/Prisonner", () => Tappable(Ui("Prisonner", typeof(PrisonnerSoldier)), 100f));
 			Engine.RegisterPrefab("Resources/Feedbacks/PlayerSquadUI", () => Ui("PlayerSquadUI", typeof(PlayerSquadUI), typeof(UILabel)));
 			Engine.RegisterPrefab("Resources/Feedbacks/WarningUI", WarningUI);
 			Engine.RegisterPrefab("Resources/Feedbacks/Warning", () => new GameObject("Warning"));
 			Engine.RegisterPrefab("Resources/Feedbacks/KillFeedback", () => Ui("KillFeedback", typeof(UISprite)));
 			Engine.RegisterPrefab("Resources/Feedbacks/LeadCombo", LeadCombo);
-			Engine.RegisterPrefab("Resources/NewMedal", () => Ui("NewMedal", typeof(UISprite)));
+			Engine.RegisterPrefab("Resources/NewMedal", () => Tappable(Ui("NewMedal", typeof(UISprite), typeof(Medal), typeof(MedalFakeArea)), 60f));
 			Engine.RegisterPrefab("Resources/Collection/CollectionCard", () => Ui("CollectionCard", typeof(InGameCollectionCard)));
 			Engine.RegisterPrefab("Resources/TargetMove", TargetMove);
 			foreach (string effect in new[] { "Feedbacks/Smoke", "Feedbacks/Track", "Feedbacks/ShootLine", "Feedbacks/ShadowLine", "Feedbacks/Explosion",
@@ -54,7 +54,7 @@ namespace TactileWarsHost.Builders
 			Engine.RegisterPrefab("Resources/Bomb", Mine);
 			Engine.RegisterPrefab("Resources/DalleTrap", DalleTrap);
 			Engine.RegisterPrefab("Resources/Tesla", Tesla);
-			Engine.RegisterPrefab("Resources/PowerUp/NewPowerUp", () => Ui("NewPowerUp", typeof(PowerUp), typeof(UISprite)));
+			Engine.RegisterPrefab("Resources/PowerUp/NewPowerUp", () => Tappable(Ui("NewPowerUp", typeof(PowerUp), typeof(UISprite)), 80f));
 			Engine.RegisterPrefab("Resources/PowerUp/PowerUpConsumption", () => Ui("PowerUpConsumption", typeof(PowerUpConsumption)));
 			Engine.RegisterPrefab("Resources/Mercenaries/Mercenary", () =>
 			{
@@ -112,6 +112,14 @@ namespace TactileWarsHost.Builders
 			GameObject go = new GameObject(name);
 			foreach (System.Type type in components)
 				go.AddComponent(type);
+			return go;
+		}
+
+		// A widget of the battle's UI that a tap takes (InputsGameplay.CheckMedals casts the UI camera's ray on its box): its
+		// box, in the UI's pixels.
+		internal static GameObject Tappable(GameObject go, float pixels)
+		{
+			go.AddComponent<BoxCollider>().size = new Vector3(pixels, pixels, 1f);
 			return go;
 		}
 
@@ -540,8 +548,9 @@ namespace TactileWarsHost.Builders
 			Camera main = camera.AddComponent<Camera>();
 			main.orthographic = true;
 			main.orthographicSize = 15;
+			// Aimed at the world's origin: UI.Initialize keeps its position then as the camera's offset from what it follows.
 			camera.transform.rotation = Quaternion.Euler(30f, 45f, 0f);
-			camera.transform.position = new Vector3(-61f, 50f, -101f);
+			camera.transform.position = camera.transform.rotation * new Vector3(0f, 0f, -100f);
 			new GameObject("TargetCamera");
 
 			GameObject uiRoot = new GameObject("UIRoot");
@@ -573,6 +582,9 @@ namespace TactileWarsHost.Builders
 			classic.ScoringData = gameplay.AddComponent<ScoringDatas>();
 			classic.ScoringData.Steps = AroundBuilders.ScoringStepsData();
 			classic.TimeToCombo = 3f;
+			// The rank of the fight, written at its end (ScoringLevel.SetRank) before the scoring shows.
+			AroundBuilders.Child<UILabel>(uiRoot, "TotalRank");
+			UiRoot(uiRoot);
 			new GameObject("DropConfig").AddComponent<DropConfig>();
 			AroundPart2Builders.TeamColours(new GameObject("TexturesModifier").AddComponent<TexturesModifier>());
 
@@ -608,6 +620,21 @@ namespace TactileWarsHost.Builders
 
 			for (int column = 0; column < 3; column++)
 				Child(ground, "TargetCanon_" + column).transform.position = new Vector3((column - 1) * 20f, 0f, -40f);
+		}
+
+		// NGUI's UI root, as its scene sets it: scaled to 2 / manualHeight, so that its widgets' units are the screen's pixels,
+		// and its camera orthographic, one unit each side of its centre, from 10 units before it to 10 after. It stands above
+		// the ground, so that its camera's rays (InputsGameplay.CheckMedals) meet the UI's widgets alone.
+		static void UiRoot(GameObject uiRoot)
+		{
+			UIRoot root = uiRoot.AddComponent<UIRoot>();
+			Camera camera = uiRoot.transform.Find("CameraUI").GetComponent<Camera>();
+			camera.orthographic = true;
+			camera.orthographicSize = 1f;
+			camera.nearClipPlane = -10f;
+			camera.farClipPlane = 10f;
+			uiRoot.transform.position = new Vector3(0f, 1000f, 0f);
+			uiRoot.transform.localScale = Vector3.one * (2f / root.manualHeight);
 		}
 
 		static string[] SoldierDirections()

@@ -41,7 +41,7 @@ public class BossGeneric : Unit
 
         BuildBossModel(bossGo, data, false);
 
-        Squad squad = SoldiersManager.Instance.CreateASquadOf(bossGo, 100, spawnPoint.transform.position, null, 0, true);
+        Squad squad = SoldiersManager.Instance.CreateASquadOf(bossGo, 100, spawnPoint.transform.position, null, 0, true, isPrefab: false);
         squad.DisableShoot = true;
         squad.FirstUnit.AreaToDefend = spawnPoint.name;
         return squad;

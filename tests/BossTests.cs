@@ -137,6 +137,8 @@ public class BossTests : IDisposable
 		StartFight(ClassicGameplay.BossModeState.Challenge);
 
 		ClassicGameplay.Instance.GameOver();
+		// The boss's life at the defeat is kept for the achievements: untouched, it counts for AA028.
+		Assert.Equal(1, SuccesManager.Instance.GetVarData("AA028"));
 		RunUntil(() => GameObject.Find("BossRetryRoot") != null, "BossRetry", 600);
 		Assert.False(ScoringLevel.Win);
 		Assert.Null(UnityEngine.Object.FindObjectOfType<ScoringLevel>());

@@ -366,7 +366,8 @@ namespace TactileWarsHost.Builders
 		// The boss (BossGeneric.BuildBossModel puts the modules on its body), in the fight and in the workshop.
 		static GameObject BuildBoss()
 		{
-			GameObject go = new GameObject("BossGeneric");
+			// Tagged as the boss that the fight looks up (Unit.Hit, ClassicGameplay.GameOver).
+			GameObject go = new GameObject("BossGeneric") { tag = "BossRender" };
 			BossGenericMonoBehavior boss = go.AddComponent<BossGenericMonoBehavior>();
 			boss.InitialLife = 3000;
 			boss.PrefabBody = (GameObject)Resources.Load("BossGeneric/Body2");

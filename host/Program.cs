@@ -162,25 +162,83 @@ namespace TactileWarsHost
 
 		static bool Fighting => ClassicGameplay.Instance != null && ClassicGameplay.Instance.State == ClassicGameplay.GameState.Playing;
 
-		// A fight: a line drawn from the squad to the point to take, leaders' bubbles tapped as they show, to its end.
+		// A tap on a widget of the battle's UI, where it shows on the screen (through the UI camera).
+		static IEnumerator TapUI(GameObject widget)
+		{
+			Input.SetMousePosition(UI.Instance.CameraUI.WorldToScreenPoint(widget.transform.position));
+			Input.SetMouseButton(0, true);
+			yield return null;
+			yield return null;
+			Input.SetMouseButton(0, false);
+			yield return null;
+		}
+
+		// A fight: a line drawn from the squad to the point to take, leaders' bubbles, medals and power-ups tapped as they
+		// show, to its end.
 		static IEnumerator Fight(bool win)
 		{
 			yield return Until("the fight starts", () => Fighting);
+			List<Squad> taken = new List<Squad>();
 			for (int frame = 0; Fighting; frame++)
 			{
+				// The line goes to a beaten leader off the screen, to bring him into view, else to the point.
 				Squad squad = SoldiersManager.Instance.CurrentSquad;
 				if (win && frame % 90 == 0 && squad != null)
 				{
-					Vector3 from = squad.CenterOfMass, to = GameObject.Find("CapturePoint").transform.position;
+					PrisonnerSoldier away = UnityEngine.Object.FindObjectsOfType<PrisonnerSoldier>().FirstOrDefault(b => b.Squad != null && !OnScreen(b));
+					Vector3 from = squad.CenterOfMass, to = away != null ? away.Squad.LeaderPosition : GameObject.Find("CapturePoint").transform.position;
 					yield return Touch(from, Vector3.Lerp(from, to, 0.5f), to);
 				}
-				foreach (PrisonnerSoldier prisonner in UnityEngine.Object.FindObjectsOfType<PrisonnerSoldier>())
-					prisonner.ClickPrisonner();
+				yield return Taps(taken);
+				foreach (Squad down in taken.Where(s => s.Count == 0).ToArray())
+				{
+					taken.Remove(down);
+					Debug.Log("[play] the taken leader's squad is down");
+				}
 				if (frame > 30 * 240)
 					throw new TimeoutException("the fight went on for four minutes");
 				yield return null;
 			}
 			Debug.Log("[play] fight ended: " + ClassicGameplay.Instance.State);
+		}
+
+		static bool OnScreen(Component widget)
+		{
+			Vector3 at = UI.Instance.CameraUI.WorldToScreenPoint(widget.transform.position);
+			return at.x >= 0f && at.x <= Screen.width && at.y >= 0f && at.y <= Screen.height;
+		}
+
+		// The beaten leaders' bubbles, the medals and the power-up that show on the screen, each tapped.
+		static IEnumerator Taps(List<Squad> taken)
+		{
+			foreach (PrisonnerSoldier bubble in UnityEngine.Object.FindObjectsOfType<PrisonnerSoldier>())
+			{
+				if (bubble == null || bubble.Squad == null || taken.Contains(bubble.Squad) || !OnScreen(bubble))
+					continue;
+				Squad leaders = bubble.Squad;
+				Vector3 at = UI.Instance.CameraUI.WorldToScreenPoint(bubble.transform.position);
+				yield return TapUI(bubble.gameObject);
+				if (bubble == null)
+				{
+					taken.Add(leaders);
+					Debug.Log("[play] leader's bubble tapped at (" + (int)at.x + ", " + (int)at.y + "): leader taken, his squad of " + leaders.Count + " falls");
+				}
+			}
+			foreach (Medal medal in UnityEngine.Object.FindObjectsOfType<Medal>())
+			{
+				if (medal == null || !medal.GetComponent<Collider>().enabled || !OnScreen(medal))
+					continue;
+				yield return TapUI(medal.gameObject);
+				if (medal != null && !medal.GetComponent<Collider>().enabled)
+					Debug.Log("[play] medal tapped: taken");
+			}
+			PowerUp powerUp = Find<PowerUp>();
+			if (powerUp != null && OnScreen(powerUp))
+			{
+				yield return TapUI(powerUp.gameObject);
+				if (powerUp == null)
+					Debug.Log("[play] power-up tapped: " + PowerUpsManager.Instance.PowerUpActual + " acts");
+			}
 		}
 
 		static IEnumerator Script()
@@ -252,13 +310,7 @@ namespace TactileWarsHost
 			yield return Press("ContinueButton");
 			// The second area lost (the squad stays at its start, the tanks come), retried (bought with prisms), then quit.
 			yield return AttackArea(false, 2);
-			yield return Press("RetryButton");
-			for (int frame = 0; frame < 30 * 15 && Application.loadedLevelName != "VersusScene" && GameObject.Find("OpenShopCurrencyPack") == null; frame++)
-				yield return null;
-			if (Application.loadedLevelName == "VersusScene")
-				yield return Fought(false);
-			else
-				Debug.Log("[play] the retry was not bought (prisms short, or no answer to the purchase): the scoring stays");
+			yield return Retry();
 			yield return Press("QuitButton");
 			yield return Scene("Empty_Scene");
 			yield return Scene("CreationMap");
@@ -268,6 +320,25 @@ namespace TactileWarsHost
 			ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.Challenge;
 			yield return AttackArea(false, 2, false);
 			yield return Until("BossRetry shown", () => s_shown.Contains("BossRetry"), 30f);
+		}
+
+		// The retry that the scoring's walk shows at its end after a defeat, when the shop gives its price (offline it has none).
+		static IEnumerator Retry()
+		{
+			for (int frame = 0; frame < 30 * 20 && GameObject.Find("RetryButton") == null; frame++)
+				yield return null;
+			if (GameObject.Find("RetryButton") == null)
+			{
+				Debug.Log("[play] no retry offered (no retry price from the shop): the scoring stays");
+				yield break;
+			}
+			yield return Press("RetryButton");
+			for (int frame = 0; frame < 30 * 15 && Application.loadedLevelName != "VersusScene" && GameObject.Find("OpenShopCurrencyPack") == null; frame++)
+				yield return null;
+			if (Application.loadedLevelName == "VersusScene")
+				yield return Fought(false);
+			else
+				Debug.Log("[play] the retry was not bought (prisms short, or no answer to the purchase): the scoring stays");
 		}
 
 		static IEnumerator Chest()

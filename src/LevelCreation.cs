@@ -141,7 +141,7 @@ public class LevelCreation : MacroLevelCommon
 				ItemInfos infos = description.Items[i] == 0 ? null : MacroItemInfos.Instance.Items.Find(item => item.Index == description.Items[i] - 1);
 				if (infos == null)
 					continue;
-				GameObject go = GameObjectExtension.Instantiate("Macro3/MacroDropableItem", Vector3.zero, Quaternion.identity);
+				GameObject go = GameObjectExtension.Instantiate("Macro3/MacroDropableItem", area.Tiles[i].transform.position, Quaternion.identity);
 				go.GetComponent<MacroDropableItem>().ItemInfos = infos;
 				infos.CurrentCount++;
 				GenericTool.SetParentNGUI(go, area.Tiles[i].gameObject);
@@ -161,7 +161,7 @@ public class LevelCreation : MacroLevelCommon
 			if (area == null || territory.Value <= 0 || area.Tiles.Count <= circleIndex)
 				continue;
 			TileMacro tile = area.Tiles[circleIndex];
-			GameObject go = GameObjectExtension.Instantiate("Macro3/PillagingPiece", Vector3.zero, Quaternion.identity);
+			GameObject go = GameObjectExtension.Instantiate("Macro3/PillagingPiece", tile.transform.position, Quaternion.identity);
 			PillagingPieceMacro piece = go.GetComponent<PillagingPieceMacro>();
 			piece.PiecesCount = territory.Value;
 			piece.CircleIndex = circleIndex;

@@ -27,7 +27,7 @@ public class UIDropableItem : MonoBehaviour
 			tile = hit.collider.GetComponent<TileMacro>();
 		if (tile != null && !tile.Locked)
 		{
-			GameObject mapItem = Instantiate(Resources.Load("Macro3/MacroDropableItem"), Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject mapItem = Instantiate(Resources.Load("Macro3/MacroDropableItem"), tile.transform.position, Quaternion.identity) as GameObject;
 			MacroDropableItem item = mapItem.GetComponent<MacroDropableItem>();
 			item.ItemInfos = ItemInfos;
 			ItemInfos.CurrentCount++;

@@ -156,6 +156,7 @@ public class HeadquartersTests : IClassFixture<GameServerFixture>, IDisposable
 		Drag(OnScreen(mine), OnScreen(GameObject.Find("Level1/Points/Tile6")), mine);
 		Assert.Equal(camera, Camera.main.transform.position);
 		Assert.Equal("10", GameObject.Find("Level1/CostSpriteArea/LabelCost").GetComponent<UILabel>().text);
+		Assert.Equal(GameObject.Find("Level1/Points/Tile6").transform.position, GameObject.Find("Level1/Points/Tile6").GetComponentInChildren<MacroDropableItem>().transform.position);
 		RunUntilAnswered(() => new MapDescription(Pulled().LevelDescription).GetArea(1)?.Items.Skip(5).Take(2).SequenceEqual(new[] { 1, 6 }) == true);
 
 		OpenMap();
@@ -163,6 +164,7 @@ public class HeadquartersTests : IClassFixture<GameServerFixture>, IDisposable
 		Assert.Equal(CommonLoader.SpecialItem.Soldiers, area.GetTileMacro(5).GetComponentInChildren<MacroDropableItem>().ItemInfos.MicroItem);
 		Assert.Equal(CommonLoader.SpecialItem.Bomb, area.GetTileMacro(6).GetComponentInChildren<MacroDropableItem>().ItemInfos.MicroItem);
 		Assert.Equal(10, area.CurrentCost);
+		Assert.Equal(area.GetTileMacro(5).transform.position, area.GetTileMacro(5).GetComponentInChildren<MacroDropableItem>().transform.position);
 	}
 
 	[Fact]

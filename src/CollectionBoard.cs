@@ -9,7 +9,7 @@ public class CollectionBoard : MonoBehaviour
 	public static int GetPartPrice(CollectionPart part)
 	{
 		int price;
-		if (part.Parent != null && ShopInfo.Instance != null && ShopInfo.Instance.DictionaryCardPrice.TryGetValue(part.Parent.ID + "_" + part.ID, out price))
+		if (part.Parent != null && ShopInfo.Instance != null && ShopInfo.Instance.DictionaryCardPrice.TryGetValue(string.Format("TACTILEWARS_{0}_{1}", part.Parent.ID, (int)part.Rarity + 1), out price))
 			return price;
 		switch (part.Rarity)
 		{

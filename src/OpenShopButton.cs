@@ -17,4 +17,11 @@ public class OpenShopButton : MonoBehaviour
         Shop.ShowPage(PageToOpen);
         return true;
     }
+
+    // The front menu's shop button.
+    public void OnClick()
+    {
+        AudioController.Play("Gui_Click_Gen");
+        TryOpenShop();
+    }
 }

@@ -10,6 +10,7 @@ public class ScoringRecommendation : MonoBehaviour
 	public UILabel PriceLabel;
 	public UISprite MercenarySprite;
 	public UISprite EnemySprite;
+	public ShopPruchaseController Confirmation;
 
 	MercenariesManager.MercenaryInfos m_mercenary;
 	int m_price;
@@ -48,22 +49,30 @@ public class ScoringRecommendation : MonoBehaviour
 		foreach (CollectionPart part in item.Parts)
 		{
 			int article;
-			string key = item.ID + "_" + part.ID;
-			if (!GameTools.Player.Collection.GetPartState(key) && ShopInfo.Instance.DictionaryCards.TryGetValue(key, out article))
+			string key = string.Format("TACTILEWARS_{0}_{1}", item.ID, (int)part.Rarity + 1);
+			if (!GameTools.Player.Collection.GetPartState(item.ID + "_" + part.ID) && ShopInfo.Instance.DictionaryCards.TryGetValue(key, out article))
 				articles.Add(article);
 		}
 		return articles;
 	}
 
-	// Buys the cards with prisms (the retry that follows takes the price off the balance); without enough prisms the offer is refused.
+	// Asks to confirm the purchase of the cards with prisms (the retry that follows takes the price off the balance);
+	// without enough prisms, offers the shop's prisms instead.
 	public void TryBuy()
 	{
 		if (GameTools.Player == null || GameTools.Player.HardCurrency < m_price)
 		{
-			if (DenyBuy != null)
-				DenyBuy();
+			GameObject popup = Instantiate(Resources.Load("Shop/OpenShopCurrencyPack")) as GameObject;
+			popup.name = "OpenShopCurrencyPack";
 			return;
 		}
+		HidePopup();
+		Confirmation.OnPurchaseDeny = ShowPopup;
+		Confirmation.AskConfirmation(m_price, Buy, DenyBuy);
+	}
+
+	void Buy()
+	{
 		NetworkWrapper.Instance.Buy(GetMercsItemToBuy(), (state, node) =>
 		{
 			if (state.Status == HttpServiceJSONCall.ConnectionStateStatus.Error)
@@ -72,7 +81,6 @@ public class ScoringRecommendation : MonoBehaviour
 					DenyBuy();
 				return;
 			}
-			HidePopup();
 			if (BuyValidate != null)
 				BuyValidate();
 		});

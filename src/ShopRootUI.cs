@@ -1,20 +1,48 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The shop window: its pages (children) are shown one at a time.
+// The shop window: its pages (children of Pages) are shown one at a time in its window, with the player's account.
 public class ShopRootUI : MonoBehaviour
 {
+	public GameObject Window;
+	public Transform Pages;
+	public UILabel SoftCurrencyLabel;
+	public UILabel HardCurrencyLabel;
+	// What the shop tells the player (a purchase refused...).
+	public UILabel MessageLabel;
+
 	readonly List<GameObject> m_history = new List<GameObject>();
 
 	public void ShowPage(string pageName)
 	{
-		foreach (Transform page in transform)
+		if (!Window.activeSelf)
+		{
+			Window.SetActive(true);
+			foreach (MenuDisableOtherTask task in GetComponents<MenuDisableOtherTask>())
+				task.DisableOtherTasks();
+		}
+		ShowMessage(string.Empty);
+		RefreshAccount();
+		foreach (Transform page in Pages)
 		{
 			bool show = page.name == pageName;
 			page.gameObject.SetActive(show);
 			if (show)
 				m_history.Add(page.gameObject);
 		}
+	}
+
+	public void RefreshAccount()
+	{
+		if (GameTools.Player == null)
+			return;
+		SoftCurrencyLabel.text = ((int)GameTools.Player.Money).ToString();
+		HardCurrencyLabel.text = GameTools.Player.HardCurrency.ToString();
+	}
+
+	public void ShowMessage(string key)
+	{
+		MessageLabel.text = key;
 	}
 
 	// Back to the page shown before; the shop closes when there is none.
@@ -37,6 +65,6 @@ public class ShopRootUI : MonoBehaviour
 		m_history.Clear();
 		foreach (ShopCurrencyPageListener listener in GetComponents<ShopCurrencyPageListener>())
 			listener.OnClose();
-		gameObject.SetActive(false);
+		Window.SetActive(false);
 	}
 }

@@ -109,13 +109,14 @@ namespace TactileWarsHost.Builders
 			items.Items = MacroItems();
 			map.AddComponent<DisabledManager>();
 			map.AddComponent<MercenariesManager>().Mercenaries = Mercenaries();
-			GameObject front = Child(map, "FrontUI");
+			GameObject front = Child(Child(map, "Root_Front"), "FrontUI");
 			creation.FrontMenu = front;
 			creation.MoneyLabel = Child<UILabel>(front, "MoneyLabel");
 			creation.PrismLabel = Child<UILabel>(front, "PrismLabel");
 			creation.KeysLabel = Child<UILabel>(front, "KeysLabel");
 			foreach (string pastille in new[] { "DebriefPastilleRoot", "CollecPastilleRoot", "SuccesPastilleRoot" })
 				Child(front, pastille);
+			creation.ShopMenu = ShopBuilders.CreationMap(map, front);
 			creation.DebriefItemsParent = Child(map, "DebriefItems");
 			creation.CollectionMenu = Child(map, "Collection", false);
 			creation.CollectionUI = creation.CollectionMenu.AddComponent<CollectionManagerUI>();
@@ -563,6 +564,7 @@ namespace TactileWarsHost.Builders
 			scoring.Recommendation = Child<ScoringRecommendation>(root, "Recommendation");
 			scoring.ScoringDatas = Child(root, "ScoringDatas");
 			scoring.ScoringDatas.AddComponent<ScoringDatas>().Steps = ScoringStepsData();
+			ShopBuilders.Scoring(root, scoring);
 			go.SetActive(true);
 		}
 

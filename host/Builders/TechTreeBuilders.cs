@@ -408,6 +408,8 @@ namespace TactileWarsHost.Builders
 			window.MoneyLabel = AroundBuilders.Child<UILabel>(window.gameObject, "MoneyLabel");
 			window.MoneySprite = AroundBuilders.Child(window.gameObject, "MoneySprite");
 			window.MoneyButton = AroundBuilders.Child(window.gameObject, "MoneyButton");
+			FlowBuilders.Message(AroundBuilders.Child(window.gameObject, "AcceptButton"), window.gameObject, "OnValidate");
+			FlowBuilders.Message(AroundBuilders.Child(window.gameObject, "RefuseButton"), window.gameObject, "OnRefuse");
 			window.gameObject.SetActive(false);
 			return window;
 		}

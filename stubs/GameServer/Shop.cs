@@ -50,7 +50,7 @@ public sealed class Shop
 
 	JsonArray List(Func<JsonObject, bool> which) => new(Articles.Where(which).Select(a => a.DeepClone()).ToArray());
 
-	// data: [{"id":..,"quantity":..}], paid from the hard currency of the session's player.
+	// data: [{"id":..,"quantity":..}], paid from the hard currency of the session's player; answers the order's id.
 	JsonObject Buy(JsonObject q)
 	{
 		var player = game.BySession(Json.Int(q["session_id"]));
@@ -60,7 +60,9 @@ public sealed class Shop
 		{
 			var article = Articles.FirstOrDefault(a => Json.Int(a["id"]) == Json.Int(item["id"]));
 			if (article == null) return Json.Error("UNKNOWN_ARTICLE");
-			total += Json.Int(article["price"]) * Math.Max(1, Json.Int(item["quantity"]));
+			// A pack paid in real money (currency FAK) is paid through the store, not from the balance.
+			if (Json.Str(article["currency"]) != "FAK")
+				total += Json.Int(article["price"]) * Math.Max(1, Json.Int(item["quantity"]));
 		}
 		if (!game.Spend(player, total)) return Json.Error("NOT_ENOUGH_CURRENCY");
 		return Json.Ok(new JsonObject { ["order_id"] = Interlocked.Increment(ref nextOrder) });

@@ -225,6 +225,7 @@ namespace TactileWarsHost
 			{
 				yield return Scene("CreationMap", 20f);
 				yield return Until("the new player's headquarters map", () => LevelCreation.Instance != null && LevelCreation.Instance.gameObject.activeInHierarchy && GameTools.Player != null, 20f);
+				RaiseRecord();
 			}
 			// The game started again: a returning player, whom the title screen sends to his headquarters map.
 			Application.LoadLevel("Splash");
@@ -240,6 +241,7 @@ namespace TactileWarsHost
 				GameTools.Player.TutorialStep = 50;
 				Debug.Log("[play] tutorial steps passed (50)");
 			}
+			yield return ShopOnTheMap();
 
 			// An attack on another player, started as the debrief's revenge button starts one (the first commit's opponent
 			// search, FindOpponentButton, never asks for one): Captain-Pink, the new player's first opponent, whose map
@@ -249,9 +251,11 @@ namespace TactileWarsHost
 			// from the scoring to the second.
 			yield return AttackArea(true, 1);
 			yield return Chest();
+			yield return ScoringVideo();
 			yield return Press("ContinueButton");
 			// The second area lost (the squad stays at its start, the tanks come), retried (bought with prisms), then quit.
 			yield return AttackArea(false, 2);
+			yield return MercenaryRetry();
 			yield return Press("RetryButton");
 			for (int frame = 0; frame < 30 * 15 && Application.loadedLevelName != "VersusScene" && GameObject.Find("OpenShopCurrencyPack") == null; frame++)
 				yield return null;
@@ -259,6 +263,7 @@ namespace TactileWarsHost
 				yield return Fought(false);
 			else
 				Debug.Log("[play] the retry was not bought (prisms short, or no answer to the purchase): the scoring stays");
+			yield return ShortOfPrisms();
 			yield return Press("QuitButton");
 			yield return Scene("Empty_Scene");
 			yield return Scene("CreationMap");
@@ -268,6 +273,91 @@ namespace TactileWarsHost
 			ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.Challenge;
 			yield return AttackArea(false, 2, false);
 			yield return Until("BossRetry shown", () => s_shown.Contains("BossRetry"), 30f);
+		}
+
+		// The new player's record on the server stand-in, as a player who has played on: level 2 (the scoring's video shows
+		// from there; nothing in the fragment raises a level) and the GatlingLite mercenary's three cards (the scoring
+		// recommends a mercenary to a player who owns one).
+		static void RaiseRecord()
+		{
+			string body = "{\"name\":\"" + GameTools.GetPlayerPseudo() + "\",\"hash\":\"" + GameTools.GetPlayerHash() + "\",\"fields\":{\"level\":2,"
+				+ "\"collection\":{\"02\":{\"unlocked\":[{\"id\":0},{\"id\":1},{\"id\":2}],\"not_collected\":[]}}}}";
+			using var http = new System.Net.Http.HttpClient();
+			http.PostAsync(Environment.GetEnvironmentVariable("TACTILEWARS_SERVER") + "/json/TactileWars/v1/Player/Update", new System.Net.Http.StringContent(body)).Wait();
+			Debug.Log("[play] the player's record on the server: level 2, the GatlingLite mercenary");
+		}
+
+		static GameObject ShopPage => GameObject.Find("ShopRoot/Window/Pages/" + Builders.ShopBuilders.CurrencyPage);
+
+		// The map's shop (online: offline the catalogue never loads): its prism packs, one tried (the store answers
+		// unpaid, and the shop says so), its video for gold, closed back to the map.
+		static IEnumerator ShopOnTheMap()
+		{
+			if (OfflineVersion.IsOffline)
+				yield break;
+			yield return Until("the shop's catalogue", () => ShopInfo.Instance != null && ShopInfo.Instance.IsReady);
+			yield return Press("ShopButton");
+			Transform grid = ShopPage.transform.Find("Grid");
+			Debug.Log("[play] the shop's prisms page lists " + string.Join(", ", grid.Cast<Transform>().Select(t => t.name)));
+			yield return Press(grid.GetChild(0).name);
+			UILabel message = GameObject.Find("ShopRoot/Window/Message").GetComponent<UILabel>();
+			yield return Until("the shop says: " + ShopArticle.PurchaseRefused, () => message.OriginalText == ShopArticle.PurchaseRefused);
+			int money = (int)GameTools.Player.Money;
+			yield return Press("VideoButton");
+			yield return Until("the shop's video watched: gold " + money + " and more", () => (int)GameTools.Player.Money > money);
+			yield return Press("CloseButton");
+			yield return Until("the shop closed, the map's front menu back", () => ShopPage == null && GameObject.Find("FrontUI") != null);
+		}
+
+		// At level 2 the scoring's video, once offered (the chest opened), adds 10 to the gold won.
+		static IEnumerator ScoringVideo()
+		{
+			if (GameTools.Player.Level < 2)
+				yield break;
+			yield return Until("the scoring's video offered", () => GameObject.Find("VideoAdButton") != null && GameObject.Find("ContinueButton") != null);
+			int before = ScoringLevel.MedalToAdd;
+			yield return Press("VideoAdButton");
+			yield return Until("the scoring's video watched: gold " + before + " + 10", () => ScoringLevel.MedalToAdd == before + 10);
+		}
+
+		static IEnumerator Recommended()
+		{
+			yield return Until("a mercenary recommended", () => Find<ScoringLevel>().Recommendation.transform.localScale == Vector3.one);
+		}
+
+		// The lost fight retried with the recommended mercenary: the purchase denied once, then confirmed (paid in prisms).
+		static IEnumerator MercenaryRetry()
+		{
+			if (OfflineVersion.IsOffline)
+				yield break;
+			yield return Recommended();
+			yield return Press("RetryMercsButton");
+			yield return Press("DenyButton");
+			yield return Recommended();
+			yield return Press("RetryMercsButton");
+			yield return Press("ConfirmButton");
+			yield return Fought(false);
+			Debug.Log("[play] retried with mercenary " + MercenariesManager.MercenarySelected + ", prisms left " + GameTools.Player.HardCurrency);
+		}
+
+		// Prisms spent: "not enough prisms" refused (the retry), then accepted (the retry with a mercenary), which opens
+		// the shop's prisms page; no key for the chest, one bought, which leads to the shop too.
+		static IEnumerator ShortOfPrisms()
+		{
+			if (OfflineVersion.IsOffline)
+				yield break;
+			yield return Recommended();
+			yield return Press("RetryButton");
+			yield return Press("RefuseButton");
+			yield return Until("the popup refused, closed", () => GameObject.Find("OpenShopCurrencyPack") == null);
+			yield return Press("RetryMercsButton");
+			yield return Press("AcceptButton");
+			yield return Until("the popup accepted: the shop's prisms page", () => ShopPage != null);
+			yield return Press("CloseButton");
+			yield return Press("Chest");
+			yield return Press("ValidateButton");
+			yield return Until("a key bought: the shop's prisms page", () => ShopPage != null);
+			yield return Press("CloseButton");
 		}
 
 		static IEnumerator Chest()

@@ -43,15 +43,22 @@ public class ShopTests : IClassFixture<GameServerFixture>, IDisposable
 
 	NetworkPlayer Saved() => new NetworkPlayer(m_name, Post("Player/Pull", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\"}"));
 
-	// A returning player, made on the server at this level and owning the GatlingLite mercenary, on his headquarters map
-	// once the title screen's Start is pressed, the shop's catalogue loaded.
-	void OnTheMap(int level = 1)
+	// A returning player, made on the server at this level, with these fields, owning the GatlingLite mercenary (and,
+	// short of prisms, having spent 25 of his 30), on his headquarters map once the title screen's Start is pressed, the
+	// shop's catalogue loaded.
+	void OnTheMap(int level = 1, string fields = "", bool short_ = false)
 	{
 		m_name = "Buyer" + Guid.NewGuid().ToString("N").Substring(0, 6);
 		m_hash = Guid.NewGuid().ToString("N");
 		JSONNode created = Post("Player/Create", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\",\"color\":2}");
-		Post("Player/Update", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\",\"fields\":{\"level\":" + level + ",\"tutorial_step\":50,"
-			+ "\"collection\":\"{\\\"02\\\":{\\\"unlocked\\\":[{\\\"id\\\":0},{\\\"id\\\":1},{\\\"id\\\":2}]}}\"}}");
+		Post("Player/Update", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\",\"fields\":{" + fields + "\"level\":" + level + ",\"tutorial_step\":50,"
+			+ "\"collection\":{\"02\":{\"unlocked\":[{\"id\":0},{\"id\":1},{\"id\":2}],\"not_collected\":[]}}}}");
+		if (short_)
+		{
+			int session = Post("Player/Connect", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\"}")["session_id"].AsInt;
+			using var http = new HttpClient();
+			http.GetStringAsync(m_server.Url + "/json/Store/v2/Shop/Buy?session_id=" + session + "&data=" + Uri.EscapeDataString("[{\"id\":7414,\"quantity\":1}]")).Wait();
+		}
 		PlayerPrefs.SetString("Pseudo", m_name);
 		PlayerPrefs.SetString("Hash", m_hash);
 		PlayerPrefs.SetInt("PlayerID", created["id"].AsInt);
@@ -60,6 +67,22 @@ public class ShopTests : IClassFixture<GameServerFixture>, IDisposable
 		Press("Start");
 		RunUntil(() => LevelCreation.Instance != null && LevelCreation.Instance.gameObject.activeInHierarchy && GameTools.Player != null
 			&& ShopInfo.Instance != null && ShopInfo.Instance.IsReady, "no map", 3000);
+	}
+
+	// An attack on Captain-Pink's second area, held by three tanks (started as Play starts one, as the debrief's revenge
+	// button does), lost as the squad waits at its start: its scoring, once its buttons show.
+	static ScoringLevel LostAttack()
+	{
+		NetworkPlayer enemy = new NetworkPlayer("Captain-Pink", ((TextAsset)Resources.Load("FakePlayer/FakePlayerReceivedDef")).text);
+		enemy.LevelDescription = "{\"2\":{\"difficulty\":1,\"items\":[{\"id\":5},{\"id\":5},{\"id\":5}]}}";
+		GameTools.EnemyColor = enemy.Color;
+		LevelAttack.PlayerToAttack = enemy;
+		LevelAttack.StartNewAttack();
+		LoadingScreen.LoadLevel("LevelAttack");
+		RunUntil(() => Application.loadedLevelName == "LevelAttack" && UICamera.Click(GameObject.Find("Level2")?.transform.Find("DifficultyViewer/Show")?.gameObject),
+			"no area to attack", 3000);
+		RunUntil(() => Find<ScoringLevel>() != null && Find<ScoringLevel>().QuitButton.activeInHierarchy, "no scoring", 30 * 300);
+		return Find<ScoringLevel>();
 	}
 
 	[Fact]
@@ -88,5 +111,74 @@ public class ShopTests : IClassFixture<GameServerFixture>, IDisposable
 		Assert.Null(GameObject.Find("TresorGridHardOnly"));
 		Assert.NotNull(GameObject.Find("FrontUI"));
 		Assert.False(CreationCameraUpdater.DisableCamera);
+	}
+
+	[Fact]
+	public void LostAttack_RetriedWithTheRecommendedMercenary_DeniedOnce_ThenBoughtWithPrisms()
+	{
+		OnTheMap();
+		ScoringLevel scoring = LostAttack();
+		int prisms = GameTools.Player.HardCurrency;
+		RunUntil(() => scoring.Recommendation.transform.localScale == Vector3.one);
+		Press("RetryMercsButton");
+		Assert.Equal("20", GameObject.Find("ShopConfirmation/Price").GetComponent<UILabel>().text);
+		Press("DenyButton");
+		Assert.Null(GameObject.Find("ShopConfirmation"));
+		RunUntil(() => scoring.Recommendation.transform.localScale == Vector3.one);
+
+		Press("RetryMercsButton");
+		Press("ConfirmButton");
+		RunUntil(() => Application.loadedLevelName == "VersusScene", "no retry", 3000);
+		Assert.Equal(13, MercenariesManager.MercenarySelected);
+		Assert.Equal(prisms - 20, GameTools.Player.HardCurrency);
+		Assert.Equal(prisms - 20, Saved().HardCurrency);
+		RunUntil(() => Find<MercenaryMonoBehavior>() != null, "no mercenary in the fight", 3000);
+	}
+
+	[Fact]
+	public void TooFewPrismsForTheMercenary_ThePopupRefusedCloses_AcceptedOpensTheShopsPrismsPage()
+	{
+		OnTheMap(short_: true);
+		ScoringLevel scoring = LostAttack();
+		RunUntil(() => scoring.Recommendation.transform.localScale == Vector3.one);
+		Press("RetryMercsButton");
+		RunUntil(() => GameObject.Find("OpenShopCurrencyPack/Popup/Text") != null);
+		Assert.Equal("Not enough prisms", GameObject.Find("OpenShopCurrencyPack/Popup/Text").GetComponent<UILabel>().text);
+		Press("RefuseButton");
+		RunUntil(() => GameObject.Find("OpenShopCurrencyPack") == null);
+		Assert.Null(GameObject.Find("TresorGridHardOnly"));
+
+		Press("RetryMercsButton");
+		Press("AcceptButton");
+		RunUntil(() => GameObject.Find("TresorGridHardOnly") != null && GameObject.Find("OpenShopCurrencyPack") == null);
+		Assert.Equal("5", GameObject.Find("ShopRoot/Window/Account/Strong/Count").GetComponent<UILabel>().text);
+		Press("CloseButton");
+		Assert.Null(GameObject.Find("TresorGridHardOnly"));
+		Assert.Equal(-1, MercenariesManager.MercenarySelected);
+	}
+
+	[Fact]
+	public void NoKeyForTheChest_BuyingOneLeadsToTheShopsPrismsPage()
+	{
+		OnTheMap(fields: "\"player_keys\":0,");
+		LostAttack();
+		Press("Chest");
+		Press("ValidateButton");
+		RunUntil(() => GameObject.Find("TresorGridHardOnly") != null);
+		Assert.Null(Find<ShopValidationKey>());
+	}
+
+	[Fact]
+	public void AtLevelTwo_TheScoringsVideoGivesItsGold()
+	{
+		OnTheMap(level: 2);
+		LostAttack();
+		UILabel gold = GameObject.Find("MedalCount").GetComponent<UILabel>();
+		Assert.Equal("0", gold.text);
+		Press("VideoAdButton");
+		RunUntil(() => gold.text == "10");
+		RunUntil(() => GameObject.Find("BoostGold") != null);
+		Assert.Equal("+10", GameObject.Find("BoostGold").GetComponentInChildren<UILabel>().text);
+		Assert.False(GameObject.Find("VideoAdButtonParent").transform.Find("VideoAdButton").gameObject.activeSelf);
 	}
 }

@@ -58,9 +58,10 @@ public sealed class Game
 					player.Fields["unviewed"] = new JsonArray(); // the defender has now seen the games played against him
 					return pulled;
 				case "Player/Update":
+					// Objects are kept as text, but the collection as the object it is (the client reads it back as one).
 					foreach (var field in (q["fields"] as JsonObject ?? new JsonObject()).ToList())
 						if (!ReadOnly.Contains(field.Key))
-							player.Fields[field.Key] = field.Value is JsonValue or null ? field.Value?.DeepClone() : field.Value.ToJsonString();
+							player.Fields[field.Key] = field.Value is JsonValue or null || field.Key == "collection" ? field.Value?.DeepClone() : field.Value.ToJsonString();
 					return Json.Ok();
 				case "Player/FinalizeAccount":
 					string finalName = Json.Str(q["final_name"]);

@@ -93,7 +93,8 @@ public class MapWindowsTests : IClassFixture<GameServerFixture>, IDisposable
 		Assert.False(BoardPart("200", "EquipSwitch").activeInHierarchy);
 		// The mercenary's two missing cards (30 prisms, what a new player holds) are bought in the shop, on their page.
 		Press("BuyButton", () => BoardPart("02", "BuyButton"));
-		RunUntil(() => LevelCreation.Instance.CollectionMenu.GetComponent<CollectionRoot>().ShopButton.PageToOpen == "Cards_02");
+		RunUntil(() => LevelCreation.Instance.CollectionMenu.GetComponent<CollectionRoot>().ShopButton.PageToOpen == "Cards_02" && GameObject.Find("ShopRoot/Window") != null);
+		Press("CloseButton", () => GameObject.Find("ShopRoot/Window/CloseButton"));
 		Press("TabFame");
 		Press("EquipSwitch", () => BoardPart("200", "EquipSwitch"));
 		Press("EquipSwitch", () => BoardPart("250", "EquipSwitch"));

@@ -107,6 +107,9 @@ public class LevelCreation : MacroLevelCommon
 		SpawnPillagingPieces(player.PillagingPieces2, 1);
 		if (CollectionUI != null)
 			CollectionUI.Initialise(null);
+		// The mercenary bar shows the mercenaries of the player's collection.
+		foreach (MercenarySelector selector in GetComponentsInChildren<MercenarySelector>(true))
+			selector.gameObject.SetActive(CollectionManager.HasItem(selector.MercenaryIndex));
 		if (SuccesManager.Instance != null)
 		{
 			SuccesManager.Instance.ReadDescription();

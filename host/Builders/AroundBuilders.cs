@@ -122,6 +122,7 @@ namespace TactileWarsHost.Builders
 			creation.CollectionMenu.AddComponent<CollectionRoot>();
 			creation.CollectionUI.Grid = Child<GridCollection>(creation.CollectionMenu, "Grid");
 			creation.RankingPanel = Ranking(map);
+			WorkshopBuilders.Map(map, creation);
 			Boosters(map);
 			Options(map);
 			for (int areaId = 1; areaId <= 2; areaId++)

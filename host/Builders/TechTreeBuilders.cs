@@ -252,7 +252,8 @@ namespace TactileWarsHost.Builders
 		{
 			GameObject go = new GameObject("BossModuleInfo") { tag = "BossInfo" };
 			BossModuleInfo infos = go.AddComponent<BossModuleInfo>();
-			infos.MoveInfos = new List<ModuleInfo> { Module(800, "CaterpillarTracks", ModuleType.MOVE), Module(801, "Wheels", ModuleType.MOVE) };
+			infos.MoveInfos = new List<ModuleInfo> { Module(800, "CaterpillarTracks", ModuleType.MOVE), Module(801, "Wheels", ModuleType.MOVE),
+				Module(802, "Jumpers", ModuleType.MOVE), Module(803, "BossBall", ModuleType.MOVE) };
 			infos.ShortRangeInfos = new List<ModuleInfo> { Module(850, "LightCannon", ModuleType.SHORT), Module(851, "HeavyCannon", ModuleType.SHORT), Module(852, "PaintBrush", ModuleType.SHORT) };
 			infos.LongRangeInfos = new List<ModuleInfo> { Module(900, "MissileLauncher", ModuleType.LONG) };
 			infos.FrontDecoInfos = new List<ModuleInfo> { Module(950, "FrontDeco_01", ModuleType.FRONT_DECO, false) };
@@ -282,7 +283,7 @@ namespace TactileWarsHost.Builders
 			return go;
 		}
 
-		static GameObject Legs<T>(string name, Action<T> parts) where T : BossLegsMonoBehavior
+		internal static GameObject Legs<T>(string name, Action<T> parts) where T : BossLegsMonoBehavior
 		{
 			GameObject go = new GameObject(name);
 			T legs = go.AddComponent<T>();
@@ -475,6 +476,7 @@ namespace TactileWarsHost.Builders
 			modules.LongModule = Slot(modules, "LongCannon", ModuleType.LONG, inventory, equip);
 			modules.FrontModule = Slot(modules, "FrontDeco", ModuleType.FRONT_DECO, inventory, equip);
 			modules.BackModule = Slot(modules, "BackDeco", ModuleType.BACK_DECO, inventory, equip);
+			WorkshopBuilders.Workshop(go, workshop);
 			return go;
 		}
 

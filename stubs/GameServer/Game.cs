@@ -146,6 +146,7 @@ public sealed class Game
 			["level"] = 1, ["xp"] = 0, ["money"] = Shop.StartMoney, ["hard_currency"] = Shop.StartHardCurrency, ["elo"] = 500,
 			["player_keys"] = 1, ["tutorial_step"] = 0, ["data"] = new JsonObject(), ["unviewed"] = new JsonArray(),
 			["current_boost"] = new JsonArray(), ["time_added"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
+			["collection"] = Shop.StartCollection?.DeepClone(),
 			["success"] = new JsonObject(Shop.Achievements.Select(id => KeyValuePair.Create(id, (JsonNode)new JsonObject
 				{ ["current_step"] = 0, ["state_id"] = 0, ["local_variable"] = 0 }))).ToJsonString(),
 		};

@@ -20,6 +20,8 @@ public sealed class Shop
 	public int StartMoney => Json.Int(data["start_money"]);
 	public int StartHardCurrency => Json.Int(data["start_hard_currency"]);
 	public JsonArray News => (JsonArray)data["news"];
+	// The collection each new player starts with: the boss's default modules and a mercenary.
+	public JsonNode StartCollection => data["start_collection"];
 	// The achievements each new player starts with, not begun.
 	public IEnumerable<string> Achievements => ((JsonArray)data["achievements"]).Select(id => Json.Str(id));
 	IEnumerable<JsonObject> Articles => data["articles"]!.AsArray().OfType<JsonObject>();

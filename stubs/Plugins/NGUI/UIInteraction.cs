@@ -1,5 +1,7 @@
 // Stand-in for NGUI's event and layout parts (UICamera, UIButton, UIButtonMessage, UIGrid, UIDraggablePanel,
 // UIDragPanelContents, UIPlayTween, NGUITools), with this game's UICamera.DisableTouch and public UIButton.OnPress.
+// UICamera, put on a scene's UI camera, also turns the first finger (or the mouse's first button) into presses: the
+// collider of the camera's layer under it when it goes down gets OnPress(true), and OnPress(false) when it is lifted.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -10,6 +12,28 @@ public class UICamera : MonoBehaviour
 	// Game addition: input on the UI is switched off.
 	public static bool DisableTouch;
 	internal static bool dispatching;
+	GameObject m_pressed;
+	bool m_down;
+
+	void Update()
+	{
+		bool down = Input.touchCount > 0 || Input.GetMouseButton(0);
+		if (down && !m_down && !DisableTouch)
+		{
+			Vector3 at = Input.touchCount > 0 ? (Vector3)Input.GetTouch(0).position : Input.mousePosition;
+			if (Physics.Raycast(GetComponent<Camera>().ScreenPointToRay(at), out RaycastHit hit, Mathf.Infinity, 1 << gameObject.layer) && hit.collider.gameObject.activeInHierarchy)
+			{
+				m_pressed = hit.collider.gameObject;
+				m_pressed.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			}
+		}
+		else if (!down && m_down && m_pressed != null)
+		{
+			m_pressed.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			m_pressed = null;
+		}
+		m_down = down;
+	}
 
 	// Stand-in entry (not NGUI): a touch on the object, as UICamera reports one: OnHover, OnPress(true), OnPress(false)
 	// and OnClick are sent to it (hoveredObject is it meanwhile, as with a finger). An inactive object, a disabled

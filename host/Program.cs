@@ -52,7 +52,8 @@ namespace TactileWarsHost
 
 	// Scripted input, as a player gives it (taps on the title's Start, the tutorial's tap and lines, button presses
 	// through UICamera.Click), down the chain: a new player's title, video, micro tutorial and login screen; then, as a returning
-	// player, the headquarters map, an attack (continue, retry, quit) and a lost boss challenge.
+	// player, the headquarters map (the boss workshop, a mercenary picked), an attack (continue, retry, quit), online a second
+	// account attacking the first, and a lost boss challenge.
 	public static class Play
 	{
 		public static string Failure;
@@ -183,10 +184,9 @@ namespace TactileWarsHost
 			Debug.Log("[play] fight ended: " + ClassicGameplay.Instance.State);
 		}
 
-		static IEnumerator Script()
+		// A new player: the title screen's Start, the intro video, the micro tutorial, the login screen.
+		static IEnumerator NewPlayer()
 		{
-			yield return Scene("Splash");
-			// A new player: the title screen's Start, the intro video, the micro tutorial to its end.
 			yield return Until("title screen shows", () => Find<SceneIntro>() != null && Find<SceneIntro>().UIRoot.activeInHierarchy);
 			yield return Press("Start");
 			yield return Scene("Video");
@@ -226,6 +226,12 @@ namespace TactileWarsHost
 				yield return Scene("CreationMap", 20f);
 				yield return Until("the new player's headquarters map", () => LevelCreation.Instance != null && LevelCreation.Instance.gameObject.activeInHierarchy && GameTools.Player != null, 20f);
 			}
+		}
+
+		static IEnumerator Script()
+		{
+			yield return Scene("Splash");
+			yield return NewPlayer();
 			// The game started again: a returning player, whom the title screen sends to his headquarters map.
 			Application.LoadLevel("Splash");
 			yield return Scene("Splash");
@@ -240,6 +246,8 @@ namespace TactileWarsHost
 				GameTools.Player.TutorialStep = 50;
 				Debug.Log("[play] tutorial steps passed (50)");
 			}
+			yield return Workshop();
+			yield return PickMercenary();
 
 			// An attack on another player, started as the debrief's revenge button starts one (the first commit's opponent
 			// search, FindOpponentButton, never asks for one): Captain-Pink, the new player's first opponent, whose map
@@ -248,6 +256,7 @@ namespace TactileWarsHost
 			// Its first area won, the reward chest opened (or, without a key, the key's offer declined), then continued
 			// from the scoring to the second.
 			yield return AttackArea(true, 1);
+			MercenaryFought();
 			yield return Chest();
 			yield return Press("ContinueButton");
 			// The second area lost (the squad stays at its start, the tanks come), retried (bought with prisms), then quit.
@@ -262,6 +271,7 @@ namespace TactileWarsHost
 			yield return Press("QuitButton");
 			yield return Scene("Empty_Scene");
 			yield return Scene("CreationMap");
+			yield return SecondAccount();
 
 			// A boss challenge on that second area, lost: the boss retry screen shows over the fight.
 			Opponent();
@@ -282,6 +292,11 @@ namespace TactileWarsHost
 			NetworkPlayer enemy = new NetworkPlayer("Captain-Pink", ((TextAsset)Resources.Load("FakePlayer/FakePlayerReceivedDef")).text);
 			string area = enemy.LevelDescription.Substring(5, enemy.LevelDescription.Length - 6);
 			enemy.LevelDescription = "{\"1\":" + area + ",\"2\":{\"difficulty\":1,\"items\":[{\"id\":5},{\"id\":5},{\"id\":5}]}}";
+			Attack(enemy);
+		}
+
+		static void Attack(NetworkPlayer enemy)
+		{
 			GameTools.EnemyColor = enemy.Color;
 			LevelAttack.PlayerToAttack = enemy;
 			LevelAttack.StartNewAttack();
@@ -303,6 +318,148 @@ namespace TactileWarsHost
 			yield return Fight(win);
 			if (scoring)
 				yield return Until("Scoring shown", () => s_shown.Contains("Scoring"), 30f);
+		}
+
+		// The boss workshop, opened from the map: the legs, two cannons and the long cannon picked (online, the missing
+		// paint brush and the long cannon's upgrade C bought with prisms), the preview turned by a drag to a full turn, the
+		// missing jumpers tried: too few prisms.
+		static IEnumerator Workshop()
+		{
+			yield return Press("WorkshopButton");
+			yield return Until("the workshop shows its inventory", () => Find<BossInventory>() != null && Find<BossInventory>().InventoryGrid.transform.childCount > 0, 5f);
+			yield return Pick("Legs", 800);
+			yield return Pick("CannonLeft", 852);
+			yield return Buy("the paint brush", () => new BossCollectionData().GetUpgrades(852) >= 0);
+			yield return Pick("CannonRight", 850);
+			yield return Pick("LongCannon", 900);
+			yield return Press("UpgradeC", () => GameObject.Find("BossWorkshop/Upgrades/UpgradeC"));
+			yield return Buy("upgrade C of the long cannon", () => new BossCollectionData().HasUpgrade(900, 3));
+
+			bool turned = false;
+			SuccesManager.Instance.OnVarDataUpdated += (id, value) => turned |= id == "AP036";
+			Camera camera = GameObject.Find("BossWorkshop/UICamera").GetComponent<Camera>();
+			Vector3 at = camera.WorldToScreenPoint(GameObject.Find("BossWorkshop/BossRealView").transform.position);
+			for (int x = 0; x <= 60; x += 10)
+			{
+				Input.SetMousePosition(at + new Vector3(x, 0f, 0f));
+				Input.SetMouseButton(0, true);
+				yield return null;
+			}
+			Input.SetMouseButton(0, false);
+			yield return Until("the preview dragged round a full turn (AP036)", () => turned, 10f);
+
+			yield return Pick("Legs", 802);
+			yield return Press("EquipButton", () => GameObject.Find("BossWorkshop/EquipButton"));
+			yield return Until("the jumpers' purchase shows", () => GameObject.Find("OpenShopCurrencyPack/Popup") != null || GameObject.Find("ValidationWindow(Clone)") != null, 5f);
+			Debug.Log("[play] the jumpers cost " + Find<EquipeModuleButton>().PriceLabel.text + ": " + (GameObject.Find("OpenShopCurrencyPack/Popup") != null
+				? "too few prisms (" + GameTools.Player.HardCurrency + "), the currency popup shows" : "their price asks for confirmation"));
+			if (!OfflineVersion.IsOffline)
+			{
+				NetworkPlayer saved = null;
+				for (int i = 0; saved == null || saved.SaveBossData == null || saved.SaveBossData.LongCannon.Upgrade != BossMonoBehavior.BossPartCannonType.UpgradeC; i++)
+				{
+					if (i > 20)
+						throw new TimeoutException("the boss was never saved on the server");
+					NetworkWrapper.Instance.GetPlayer(GameTools.Player.Name, (state, node) => saved = new NetworkPlayer(node));
+					yield return Until("the server answers", () => saved != null, 20f);
+				}
+				BossSaveData boss = saved.SaveBossData;
+				Debug.Log("[play] the boss saved on the server: legs " + boss.Legs.Id + ", cannons " + boss.Cannon0.Id + " and " + boss.Cannon1.Id + ", long cannon " + boss.LongCannon.Id + " " + boss.LongCannon.Upgrade);
+			}
+		}
+
+		// The workshop's purchase of the module or upgrade picked, confirmed (online: offline, purchases never answer).
+		static IEnumerator Buy(string what, Func<bool> bought)
+		{
+			if (OfflineVersion.IsOffline)
+				yield break;
+			yield return Press("EquipButton", () => GameObject.Find("BossWorkshop/EquipButton"));
+			yield return Press("ValidateButton", () => GameObject.Find("ValidationWindow(Clone)/ValidateButton"));
+			yield return Until(what + " bought with prisms", bought, 20f);
+			Debug.Log("[play] prisms left: " + GameTools.Player.HardCurrency);
+		}
+
+		// A slot of the workshop pressed, then its module in the inventory.
+		static IEnumerator Pick(string slot, int module)
+		{
+			yield return Press(slot, () => GameObject.Find("BossWorkshop/Modules/" + slot));
+			yield return Press("module " + module, () => Find<BossInventory>().GetModule(module, GameObject.Find("BossWorkshop/Modules/" + slot).GetComponent<ModuleSlot>().ModuleType));
+		}
+
+		// The mercenary bar beside the map's front menu: the first mercenary the player owns, picked for the next attack.
+		static GameObject OwnedMercenary => GameObject.Find("Mercs/Grid")?.GetComponentInChildren<MercenarySelector>()?.gameObject;
+
+		static IEnumerator PickMercenary()
+		{
+			if (OwnedMercenary == null)
+			{
+				Debug.Log("[play] the mercenary bar shows none: the player owns no mercenary");
+				yield break;
+			}
+			yield return Press(OwnedMercenary.name, () => OwnedMercenary);
+		}
+
+		static void MercenaryFought()
+		{
+			Mercenary mercenary = SoldiersManager.Instance.GetCurrentMercenary();
+			if (mercenary != null)
+				Debug.Log("[play] the mercenary " + mercenary.GameObject.GetComponent<MercenaryMonoBehavior>().Infos.Type + " fought in the squad: life " + mercenary.Life
+					+ (mercenary.Target != null ? ", shooting at " + mercenary.Target.GameObject.name : ""));
+		}
+
+		// Online: the mercenary let go, the player logs out and a second account, made as a new player, attacks the first
+		// as the revenge button does (his player from the server), takes his area and meets his boss.
+		static IEnumerator SecondAccount()
+		{
+			if (OfflineVersion.IsOffline)
+				yield break;
+			yield return Until("the headquarters map again", () => LevelCreation.Instance != null && LevelCreation.Instance.gameObject.activeInHierarchy && GameTools.Player != null, 20f);
+			string owner = GameTools.Player.Name;
+			for (int frame = 0; MercenariesManager.MercenarySelected != -1 && OwnedMercenary == null && frame < 150; frame++)
+				yield return null;
+			if (MercenariesManager.MercenarySelected != -1 && OwnedMercenary != null)
+				yield return Press("the picked mercenary, let go", () => OwnedMercenary);
+			yield return Press("Logout");
+			yield return Scene("Splash");
+			yield return NewPlayer();
+			NetworkPlayer enemy = null;
+			NetworkWrapper.Instance.GetPlayer(owner, (state, node) => enemy = new NetworkPlayer(node));
+			yield return Until("the first account's player, from the server", () => enemy != null, 20f);
+			Attack(enemy);
+			yield return Scene("LevelAttack");
+			yield return Press("Show", () => GameObject.Find("Level1")?.transform.Find("DifficultyViewer/Show")?.gameObject);
+			yield return Scene("VersusScene");
+			yield return Scene(VersusScene.SceneToLoad);
+			yield return Until("the fight starts", () => Fighting);
+			SpawnAction.LastCreatedSquad = null;
+			for (int frame = 0; !(SpawnAction.LastCreatedSquad?.FirstUnit is BossGeneric); frame++)
+			{
+				GameObject point = GameObject.Find("CapturePoint");
+				if (frame % 90 == 0 && point != null && SoldiersManager.Instance.CurrentSquad != null)
+				{
+					Vector3 from = SoldiersManager.Instance.CurrentSquad.CenterOfMass;
+					yield return Touch(from, Vector3.Lerp(from, point.transform.position, 0.5f), point.transform.position);
+				}
+				if (frame > 30 * 120)
+					throw new TimeoutException("the boss never came");
+				// The area's waves may retake the point first: the fight is lost before the boss.
+				if (ClassicGameplay.Instance.State == ClassicGameplay.GameState.GameOver)
+					break;
+				yield return null;
+			}
+			if (SpawnAction.LastCreatedSquad?.FirstUnit is BossGeneric boss)
+			{
+				BossGenericMonoBehavior parts = boss.BossMonoBehavior;
+				Debug.Log("[play] " + owner + "'s boss comes: " + parts.Legs.GetType().Name + ", " + parts.Cannons[0].name + ", " + parts.Cannons[1].name + ", " + parts.LongCannon.name + " " + parts.UpgradeLongCannon);
+			}
+			else
+				Debug.Log("[play] the area's waves retook the point before " + owner + "'s boss came (" + ClassicGameplay.BossModeActive + " mode)");
+			yield return Until("the fight ends", () => !Fighting, 180f);
+			// Lost to the waves, the attack goes back to the map; otherwise the scoring's quit does.
+			yield return Until("Scoring shown, or the map", () => s_shown.Contains("Scoring") || Application.loadedLevelName == "CreationMap", 30f);
+			if (s_shown.Contains("Scoring"))
+				yield return Press("QuitButton");
+			yield return Scene("CreationMap");
 		}
 	}
 }

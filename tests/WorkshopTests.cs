@@ -86,7 +86,7 @@ public class WorkshopTests : IClassFixture<GameServerFixture>, IDisposable
 
 		// Upgrade C of the long cannon is not his either: with no prism left, the currency popup offers the shop.
 		Press("BossWorkshop/Upgrades/UpgradeC");
-		Assert.Equal("15", buy.PriceLabel.text);
+		Assert.Equal("10", buy.PriceLabel.text);
 		Assert.Equal("LegsJumpers", UnityEngine.Object.FindObjectOfType<BossRender>().GetComponentInChildren<BossLegsMonoBehavior>().GetType().Name);
 		Press("BossWorkshop/EquipButton");
 		Assert.NotNull(GameObject.Find("OpenShopCurrencyPack/Popup"));

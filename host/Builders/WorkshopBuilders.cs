@@ -21,12 +21,14 @@ namespace TactileWarsHost.Builders
 		}
 
 		// On the headquarters map: the workshop's button in the front menu (the workshop takes the shop page's place, as
-		// when the shop closes over it), and the mercenary bar beside the front menu.
+		// when the shop closes over it), the logout, and the mercenary bar beside the front menu.
 		public static void Map(GameObject map, LevelCreation creation)
 		{
 			GameObject open = AroundBuilders.Child(creation.FrontMenu, "WorkshopButton");
 			open.AddComponent<UIButton>();
 			FlowBuilders.Message(open, map, "ShopToWorkshop");
+			// The game's logout: the device forgets the account, and the game starts again for a new player.
+			AroundBuilders.Child<LogoutButton>(creation.FrontMenu, "Logout");
 			MercenaryBar(map, map.GetComponent<MercenariesManager>());
 		}
 

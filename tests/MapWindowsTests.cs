@@ -78,7 +78,6 @@ public class MapWindowsTests : IClassFixture<GameServerFixture>, IDisposable
 		ReturningPlayer();
 		FromTheSplash();
 		Engine.Run(10);
-		Assert.False(UICamera.Click(GameObject.Find("CollectionMenuButton")));
 		// Cards a fight or a booster won him: a title, a medal and a mercenary's.
 		foreach (int item in new[] { 200, 250, 2 })
 			GameTools.Player.Collection.UnlockSpecificCard(item, 0);

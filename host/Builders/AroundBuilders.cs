@@ -122,11 +122,14 @@ namespace TactileWarsHost.Builders
 			MapWindowsBuilders.Succes(creation, map, front);
 			creation.RankingPanel = Ranking(map);
 			MapWindowsBuilders.RankingOpener(map, front);
+			WorkshopBuilders.Map(map, creation);
 			Boosters(map);
 			Options(map);
 			for (int areaId = 1; areaId <= 2; areaId++)
 				Area(map, areaId);
 			HeadquartersBuilders.Build(root, map, creation);
+			// The workshop's menu keeps its own unit scale: its preview's cameras and view are laid out in world units.
+			creation.WorkshopMenu.transform.localScale = Vector3.one * 100f;
 		}
 
 		// Where bought boosters come to be opened.

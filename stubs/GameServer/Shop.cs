@@ -22,6 +22,8 @@ public sealed class Shop
 	// The defence items each new player owns ("id<item index>": {"count": n}), kept as the client's inventory text.
 	public string StartItems => data["start_items"]!.ToJsonString();
 	public JsonArray News => (JsonArray)data["news"];
+	// The collection each new player starts with: the boss's default modules and a mercenary.
+	public JsonNode StartCollection => data["start_collection"];
 	// The achievements each new player starts with, not begun.
 	public IEnumerable<string> Achievements => ((JsonArray)data["achievements"]).Select(id => Json.Str(id));
 	IEnumerable<JsonObject> Articles => data["articles"]!.AsArray().OfType<JsonObject>();

@@ -303,6 +303,7 @@ namespace TactileWarsHost
 			yield return SecondAccount();
 
 			// A boss challenge on that second area, lost: the boss retry screen shows over the fight.
+			yield return Until("the headquarters map ready", () => LevelCreation.Instance != null && LevelCreation.Instance.gameObject.activeInHierarchy && Find<LoadingScreen>() == null);
 			Opponent();
 			ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.Challenge;
 			yield return AttackArea(false, 2, false);

@@ -287,7 +287,6 @@ namespace TactileWarsHost
 			// Its first area won, the reward chest opened (or, without a key, the key's offer declined), then continued
 			// from the scoring to the second.
 			yield return AttackArea(true, 1);
-			MercenaryFought();
 			yield return Chest();
 			yield return ScoringVideo();
 			yield return Press("ContinueButton");
@@ -535,15 +534,13 @@ namespace TactileWarsHost
 		}
 
 		// The new player's record on the server stand-in, as a player who has played on: level 2 (the scoring's video shows
-		// from there; nothing in the fragment raises a level) and the GatlingLite mercenary's three cards (the scoring
-		// recommends a mercenary to a player who owns one).
+		// from there; nothing in the fragment raises a level).
 		static void RaiseRecord()
 		{
-			string body = "{\"name\":\"" + GameTools.GetPlayerPseudo() + "\",\"hash\":\"" + GameTools.GetPlayerHash() + "\",\"fields\":{\"level\":2,"
-				+ "\"collection\":{\"02\":{\"unlocked\":[{\"id\":0},{\"id\":1},{\"id\":2}],\"not_collected\":[]}}}}";
+			string body = "{\"name\":\"" + GameTools.GetPlayerPseudo() + "\",\"hash\":\"" + GameTools.GetPlayerHash() + "\",\"fields\":{\"level\":2}}";
 			using var http = new System.Net.Http.HttpClient();
 			http.PostAsync(Environment.GetEnvironmentVariable("TACTILEWARS_SERVER") + "/json/TactileWars/v1/Player/Update", new System.Net.Http.StringContent(body)).Wait();
-			Debug.Log("[play] the player's record on the server: level 2, the GatlingLite mercenary");
+			Debug.Log("[play] the player's record on the server: level 2");
 		}
 
 		static GameObject ShopPage => GameObject.Find("ShopRoot/Window/Pages/" + Builders.ShopBuilders.CurrencyPage);
@@ -792,6 +789,7 @@ namespace TactileWarsHost
 			yield return Scene("VersusScene");
 			yield return Scene(VersusScene.SceneToLoad);
 			yield return Until("the fight starts", () => Fighting);
+			MercenaryFought();
 			SpawnAction.LastCreatedSquad = null;
 			for (int frame = 0; !(SpawnAction.LastCreatedSquad?.FirstUnit is BossGeneric); frame++)
 			{

@@ -499,9 +499,7 @@ namespace TactileWarsHost
 			{
 				// Another player, on another device, has already taken a name.
 				string taken = "Taken" + DateTime.Now.ToString("HHmmss");
-				using (var http = new System.Net.Http.HttpClient())
-					http.PostAsync(Environment.GetEnvironmentVariable("TACTILEWARS_SERVER") + "/json/TactileWars/v1/Player/Create",
-						new System.Net.Http.StringContent("{\"name\":\"" + taken + "\"}")).Wait();
+				ServerPost("Player/Create", "{\"name\":\"" + taken + "\"}");
 				login.LoginInput.text = taken;
 				yield return Press("JoinButton");
 				yield return Until("the server's answer to \"" + taken + "\"", () => login.LabelError.text != "", 20f);
@@ -533,13 +531,18 @@ namespace TactileWarsHost
 				Debug.Log("[play] the retry was not bought (prisms short, or no answer to the purchase): the scoring stays");
 		}
 
+		// A call to the game server's routes, made outside the game (another player's device, the server's own records).
+		static void ServerPost(string route, string body)
+		{
+			using var http = new System.Net.Http.HttpClient();
+			http.PostAsync(Environment.GetEnvironmentVariable("TACTILEWARS_SERVER") + "/json/TactileWars/v1/" + route, new System.Net.Http.StringContent(body)).Wait();
+		}
+
 		// The new player's record on the server stand-in, as a player who has played on: level 2 (the scoring's video shows
 		// from there; nothing in the fragment raises a level).
 		static void RaiseRecord()
 		{
-			string body = "{\"name\":\"" + GameTools.GetPlayerPseudo() + "\",\"hash\":\"" + GameTools.GetPlayerHash() + "\",\"fields\":{\"level\":2}}";
-			using var http = new System.Net.Http.HttpClient();
-			http.PostAsync(Environment.GetEnvironmentVariable("TACTILEWARS_SERVER") + "/json/TactileWars/v1/Player/Update", new System.Net.Http.StringContent(body)).Wait();
+			ServerPost("Player/Update", "{\"name\":\"" + GameTools.GetPlayerPseudo() + "\",\"hash\":\"" + GameTools.GetPlayerHash() + "\",\"fields\":{\"level\":2}}");
 			Debug.Log("[play] the player's record on the server: level 2");
 		}
 

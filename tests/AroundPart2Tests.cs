@@ -2,7 +2,6 @@ using static TestEngine;
 using System;
 using System.Diagnostics;
 using System.Linq;
-using System.Net.Http;
 using System.Threading;
 using SimpleJSON;
 using UnityEngine;
@@ -24,21 +23,15 @@ public class AroundPart2Tests : IClassFixture<GameServerFixture>
 
 	static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
-	JSONNode Post(string route, string body)
-	{
-		using var http = new HttpClient();
-		return JSON.Parse(http.PostAsync(m_server.Url + "/json/TactileWars/v1/" + route, new StringContent(body)).Result.Content.ReadAsStringAsync().Result);
-	}
-
 	// A player made on the server, saved as the device's player; returns his Player/Get view.
 	JSONNode ServerPlayer(string prefix, int color = 2)
 	{
 		string name = prefix + Guid.NewGuid().ToString("N").Substring(0, 6), hash = Guid.NewGuid().ToString("N");
-		JSONNode created = Post("Player/Create", "{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\",\"color\":" + color + "}");
+		JSONNode created = m_server.Post("Player/Create", "{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\",\"color\":" + color + "}");
 		PlayerPrefs.SetString("Pseudo", name);
 		PlayerPrefs.SetString("Hash", hash);
 		PlayerPrefs.SetInt("PlayerID", created["id"].AsInt);
-		return Post("Player/Get", "{\"player_to_get\":\"" + name + "\"}");
+		return m_server.Post("Player/Get", "{\"player_to_get\":\"" + name + "\"}");
 	}
 
 	[Fact]

@@ -2,7 +2,6 @@ using static TestEngine;
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net.Http;
 using System.Threading;
 using SimpleJSON;
 using TactileWarsHost.Builders;
@@ -56,12 +55,10 @@ public class AroundTests : IClassFixture<GameServerFixture>, IDisposable
 	NetworkPlayer ServerPlayer(int color = 2)
 	{
 		string name = "T" + Guid.NewGuid().ToString("N").Substring(0, 8), hash = Guid.NewGuid().ToString("N");
-		using var http = new HttpClient();
-		string answer = http.PostAsync(m_server.Url + "/json/TactileWars/v1/Player/Create",
-			new StringContent("{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\",\"color\":" + color + "}")).Result.Content.ReadAsStringAsync().Result;
+		JSONNode answer = m_server.Post("Player/Create", "{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\",\"color\":" + color + "}");
 		PlayerPrefs.SetString("Pseudo", name);
 		PlayerPrefs.SetString("Hash", hash);
-		PlayerPrefs.SetInt("PlayerID", JSON.Parse(answer)["id"].AsInt);
+		PlayerPrefs.SetInt("PlayerID", answer["id"].AsInt);
 		NetworkWrapper.Instance.ConnectPlayer(name, hash);
 		RunUntilAnswered(() => NetworkWrapper.Instance.Connected);
 		return Pull(name, hash);

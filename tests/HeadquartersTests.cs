@@ -1,7 +1,6 @@
 using static TestEngine;
 using System;
 using System.Linq;
-using System.Net.Http;
 using SimpleJSON;
 using TechTreeSpace;
 using UnityEngine;
@@ -31,13 +30,11 @@ public class HeadquartersTests : IClassFixture<GameServerFixture>, IDisposable
 	void SavedPlayer(string fields = "{}")
 	{
 		string name = "H" + Guid.NewGuid().ToString("N").Substring(0, 8), hash = Guid.NewGuid().ToString("N");
-		using var http = new HttpClient();
-		string route = m_server.Url + "/json/TactileWars/v1/Player/";
-		string answer = http.PostAsync(route + "Create", new StringContent("{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\"}")).Result.Content.ReadAsStringAsync().Result;
-		http.PostAsync(route + "Update", new StringContent("{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\",\"fields\":" + fields + "}")).Wait();
+		int id = m_server.Post("Player/Create", "{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\"}")["id"].AsInt;
+		m_server.Post("Player/Update", "{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\",\"fields\":" + fields + "}");
 		PlayerPrefs.SetString("Pseudo", name);
 		PlayerPrefs.SetString("Hash", hash);
-		PlayerPrefs.SetInt("PlayerID", JSON.Parse(answer)["id"].AsInt);
+		PlayerPrefs.SetInt("PlayerID", id);
 	}
 
 	// The map of the device's player as the game starts it again: his record pulled from the server.

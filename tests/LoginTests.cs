@@ -1,6 +1,5 @@
 using static TestEngine;
 using System;
-using System.Net.Http;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
@@ -64,8 +63,7 @@ public class LoginTests : IClassFixture<GameServerFixture>, IDisposable
 	public void ATakenName_ShowsTheServersReason()
 	{
 		string taken = "Taken" + Guid.NewGuid().ToString("N").Substring(0, 6);
-		using (var http = new HttpClient())
-			http.PostAsync(m_server.Url + "/json/TactileWars/v1/Player/Create", new StringContent("{\"name\":\"" + taken + "\"}")).Wait();
+		m_server.Post("Player/Create", "{\"name\":\"" + taken + "\"}");
 		PickColour(1);
 		m_login.LoginInput.text = taken;
 		Assert.True(UICamera.Click(m_login.JoinButton));

@@ -1,7 +1,6 @@
 using static TestEngine;
 using System;
 using System.Linq;
-using System.Net.Http;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
@@ -25,29 +24,23 @@ public class MapWindowsTests : IClassFixture<GameServerFixture>, IDisposable
 		GameTools.Player = null;
 	}
 
-	JSONNode Post(string route, string body)
-	{
-		using var http = new HttpClient();
-		return JSON.Parse(http.PostAsync(m_server.Url + "/json/TactileWars/v1/" + route, new StringContent(body)).Result.Content.ReadAsStringAsync().Result);
-	}
-
 	// A player past the tutorial, saved on the server and on this device, with his achievements' records changed as given.
 	void ReturningPlayer(params (string id, int step, int state, int variable)[] achievements)
 	{
 		m_name = "W" + Guid.NewGuid().ToString("N").Substring(0, 8);
 		m_hash = Guid.NewGuid().ToString("N");
-		int id = Post("Player/Create", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\",\"color\":2}")["id"].AsInt;
-		JSONNode success = JSON.Parse(Post("Player/Get", "{\"player_to_get\":\"" + m_name + "\"}")["success"]);
+		int id = m_server.Post("Player/Create", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\",\"color\":2}")["id"].AsInt;
+		JSONNode success = JSON.Parse(m_server.Post("Player/Get", "{\"player_to_get\":\"" + m_name + "\"}")["success"]);
 		foreach (var a in achievements)
 			success[a.id] = JSON.Parse("{\"current_step\":" + a.step + ",\"state_id\":" + a.state + ",\"local_variable\":" + a.variable + "}");
 		JSONClass fields = new JSONClass { ["tutorial_step"] = new JSONData(50), ["success"] = new JSONData(success.ToString()) };
-		Post("Player/Update", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\",\"fields\":" + fields + "}");
+		m_server.Post("Player/Update", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\",\"fields\":" + fields + "}");
 		PlayerPrefs.SetString("Pseudo", m_name);
 		PlayerPrefs.SetString("Hash", m_hash);
 		PlayerPrefs.SetInt("PlayerID", id);
 	}
 
-	JSONNode Saved() => Post("Player/Get", "{\"player_to_get\":\"" + m_name + "\"}");
+	JSONNode Saved() => m_server.Post("Player/Get", "{\"player_to_get\":\"" + m_name + "\"}");
 
 	// The game started: the title screen's Start, then the headquarters map.
 	static void FromTheSplash()
@@ -59,12 +52,6 @@ public class MapWindowsTests : IClassFixture<GameServerFixture>, IDisposable
 		RunUntilAnswered(() => LevelCreation.Instance != null && LevelCreation.Instance.gameObject.activeInHierarchy
 			&& GameTools.Player != null && GameTools.Player.Collection != null);
 		Engine.Run(5);
-	}
-
-	static void Press(string name, Func<GameObject> find = null)
-	{
-		find = find ?? (() => GameObject.Find(name));
-		RunUntil(() => UICamera.Click(find()), "no button " + name);
 	}
 
 	static GameObject BoardPart(string itemID, string part)
@@ -149,7 +136,7 @@ public class MapWindowsTests : IClassFixture<GameServerFixture>, IDisposable
 		RankingPanelController panel = LevelCreation.Instance.RankingPanel;
 		Assert.False(panel.gameObject.activeSelf);
 		Press("RankingMenuButton");
-		JSONNode top = Post("Ladder/GetTopsByLeague", "{\"league\":0,\"limit\":50}")["list"][0];
+		JSONNode top = m_server.Post("Ladder/GetTopsByLeague", "{\"league\":0,\"limit\":50}")["list"][0];
 		Func<RankingUIEntryContainer> first = () => panel.Grid.transform.Find("Entry_001").GetComponent<RankingUIEntryContainer>();
 		RunUntilAnswered(() => panel.ListPanel.gameObject.activeSelf && first().gameObject.activeSelf && !string.IsNullOrEmpty(first().GetPlayerName()));
 		Assert.Equal("1", first().RankLabel.text);

@@ -36,6 +36,13 @@ public sealed class GameServerFixture : IDisposable
 		return "http://127.0.0.1:" + port;
 	}
 
+	// A call to the server's game routes, as the game makes it: its JSON answer.
+	public SimpleJSON.JSONNode Post(string route, string body)
+	{
+		using var http = new HttpClient();
+		return SimpleJSON.JSON.Parse(http.PostAsync(Url + "/json/TactileWars/v1/" + route, new StringContent(body)).Result.Content.ReadAsStringAsync().Result);
+	}
+
 	public void Dispose() => m_app.StopAsync().Wait();
 }
 
@@ -63,12 +70,10 @@ public class NetworkTests : IClassFixture<GameServerFixture>, IDisposable
 	(string name, string hash) SavedPlayer()
 	{
 		string name = "Tester" + Guid.NewGuid().ToString("N").Substring(0, 6), hash = Guid.NewGuid().ToString("N");
-		using var http = new HttpClient();
-		string answer = http.PostAsync(m_server.Url + "/json/TactileWars/v1/Player/Create",
-			new StringContent("{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\",\"color\":2}")).Result.Content.ReadAsStringAsync().Result;
+		JSONNode answer = m_server.Post("Player/Create", "{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\",\"color\":2}");
 		PlayerPrefs.SetString("Pseudo", name);
 		PlayerPrefs.SetString("Hash", hash);
-		PlayerPrefs.SetInt("PlayerID", JSON.Parse(answer)["id"].AsInt);
+		PlayerPrefs.SetInt("PlayerID", answer["id"].AsInt);
 		return (name, hash);
 	}
 

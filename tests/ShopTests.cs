@@ -30,18 +30,7 @@ public class ShopTests : IClassFixture<GameServerFixture>, IDisposable
 
 	static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
-	static void Press(string button)
-	{
-		RunUntil(() => GameObject.Find(button) != null && UICamera.Click(GameObject.Find(button)), "no button " + button);
-	}
-
-	JSONNode Post(string route, string body)
-	{
-		using var http = new HttpClient();
-		return JSON.Parse(http.PostAsync(m_server.Url + "/json/TactileWars/v1/" + route, new StringContent(body)).Result.Content.ReadAsStringAsync().Result);
-	}
-
-	NetworkPlayer Saved() => new NetworkPlayer(m_name, Post("Player/Pull", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\"}"));
+	NetworkPlayer Saved() => new NetworkPlayer(m_name, m_server.Post("Player/Pull", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\"}"));
 
 	// A returning player, made on the server at this level, with these fields, owning the GatlingLite mercenary (and,
 	// short of prisms, having spent 25 of his 30), on his headquarters map once the title screen's Start is pressed, the
@@ -50,12 +39,12 @@ public class ShopTests : IClassFixture<GameServerFixture>, IDisposable
 	{
 		m_name = "Buyer" + Guid.NewGuid().ToString("N").Substring(0, 6);
 		m_hash = Guid.NewGuid().ToString("N");
-		JSONNode created = Post("Player/Create", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\",\"color\":2}");
-		Post("Player/Update", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\",\"fields\":{" + fields + "\"level\":" + level + ",\"tutorial_step\":50,"
+		JSONNode created = m_server.Post("Player/Create", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\",\"color\":2}");
+		m_server.Post("Player/Update", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\",\"fields\":{" + fields + "\"level\":" + level + ",\"tutorial_step\":50,"
 			+ "\"collection\":{\"02\":{\"unlocked\":[{\"id\":0},{\"id\":1},{\"id\":2}],\"not_collected\":[]}}}}");
 		if (short_)
 		{
-			int session = Post("Player/Connect", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\"}")["session_id"].AsInt;
+			int session = m_server.Post("Player/Connect", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\"}")["session_id"].AsInt;
 			using var http = new HttpClient();
 			http.GetStringAsync(m_server.Url + "/json/Store/v2/Shop/Buy?session_id=" + session + "&data=" + Uri.EscapeDataString("[{\"id\":7414,\"quantity\":1}]")).Wait();
 		}

@@ -2,7 +2,6 @@ using static TestEngine;
 using System;
 using System.Diagnostics;
 using System.Linq;
-using System.Net.Http;
 using System.Threading;
 using SimpleJSON;
 using TactileWarsHost.Builders;
@@ -156,8 +155,7 @@ public class TechTreeTests : IClassFixture<GameServerFixture>, IDisposable
 	NetworkPlayer ServerPlayer()
 	{
 		string name = "Boss" + Guid.NewGuid().ToString("N").Substring(0, 6), hash = Guid.NewGuid().ToString("N");
-		using (var http = new HttpClient())
-			http.PostAsync(m_server.Url + "/json/TactileWars/v1/Player/Create", new StringContent("{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\"}")).Wait();
+		m_server.Post("Player/Create", "{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\"}");
 		PlayerPrefs.SetString("Pseudo", name);
 		PlayerPrefs.SetString("Hash", hash);
 		NetworkWrapper.Instance.ConnectPlayer(name, hash);

@@ -39,6 +39,13 @@ public static class TestEngine
 		RunUntil(done, "no answer from the server", int.MaxValue);
 	}
 
+	// A button pressed once it shows and takes the press (found by name, or as given).
+	public static void Press(string name, Func<GameObject> find = null)
+	{
+		find = find ?? (() => GameObject.Find(name));
+		RunUntil(() => UICamera.Click(find()), "no button " + name);
+	}
+
 	// Runs frames until done, at most maxFrames and 20 s, leaving a moment each frame for server answers.
 	public static void RunUntil(Func<bool> done, string what = "timed out", int maxFrames = 900)
 	{

@@ -1,7 +1,6 @@
 using static TestEngine;
 using System;
 using System.Linq;
-using System.Net.Http;
 using UnityEngine;
 using Xunit;
 
@@ -30,8 +29,7 @@ public class WorkshopTests : IClassFixture<GameServerFixture>, IDisposable
 	string MapOfNewPlayer()
 	{
 		string name = "Work" + Guid.NewGuid().ToString("N").Substring(0, 6), hash = Guid.NewGuid().ToString("N");
-		using (var http = new HttpClient())
-			http.PostAsync(m_server.Url + "/json/TactileWars/v1/Player/Create", new StringContent("{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\"}")).Wait();
+		m_server.Post("Player/Create", "{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\"}");
 		GameTools.Player = null;
 		PlayerPrefs.SetString("Pseudo", name);
 		PlayerPrefs.SetString("Hash", hash);

@@ -52,8 +52,9 @@ namespace TactileWarsHost
 
 	// Scripted input, as a player gives it (taps on the title's Start, the tutorial's tap and lines, button presses
 	// through UICamera.Click), down the chain: a new player's title, video, micro tutorial and login screen; then, as a returning
-	// player, the headquarters map (shop, options, item bar, camera), an attack (continue, retry, quit), the map's windows, a
-	// second account (online: the boss workshop, a mercenary picked, an attack on the first), a lost boss challenge and a logout.
+	// player, the headquarters map (shop, options, item bar, camera), an attack on an opponent found on the colour-war map
+	// (continue, retry, quit), the map's windows, a second account (online: the boss workshop, a mercenary picked, a raid on
+	// the first, who takes his revenge), a lost boss challenge and a logout.
 	public static class Play
 	{
 		public static string Failure;
@@ -174,8 +175,8 @@ namespace TactileWarsHost
 			yield return null;
 		}
 
-		// A fight: a line drawn from the squad to the point to take, leaders' bubbles, medals and power-ups tapped as they
-		// show, to its end.
+		// A fight: to win, a line drawn from the squad to the point to take, leaders' bubbles, medals and power-ups tapped
+		// as they show; to lose, nothing done; to its end.
 		static IEnumerator Fight(bool win)
 		{
 			yield return Until("the fight starts", () => Fighting);
@@ -190,7 +191,8 @@ namespace TactileWarsHost
 					Vector3 from = squad.CenterOfMass, to = away != null ? away.Squad.LeaderPosition : GameObject.Find("CapturePoint").transform.position;
 					yield return Touch(from, Vector3.Lerp(from, to, 0.5f), to);
 				}
-				yield return Taps(taken);
+				if (win)
+					yield return Taps(taken);
 				foreach (Squad down in taken.Where(s => s.Count == 0).ToArray())
 				{
 					taken.Remove(down);
@@ -243,7 +245,7 @@ namespace TactileWarsHost
 		}
 
 		// A new player: the title screen's Start, the intro video, the micro tutorial, the login screen.
-		static IEnumerator NewPlayer()
+		static IEnumerator NewPlayer(int color = 2)
 		{
 			yield return Until("title screen shows", () => Find<SceneIntro>() != null && Find<SceneIntro>().UIRoot.activeInHierarchy);
 			yield return Press("Start");
@@ -264,7 +266,7 @@ namespace TactileWarsHost
 			yield return Fight(true);
 			yield return Until("tutorial's end (victory)", () => ClassicGameplay.Instance.State == ClassicGameplay.GameState.Victory, 5f);
 
-			yield return Join();
+			yield return Join(color);
 			if (!OfflineVersion.IsOffline)
 				RaiseRecord();
 		}
@@ -280,10 +282,9 @@ namespace TactileWarsHost
 
 			yield return Headquarters();
 
-			// An attack on another player, started as the debrief's revenge button starts one (the first commit's opponent
-			// search, FindOpponentButton, never asks for one): Captain-Pink, the new player's first opponent, whose map
-			// gets a second area held by three tanks.
-			Opponent();
+			// An attack on another player, found on the colour-war map: online the player of colour 3 who took a name
+			// (his map, Captain-Pink's, has a second area held by three tanks), offline one of the canned list.
+			yield return FindOpponent(3);
 			// Its first area won, the reward chest opened (or, without a key, the key's offer declined), then continued
 			// from the scoring to the second.
 			yield return AttackArea(true, 1);
@@ -302,8 +303,7 @@ namespace TactileWarsHost
 			yield return SecondAccount();
 
 			// A boss challenge on that second area, lost: the boss retry screen shows over the fight.
-			yield return Until("the headquarters map ready", () => LevelCreation.Instance != null && LevelCreation.Instance.gameObject.activeInHierarchy && Find<LoadingScreen>() == null);
-			Opponent();
+			yield return FindOpponent(3);
 			ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.Challenge;
 			yield return AttackArea(false, 2, false);
 			yield return Until("BossRetry shown", () => s_shown.Contains("BossRetry"), 30f);
@@ -478,11 +478,11 @@ namespace TactileWarsHost
 		// the screen refuses (each shows its label; the join sends nothing) and, online, one another player already has
 		// (the server's reason shows), then his own, and joins, which names his account and takes him to his headquarters
 		// map, in the colour saved with it.
-		static IEnumerator Join()
+		static IEnumerator Join(int color)
 		{
 			yield return Until("login screen shows", () => Find<LoginSceneController>() != null && Find<LoginSceneController>().LoginPanel.activeInHierarchy, 10f);
 			LoginSceneController login = Find<LoginSceneController>();
-			yield return Press("Color2");
+			yield return Press("Color" + color);
 			yield return Until("join button shows", () => login.JoinButton.activeInHierarchy);
 			foreach (string wrong in new[] { "Q", "Bad Name", "Abcdefghijklmn", "" })
 			{
@@ -497,9 +497,11 @@ namespace TactileWarsHost
 			string name = "Recruit" + DateTime.Now.ToString("HHmmss");
 			if (!OfflineVersion.IsOffline)
 			{
-				// Another player, on another device, has already taken a name.
+				// Another player, on another device, has already taken a name, in colour 3, and built his map.
 				string taken = "Taken" + DateTime.Now.ToString("HHmmss");
-				ServerPost("Player/Create", "{\"name\":\"" + taken + "\"}");
+				ServerPost("Player/Create", "{\"name\":\"" + taken + "\",\"hash\":\"" + taken + "\",\"color\":3}");
+				ServerPost("Player/Update", "{\"name\":\"" + taken + "\",\"hash\":\"" + taken + "\",\"fields\":{\"map_informations\":"
+					+ System.Text.Json.JsonSerializer.Serialize(OpponentMap()) + "}}");
 				login.LoginInput.text = taken;
 				yield return Press("JoinButton");
 				yield return Until("the server's answer to \"" + taken + "\"", () => login.LabelError.text != "", 20f);
@@ -509,7 +511,7 @@ namespace TactileWarsHost
 			yield return Press("JoinButton");
 			yield return Scene("CreationMap", 20f);
 			yield return Until("the new player's headquarters map", () => LevelCreation.Instance != null && LevelCreation.Instance.gameObject.activeInHierarchy && GameTools.Player != null, 20f);
-			Debug.Log("[play] " + GameTools.GetPlayerPseudo() + " joined in colour 2; his account's colour: " + GameTools.Player.ColorID);
+			Debug.Log("[play] " + GameTools.GetPlayerPseudo() + " joined in colour " + color + "; his account's colour: " + GameTools.Player.ColorID);
 		}
 
 		// The retry that the scoring's walk shows at its end after a defeat, when the shop gives its price (offline it has none).
@@ -637,20 +639,30 @@ namespace TactileWarsHost
 				yield return Press("CancelButton");
 		}
 
-		static void Opponent()
+		// Captain-Pink's map (the game's fake opponent), given a second area held by three tanks.
+		static string OpponentMap()
 		{
 			NetworkPlayer enemy = new NetworkPlayer("Captain-Pink", ((TextAsset)Resources.Load("FakePlayer/FakePlayerReceivedDef")).text);
 			string area = enemy.LevelDescription.Substring(5, enemy.LevelDescription.Length - 6);
-			enemy.LevelDescription = "{\"1\":" + area + ",\"2\":{\"difficulty\":1,\"items\":[{\"id\":5},{\"id\":5},{\"id\":5}]}}";
-			Attack(enemy);
+			return "{\"1\":" + area + ",\"2\":{\"difficulty\":1,\"items\":[{\"id\":5},{\"id\":5},{\"id\":5}]}}";
 		}
 
-		static void Attack(NetworkPlayer enemy)
+		// The colour-war map, opened from the ready headquarters map (its tutorial popup, when it shows, paged through
+		// and closed), and a colour pressed: the opponent found for it is attacked.
+		static IEnumerator FindOpponent(int color)
 		{
-			GameTools.EnemyColor = enemy.Color;
-			LevelAttack.PlayerToAttack = enemy;
-			LevelAttack.StartNewAttack();
-			LoadingScreen.LoadLevel("LevelAttack");
+			yield return Until("the headquarters map ready", () => LevelCreation.Instance != null && LevelCreation.Instance.gameObject.activeInHierarchy && Find<LoadingScreen>() == null);
+			yield return Press("ColorWarButton");
+			ColorWarTutoPopup popup = Find<ColorWarTutoPopup>();
+			if (popup != null)
+			{
+				for (int page = 1; page < popup.StepsList.Count; page++)
+					yield return Press("ColorWarTutoPopup", () => popup.gameObject);
+				yield return Press("the popup's close", () => popup.CloseButton);
+			}
+			yield return Press("FindOpponent" + color);
+			yield return Scene("LevelAttack");
+			Debug.Log("[play] colour " + color + " pressed: " + LevelAttack.PlayerToAttack.Name + ", of colour " + LevelAttack.PlayerToAttack.ColorID + ", to attack");
 		}
 
 		// On the attacked map: the next area's selector, the versus splash, the fight, the scoring.
@@ -759,8 +771,9 @@ namespace TactileWarsHost
 					+ (mercenary.Target != null ? ", shooting at " + mercenary.Target.GameObject.name : ""));
 		}
 
-		// Online: the mercenary let go, the player logs out and a second account, made as a new player, attacks the first
-		// as the revenge button does (his player from the server), takes his area and meets his boss.
+		// Online: the mercenary let go, a second player, on another device (its own data folder), joins in colour 4, builds
+		// his boss, picks a mercenary and, on the colour-war map, finds the first player by his colour and raids him; then
+		// the first player, back on his own device, sees the raid in his debrief and takes his revenge.
 		static IEnumerator SecondAccount()
 		{
 			if (OfflineVersion.IsOffline)
@@ -770,24 +783,22 @@ namespace TactileWarsHost
 				yield break;
 			}
 			yield return Until("the headquarters map again", () => LevelCreation.Instance != null && LevelCreation.Instance.gameObject.activeInHierarchy && GameTools.Player != null, 20f);
-			string owner = GameTools.Player.Name;
+			string owner = GameTools.Player.Name, device = Application.persistentDataPath;
+			int ownerColor = GameTools.Player.ColorID;
 			for (int frame = 0; MercenariesManager.MercenarySelected != -1 && OwnedMercenary == null && frame < 150; frame++)
 				yield return null;
 			if (MercenariesManager.MercenarySelected != -1 && OwnedMercenary != null)
 				yield return Press("the picked mercenary, let go", () => OwnedMercenary);
-			yield return Press("OptionsButton");
-			yield return Press("Logout");
+			Application.persistentDataPath = System.IO.Path.Combine(device, "second device");
+			Application.LoadLevel("Splash");
 			yield return Scene("Splash");
-			yield return NewPlayer();
+			yield return NewPlayer(4);
 			yield return Restart();
 			TutorialPassed();
 			yield return Workshop();
 			yield return PickMercenary();
-			NetworkPlayer enemy = null;
-			NetworkWrapper.Instance.GetPlayer(owner, (state, node) => enemy = new NetworkPlayer(node));
-			yield return Until("the first account's player, from the server", () => enemy != null, 20f);
-			Attack(enemy);
-			yield return Scene("LevelAttack");
+			string raider = GameTools.Player.Name;
+			yield return FindOpponent(ownerColor);
 			yield return Press("Show", () => GameObject.Find("Level1")?.transform.Find("DifficultyViewer/Show")?.gameObject);
 			yield return Scene("VersusScene");
 			yield return Scene(VersusScene.SceneToLoad);
@@ -822,6 +833,24 @@ namespace TactileWarsHost
 			if (s_shown.Contains("Scoring"))
 				yield return Press("QuitButton");
 			yield return Scene("CreationMap");
+			Application.persistentDataPath = device;
+			yield return Restart();
+			yield return Revenge(raider);
+		}
+
+		// The raid listed in the debrief with its revenge button: pressed, it attacks the raider back; back on the map,
+		// the button is gone.
+		static IEnumerator Revenge(string raider)
+		{
+			Func<DebriefItem> raid = () => UnityEngine.Object.FindObjectsOfType<DebriefItem>().FirstOrDefault(item => item.LabelPseudo.text == raider);
+			yield return Until("the raid by " + raider + " in the debrief, with its revenge button", () => raid() != null && raid().RevengeButton.activeSelf, 20f);
+			yield return Press("RevengeButton", () => raid().RevengeButton);
+			yield return AttackArea(true, 1);
+			Debug.Log("[play] revenge on " + LevelAttack.PlayerToAttack.Name + (ScoringLevel.Win ? ": won" : ": lost"));
+			yield return Chest();
+			yield return Press("QuitButton");
+			yield return Scene("CreationMap");
+			yield return Until("the revenge button gone", () => raid() != null && !raid().RevengeButton.activeSelf && raid().RevengeNotAvailable.activeSelf, 20f);
 		}
 	}
 }

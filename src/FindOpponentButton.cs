@@ -36,6 +36,7 @@ public class FindOpponentButton : MonoBehaviour
     IEnumerator GotoAttackAnimation()
     {
         yield return new WaitForSeconds(0.2f);
+        NetworkWrapper.Instance.GetRandomPlayers(ReceivePlayer, ColorIndex);
     }
 
     IEnumerator ExecuteAttack(NetworkPlayer player)
@@ -61,7 +62,7 @@ public class FindOpponentButton : MonoBehaviour
         {
             return;
         }
-        NetworkPlayer player = new NetworkPlayer(node);
+        NetworkPlayer player = new NetworkPlayer(node["list"][0]);
         StartCoroutine(ExecuteAttack(player));
     }
 }

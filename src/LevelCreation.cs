@@ -105,6 +105,9 @@ public class LevelCreation : MacroLevelCommon
 		Inventory = player.Inventory != null ? new Inventory(player.Inventory) : new Inventory();
 		UpdateInventoryCount(Inventory.inventoryTotalCount);
 		LoadMap(new MapDescription(player.LevelDescription));
+		// A new player's map, never saved, is the one his headquarters shows him: saved, so that an attacker finds it.
+		if (string.IsNullOrEmpty(player.LevelDescription))
+			SaveLevel(false, null);
 		SpawnPillagingPieces(player.PillagingPieces1, 0);
 		SpawnPillagingPieces(player.PillagingPieces2, 1);
 		if (CollectionUI != null)
@@ -121,7 +124,11 @@ public class LevelCreation : MacroLevelCommon
 		Debrief = new DefenderScore();
 		Debrief.DebriefItemsParent = DebriefItemsParent;
 		if (DebriefItemsParent != null)
+		{
 			Debrief.ReceiveUnviewedGame(player.UnviewedGame);
+			// Seen once: the map shown again lists them from the disk.
+			player.UnviewedGame = null;
+		}
 		ColorTool.SetColorForCreationMap();
 		MusicsManager.Instance.PlayNormalMusic(Application.loadedLevelName);
 		RefreshLabels();

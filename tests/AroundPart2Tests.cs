@@ -24,7 +24,7 @@ public class AroundPart2Tests : IClassFixture<GameServerFixture>
 	static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
 	// A player made on the server, saved as the device's player; returns his Player/Get view.
-	JSONNode ServerPlayer(string prefix, int color = 2)
+	internal static JSONNode ServerPlayer(GameServerFixture m_server, string prefix, int color = 2)
 	{
 		string name = prefix + Guid.NewGuid().ToString("N").Substring(0, 6), hash = Guid.NewGuid().ToString("N");
 		JSONNode created = m_server.Post("Player/Create", "{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\",\"color\":" + color + "}");
@@ -37,7 +37,7 @@ public class AroundPart2Tests : IClassFixture<GameServerFixture>
 	[Fact]
 	public void TeamColoursAndSkin_AreAppliedToTheTextures()
 	{
-		ServerPlayer("Painter", 2);
+		ServerPlayer(m_server, "Painter", 2);
 		PlayerPrefs.SetString("SoldierSkin", "SoldierSkin_001");
 		PlayerPrefsX.SetColor("PlayerColor", ColorTool.GetColorFromIndex(2));
 		PlayerPrefsX.SetColor("EnemyColor", ColorTool.GetColorFromIndex(4));
@@ -58,9 +58,9 @@ public class AroundPart2Tests : IClassFixture<GameServerFixture>
 	[Fact]
 	public void DebriefRevenge_AttacksTheAttacker_OnceOnly()
 	{
-		JSONNode attacker = ServerPlayer("Raider", 4);
+		JSONNode attacker = ServerPlayer(m_server, "Raider", 4);
 		string raider = attacker["name"];
-		JSONNode me = ServerPlayer("Keeper");
+		JSONNode me = ServerPlayer(m_server, "Keeper");
 		string date = DateTime.Now.AddHours(-3).ToString("yyyy-MM-dd HH:mm:ss");
 		me["unviewed"] = JSON.Parse("[{\"informations\":{\"name\":\"" + raider + "\",\"id\":" + attacker["id"] + ",\"color\":4,\"win\":true,\"defender_score\":\"C\",\"attacker_step\":2,"
 			+ "\"attacker_elo\":520,\"map_attacked\":1,\"maps\":{\"1\":{\"difficulty\":1,\"items\":[{\"id\":0}]}},\"history\":\"\"},"
@@ -75,5 +75,10 @@ public class AroundPart2Tests : IClassFixture<GameServerFixture>
 		RunUntil(() => Application.loadedLevelName == "LevelAttack");
 		Assert.Equal(raider, LevelAttack.PlayerToAttack.Name);
 		Assert.False(GameTools.Player.RevengeAvailable(LevelAttack.PlayerToAttack.ID));
+		// Back on the map, the raid's revenge button is gone.
+		Application.LoadLevel("CreationMap");
+		Engine.Run(1);
+		RunUntil(() => Find<DebriefItem>() != null);
+		Assert.False(Find<DebriefItem>().RevengeButton.activeSelf);
 	}
 }

@@ -24,18 +24,18 @@ public class FlowTests : IDisposable
 	}
 
 	[Fact]
-	public void FromTheSplash_ANewPlayerEndsTheTutorial_ThenAttacksContinuesQuitsAndLosesABossChallenge()
+	public void FromTheSplash_ANewPlayerEndsTheTutorial_ThenAttacksAnOpponentFoundByColourContinuesQuitsAndLosesABossChallenge()
 	{
 		Application.LoadLevel("Splash");
 		Play.Start();
 		for (int frame = 0; Play.Step(); frame++)
 		{
-			Assert.True(frame < 9000, "stuck in " + Application.loadedLevelName);
+			Assert.True(frame < 15000, "stuck in " + Application.loadedLevelName);
 			Engine.Step(1f / 30f);
 		}
 		Assert.True(Play.Failure == null, Play.Failure);
 
-		string[] path = { "Splash", "Intro", "Video", "scene_tuto_micro", "Login", "CreationMap", "Splash", "Intro", "CreationMap", "Loading", "LevelAttack",
+		string[] path = { "Splash", "Intro", "Video", "scene_tuto_micro", "Login", "CreationMap", "Splash", "Intro", "CreationMap", "LevelAttack",
 			"VersusScene", "Level_Easy_0", "Scoring", "Loading", "LevelAttack", "VersusScene", "Level_Easy_0", "Scoring",
 			"Empty_Scene", "CreationMap", "LevelAttack", "VersusScene", "Level_Easy_0", "BossRetry", "Splash", "Intro", "CreationMap", "Splash" };
 		int next = 0;

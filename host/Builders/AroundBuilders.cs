@@ -127,6 +127,7 @@ namespace TactileWarsHost.Builders
 			Options(map);
 			for (int areaId = 1; areaId <= 2; areaId++)
 				Area(map, areaId);
+			ColorWarBuilders.Build(map, front);
 			HeadquartersBuilders.Build(root, map, creation);
 			// The workshop's menu keeps its own unit scale: its preview's cameras and view are laid out in world units.
 			creation.WorkshopMenu.transform.localScale = Vector3.one * 100f;

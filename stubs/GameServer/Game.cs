@@ -96,11 +96,11 @@ public sealed class Game
 					string key = Guid.NewGuid().ToString("N");
 					apiKeys[key] = player;
 					return Json.Ok(new JsonObject { ["key"] = key });
-				case "Player/GetRandoms":
+				case "Player/GetRandoms": // players of the asked colour, the nearest in level (then the newest) first
 					var list = new JsonArray();
-					foreach (var other in players.Where(p => p != player && p.Name != null).OrderBy(p => Math.Abs(Json.Int(p.Fields["level"]) - Json.Int(player.Fields["level"]))).Take(5))
+					foreach (var other in players.Where(p => p != player && p.Name != null && Json.Int(p.Fields["color"]) == Json.Int(q["color"])).OrderBy(p => Math.Abs(Json.Int(p.Fields["level"]) - Json.Int(player.Fields["level"]))).ThenByDescending(p => p.Id).Take(5))
 						list.Add(View(other));
-					return Json.Ok(new JsonObject { ["list"] = list });
+					return list.Count == 0 ? Json.Error("NO_OPPONENT") : Json.Ok(new JsonObject { ["list"] = list });
 				case "Player/TryBossOfTheDay":
 				case "Player/BeatBoss":
 					return Json.Ok(new JsonObject { ["drop"] = new JsonArray() });

@@ -773,7 +773,8 @@ namespace TactileWarsHost
 
 		// Online: the mercenary let go, a second player, on another device (its own data folder), joins in colour 4, builds
 		// his boss, picks a mercenary and, on the colour-war map, finds the first player by his colour and raids him; then
-		// the first player, back on his own device, sees the raid in his debrief and takes his revenge.
+		// the first player, back on his own device, sees the raid in his debrief and takes his revenge, where he meets the
+		// second player's boss.
 		static IEnumerator SecondAccount()
 		{
 			if (OfflineVersion.IsOffline)
@@ -799,12 +800,23 @@ namespace TactileWarsHost
 			yield return PickMercenary();
 			string raider = GameTools.Player.Name;
 			yield return FindOpponent(ownerColor);
+			yield return Raid(owner);
+			Application.persistentDataPath = device;
+			yield return Restart();
+			yield return Revenge(raider);
+		}
+
+		// An attack on the found player's first area, the mercenary seen in the squad and, when the player has saved a boss,
+		// his boss met; then back to the map.
+		static IEnumerator Raid(string owner)
+		{
 			yield return Press("Show", () => GameObject.Find("Level1")?.transform.Find("DifficultyViewer/Show")?.gameObject);
 			yield return Scene("VersusScene");
 			yield return Scene(VersusScene.SceneToLoad);
 			yield return Until("the fight starts", () => Fighting);
 			MercenaryFought();
 			SpawnAction.LastCreatedSquad = null;
+			List<Squad> taken = new List<Squad>();
 			for (int frame = 0; !(SpawnAction.LastCreatedSquad?.FirstUnit is BossGeneric); frame++)
 			{
 				GameObject point = GameObject.Find("CapturePoint");
@@ -813,10 +825,11 @@ namespace TactileWarsHost
 					Vector3 from = SoldiersManager.Instance.CurrentSquad.CenterOfMass;
 					yield return Touch(from, Vector3.Lerp(from, point.transform.position, 0.5f), point.transform.position);
 				}
+				yield return Taps(taken);
 				if (frame > 30 * 120)
 					throw new TimeoutException("the boss never came");
-				// The area's waves may retake the point first: the fight is lost before the boss.
-				if (ClassicGameplay.Instance.State == ClassicGameplay.GameState.GameOver)
+				// The fight may end first (the area's waves retake the point, or the player has no boss).
+				if (!Fighting)
 					break;
 				yield return null;
 			}
@@ -826,16 +839,15 @@ namespace TactileWarsHost
 				Debug.Log("[play] " + owner + "'s boss comes: " + parts.Legs.GetType().Name + ", " + parts.Cannons[0].name + ", " + parts.Cannons[1].name + ", " + parts.LongCannon.name + " " + parts.UpgradeLongCannon);
 			}
 			else
-				Debug.Log("[play] the area's waves retook the point before " + owner + "'s boss came (" + ClassicGameplay.BossModeActive + " mode)");
+				Debug.Log("[play] the fight ended (" + ClassicGameplay.Instance.State + ") before " + owner + "'s boss came (" + ClassicGameplay.BossModeActive + " mode)");
 			yield return Until("the fight ends", () => !Fighting, 180f);
 			// Lost to the waves, the attack goes back to the map; otherwise the scoring's quit does.
 			yield return Until("Scoring shown, or the map", () => s_shown.Contains("Scoring") || Application.loadedLevelName == "CreationMap", 30f);
+			if (s_shown.Contains("Scoring") && ScoringLevel.Win)
+				yield return Chest();
 			if (s_shown.Contains("Scoring"))
 				yield return Press("QuitButton");
 			yield return Scene("CreationMap");
-			Application.persistentDataPath = device;
-			yield return Restart();
-			yield return Revenge(raider);
 		}
 
 		// The raid listed in the debrief with its revenge button: pressed, it attacks the raider back; back on the map,
@@ -845,11 +857,8 @@ namespace TactileWarsHost
 			Func<DebriefItem> raid = () => UnityEngine.Object.FindObjectsOfType<DebriefItem>().FirstOrDefault(item => item.LabelPseudo.text == raider);
 			yield return Until("the raid by " + raider + " in the debrief, with its revenge button", () => raid() != null && raid().RevengeButton.activeSelf, 20f);
 			yield return Press("RevengeButton", () => raid().RevengeButton);
-			yield return AttackArea(true, 1);
-			Debug.Log("[play] revenge on " + LevelAttack.PlayerToAttack.Name + (ScoringLevel.Win ? ": won" : ": lost"));
-			yield return Chest();
-			yield return Press("QuitButton");
-			yield return Scene("CreationMap");
+			yield return Scene("LevelAttack");
+			yield return Raid(raider);
 			yield return Until("the revenge button gone", () => raid() != null && !raid().RevengeButton.activeSelf && raid().RevengeNotAvailable.activeSelf, 20f);
 		}
 	}

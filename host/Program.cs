@@ -162,6 +162,9 @@ namespace TactileWarsHost
 			yield return null;
 		}
 
+		// The headquarters map shown, its player loaded.
+		static bool OnTheMap => LevelCreation.Instance != null && LevelCreation.Instance.gameObject.activeInHierarchy && GameTools.Player != null;
+
 		static bool Fighting => ClassicGameplay.Instance != null && ClassicGameplay.Instance.State == ClassicGameplay.GameState.Playing;
 
 		// A tap on a widget of the battle's UI, where it shows on the screen (through the UI camera).
@@ -434,7 +437,7 @@ namespace TactileWarsHost
 		// collected) and the ranking (the league's best, then the friends' plate), each opened from the front menu and closed.
 		static IEnumerator MapWindows()
 		{
-			yield return Until("headquarters map active", () => LevelCreation.Instance != null && LevelCreation.Instance.gameObject.activeInHierarchy && GameTools.Player != null);
+			yield return Until("headquarters map active", () => OnTheMap);
 			if (GameTools.Player.Collection.UnlockedPartCount() > 0)
 			{
 				yield return Press("CollectionMenuButton");
@@ -510,7 +513,7 @@ namespace TactileWarsHost
 			login.LoginInput.text = name;
 			yield return Press("JoinButton");
 			yield return Scene("CreationMap", 20f);
-			yield return Until("the new player's headquarters map", () => LevelCreation.Instance != null && LevelCreation.Instance.gameObject.activeInHierarchy && GameTools.Player != null, 20f);
+			yield return Until("the new player's headquarters map", () => OnTheMap, 20f);
 			Debug.Log("[play] " + GameTools.GetPlayerPseudo() + " joined in colour " + color + "; his account's colour: " + GameTools.Player.ColorID);
 		}
 
@@ -651,7 +654,7 @@ namespace TactileWarsHost
 		// and closed), and a colour pressed: the opponent found for it is attacked.
 		static IEnumerator FindOpponent(int color)
 		{
-			yield return Until("the headquarters map ready", () => LevelCreation.Instance != null && LevelCreation.Instance.gameObject.activeInHierarchy && Find<LoadingScreen>() == null);
+			yield return Until("the headquarters map ready", () => OnTheMap && Find<LoadingScreen>() == null);
 			yield return Press("ColorWarButton");
 			ColorWarTutoPopup popup = Find<ColorWarTutoPopup>();
 			if (popup != null)
@@ -701,13 +704,7 @@ namespace TactileWarsHost
 			SuccesManager.Instance.OnVarDataUpdated += (id, value) => turned |= id == "AP036";
 			Camera camera = GameObject.Find("BossWorkshop/UICamera").GetComponent<Camera>();
 			Vector3 at = camera.WorldToScreenPoint(GameObject.Find("BossWorkshop/BossRealView").transform.position);
-			for (int x = 0; x <= 60; x += 10)
-			{
-				Input.SetMousePosition(at + new Vector3(x, 0f, 0f));
-				Input.SetMouseButton(0, true);
-				yield return null;
-			}
-			Input.SetMouseButton(0, false);
+			yield return Drag(at, at + new Vector3(60f, 0f, 0f));
 			yield return Until("the preview dragged round a full turn (AP036)", () => turned, 10f);
 
 			yield return Pick("Legs", 802);
@@ -783,7 +780,7 @@ namespace TactileWarsHost
 				yield return PickMercenary();
 				yield break;
 			}
-			yield return Until("the headquarters map again", () => LevelCreation.Instance != null && LevelCreation.Instance.gameObject.activeInHierarchy && GameTools.Player != null, 20f);
+			yield return Until("the headquarters map again", () => OnTheMap, 20f);
 			string owner = GameTools.Player.Name, device = Application.persistentDataPath;
 			int ownerColor = GameTools.Player.ColorID;
 			for (int frame = 0; MercenariesManager.MercenarySelected != -1 && OwnedMercenary == null && frame < 150; frame++)

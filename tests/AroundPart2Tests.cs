@@ -31,7 +31,7 @@ public class AroundPart2Tests : IClassFixture<GameServerFixture>
 		PlayerPrefs.SetString("Pseudo", name);
 		PlayerPrefs.SetString("Hash", hash);
 		PlayerPrefs.SetInt("PlayerID", created["id"].AsInt);
-		return m_server.Post("Player/Get", "{\"player_to_get\":\"" + name + "\"}");
+		return m_server.Record(name);
 	}
 
 	[Fact]

@@ -33,7 +33,7 @@ public class ColorWarTests : IClassFixture<GameServerFixture>
 		// A new player, whose map was never saved, on his headquarters: it saves the map it shows him.
 		string defender = AroundPart2Tests.ServerPlayer(m_server, "Defender", 3)["name"];
 		Headquarters();
-		RunUntilAnswered(() => m_server.Post("Player/Get", "{\"player_to_get\":\"" + defender + "\"}")["map_informations"] != null);
+		RunUntilAnswered(() => m_server.Record(defender)["map_informations"] != null);
 		string device = Application.persistentDataPath;
 
 		// The raider, on his own device, presses the defender's colour (his own colour's button is hidden; the newest
@@ -52,7 +52,7 @@ public class ColorWarTests : IClassFixture<GameServerFixture>
 		// His first area fought and lost (the raider does nothing), the scoring quit: the game is stored.
 		Press("Show", () => GameObject.Find("Level1")?.transform.Find("DifficultyViewer/Show")?.gameObject);
 		RunUntil(() => UICamera.Click(Find<ScoringLevel>()?.QuitButton), "the fight never ended in its scoring", 6000);
-		RunUntilAnswered(() => m_server.Post("Player/Get", "{\"player_to_get\":\"" + defender + "\"}")["unviewed"].Count > 0);
+		RunUntilAnswered(() => m_server.Record(defender)["unviewed"].Count > 0);
 		RunUntil(() => Application.loadedLevelName == "CreationMap");
 
 		// Back on his own device, the defender sees the raid in his debrief, with its revenge button.

@@ -30,7 +30,7 @@ public class MapWindowsTests : IClassFixture<GameServerFixture>, IDisposable
 		m_name = "W" + Guid.NewGuid().ToString("N").Substring(0, 8);
 		m_hash = Guid.NewGuid().ToString("N");
 		int id = m_server.Post("Player/Create", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\",\"color\":2}")["id"].AsInt;
-		JSONNode success = JSON.Parse(m_server.Post("Player/Get", "{\"player_to_get\":\"" + m_name + "\"}")["success"]);
+		JSONNode success = JSON.Parse(m_server.Record(m_name)["success"]);
 		foreach (var a in achievements)
 			success[a.id] = JSON.Parse("{\"current_step\":" + a.step + ",\"state_id\":" + a.state + ",\"local_variable\":" + a.variable + "}");
 		JSONClass fields = new JSONClass { ["tutorial_step"] = new JSONData(50), ["success"] = new JSONData(success.ToString()) };
@@ -40,7 +40,7 @@ public class MapWindowsTests : IClassFixture<GameServerFixture>, IDisposable
 		PlayerPrefs.SetInt("PlayerID", id);
 	}
 
-	JSONNode Saved() => m_server.Post("Player/Get", "{\"player_to_get\":\"" + m_name + "\"}");
+	JSONNode Saved() => m_server.Record(m_name);
 
 	// The game started: the title screen's Start, then the headquarters map.
 	static void FromTheSplash()

@@ -43,6 +43,9 @@ public sealed class GameServerFixture : IDisposable
 		return SimpleJSON.JSON.Parse(http.PostAsync(Url + "/json/TactileWars/v1/" + route, new StringContent(body)).Result.Content.ReadAsStringAsync().Result);
 	}
 
+	// The player's record on the server, as Player/Get shows it.
+	public SimpleJSON.JSONNode Record(string name) => Post("Player/Get", "{\"player_to_get\":\"" + name + "\"}");
+
 	public void Dispose() => m_app.StopAsync().Wait();
 }
 

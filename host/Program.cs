@@ -242,6 +242,8 @@ namespace TactileWarsHost
 			if (powerUp != null && OnScreen(powerUp))
 			{
 				yield return TapUI(powerUp.gameObject);
+				for (int frame = 0; frame < 5; frame++) // one running ends before the next starts
+					yield return null;
 				if (powerUp == null)
 					Debug.Log("[play] power-up tapped: " + PowerUpsManager.Instance.PowerUpActual + " acts");
 			}
@@ -426,6 +428,7 @@ namespace TactileWarsHost
 		static IEnumerator Logout()
 		{
 			yield return Restart();
+			Debug.Log("[play] after the restart: title " + GameTools.Player.CurrentTitle + ", medals " + string.Join(", ", GameTools.Player.GetAllMedals()));
 			yield return Press("OptionsButton");
 			yield return Press("Logout");
 			yield return Scene("Splash");
@@ -438,16 +441,17 @@ namespace TactileWarsHost
 		static IEnumerator MapWindows()
 		{
 			yield return Until("headquarters map active", () => OnTheMap);
-			if (GameTools.Player.Collection.UnlockedPartCount() > 0)
-			{
-				yield return Press("CollectionMenuButton");
-				yield return Press("TabFame");
-				yield return Press("TabAttack");
-				yield return Press("CollectionCloseButton");
-				yield return Until("the won cards collected", () => !CollectionManager.HasJustUnlockedCard(CollectionCategory.Attack));
-			}
-			else
-				Debug.Log("[play] no card won: the collection's button stays off");
+			// A title and a medal, as a booster's rewards give them (nothing in the fragment opens a booster or gives a title).
+			GameTools.Player.Collection.UnlockSpecificCard(200, 0);
+			GameTools.Player.Collection.UnlockSpecificCard(250, 0);
+			yield return Press("CollectionMenuButton");
+			yield return Press("TabFame");
+			foreach (string item in new[] { "200", "250" })
+				yield return Press("EquipSwitch", () => Array.Find(LevelCreation.Instance.CollectionUI.GetComponentsInChildren<CollectionBoard>(), b => b.Item.ID == item)?.transform.Find("EquipSwitch").gameObject);
+			Debug.Log("[play] title " + GameTools.Player.CurrentTitle + " and medals " + string.Join(", ", GameTools.Player.GetAllMedals()) + " equipped");
+			yield return Press("TabAttack");
+			yield return Press("CollectionCloseButton");
+			yield return Until("the won cards collected", () => !CollectionManager.HasJustUnlockedCard(CollectionCategory.Attack) && !CollectionManager.HasJustUnlockedCard(CollectionCategory.Fame));
 
 			yield return Press("SuccesMenuButton");
 			List<SuccessUIContainer> boards = LevelCreation.Instance.SuccesMenu.GetComponentInChildren<SuccesGridManager>().Containers;
@@ -543,12 +547,15 @@ namespace TactileWarsHost
 			http.PostAsync(Environment.GetEnvironmentVariable("TACTILEWARS_SERVER") + "/json/TactileWars/v1/" + route, new System.Net.Http.StringContent(body)).Wait();
 		}
 
-		// The new player's record on the server stand-in, as a player who has played on: level 2 (the scoring's video shows
-		// from there; nothing in the fragment raises a level).
+		// The new player's record on the server stand-in, as a player who has played on: level 11 (the scoring's video shows
+		// from level 2; nothing in the fragment raises a level), his tech tree's headquarters branch up to the difficulty
+		// change (its 7th node) and its power-ups' branch up to their drop rate (its 2nd; nothing in the fragment unlocks a
+		// node: TechTree.Unlock has no caller).
 		static void RaiseRecord()
 		{
-			ServerPost("Player/Update", "{\"name\":\"" + GameTools.GetPlayerPseudo() + "\",\"hash\":\"" + GameTools.GetPlayerHash() + "\",\"fields\":{\"level\":2}}");
-			Debug.Log("[play] the player's record on the server: level 2");
+			ServerPost("Player/Update", "{\"name\":\"" + GameTools.GetPlayerPseudo() + "\",\"hash\":\"" + GameTools.GetPlayerHash()
+				+ "\",\"fields\":{\"level\":11,\"techtree\":\"{\\\"HQ\\\":{\\\"count\\\":\\\"7\\\"},\\\"PowerUps\\\":{\\\"count\\\":\\\"2\\\"}}\"}}");
+			Debug.Log("[play] the player's record on the server: level 11, the headquarters branch up to the difficulty change, the power-ups' up to their drop rate");
 		}
 
 		static GameObject ShopPage => GameObject.Find("ShopRoot/Window/Pages/" + Builders.ShopBuilders.CurrencyPage);

@@ -60,6 +60,11 @@ public class DefenceTests : IDisposable
 		toSquad.y = 0f;
 		Assert.True(Vector3.Angle(turret.forward, toSquad) < 20f, "the turret looks at " + turret.forward);
 		TestEngine.RunUntil(() => PlayerLife() < life, "the shell hurt no one", 60);
+
+		// The living turret's canon (TurretDead) crushes no one when the battle scene unloads.
+		Engine.Errors.Clear();
+		Application.LoadLevel("Empty_Scene");
+		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]

@@ -49,7 +49,7 @@ public class LoginTests : IClassFixture<GameServerFixture>, IDisposable
 	public void EachMistakeInTheName_ShowsItsLabel_AndJoinSendsNothing()
 	{
 		PickColour(1);
-		foreach (var (name, label) in new[] { ("Q", "Login_2"), ("Bad Name", "Login_8"), ("Abcdefghijklmn", "Login_7"), ("", "Login_2") })
+		foreach (var (name, label) in new[] { ("Q", "Your name is too short"), ("Bad Name", "Letters, digits, - and _ only"), ("Abcdefghijklmn", "Your name is too long"), ("", "Your name is too short") })
 		{
 			m_login.LoginInput.text = name;
 			Assert.Equal(label, m_login.LabelError.text);

@@ -24,6 +24,8 @@ namespace TactileWarsHost.Builders
 		static void BuildSplash()
 		{
 			GameObject uiRoot = new GameObject("UIRoot");
+			// The localisation prefab, kept from the first scene on (the login screen's errors are translated).
+			AroundBuilders.Translations();
 			Camera camera = new GameObject("SplashCamera").AddComponent<Camera>();
 			camera.transform.parent = uiRoot.transform;
 

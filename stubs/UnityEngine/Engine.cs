@@ -431,7 +431,8 @@ public static class Engine
 	{
 		if (!additive)
 		{
-			foreach (var g in LiveObjects().Where(g => g.transform.parentT is null && !g.keep).ToArray()) DestroyNow(g);
+			// The scene's objects go last-made first: what play spawned goes before the scene's own managers.
+			foreach (var g in LiveObjects().Where(g => g.transform.parentT is null && !g.keep).Reverse().ToArray()) DestroyNow(g);
 			Application.SetLoaded(name);
 			Time.levelStart = Time.time;
 		}

@@ -1,11 +1,11 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
-// The collection window: collects the new cards when it closes and opens the shop to buy missing cards.
+// The collection window: collects the new cards when it closes and buys an item's missing cards with prisms.
 public class CollectionRoot : MonoBehaviour
 {
 	public GameObject GatlingPopup;
-	public OpenShopButton ShopButton;
 
 	// New cards seen in the window are collected.
 	public IEnumerator OnClose()
@@ -25,12 +25,28 @@ public class CollectionRoot : MonoBehaviour
 		}
 	}
 
+	// The item's missing cards bought with prisms, as the shop sells them: once the server answers, they join the collection.
 	public void PlayShop(CollectionBoard board)
 	{
-		if (ShopButton == null)
-			return;
-		ShopButton.PageToOpen = "Cards_" + board.Item.ID;
-		ShopButton.TryOpenShop();
+		List<int> references = new List<int>();
+		foreach (CollectionPart part in board.Item.Parts)
+		{
+			if (!part.Unlocked)
+				references.Add(ShopInfo.Instance.DictionaryCards[string.Format("TACTILEWARS_{0}_{1}", board.Item.ID, (int)part.Rarity + 1)]);
+		}
+		int price = board.GetMissingPartsPrice();
+		NetworkWrapper.Instance.Buy(references, (state, node) =>
+		{
+			if (state.Status == HttpServiceJSONCall.ConnectionStateStatus.Error)
+				return;
+			LevelCreation.Instance.ModifyPlayerHardMoney(-price);
+			foreach (CollectionPart part in board.Item.Parts)
+			{
+				if (!part.Unlocked)
+					GameTools.Player.Collection.UnlockSpecificCard(int.Parse(board.Item.ID), part.ID);
+			}
+			board.GetComponentInChildren<BuyCardButton>().SetButtonState(true);
+		});
 	}
 
 	// The gatling's last card is given by the tutorial popup instead of the shop.

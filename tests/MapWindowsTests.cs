@@ -77,10 +77,12 @@ public class MapWindowsTests : IClassFixture<GameServerFixture>, IDisposable
 		Assert.False(BoardPart("02", "EquipSwitch").activeInHierarchy);
 		Press("TabAttack");
 		Assert.False(BoardPart("200", "EquipSwitch").activeInHierarchy);
-		// The mercenary's two missing cards (30 prisms, what a new player holds) are bought in the shop, on their page.
-		Press("BuyButton", () => BoardPart("02", "BuyButton"));
-		RunUntil(() => LevelCreation.Instance.CollectionMenu.GetComponent<CollectionRoot>().ShopButton.PageToOpen == "Cards_02" && GameObject.Find("ShopRoot/Window") != null);
-		Press("CloseButton", () => GameObject.Find("ShopRoot/Window/CloseButton"));
+		// The potion's two missing cards are bought with 20 of the 30 prisms a new player holds.
+		Assert.Equal(30, GameTools.Player.HardCurrency);
+		Press("BuyButton", () => BoardPart("100", "BuyButton"));
+		RunUntilAnswered(() => GameTools.Player.Collection.GetPartState("100_0") && GameTools.Player.Collection.GetPartState("100_1"));
+		Assert.Equal(10, GameTools.Player.HardCurrency);
+		Assert.Equal(10, Saved()["hard_currency"].AsInt);
 		Press("TabFame");
 		Press("EquipSwitch", () => BoardPart("200", "EquipSwitch"));
 		Press("EquipSwitch", () => BoardPart("250", "EquipSwitch"));

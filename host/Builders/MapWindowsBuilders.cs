@@ -59,8 +59,6 @@ namespace TactileWarsHost.Builders
 			close.DragPanel = panel;
 			close.Root = root;
 			FlowBuilders.Message(close.gameObject, close.gameObject, "CloseCollection");
-			root.ShopButton = Child<OpenShopButton>(go, "ShopButton");
-			root.ShopButton.Shop = creation.ShopMenu.GetComponent<ShopRootUI>();
 			root.GatlingPopup = Child(go, "GatlingPopup", false);
 
 			Opener(front, map, "CollectionMenuButton", "ShowCollection").AddComponent<CollectionButtonEnabler>();

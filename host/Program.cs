@@ -214,7 +214,7 @@ namespace TactileWarsHost
 			return at.x >= 0f && at.x <= Screen.width && at.y >= 0f && at.y <= Screen.height;
 		}
 
-		// The beaten leaders' bubbles, the medals and the power-up that show on the screen, each tapped.
+		// The beaten leaders' bubbles, the medals, the full reserve gauge and the power-up that show on the screen, each tapped.
 		static IEnumerator Taps(List<Squad> taken)
 		{
 			foreach (PrisonnerSoldier bubble in UnityEngine.Object.FindObjectsOfType<PrisonnerSoldier>())
@@ -237,6 +237,14 @@ namespace TactileWarsHost
 				yield return TapUI(medal.gameObject);
 				if (medal != null && !medal.GetComponent<Collider>().enabled)
 					Debug.Log("[play] medal tapped: taken");
+			}
+			GameObject reserve = GameObject.Find("Reserve2");
+			Squad squad = SoldiersManager.Instance.CurrentSquad;
+			if (reserve != null && ClassicGameplay.Instance.GetCurrentGauge() >= 10 && squad != null && squad.Count > 0)
+			{
+				int count = squad.Count;
+				yield return TapUI(reserve);
+				Debug.Log("[play] full reserve gauge tapped: the squad of " + count + " is now " + squad.Count);
 			}
 			PowerUp powerUp = Find<PowerUp>();
 			if (powerUp != null && OnScreen(powerUp))

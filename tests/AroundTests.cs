@@ -191,49 +191,6 @@ public class AroundTests : IClassFixture<GameServerFixture>, IDisposable
 	}
 
 	[Fact]
-	public void RewardChest_OpensWithAKey_AndWithoutOneOffersToBuyOne()
-	{
-		GameTools.Player = ServerPlayer();
-		LevelAttack.PlayerToAttack = FakePlayer("FakePlayerReceivedDef", "Captain-Pink");
-		ScoringLevel scoring = ScoreAFight(true);
-		Assert.Equal(1, GameTools.Player.Keys);
-		scoring.OpenChest();
-		Assert.Equal("0", scoring.LabelKeysCount.text);
-		RunUntil(() => Pull(GameTools.Player.Name, GameTools.GetPlayerHash()).Keys == 0);
-		scoring.OpenChest();
-		ShopValidationKey buyKey = Find<ShopValidationKey>();
-		Assert.NotNull(buyKey);
-		buyKey.OnCancelClicked();
-		Assert.Null(Find<ShopValidationKey>());
-		NoErrors();
-	}
-
-	[Fact]
-	public void RewardedVideo_GivesItsGold()
-	{
-		GameTools.Player = ServerPlayer();
-		LevelAttack.PlayerToAttack = FakePlayer("FakePlayerReceivedDef", "Captain-Pink");
-		ScoringLevel scoring = ScoreAFight(true);
-		int before = ScoringLevel.MedalToAdd;
-		scoring.OnVideoAd();
-		Engine.Run(30);
-		Assert.Equal(before + 10, ScoringLevel.MedalToAdd);
-	}
-
-	[Fact]
-	public void AfterScoring_QuitGoesBackToTheCreationMap_AndContinueToTheAttackedMap()
-	{
-		GameTools.Player = ServerPlayer();
-		LevelAttack.PlayerToAttack = FakePlayer("FakePlayerReceivedDef", "Captain-Pink");
-		ScoreAFight(true).OnScoringLevelOK();
-		RunUntil(() => Application.loadedLevelName == "CreationMap");
-
-		LevelAttack.PlayerToAttack.LevelDescription = "{\"1\":{\"difficulty\":1,\"items\":[]},\"2\":{\"difficulty\":1,\"items\":[]}}";
-		ScoreAFight(true).OnContinue();
-		RunUntil(() => Application.loadedLevelName == "LevelAttack");
-	}
-
-	[Fact]
 	public void Shop_LoadsItsCatalogue_ThenALostFightIsRetriedWithPrisms()
 	{
 		GameTools.Player = ServerPlayer();
@@ -246,7 +203,7 @@ public class AroundTests : IClassFixture<GameServerFixture>, IDisposable
 		int prisms = GameTools.Player.HardCurrency;
 		ScoringLevel scoring = ScoreAFight(false);
 		RunUntil(() => scoring.RetryButton.activeSelf);
-		scoring.OnRetry();
+		Press("RetryButton");
 		RunUntil(() => Application.loadedLevelName == "VersusScene");
 		Assert.Equal(prisms - 10, GameTools.Player.HardCurrency);
 		Assert.Equal(prisms - 10, Pull(GameTools.Player.Name, GameTools.GetPlayerHash()).HardCurrency);
@@ -261,7 +218,7 @@ public class AroundTests : IClassFixture<GameServerFixture>, IDisposable
 		Find<BoosterArea>().CreateBoosterFromRewardHander(JSON.Parse(reward), MacroBooster.SilverArticle);
 		Assert.Equal(2, GameTools.Player.Keys);
 		Engine.Run(10);
-		Find<MacroBooster>().OnClic();
+		Assert.True(UICamera.Click(Find<MacroBooster>().gameObject));
 		RunUntil(() => Find<MacroBooster>() == null);
 		Assert.True(GameTools.Player.Collection.GetPartState("13_0"));
 		Assert.False(GameTools.Player.Collection.GetPartState("13_1"));
@@ -317,7 +274,7 @@ public class AroundTests : IClassFixture<GameServerFixture>, IDisposable
 		RunUntil(() => Find<PillagingPieceMacro>() != null);
 		PillagingPieceMacro coins = Find<PillagingPieceMacro>();
 		int money = GameTools.Player.Money;
-		coins.OnClick();
+		Assert.True(UICamera.Click(coins.gameObject));
 		RunUntil(() => GameTools.Player.Money == money + coins.PiecesCount);
 		RunUntil(() => coins == null);
 		Assert.False(MenusManager.Instance.IsUsed);

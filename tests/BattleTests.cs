@@ -250,8 +250,7 @@ public class BattleTests : IDisposable
 		Assert.False(ClassicGameplay.Instance.UseReserve());
 
 		ClassicGameplay.Instance.AddGauge(10 * ClassicGameplay.Instance.KillToNextStep);
-		GameObject.Find("Reserve2").SendMessage("OnPress", true);
-		Run(2);
+		Tap(GameObject.Find("Reserve2").transform);
 
 		Assert.Equal(9 + 10 + GlobalsVariables.SoldierSupportBoost, Player.Count);
 		Assert.Equal(0, ClassicGameplay.Instance.GetCurrentGauge());

@@ -191,7 +191,7 @@ public class NetworkTests : IClassFixture<GameServerFixture>, IDisposable
 		var back = GameServer.Program.Start(url);
 		try
 		{
-			ConnectionTroubles.Instance.OnClick();
+			Assert.True(UICamera.Click(ConnectionTroubles.Instance.gameObject));
 			RunUntil(() => answers.Count == 2);
 		}
 		finally { back.StopAsync().Wait(); }

@@ -147,6 +147,29 @@ public class ShopTests : IClassFixture<GameServerFixture>, IDisposable
 	}
 
 	[Fact]
+	public void TheChestOpensWithAKey_WhichIsSpentAndSaved()
+	{
+		OnTheMap(fields: "\"player_keys\":1,");
+		LostAttack();
+		Press("Chest");
+		Assert.Equal(0, GameTools.Player.Keys);
+		Assert.Null(Find<ShopValidationKey>());
+		RunUntilAnswered(() => Saved().Keys == 0);
+	}
+
+	[Fact]
+	public void NoKeyForTheChest_RefusingToBuyOneClosesThePopup_AndTheChest()
+	{
+		OnTheMap(fields: "\"player_keys\":0,");
+		ScoringLevel scoring = LostAttack();
+		Press("Chest");
+		Press("CancelButton");
+		Assert.Null(Find<ShopValidationKey>());
+		Assert.False(UICamera.Click(scoring.Chest));
+		Assert.True(scoring.QuitButton.activeSelf);
+	}
+
+	[Fact]
 	public void NoKeyForTheChest_BuyingOneLeadsToTheShopsPrismsPage()
 	{
 		OnTheMap(fields: "\"player_keys\":0,");

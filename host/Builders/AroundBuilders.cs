@@ -158,6 +158,7 @@ namespace TactileWarsHost.Builders
 			MacroBooster booster = go.AddComponent<MacroBooster>();
 			booster.Visual = Child<UITexture>(go, "Visual");
 			booster.MacroBoosterRewardPrefab = ((GameObject)Resources.Load("Macro3/BoosterReward")).GetComponent<MapCreationBoosterReward>();
+			FlowBuilders.Message(go, go, "OnClic");
 			return go;
 		}
 

@@ -570,7 +570,9 @@ namespace TactileWarsHost.Builders
 			GameObject reserve = Child(uiRoot, "reserveManager");
 			reserve.AddComponent<ReserveManager>();
 			reserve.AddComponent<UIPanel>();
-			GameObject gauge = Child(reserve, "Reserve2");
+			// The reserve gauge, in the screen's bottom right corner: a press on it (UseGauge) calls the reserve.
+			reserve.transform.localPosition = new Vector3(580f, -300f, 0f);
+			GameObject gauge = Tappable(Child(reserve, "Reserve2"), 100f);
 			gauge.AddComponent<UISprite>().spriteName = "Reserve";
 			gauge.AddComponent<TweenScale>();
 			gauge.AddComponent<UseGauge>();
@@ -629,6 +631,7 @@ namespace TactileWarsHost.Builders
 		{
 			UIRoot root = uiRoot.AddComponent<UIRoot>();
 			Camera camera = uiRoot.transform.Find("CameraUI").GetComponent<Camera>();
+			camera.gameObject.AddComponent<UICamera>();
 			camera.orthographic = true;
 			camera.orthographicSize = 1f;
 			camera.nearClipPlane = -10f;

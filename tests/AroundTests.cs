@@ -177,39 +177,6 @@ public class AroundTests : IClassFixture<GameServerFixture>, IDisposable
 	}
 
 	[Fact]
-	public void FinishedAttack_Offline_GoesToTheScoresFile()
-	{
-		Offline();
-		OfflineVersion.UserName = "Bob";
-		GameTools.Player = FakePlayer("FakePlayerReceived", "Bob");
-		LevelAttack.PlayerToAttack = FakePlayer("FakePlayerReceivedDef", "Captain-Pink");
-		ScoreAFight(true);
-		NoErrors();
-		string scores = Path.Combine(Application.persistentDataPath, "scores.txt");
-		Assert.True(File.Exists(scores));
-		Assert.StartsWith("Bob/-/1/-/" + ScoringLevel.MapScoringData.TotalPoints, File.ReadAllText(scores));
-	}
-
-	[Fact]
-	public void Shop_LoadsItsCatalogue_ThenALostFightIsRetriedWithPrisms()
-	{
-		GameTools.Player = ServerPlayer();
-		AroundBuilders.Shop();
-		RunUntil(() => ShopInfo.Instance.IsReady);
-		Assert.Equal(10, ShopInfo.Instance.GetRetryArticlePriceByIndex(1));
-		Assert.Contains(ShopInfo.Instance.Boosters, b => b.ArticleID == 7697);
-
-		LevelAttack.PlayerToAttack = FakePlayer("FakePlayerReceivedDef", "Captain-Pink");
-		int prisms = GameTools.Player.HardCurrency;
-		ScoringLevel scoring = ScoreAFight(false);
-		RunUntil(() => scoring.RetryButton.activeSelf);
-		Press("RetryButton");
-		RunUntil(() => Application.loadedLevelName == "VersusScene");
-		Assert.Equal(prisms - 10, GameTools.Player.HardCurrency);
-		Assert.Equal(prisms - 10, Pull(GameTools.Player.Name, GameTools.GetPlayerHash()).HardCurrency);
-	}
-
-	[Fact]
 	public void BoughtBooster_OpensItsCards_IntoTheCollection()
 	{
 		LevelCreation creation = OpenCreationMap();

@@ -103,6 +103,21 @@ public class ShopTests : IClassFixture<GameServerFixture>, IDisposable
 	}
 
 	[Fact]
+	public void LostAttack_RetriedWithPrisms_AtTheShopsRetryPrice()
+	{
+		OnTheMap();
+		ScoringLevel scoring = LostAttack();
+		int prisms = GameTools.Player.HardCurrency;
+		RunUntil(() => scoring.RetryButton.activeSelf);
+		int price = int.Parse(scoring.RetryLabel.text);
+		Assert.Equal(ShopInfo.Instance.GetRetryArticlePriceByIndex(1), price);
+		Press("RetryButton");
+		RunUntil(() => Application.loadedLevelName == "VersusScene", "no retry", 3000);
+		Assert.Equal(prisms - price, GameTools.Player.HardCurrency);
+		Assert.Equal(prisms - price, Saved().HardCurrency);
+	}
+
+	[Fact]
 	public void LostAttack_RetriedWithTheRecommendedMercenary_DeniedOnce_ThenBoughtWithPrisms()
 	{
 		OnTheMap();

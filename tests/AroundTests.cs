@@ -72,41 +72,6 @@ public class AroundTests : IClassFixture<GameServerFixture>, IDisposable
 		return new NetworkPlayer(name, node);
 	}
 
-	// What the fight leaves for the scoring: its history, the ranks' steps, the counts, the rank; then the scoring screen.
-	static ScoringLevel ScoreAFight(bool win)
-	{
-		// The collection, built when the player was on his map before the fight.
-		GameTools.Player.Collection = new CollectionManager();
-		GameTools.Player.Collection.Initialise(GameTools.Player.CollectionRawData);
-		new GameObject("Collection").AddComponent<CollectionManagerUI>().Initialise(null);
-		// The fight under the scoring screen (its gameplay and loader, stopped).
-		GameTools.Player.TutorialStep = 20;
-		GameObject fight = new GameObject("Fight");
-		fight.SetActive(false);
-		ClassicGameplay gameplay = fight.AddComponent<ClassicGameplay>();
-		gameplay.enabled = false;
-		gameplay.ScoringData = fight.AddComponent<ScoringDatas>();
-		gameplay.ScoringData.Steps = AroundBuilders.ScoringStepsData();
-		fight.AddComponent<CommonLoader>().enabled = false;
-		fight.AddComponent<TexturesModifier>().DisableModification = true;
-		fight.SetActive(true);
-		LevelAttack.StartNewAttack();
-		LevelAttack.CurrentMapToAttackSelected = 1;
-		LevelAttack.AttackedMapIDs.Add(1);
-		GameHistoriesManager.Instance.CleanHistory();
-		GameHistoriesManager.Instance.CreateNewHistory();
-		GameHistoriesManager.Instance.AddCapturePointStart(0);
-		ScoringLevel.Win = win;
-		ScoringLevel.LocalTotalSoldier = 9;
-		ScoringLevel.LocalCurrentSolidier = win ? 9 : 0;
-		ScoringLevel.LocalComboCount = 20;
-		ScoringLevel.AssaultDuration = 60;
-		ScoringLevel.LocalMedalCount = 40;
-		ScoringLevel.SetRank(true);
-		Application.LoadLevelAdditive("Scoring");
-		return Find<ScoringLevel>();
-	}
-
 	// The player's headquarters map, loaded on its own (as after a fight) for a player saved on this device.
 	LevelCreation OpenCreationMap()
 	{
@@ -162,18 +127,6 @@ public class AroundTests : IClassFixture<GameServerFixture>, IDisposable
 		Assert.Equal("Captain-Pink", Find<VersusScene>().OpponentInfos.LabelLogin.text);
 		Assert.Equal(PlayerProgression.GetLife(3).ToString(), Find<VersusScene>().OpponentInfos.LabelLife.text);
 		RunUntil(() => Application.loadedLevelName == "Intro");
-	}
-
-	[Fact]
-	public void FinishedAttack_IsRanked_AndStoredOnTheServer_WithTheEloChange()
-	{
-		GameTools.Player = ServerPlayer();
-		LevelAttack.PlayerToAttack = FakePlayer("FakePlayerReceivedDef", "Captain-Pink");
-		ScoringLevel scoring = ScoreAFight(true);
-		NoErrors();
-		Assert.True(scoring.ProgressArea.transform.Find("AreaDetails/NoteContainer/NoteS").gameObject.activeSelf);
-		NetworkPlayer after = null;
-		RunUntil(() => (after = Pull(GameTools.Player.Name, GameTools.GetPlayerHash())).Elo > 500);
 	}
 
 	[Fact]

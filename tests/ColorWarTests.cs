@@ -49,10 +49,12 @@ public class ColorWarTests : IClassFixture<GameServerFixture>
 		RunUntilAnswered(() => Application.loadedLevelName == "LevelAttack");
 		Assert.Equal(defender, LevelAttack.PlayerToAttack.Name);
 
-		// His first area fought and lost (the raider does nothing), the scoring quit: the game is stored.
+		// His first area fought and lost (the raider does nothing), the scoring quit: the game is stored, with its elo change.
 		Press("Show", () => GameObject.Find("Level1")?.transform.Find("DifficultyViewer/Show")?.gameObject);
 		RunUntil(() => UICamera.Click(Find<ScoringLevel>()?.QuitButton), "the fight never ended in its scoring", 6000);
 		RunUntilAnswered(() => m_server.Record(defender)["unviewed"].Count > 0);
+		Assert.True(m_server.Record(defender)["elo"].AsInt > 500);
+		Assert.True(m_server.Record(raider["name"])["elo"].AsInt < 500);
 		RunUntil(() => Application.loadedLevelName == "CreationMap");
 
 		// Back on his own device, the defender sees the raid in his debrief, with its revenge button.

@@ -5,11 +5,17 @@ public class CollectionBoard : MonoBehaviour
 {
 	public CollectionItem Item;
 
+	// The shop's key of a card of the item: its id and rarity.
+	public static string CardKey(CollectionItem item, CollectionPart part)
+	{
+		return string.Format("TACTILEWARS_{0}_{1}", item.ID, (int)part.Rarity + 1);
+	}
+
 	// Prisms for one missing card: the shop's price when it sells the card, else by rarity.
 	public static int GetPartPrice(CollectionPart part)
 	{
 		int price;
-		if (part.Parent != null && ShopInfo.Instance != null && ShopInfo.Instance.DictionaryCardPrice.TryGetValue(string.Format("TACTILEWARS_{0}_{1}", part.Parent.ID, (int)part.Rarity + 1), out price))
+		if (part.Parent != null && ShopInfo.Instance != null && ShopInfo.Instance.DictionaryCardPrice.TryGetValue(CardKey(part.Parent, part), out price))
 			return price;
 		switch (part.Rarity)
 		{

@@ -28,23 +28,16 @@ public class CollectionRoot : MonoBehaviour
 	// The item's missing cards bought with prisms, as the shop sells them: once the server answers, they join the collection.
 	public void PlayShop(CollectionBoard board)
 	{
-		List<int> references = new List<int>();
-		foreach (CollectionPart part in board.Item.Parts)
-		{
-			if (!part.Unlocked)
-				references.Add(ShopInfo.Instance.DictionaryCards[string.Format("TACTILEWARS_{0}_{1}", board.Item.ID, (int)part.Rarity + 1)]);
-		}
+		List<CollectionPart> missing = board.Item.Parts.FindAll(part => !part.Unlocked);
+		List<int> references = missing.ConvertAll(part => ShopInfo.Instance.DictionaryCards[CollectionBoard.CardKey(board.Item, part)]);
 		int price = board.GetMissingPartsPrice();
 		NetworkWrapper.Instance.Buy(references, (state, node) =>
 		{
 			if (state.Status == HttpServiceJSONCall.ConnectionStateStatus.Error)
 				return;
 			LevelCreation.Instance.ModifyPlayerHardMoney(-price);
-			foreach (CollectionPart part in board.Item.Parts)
-			{
-				if (!part.Unlocked)
-					GameTools.Player.Collection.UnlockSpecificCard(int.Parse(board.Item.ID), part.ID);
-			}
+			foreach (CollectionPart part in missing)
+				GameTools.Player.Collection.UnlockSpecificCard(int.Parse(board.Item.ID), part.ID);
 			board.GetComponentInChildren<BuyCardButton>().SetButtonState(true);
 		});
 	}

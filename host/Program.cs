@@ -453,6 +453,7 @@ namespace TactileWarsHost
 			GameTools.Player.Collection.UnlockSpecificCard(200, 0);
 			GameTools.Player.Collection.UnlockSpecificCard(250, 0);
 			yield return Press("CollectionMenuButton");
+			Debug.Log("[play] the collection's tabs marked new: " + string.Join(", ", LevelCreation.Instance.CollectionMenu.GetComponentsInChildren<CollectionCategoryButton>().Where(t => t.UnlockedItemIndicator.activeSelf).Select(t => t.Category)));
 			yield return Press("TabFame");
 			foreach (string item in new[] { "200", "250" })
 				yield return Press("EquipSwitch", () => Array.Find(LevelCreation.Instance.CollectionUI.GetComponentsInChildren<CollectionBoard>(), b => b.Item.ID == item)?.transform.Find("EquipSwitch").gameObject);

@@ -102,6 +102,7 @@ public class LevelCreation : MacroLevelCommon
 			player.Collection = new CollectionManager();
 			player.Collection.Initialise(player.CollectionRawData);
 		}
+		player.CheckGiftCode();
 		Inventory = player.Inventory != null ? new Inventory(player.Inventory) : new Inventory();
 		UpdateInventoryCount(Inventory.inventoryTotalCount);
 		LoadMap(new MapDescription(player.LevelDescription));
@@ -322,6 +323,8 @@ public class LevelCreation : MacroLevelCommon
 	public void ShowCollection()
 	{
 		ShowMenu(CollectionMenu);
+		foreach (CollectionCategoryButton tab in CollectionMenu.GetComponentsInChildren<CollectionCategoryButton>())
+			tab.VerifyUnlockedCollection();
 	}
 
 	// The front menu's achievements button: the list is made on the first opening, on the category with an unlocked one.

@@ -27,7 +27,7 @@ public class HeadquartersTests : IClassFixture<GameServerFixture>, IDisposable
 	}
 
 	// A player made on the server, with these fields set there, saved as the device's player.
-	void SavedPlayer(string fields = "{}")
+	string SavedPlayer(string fields = "{}")
 	{
 		string name = "H" + Guid.NewGuid().ToString("N").Substring(0, 8), hash = Guid.NewGuid().ToString("N");
 		int id = m_server.Post("Player/Create", "{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\"}")["id"].AsInt;
@@ -35,6 +35,7 @@ public class HeadquartersTests : IClassFixture<GameServerFixture>, IDisposable
 		PlayerPrefs.SetString("Pseudo", name);
 		PlayerPrefs.SetString("Hash", hash);
 		PlayerPrefs.SetInt("PlayerID", id);
+		return name;
 	}
 
 	// The map of the device's player as the game starts it again: his record pulled from the server.
@@ -76,12 +77,14 @@ public class HeadquartersTests : IClassFixture<GameServerFixture>, IDisposable
 	[Fact]
 	public void Options_OpenFromTheMap_SwitchTheVolumes_ShowTheVersionAndGiftCode_AndCloseAgain()
 	{
-		SavedPlayer();
+		// From level 10 the gift code is the one the server gives the player.
+		string name = SavedPlayer("{\"level\":10}");
 		OptionMenu options = OpenMap().GetComponentInChildren<OptionMenu>(true);
+		RunUntilAnswered(() => !string.IsNullOrEmpty(GameTools.Player.GiftCode));
 		Press("OptionsButton");
 		Assert.True(options.gameObject.activeInHierarchy);
 		Assert.Equal("v " + CurrentBundleVersion.Version, options.VersionLabel.text);
-		Assert.Equal(GameTools.Player.GiftCode, options.CrossCodeLabel.text);
+		Assert.Equal(m_server.Record(name)["gift_code"].Value, options.CrossCodeLabel.text);
 
 		Press("Options/SoundFX");
 		Press("Options/Music");

@@ -71,6 +71,9 @@ public class MapWindowsTests : IClassFixture<GameServerFixture>, IDisposable
 		Press("CollectionMenuButton");
 		Assert.True(LevelCreation.Instance.CollectionMenu.activeInHierarchy);
 		Assert.False(LevelCreation.Instance.FrontMenu.activeSelf);
+		// The tabs with new cards are marked; the others not.
+		Assert.True(GameObject.Find("TabFame").transform.Find("NewIndicator").gameObject.activeSelf);
+		Assert.False(GameObject.Find("TabBoss").transform.Find("NewIndicator").gameObject.activeSelf);
 
 		Press("TabFame");
 		Assert.True(BoardPart("200", "EquipSwitch").activeInHierarchy);

@@ -104,8 +104,11 @@ public sealed class Game
 				case "Player/TryBossOfTheDay":
 				case "Player/BeatBoss":
 					return Json.Ok(new JsonObject { ["drop"] = new JsonArray() });
-				case "Player/StartAttack": // one card to find on a tile of the attacked area
-					return Json.Ok(new JsonObject { ["current_drop"] = new JsonObject { [Random.Shared.Next(12).ToString()] = new JsonObject { ["rarity"] = 2, ["item_id"] = "02", ["card_id"] = 2 } } });
+				case "Player/StartAttack": // one card to find on a tile of the attacked area, under one of its defence items
+					var items = JsonNode.Parse(Json.Str(players.Find(p => p.Id == Json.Int(q["defender"]))?.Fields["map_informations"]) ?? "{}")?[Json.Str(q["area_id"])]?["items"] as JsonArray;
+					var held = Enumerable.Range(0, items?.Count ?? 0).Where(i => Json.Int(items![i]?["id"]) > 0).ToList();
+					int tile = held.Count > 0 ? held[Random.Shared.Next(held.Count)] : Random.Shared.Next(12);
+					return Json.Ok(new JsonObject { ["current_drop"] = new JsonObject { [tile.ToString()] = new JsonObject { ["rarity"] = 2, ["item_id"] = "02", ["card_id"] = 2 } } });
 				case "Game/Store":
 					var attacker = players.Find(p => p.Id == Json.Int(q["attacker"]));
 					var defender = players.Find(p => p.Id == Json.Int(q["defender"]));

@@ -72,5 +72,6 @@ public class CollectionBoard : MonoBehaviour
 			case CollectionType.Skin:
 			case CollectionType.Skin_Premium: GameTools.Player.SwitchSkin(id); break;
 		}
+		GetComponentInParent<GridCollection>().ShowEquipStates();
 	}
 }

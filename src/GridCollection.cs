@@ -7,5 +7,13 @@ public class GridCollection : MonoBehaviour
 	{
 		foreach (CollectionBoard board in GetComponentsInChildren<CollectionBoard>(true))
 			board.gameObject.SetActive(board.Item != null && board.Item.Category == category);
+		ShowEquipStates();
+	}
+
+	// Each equip switch shows whether its item is equipped (a title equipped takes another off).
+	public void ShowEquipStates()
+	{
+		foreach (CollectionFamePin pin in GetComponentsInChildren<CollectionFamePin>(true))
+			pin.SetEquipState();
 	}
 }

@@ -90,6 +90,8 @@ public class MapWindowsTests : IClassFixture<GameServerFixture>, IDisposable
 		Press("EquipSwitch", () => BoardPart("200", "EquipSwitch"));
 		Press("EquipSwitch", () => BoardPart("250", "EquipSwitch"));
 		Assert.Equal(200, GameTools.Player.CurrentTitle);
+		Engine.Run(10);
+		Assert.Equal(new Vector3(40f, 0f, 0f), BoardPart("250", "EquipSwitch/EquipThumb").transform.localPosition);
 
 		Assert.True(CollectionManager.HasJustUnlockedCard(CollectionCategory.Fame));
 		Press("CollectionCloseButton");
@@ -101,6 +103,11 @@ public class MapWindowsTests : IClassFixture<GameServerFixture>, IDisposable
 		FromTheSplash();
 		Assert.Equal(200, GameTools.Player.CurrentTitle);
 		Assert.Contains(250, GameTools.Player.GetAllMedals());
+		// The equipped title's switch shows it on.
+		Press("CollectionMenuButton");
+		Press("TabFame");
+		Engine.Run(10);
+		Assert.Equal(new Vector3(40f, 0f, 0f), BoardPart("200", "EquipSwitch/EquipThumb").transform.localPosition);
 		Assert.Empty(Engine.Errors);
 	}
 

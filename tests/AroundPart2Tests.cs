@@ -26,12 +26,7 @@ public class AroundPart2Tests : IClassFixture<GameServerFixture>
 	// A player made on the server, saved as the device's player; returns his Player/Get view.
 	internal static JSONNode ServerPlayer(GameServerFixture m_server, string prefix, int color = 2)
 	{
-		string name = prefix + Guid.NewGuid().ToString("N").Substring(0, 6), hash = Guid.NewGuid().ToString("N");
-		JSONNode created = m_server.Post("Player/Create", "{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\",\"color\":" + color + "}");
-		PlayerPrefs.SetString("Pseudo", name);
-		PlayerPrefs.SetString("Hash", hash);
-		PlayerPrefs.SetInt("PlayerID", created["id"].AsInt);
-		return m_server.Record(name);
+		return m_server.Record(m_server.DevicePlayer(prefix, color).name);
 	}
 
 	[Fact]

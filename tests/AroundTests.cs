@@ -54,11 +54,7 @@ public class AroundTests : IClassFixture<GameServerFixture>, IDisposable
 	// A player made on the server, saved as the device's player and pulled as the game does.
 	NetworkPlayer ServerPlayer(int color = 2)
 	{
-		string name = "T" + Guid.NewGuid().ToString("N").Substring(0, 8), hash = Guid.NewGuid().ToString("N");
-		JSONNode answer = m_server.Post("Player/Create", "{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\",\"color\":" + color + "}");
-		PlayerPrefs.SetString("Pseudo", name);
-		PlayerPrefs.SetString("Hash", hash);
-		PlayerPrefs.SetInt("PlayerID", answer["id"].AsInt);
+		var (name, hash) = m_server.DevicePlayer("T", color);
 		NetworkWrapper.Instance.ConnectPlayer(name, hash);
 		RunUntilAnswered(() => NetworkWrapper.Instance.Connected);
 		return Pull(name, hash);

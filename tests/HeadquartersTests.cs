@@ -29,12 +29,8 @@ public class HeadquartersTests : IClassFixture<GameServerFixture>, IDisposable
 	// A player made on the server, with these fields set there, saved as the device's player.
 	string SavedPlayer(string fields = "{}")
 	{
-		string name = "H" + Guid.NewGuid().ToString("N").Substring(0, 8), hash = Guid.NewGuid().ToString("N");
-		int id = m_server.Post("Player/Create", "{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\"}")["id"].AsInt;
+		var (name, hash) = m_server.DevicePlayer("H");
 		m_server.Post("Player/Update", "{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\",\"fields\":" + fields + "}");
-		PlayerPrefs.SetString("Pseudo", name);
-		PlayerPrefs.SetString("Hash", hash);
-		PlayerPrefs.SetInt("PlayerID", id);
 		return name;
 	}
 

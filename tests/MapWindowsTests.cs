@@ -27,17 +27,12 @@ public class MapWindowsTests : IClassFixture<GameServerFixture>, IDisposable
 	// A player past the tutorial, saved on the server and on this device, with his achievements' records changed as given.
 	void ReturningPlayer(params (string id, int step, int state, int variable)[] achievements)
 	{
-		m_name = "W" + Guid.NewGuid().ToString("N").Substring(0, 8);
-		m_hash = Guid.NewGuid().ToString("N");
-		int id = m_server.Post("Player/Create", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\",\"color\":2}")["id"].AsInt;
+		(m_name, m_hash) = m_server.DevicePlayer("W");
 		JSONNode success = JSON.Parse(m_server.Record(m_name)["success"]);
 		foreach (var a in achievements)
 			success[a.id] = JSON.Parse("{\"current_step\":" + a.step + ",\"state_id\":" + a.state + ",\"local_variable\":" + a.variable + "}");
 		JSONClass fields = new JSONClass { ["tutorial_step"] = new JSONData(50), ["success"] = new JSONData(success.ToString()) };
 		m_server.Post("Player/Update", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\",\"fields\":" + fields + "}");
-		PlayerPrefs.SetString("Pseudo", m_name);
-		PlayerPrefs.SetString("Hash", m_hash);
-		PlayerPrefs.SetInt("PlayerID", id);
 	}
 
 	JSONNode Saved() => m_server.Record(m_name);

@@ -46,6 +46,17 @@ public sealed class GameServerFixture : IDisposable
 	// The player's record on the server, as Player/Get shows it.
 	public SimpleJSON.JSONNode Record(string name) => Post("Player/Get", "{\"player_to_get\":\"" + name + "\"}");
 
+	// A named player made on the server in the colour given, saved as the device's player (as the game saves a new one).
+	public (string name, string hash) DevicePlayer(string prefix, int color = 2)
+	{
+		string name = prefix + Guid.NewGuid().ToString("N").Substring(0, 6), hash = Guid.NewGuid().ToString("N");
+		SimpleJSON.JSONNode created = Post("Player/Create", "{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\",\"color\":" + color + "}");
+		PlayerPrefs.SetString("Pseudo", name);
+		PlayerPrefs.SetString("Hash", hash);
+		PlayerPrefs.SetInt("PlayerID", created["id"].AsInt);
+		return (name, hash);
+	}
+
 	public void Dispose() => m_app.StopAsync().Wait();
 }
 
@@ -68,17 +79,6 @@ public class NetworkTests : IClassFixture<GameServerFixture>, IDisposable
 			Environment.SetEnvironmentVariable(setting, null);
 	}
 
-
-	// A named player made on the server (the older Player/Create form), saved as the device's player.
-	(string name, string hash) SavedPlayer()
-	{
-		string name = "Tester" + Guid.NewGuid().ToString("N").Substring(0, 6), hash = Guid.NewGuid().ToString("N");
-		JSONNode answer = m_server.Post("Player/Create", "{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\",\"color\":2}");
-		PlayerPrefs.SetString("Pseudo", name);
-		PlayerPrefs.SetString("Hash", hash);
-		PlayerPrefs.SetInt("PlayerID", answer["id"].AsInt);
-		return (name, hash);
-	}
 
 	static JSONNode Answer(Action<Action<ConnectionState, JSONNode>> call, ConnectionStateStatus expected = ConnectionStateStatus.OK)
 	{
@@ -131,7 +131,7 @@ public class NetworkTests : IClassFixture<GameServerFixture>, IDisposable
 	[Fact]
 	public void ReturningPlayer_IsConnectedWithTheSavedPseudoAndHash()
 	{
-		var (name, hash) = SavedPlayer();
+		var (name, hash) = m_server.DevicePlayer("Tester");
 		int id = GameTools.GetPlayerID();
 		Application.LoadLevel("Splash");
 		RunUntilAnswered(() => NetworkWrapper.Instance.Connected);
@@ -142,7 +142,7 @@ public class NetworkTests : IClassFixture<GameServerFixture>, IDisposable
 	[Fact]
 	public void Connect_WithAWrongHash_IsRefused()
 	{
-		var (name, _) = SavedPlayer();
+		var (name, _) = m_server.DevicePlayer("Tester");
 		NetworkWrapper.Instance.ConnectPlayer(name, "wrong");
 		RunUntil(() => Engine.Errors.Any(e => e.Contains("BAD_PLAYER")));
 		Assert.False(NetworkWrapper.Instance.Connected);
@@ -151,7 +151,7 @@ public class NetworkTests : IClassFixture<GameServerFixture>, IDisposable
 	[Fact]
 	public void NetworkPlayer_UpdatesAreReadBackOnTheNextGet()
 	{
-		var (name, _) = SavedPlayer();
+		var (name, _) = m_server.DevicePlayer("Tester");
 		var player = new NetworkPlayer(Answer(h => NetworkWrapper.Instance.GetPlayer(name, h)));
 		GameTools.Player = player;
 		Assert.Equal(name, player.Name);
@@ -169,7 +169,7 @@ public class NetworkTests : IClassFixture<GameServerFixture>, IDisposable
 	[Fact]
 	public void Shop_PurchaseIsCheckedAgainstTheBalance_AndAStoreReceiptIsRefused()
 	{
-		SavedPlayer();
+		m_server.DevicePlayer("Tester");
 		NetworkWrapper.Instance.ConnectPlayer(GameTools.GetPlayerPseudo(), GameTools.GetPlayerHash());
 		RunUntilAnswered(() => NetworkWrapper.Instance.Connected);
 		Assert.NotEqual(0, Answer(h => NetworkWrapper.Instance.Buy(new List<int> { 7414 }, h))["order_id"].AsInt);
@@ -215,7 +215,7 @@ public class NetworkTests : IClassFixture<GameServerFixture>, IDisposable
 	[Fact]
 	public void Logout_FromTheMapsOptions_ClearsTheDataAndReturnsToSplash()
 	{
-		SavedPlayer();
+		m_server.DevicePlayer("Tester");
 		HeadquartersTests.OpenMap();
 		HeadquartersTests.Press("OptionsButton");
 		HeadquartersTests.Press("Options/Logout");
@@ -226,7 +226,7 @@ public class NetworkTests : IClassFixture<GameServerFixture>, IDisposable
 	[Fact]
 	public void Inactivity_RaisesTheDisconnectionPopup_ThenSplash()
 	{
-		var (name, _) = SavedPlayer();
+		var (name, _) = m_server.DevicePlayer("Tester");
 		GameTools.Player = new NetworkPlayer(Answer(h => NetworkWrapper.Instance.GetPlayer(name, h)));
 		Engine.Run(NetworkWrapper.SecondsBeforeDisconnection / 10 + 1, 10f);
 		Assert.NotNull(DisconnectionInactivity.Instance);

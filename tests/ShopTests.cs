@@ -37,9 +37,7 @@ public class ShopTests : IClassFixture<GameServerFixture>, IDisposable
 	// shop's catalogue loaded.
 	void OnTheMap(int level = 1, string fields = "", bool short_ = false)
 	{
-		m_name = "Buyer" + Guid.NewGuid().ToString("N").Substring(0, 6);
-		m_hash = Guid.NewGuid().ToString("N");
-		JSONNode created = m_server.Post("Player/Create", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\",\"color\":2}");
+		(m_name, m_hash) = m_server.DevicePlayer("Buyer");
 		m_server.Post("Player/Update", "{\"name\":\"" + m_name + "\",\"hash\":\"" + m_hash + "\",\"fields\":{" + fields + "\"level\":" + level + ",\"tutorial_step\":50,"
 			+ "\"collection\":{\"02\":{\"unlocked\":[{\"id\":0},{\"id\":1},{\"id\":2}],\"not_collected\":[]}}}}");
 		if (short_)
@@ -48,9 +46,6 @@ public class ShopTests : IClassFixture<GameServerFixture>, IDisposable
 			using var http = new HttpClient();
 			http.GetStringAsync(m_server.Url + "/json/Store/v2/Shop/Buy?session_id=" + session + "&data=" + Uri.EscapeDataString("[{\"id\":7414,\"quantity\":1}]")).Wait();
 		}
-		PlayerPrefs.SetString("Pseudo", m_name);
-		PlayerPrefs.SetString("Hash", m_hash);
-		PlayerPrefs.SetInt("PlayerID", created["id"].AsInt);
 		Application.LoadLevel("Splash");
 		RunUntil(() => Find<SceneIntro>() != null && Find<SceneIntro>().UIRoot.activeInHierarchy, "no title screen", 3000);
 		Press("Start");

@@ -154,10 +154,7 @@ public class TechTreeTests : IClassFixture<GameServerFixture>, IDisposable
 	// A player made on the server, connected (session for the shop) and pulled as the game does.
 	NetworkPlayer ServerPlayer()
 	{
-		string name = "Boss" + Guid.NewGuid().ToString("N").Substring(0, 6), hash = Guid.NewGuid().ToString("N");
-		m_server.Post("Player/Create", "{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\"}");
-		PlayerPrefs.SetString("Pseudo", name);
-		PlayerPrefs.SetString("Hash", hash);
+		var (name, hash) = m_server.DevicePlayer("Boss");
 		NetworkWrapper.Instance.ConnectPlayer(name, hash);
 		RunUntilAnswered(() => NetworkWrapper.Instance.Connected);
 		return Pull();

@@ -28,11 +28,8 @@ public class WorkshopTests : IClassFixture<GameServerFixture>, IDisposable
 	// A player made on the server, whose game then starts on his headquarters map (pulled, connected for the shop).
 	string MapOfNewPlayer()
 	{
-		string name = "Work" + Guid.NewGuid().ToString("N").Substring(0, 6), hash = Guid.NewGuid().ToString("N");
-		m_server.Post("Player/Create", "{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\"}");
+		var (name, hash) = m_server.DevicePlayer("Work");
 		GameTools.Player = null;
-		PlayerPrefs.SetString("Pseudo", name);
-		PlayerPrefs.SetString("Hash", hash);
 		NetworkWrapper.Instance.ConnectPlayer(name, hash);
 		Application.LoadLevel("CreationMap");
 		RunUntilAnswered(() => GameTools.Player != null && ShopInfo.Instance != null && ShopInfo.Instance.IsReady && NetworkWrapper.Instance.Connected);

@@ -578,11 +578,19 @@ namespace TactileWarsHost.Builders
 			go.SetActive(true);
 		}
 
-		static GameObject Button(GameObject parent, string name)
+		internal static GameObject Button(GameObject parent, string name)
 		{
 			GameObject go = Child(parent, name);
 			go.AddComponent<BoxCollider>();
 			return go;
+		}
+
+		// A pressable object: its collider takes the touch.
+		internal static T Button<T>(GameObject parent, string name) where T : Component
+		{
+			T component = Child<T>(parent, name);
+			component.gameObject.AddComponent<BoxCollider>();
+			return component;
 		}
 
 		// The ranks' thresholds, inspector values of ScoringDatas kept in Resources/Scoring/ScoringSteps.json.

@@ -13,24 +13,19 @@ namespace TactileWarsHost.Builders
 		internal static void Build(GameObject map, GameObject front)
 		{
 			GameObject window = Child(map, "ColorWar", false);
-			GameObject opener = Child(front, "ColorWarButton");
-			opener.AddComponent<BoxCollider>();
-			opener.AddComponent<UIButtonActivate>().target = window;
+			Button(front, "ColorWarButton").AddComponent<UIButtonActivate>().target = window;
 			GameObject container = Child(window, "ColorWarContainer");
 			for (int color = 0; color < 6; color++)
 			{
-				UISprite sprite = Child<UISprite>(container, "FindOpponent" + color);
+				UISprite sprite = Button<UISprite>(container, "FindOpponent" + color);
 				sprite.color = ColorTool.GetColorFromIndex(color);
 				sprite.transform.localPosition = Quaternion.Euler(0f, 0f, 60f * color) * new Vector3(0f, 150f, 0f);
-				sprite.gameObject.AddComponent<BoxCollider>();
 				FindOpponentButton button = sprite.gameObject.AddComponent<FindOpponentButton>();
 				button.ColorIndex = color;
 				button.UseColorIndex = true;
 				button.ZoomDestination = Child(sprite.gameObject, "ZoomDestination");
 			}
-			GameObject close = Child(window, "CloseButton");
-			close.AddComponent<BoxCollider>();
-			UIButtonActivate closing = close.AddComponent<UIButtonActivate>();
+			UIButtonActivate closing = Button(window, "CloseButton").AddComponent<UIButtonActivate>();
 			closing.target = window;
 			closing.state = false;
 			TutoPopup(window);
@@ -40,8 +35,7 @@ namespace TactileWarsHost.Builders
 		// the close button.
 		static void TutoPopup(GameObject window)
 		{
-			GameObject go = Child(window, "ColorWarTutoPopup");
-			go.AddComponent<BoxCollider>();
+			GameObject go = Button(window, "ColorWarTutoPopup");
 			ColorWarTutoPopup popup = go.AddComponent<ColorWarTutoPopup>();
 			popup.Grey = Child<UISprite>(go, "Grey").gameObject;
 			popup.RootPanel = Child<UIPanel>(go, "RootPanel").gameObject;
@@ -51,8 +45,7 @@ namespace TactileWarsHost.Builders
 			for (int page = 1; page <= 4; page++)
 			{
 				popup.StepsList.Add(Child(popup.RootPanel, "Step" + page, false));
-				UISprite indicator = Child<UISprite>(popup.RootPanel, "Indicator" + page);
-				indicator.gameObject.AddComponent<BoxCollider>();
+				UISprite indicator = Button<UISprite>(popup.RootPanel, "Indicator" + page);
 				FlowBuilders.Message(indicator.gameObject, go, "SetPage" + page);
 				popup.StepIndicatorsList.Add(indicator);
 			}

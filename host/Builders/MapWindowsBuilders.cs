@@ -10,14 +10,6 @@ namespace TactileWarsHost.Builders
 	// (AroundBuilders builds the ranking panel).
 	public static class MapWindowsBuilders
 	{
-		// A pressable object: its collider takes the touch.
-		static T Button<T>(GameObject parent, string name) where T : Component
-		{
-			T component = Child<T>(parent, name);
-			component.gameObject.AddComponent<BoxCollider>();
-			return component;
-		}
-
 		// A front-menu button sending 'function' to the map's LevelCreation.
 		static GameObject Opener(GameObject front, GameObject map, string name, string function)
 		{

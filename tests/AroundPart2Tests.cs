@@ -24,9 +24,9 @@ public class AroundPart2Tests : IClassFixture<GameServerFixture>
 	static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
 	// A player made on the server, saved as the device's player; returns his Player/Get view.
-	internal static JSONNode ServerPlayer(GameServerFixture m_server, string prefix, int color = 2)
+	internal static JSONNode ServerPlayer(GameServerFixture server, string prefix, int color = 2)
 	{
-		return m_server.Record(m_server.DevicePlayer(prefix, color).name);
+		return server.Record(server.DevicePlayer(prefix, color).name);
 	}
 
 	[Fact]

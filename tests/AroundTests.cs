@@ -68,18 +68,6 @@ public class AroundTests : IClassFixture<GameServerFixture>, IDisposable
 		return new NetworkPlayer(name, node);
 	}
 
-	// The player's headquarters map, loaded on its own (as after a fight) for a player saved on this device.
-	LevelCreation OpenCreationMap()
-	{
-		ServerPlayer();
-		GameTools.Player = null;
-		SceneManager.ForcedAwake = true;
-		Application.LoadLevel("CreationMap");
-		RunUntil(() => LevelCreation.Instance != null && GameTools.Player != null && GameTools.Player.Collection != null);
-		Engine.Run(5);
-		return LevelCreation.Instance;
-	}
-
 	static SceneIntro TitleScreenReady()
 	{
 		Application.LoadLevel("Intro");
@@ -128,7 +116,8 @@ public class AroundTests : IClassFixture<GameServerFixture>, IDisposable
 	[Fact]
 	public void BoughtBooster_OpensItsCards_IntoTheCollection()
 	{
-		LevelCreation creation = OpenCreationMap();
+		ServerPlayer();
+		LevelCreation creation = HeadquartersTests.OpenMap();
 		int money = GameTools.Player.Money;
 		string reward = "{\"drop\":[{\"item_id\":13,\"card_id\":0,\"prisms_given\":0,\"gold_given\":0},{\"item_id\":13,\"card_id\":1,\"prisms_given\":0,\"gold_given\":5},{\"KEYS\":1}]}";
 		Find<BoosterArea>().CreateBoosterFromRewardHander(JSON.Parse(reward), MacroBooster.SilverArticle);

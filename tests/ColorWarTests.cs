@@ -18,21 +18,12 @@ public class ColorWarTests : IClassFixture<GameServerFixture>
 
 	static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
 
-	// The device's player on his headquarters map, once it is ready.
-	static void Headquarters()
-	{
-		GameTools.Player = null;
-		Application.LoadLevel("CreationMap");
-		Engine.Run(1);
-		RunUntilAnswered(() => LevelCreation.Instance != null && GameTools.Player != null && Find<LoadingScreen>() == null);
-	}
-
 	[Fact]
 	public void APlayerFoundByHisColour_IsRaided_AndSeesTheRaidInHisDebrief()
 	{
 		// A new player, whose map was never saved, on his headquarters: it saves the map it shows him.
 		string defender = AroundPart2Tests.ServerPlayer(m_server, "Defender", 3)["name"];
-		Headquarters();
+		HeadquartersTests.OpenMap();
 		RunUntilAnswered(() => m_server.Record(defender)["map_informations"] != null);
 		string device = Application.persistentDataPath;
 
@@ -42,7 +33,7 @@ public class ColorWarTests : IClassFixture<GameServerFixture>
 		AroundPart2Tests.ServerPlayer(m_server, "Other", 4);
 		JSONNode raider = AroundPart2Tests.ServerPlayer(m_server, "Raider", 2);
 		m_server.Post("Player/Update", "{\"name\":\"" + raider["name"] + "\",\"hash\":\"" + PlayerPrefs.GetString("Hash") + "\",\"fields\":{\"tutorial_step\":50}}");
-		Headquarters();
+		HeadquartersTests.OpenMap();
 		Press("ColorWarButton");
 		Assert.False(GameObject.Find("ColorWarContainer").transform.Find("FindOpponent2").gameObject.activeSelf);
 		Press("FindOpponent3");
@@ -59,7 +50,7 @@ public class ColorWarTests : IClassFixture<GameServerFixture>
 
 		// Back on his own device, the defender sees the raid in his debrief, with its revenge button.
 		Application.persistentDataPath = device;
-		Headquarters();
+		HeadquartersTests.OpenMap();
 		RunUntil(() => Find<DebriefItem>() != null);
 		Assert.Equal((string)raider["name"], Find<DebriefItem>().LabelPseudo.text);
 		Assert.True(Find<DebriefItem>().RevengeButton.activeSelf);

@@ -60,7 +60,7 @@ public class LoginTests : IClassFixture<GameServerFixture>, IDisposable
 	}
 
 	[Fact]
-	public void ATakenName_ShowsTheServersReason()
+	public void ATakenName_ShowsTheServersReason_AsASentence()
 	{
 		string taken = "Taken" + Guid.NewGuid().ToString("N").Substring(0, 6);
 		m_server.Post("Player/Create", "{\"name\":\"" + taken + "\"}");
@@ -68,7 +68,7 @@ public class LoginTests : IClassFixture<GameServerFixture>, IDisposable
 		m_login.LoginInput.text = taken;
 		Assert.True(UICamera.Click(m_login.JoinButton));
 		RunUntilAnswered(() => m_login.LabelError.text != "");
-		Assert.Equal("NAME_TAKEN", m_login.LabelError.text);
+		Assert.Equal("This name is already taken", m_login.LabelError.text);
 	}
 
 	[Fact]

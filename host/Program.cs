@@ -397,6 +397,9 @@ namespace TactileWarsHost
 				yield return Drag(Camera.main.WorldToScreenPoint(entries[0].transform.position), OnScreen("Level1/Points/Tile5"), entries[0].gameObject);
 				yield return Drag(Camera.main.WorldToScreenPoint(entries[1].transform.position), OnScreen("Level1/Points/Tile6"), entries[1].gameObject);
 				Debug.Log("[play] dragged from the item bar: Tile5 holds " + ItemOn(5) + ", Tile6 " + ItemOn(6) + "; area 1 costs " + Label("Level1/CostSpriteArea/LabelCost"));
+				string held = ItemOn(5);
+				yield return Drag(Camera.main.WorldToScreenPoint(entries[1].transform.position), OnScreen("Level1/Points/Tile5"), entries[1].gameObject);
+				Debug.Log("[play] dropped onto Tile5, which held " + held + ": Tile5 holds " + ItemOn(5));
 			}
 
 			Camera camera = Camera.main;

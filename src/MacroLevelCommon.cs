@@ -55,9 +55,10 @@ public class MacroLevelCommon : MonoBehaviour
 			JSONArray items = new JSONArray();
 			foreach (TileMacro tile in area.Tiles)
 			{
+				// The tile shows its last item: one it replaced is destroyed only at the frame's end.
 				List<TileItem> tileItems = tile.GetItems();
 				JSONClass item = new JSONClass();
-				item.Add("id", new JSONData(tileItems.Count > 0 ? tileItems[0].ItemInfos.Index + 1 : 0));
+				item.Add("id", new JSONData(tileItems.Count > 0 ? tileItems[tileItems.Count - 1].ItemInfos.Index + 1 : 0));
 				items.Add(item);
 			}
 			JSONClass node = new JSONClass();

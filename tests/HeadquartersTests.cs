@@ -164,6 +164,21 @@ public class HeadquartersTests : IClassFixture<GameServerFixture>, IDisposable
 	}
 
 	[Fact]
+	public void ItemBar_AnItemDroppedOntoATileThatHoldsAnother_ReplacesIt_AndTheNewOneComesBackAfterARestart()
+	{
+		SavedPlayer();
+		OpenMap();
+		GameObject tile = GameObject.Find("Level1/Points/Tile5");
+		foreach (GameObject entry in new[] { GameObject.Find("ItemBar/Grid/Item00"), GameObject.Find("ItemBar/Grid/Item05") })
+			Drag(OnScreen(entry), OnScreen(tile), entry);
+		Assert.Equal(CommonLoader.SpecialItem.Bomb, tile.GetComponentInChildren<MacroDropableItem>().ItemInfos.MicroItem);
+		RunUntilAnswered(() => new MapDescription(Pulled().LevelDescription).GetArea(1)?.Items[5] == 6);
+
+		OpenMap();
+		Assert.Equal(CommonLoader.SpecialItem.Bomb, GameObject.Find("Level1/Points/Tile5").GetComponentInChildren<MacroDropableItem>().ItemInfos.MicroItem);
+	}
+
+	[Fact]
 	public void Camera_ADragPansTheMap_APinchZoomsIt_WithinItsBounds()
 	{
 		SavedPlayer();

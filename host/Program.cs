@@ -439,7 +439,7 @@ namespace TactileWarsHost
 		static IEnumerator Logout()
 		{
 			yield return Restart();
-			Debug.Log("[play] after the restart: title " + GameTools.Player.CurrentTitle + ", medals " + string.Join(", ", GameTools.Player.GetAllMedals()));
+			Debug.Log("[play] after the restart: title " + GameTools.Player.CurrentTitle + ", medals " + string.Join(", ", GameTools.Player.GetAllMedals()) + ", money " + (int)GameTools.Player.Money);
 			yield return Press("OptionsButton");
 			yield return Press("Logout");
 			yield return Scene("Splash");
@@ -474,8 +474,10 @@ namespace TactileWarsHost
 			SuccessUIContainer unlocked = boards.Find(b => b.gameObject.activeInHierarchy && b.SuccesComponent.State == SuccesState.Unlocked);
 			if (unlocked != null)
 			{
+				int money = GameTools.Player.Money;
 				yield return Press("RewardButton", () => unlocked.RewardButton.gameObject);
-				Debug.Log("[play] achievement " + unlocked.SuccesComponent.ID + " reward collected: " + unlocked.SuccesComponent.State);
+				yield return Until("the reward's gold the player's", () => GameTools.Player.Money > money, 5f);
+				Debug.Log("[play] achievement " + unlocked.SuccesComponent.ID + " reward collected: " + unlocked.SuccesComponent.State + "; money " + money + " -> " + (int)GameTools.Player.Money);
 			}
 			yield return Press("SuccesCloseButton");
 

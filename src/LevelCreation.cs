@@ -195,6 +195,12 @@ public class LevelCreation : MacroLevelCommon
 					area.CreateTerritoryButtons(true);
 		if (GameTools.Player != null && GameTools.Player.Collection != null)
 			GameTools.Player.Collection.Update();
+		// The gold and XP left to add by a scoring or an achievement's reward (ScoringLevel's), less what was already added.
+		if (GameTools.Player != null && (ScoringLevel.MedalToAdd != ScoringLevel.MedalAlreadyAdded || ScoringLevel.XPToAdd != ScoringLevel.XPAlreadyAdded))
+		{
+			StartCoroutine(AddPlayerMoney(ScoringLevel.MedalToAdd - ScoringLevel.MedalAlreadyAdded, ScoringLevel.XPToAdd - ScoringLevel.XPAlreadyAdded, 0f, true));
+			ScoringLevel.MedalToAdd = ScoringLevel.MedalAlreadyAdded = ScoringLevel.XPToAdd = ScoringLevel.XPAlreadyAdded = 0;
+		}
 		CheckApplicationQuit();
 	}
 
@@ -216,6 +222,8 @@ public class LevelCreation : MacroLevelCommon
 		if (delay > 0)
 			yield return new WaitForSeconds(delay);
 		GameTools.Player.Xp += xp;
+		if (save && xp != 0)
+			NetworkWrapper.Instance.UpdatePlayerXP(GameTools.Player.Level, GameTools.Player.Xp);
 		ModifyPlayerMoney(amount, save, true);
 	}
 

@@ -107,7 +107,7 @@ public class MapWindowsTests : IClassFixture<GameServerFixture>, IDisposable
 	}
 
 	[Fact]
-	public void Achievements_ShowTheirProgress_ByCategory_TheUnlockedOnesRewardIsCollectedAndSaved_AndAnUnlockPopsUp()
+	public void Achievements_ShowTheirProgress_ByCategory_TheUnlockedOnesRewardIsThePlayersAfterARestart_AndAnUnlockPopsUp()
 	{
 		// AA016 and AD004 on their way to their second step; AA000 unlocked; AP018's count reached, unlocked on the map.
 		ReturningPlayer(("AA016", 1, 0, 4), ("AD004", 1, 0, 2), ("AA000", 0, 1, 1), ("AP018", 0, 0, 1));
@@ -124,15 +124,18 @@ public class MapWindowsTests : IClassFixture<GameServerFixture>, IDisposable
 		RunUntil(() => board("AD004") != null && board("AD004").ProgressLabel.text == "2/5");
 		Press("TabAttack");
 
-		int medals = ScoringLevel.MedalToAdd;
+		// Its reward, 20 gold and 50 XP, is the player's and saved: the map shows the gold after a restart.
+		int money = GameTools.Player.Money, xp = GameTools.Player.Xp;
 		Press("RewardButton", () => board("AA000").RewardButton.gameObject);
-		Assert.Equal(medals + 20, ScoringLevel.MedalToAdd);
 		Assert.False(UICamera.Click(board("AA000").RewardButton.gameObject));
-		RunUntilAnswered(() => JSON.Parse(Saved()["success"])["AA000"]["state_id"].AsInt == 2);
+		RunUntilAnswered(() => JSON.Parse(Saved()["success"])["AA000"]["state_id"].AsInt == 2 && Saved()["money"].AsInt == money + 20 && Saved()["xp"].AsInt == xp + 50);
 		Press("SuccesCloseButton");
 		Assert.False(LevelCreation.Instance.SuccesMenu.gameObject.activeSelf);
 		Assert.True(LevelCreation.Instance.FrontMenu.activeSelf);
+		Assert.Equal((money + 20).ToString(), LevelCreation.Instance.MoneyLabel.text);
 		Assert.Empty(Engine.Errors);
+		FromTheSplash();
+		Assert.Equal((money + 20).ToString(), LevelCreation.Instance.MoneyLabel.text);
 	}
 
 	[Fact]

@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// A medal dropped in a fight ("NewMedal"); the ones still on screen go when the fight ends.
+// A medal dropped in a fight ("NewMedal"): taken by a tap (InputsGameplay's ClickMedal, as MedalFakeArea turns its
+// collider off), it counts one into the fight's medals; the ones still on screen go when the fight ends.
 public class Medal : MonoBehaviour
 {
 	static readonly List<Medal> s_medals = new List<Medal>();
@@ -9,6 +10,11 @@ public class Medal : MonoBehaviour
 	void Awake()
 	{
 		s_medals.Add(this);
+	}
+
+	void ClickMedal()
+	{
+		ScoringLevel.LocalMedalCount++;
 	}
 
 	void OnDestroy()

@@ -228,9 +228,13 @@ public class BattleTests : IDisposable
 			Medal medal = ClassicGameplay.Instance.MedalsParent.GetComponentInChildren<Medal>();
 			Assert.NotNull(medal);
 
-			// The medal and the power-up taken by a tap where they show: the power-up speeds the squad's fire.
+			// The medal and the power-up taken by a tap where they show: the medal counts once into the fight's medals, which
+			// the scoring reads; the power-up speeds the squad's fire.
+			int medals = ScoringLevel.LocalMedalCount;
+			Tap(medal);
 			Tap(medal);
 			Assert.False(medal.GetComponent<Collider>().enabled, "the medal was not taken");
+			Assert.Equal(medals + 1, ScoringLevel.LocalMedalCount);
 			float rate = Player.TeamInformation.ShootRate;
 			Tap(powerUp);
 			Assert.True(powerUp == null, "the power-up was not taken");

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static TestEngine;
@@ -83,6 +84,25 @@ public class BossTests : IDisposable
 		Assert.Equal(BossGeneric.AnimationState.Dead, boss.GetAnimationState());
 		Assert.Null(LevelAttack.PlayerToAttack.SaveBossData);
 		Assert.DoesNotContain(Engine.Errors, e => e.Contains("Exception") || e.Contains("can't find"));
+	}
+
+	// The crate the boss drops, shot open by the squad brought beside it by a tap, sends its soldiers into the fight.
+	[Fact]
+	public void BossCrateShotOpenSendsItsSoldiers()
+	{
+		StartFight(ClassicGameplay.BossModeState.None);
+		RunUntil(() => UnityEngine.Object.FindObjectOfType<BossLootMonobehavior>() != null, "loot", 1500);
+		BossLootMonobehavior crate = UnityEngine.Object.FindObjectOfType<BossLootMonobehavior>();
+		string spot = crate.WorldTagName;
+		SoldiersManager.Instance.CurrentSquad.DisableShoot = false;
+		BattleTests.Drag(crate.transform.position + new Vector3(0f, 0f, -10f));
+
+		RunUntil(() => crate == null, "the crate stays shut", 900);
+		Func<Squad> soldiers = () => Enumerable.Range(0, SoldiersManager.Instance.SquadCount).Select(i => SoldiersManager.Instance.GetSquad(i))
+			.FirstOrDefault(squad => squad.FirstUnit?.AreaToDefend == spot && squad.Enabled);
+		RunUntil(() => soldiers() != null, "no soldiers from the crate", 150);
+		Assert.True(soldiers().Count > 0);
+		Assert.DoesNotContain(Engine.Errors, e => e.Contains("Exception"));
 	}
 
 	// The player's squad, made vulnerable again, stands at 'distance' from where the boss landed; runs until the boss hits one of its soldiers.

@@ -376,14 +376,17 @@ namespace TactileWarsHost.Builders
 			return go;
 		}
 
-		// The crate the boss drops in its fight: soldiers for the player, sometimes a power-up.
+		// The crate the boss drops in its fight: soldiers for the player, sometimes a power-up. Its explosion, a child
+		// after the crate's visual (which goes as it opens), plays when it opens.
 		static GameObject BuildBossLoot()
 		{
 			GameObject go = Visual(new GameObject("BossLoot"));
-			go.AddComponent<BossLootMonobehavior>().ItemInfos = new List<BossLootMonobehavior.BossLootItemInformation>
+			BossLootMonobehavior loot = go.AddComponent<BossLootMonobehavior>();
+			loot.ItemInfos = new List<BossLootMonobehavior.BossLootItemInformation>
 			{
 				new BossLootMonobehavior.BossLootItemInformation { Item = CommonLoader.SpecialItem.Soldiers, RequiredSolider = 5 },
 			};
+			loot.PrefabExplosion = AroundBuilders.Child<ParticleSystem>(go, "Explosion").gameObject;
 			return go;
 		}
 

@@ -70,7 +70,7 @@ public class ShopTests : IClassFixture<GameServerFixture>, IDisposable
 	}
 
 	[Fact]
-	public void MapShop_ListsThePrismPacks_TellsAnUnpaidPurchase_ItsVideoGivesGold_AndClosesBackToTheMap()
+	public void MapShop_ListsThePrismPacks_TellsAnUnpaidPurchase_ItsVideoGivesGoldTwice_AndClosesBackToTheMap()
 	{
 		OnTheMap();
 		Press("ShopButton");
@@ -85,10 +85,14 @@ public class ShopTests : IClassFixture<GameServerFixture>, IDisposable
 		Assert.Equal("Payment refused: nothing was paid", message.text);
 		Assert.Equal(prisms, GameTools.Player.HardCurrency);
 
-		int money = (int)GameTools.Player.Money;
-		Press("VideoButton");
-		RunUntil(() => (int)GameTools.Player.Money > money);
-		Assert.InRange((int)GameTools.Player.Money - money, 10, 30);
+		// The video watched twice: the provider reports its end on a later frame, and the next video is ready then.
+		for (int video = 0; video < 2; video++)
+		{
+			int money = (int)GameTools.Player.Money;
+			Press("VideoButton");
+			RunUntil(() => (int)GameTools.Player.Money > money);
+			Assert.InRange((int)GameTools.Player.Money - money, 10, 30);
+		}
 		RunUntilAnswered(() => (int)Saved().Money == (int)GameTools.Player.Money);
 
 		Press("CloseButton");

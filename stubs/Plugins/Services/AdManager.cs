@@ -1,4 +1,5 @@
-// Stand-in for the game's wrapper over video-ad providers: a video is always ready, and showing it reports it watched to the end.
+// Stand-in for the game's wrapper over video-ad providers: a video is always ready, and showing it reports it watched to
+// the end, as a provider does, on a later frame.
 using System;
 using UnityEngine;
 
@@ -47,10 +48,33 @@ public class AdManager
 	public void ShowVideoAd()
 	{
 		Debug.Log("[Ads] video shown and watched to the end (" + CurrentProvider + ")");
-		Action started = m_onStarted, ended = m_onEnded;
+		Action ended = m_onEnded;
 		Action<string> finished = m_onFinished;
-		started?.Invoke();
-		finished?.Invoke(CurrentProvider);
-		ended?.Invoke();
+		string provider = CurrentProvider;
+		m_onStarted?.Invoke();
+		AdEnd.Later(() =>
+		{
+			finished?.Invoke(provider);
+			ended?.Invoke();
+		});
+	}
+}
+
+// The provider's report of a video's end, on the frame after the video shows.
+class AdEnd : MonoBehaviour
+{
+	Action m_report;
+
+	internal static void Later(Action report)
+	{
+		GameObject go = new GameObject("AdEnd");
+		DontDestroyOnLoad(go);
+		go.AddComponent<AdEnd>().m_report = report;
+	}
+
+	void Update()
+	{
+		m_report();
+		Destroy(gameObject);
 	}
 }

@@ -21,6 +21,14 @@ public class TapTests : IDisposable
 		return Camera.main.WorldToScreenPoint(world);
 	}
 
+	// Where a world point shows on the screen, which a finger can touch only inside the screen.
+	static Vector3 OnScreen(Vector3 world)
+	{
+		Vector3 at = Screen(world);
+		Assert.True(at.x >= 0f && at.x <= UnityEngine.Screen.width && at.y >= 0f && at.y <= UnityEngine.Screen.height, world + " shows off the screen, at " + at);
+		return at;
+	}
+
 	// Where the tutorial's hand shows on the screen.
 	static Vector3 Hand()
 	{
@@ -43,13 +51,13 @@ public class TapTests : IDisposable
 		Assert.Equal(ColorTool.GetColorFromIndex(3), GameTools.EnemyColor);
 		RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.Playing, "the tutorial did not hand over");
 
-		// The hand points at the spot to tap; the finger goes there.
+		// The hand points at the spot to tap, on the screen; the finger goes there.
 		Vector3 spot = new Vector3(0f, 0f, 20f);
 		RunUntil(() => Apart(Hand(), Screen(spot)) < 20f, "the hand points elsewhere", 60);
 		Input.SetMouseButton(0, true);
 		RunUntil(() =>
 		{
-			Input.SetMousePosition(Screen(spot));
+			Input.SetMousePosition(OnScreen(spot));
 			return SpawnAction.LastCreatedSquad != null;
 		}, "the tap was not taken");
 		Input.SetMouseButton(0, false);

@@ -178,11 +178,15 @@ namespace TactileWarsHost
 			yield return null;
 		}
 
+		// The medals taken by taps in the fight.
+		static int s_medalsTaken;
+
 		// A fight: to win, a line drawn from the squad to the point to take, leaders' bubbles, medals and power-ups tapped
 		// as they show; to lose, nothing done; to its end.
 		static IEnumerator Fight(bool win)
 		{
 			yield return Until("the fight starts", () => Fighting);
+			s_medalsTaken = 0;
 			List<Squad> taken = new List<Squad>();
 			for (int frame = 0; Fighting; frame++)
 			{
@@ -208,11 +212,9 @@ namespace TactileWarsHost
 			Debug.Log("[play] fight ended: " + ClassicGameplay.Instance.State);
 		}
 
-		static bool OnScreen(Component widget)
-		{
-			Vector3 at = UI.Instance.CameraUI.WorldToScreenPoint(widget.transform.position);
-			return at.x >= 0f && at.x <= Screen.width && at.y >= 0f && at.y <= Screen.height;
-		}
+		static bool OnScreen(Component widget) => Inside(UI.Instance.CameraUI.WorldToScreenPoint(widget.transform.position));
+
+		static bool Inside(Vector3 at) => at.x >= 0f && at.x <= Screen.width && at.y >= 0f && at.y <= Screen.height;
 
 		// The beaten leaders' bubbles, the medals, the full reserve gauge and the power-up that show on the screen, each tapped.
 		static IEnumerator Taps(List<Squad> taken)
@@ -230,13 +232,16 @@ namespace TactileWarsHost
 					Debug.Log("[play] leader's bubble tapped at (" + (int)at.x + ", " + (int)at.y + "): leader taken, his squad of " + leaders.Count + " falls");
 				}
 			}
+			// A tap takes each medal under the finger (a combo drops them in a pile).
+			Func<int> takenMedals = () => UnityEngine.Object.FindObjectsOfType<Medal>().Count(m => !m.GetComponent<Collider>().enabled);
 			foreach (Medal medal in UnityEngine.Object.FindObjectsOfType<Medal>())
 			{
 				if (medal == null || !medal.GetComponent<Collider>().enabled || !OnScreen(medal))
 					continue;
+				int before = takenMedals();
 				yield return TapUI(medal.gameObject);
-				if (medal != null && !medal.GetComponent<Collider>().enabled)
-					Debug.Log("[play] medal tapped: taken");
+				if (takenMedals() > before)
+					Debug.Log("[play] medal tapped: " + (takenMedals() - before) + " taken (" + (s_medalsTaken += takenMedals() - before) + " in this fight)");
 			}
 			GameObject reserve = GameObject.Find("Reserve2");
 			Squad squad = SoldiersManager.Instance.CurrentSquad;
@@ -264,8 +269,15 @@ namespace TactileWarsHost
 			yield return Press("Start");
 			yield return Scene("Video");
 			yield return Scene("scene_tuto_micro");
-			// Its first step waits for a tap near (0, 0, 20); the squad goes there.
+			// Its first step waits for a tap near (0, 0, 20), where the hand points, on the screen; the squad goes there.
 			Vector3 tap = new Vector3(0f, 0f, 20f);
+			GameObject hand = null;
+			Func<Vector3> pointed = () => hand.GetComponent<TutorialHandManager>().HandCamera.WorldToScreenPoint(hand.transform.position);
+			yield return Until("the tutorial's hand points at the spot to tap, on the screen", () => (hand = GameObject.Find("HandTutoUI")) != null && Fighting
+				&& Vector2.Distance(pointed(), Camera.main.WorldToScreenPoint(tap)) < 20f && Inside(Camera.main.WorldToScreenPoint(tap)), 10f);
+			Vector3 spot = Camera.main.WorldToScreenPoint(tap);
+			Debug.Log("[play] the spot to tap shows at (" + (int)spot.x + ", " + (int)spot.y + ") on the " + Screen.width + "x" + Screen.height
+				+ " screen, the hand at (" + (int)pointed().x + ", " + (int)pointed().y + ")");
 			for (int i = 0; SoldiersManager.Instance == null || SoldiersManager.Instance.CurrentSquad == null
 				|| Vector3.Distance(SoldiersManager.Instance.CurrentSquad.CenterOfMass, tap) > 5f; i++)
 			{
@@ -582,9 +594,12 @@ namespace TactileWarsHost
 			yield return Press(grid.GetChild(0).name);
 			UILabel message = GameObject.Find("ShopRoot/Window/Message").GetComponent<UILabel>();
 			yield return Until("the shop says: " + ShopArticle.PurchaseRefused, () => message.OriginalText == ShopArticle.PurchaseRefused);
-			int money = (int)GameTools.Player.Money;
-			yield return Press("VideoButton");
-			yield return Until("the shop's video watched: gold " + money + " and more", () => (int)GameTools.Player.Money > money);
+			for (int video = 1; video <= 2; video++)
+			{
+				int money = (int)GameTools.Player.Money;
+				yield return Press("VideoButton");
+				yield return Until("the shop's video watched (" + video + "): gold " + money + " and more", () => (int)GameTools.Player.Money > money);
+			}
 			yield return Press("CloseButton");
 			yield return Until("the shop closed, the map's front menu back", () => ShopPage == null && GameObject.Find("FrontUI") != null);
 		}
@@ -697,8 +712,11 @@ namespace TactileWarsHost
 			yield return Scene("VersusScene");
 			yield return Scene(VersusScene.SceneToLoad);
 			yield return Fight(win);
-			if (scoring)
-				yield return Until("Scoring shown", () => s_shown.Contains("Scoring"), 30f);
+			if (!scoring)
+				yield break;
+			yield return Until("Scoring shown", () => s_shown.Contains("Scoring"), 30f);
+			if (win)
+				Debug.Log("[play] Scoring counts the fight's medals: ScoringLevel.LocalMedalCount " + ScoringLevel.LocalMedalCount + ", " + s_medalsTaken + " taken by taps");
 		}
 
 		// The boss workshop, opened from the map: the legs, two cannons and the long cannon picked (online, the missing
@@ -828,6 +846,7 @@ namespace TactileWarsHost
 			yield return Scene(VersusScene.SceneToLoad);
 			yield return Until("the fight starts", () => Fighting);
 			MercenaryFought();
+			s_medalsTaken = 0;
 			SpawnAction.LastCreatedSquad = null;
 			List<Squad> taken = new List<Squad>();
 			for (int frame = 0; !(SpawnAction.LastCreatedSquad?.FirstUnit is BossGeneric); frame++)

@@ -30,6 +30,7 @@ public class CollectionManager
     public void Initialise(string data)
     {
         m_collectedParts = new Dictionary<string, bool>();
+        s_upgrades = null;
         ReadRawData(data);
     }
 

@@ -37,7 +37,10 @@ public class CollectionRoot : MonoBehaviour
 				return;
 			LevelCreation.Instance.ModifyPlayerHardMoney(-price);
 			foreach (CollectionPart part in missing)
+			{
 				GameTools.Player.Collection.UnlockSpecificCard(int.Parse(board.Item.ID), part.ID);
+				GameTools.Player.Collection.CollectPart(board.Item.ID, part.ID);
+			}
 			board.GetComponentInChildren<BuyCardButton>().SetButtonState(true);
 		});
 	}

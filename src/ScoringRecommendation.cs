@@ -71,6 +71,7 @@ public class ScoringRecommendation : MonoBehaviour
 		Confirmation.AskConfirmation(m_price, Buy, DenyBuy);
 	}
 
+	// Once paid, the mercenary's missing cards join the collection, as the workshop's purchase puts its module's there.
 	void Buy()
 	{
 		NetworkWrapper.Instance.Buy(GetMercsItemToBuy(), (state, node) =>
@@ -80,6 +81,12 @@ public class ScoringRecommendation : MonoBehaviour
 				if (DenyBuy != null)
 					DenyBuy();
 				return;
+			}
+			CollectionItem item = CollectionManager.GetCollectionItem(m_mercenary.Index);
+			foreach (CollectionPart part in item.Parts.FindAll(p => !p.Unlocked))
+			{
+				GameTools.Player.Collection.UnlockSpecificCard(m_mercenary.Index, part.ID);
+				GameTools.Player.Collection.CollectPart(item.ID, part.ID);
 			}
 			if (BuyValidate != null)
 				BuyValidate();

@@ -98,12 +98,50 @@ public class MapWindowsTests : IClassFixture<GameServerFixture>, IDisposable
 		FromTheSplash();
 		Assert.Equal(200, GameTools.Player.CurrentTitle);
 		Assert.Contains(250, GameTools.Player.GetAllMedals());
+		// The potion's cards bought are his, paid once.
+		Assert.True(CollectionManager.HasItem("100"));
+		Assert.Equal(10, GameTools.Player.HardCurrency);
 		// The equipped title's switch shows it on.
 		Press("CollectionMenuButton");
 		Press("TabFame");
 		Engine.Run(10);
 		Assert.Equal(new Vector3(40f, 0f, 0f), BoardPart("200", "EquipSwitch/EquipThumb").transform.localPosition);
 		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void ACardWonInAFight_CollectedAsTheCollectionCloses_IsStillHisAfterARestart()
+	{
+		// A player of colour 3 whose first area holds a squad of soldiers (item 1) on its second tile: the card of the
+		// attack, one the attacker lacks, is under it.
+		string defender = "Def" + Guid.NewGuid().ToString("N").Substring(0, 6);
+		m_server.Post("Player/Create", "{\"name\":\"" + defender + "\",\"hash\":\"" + defender + "\",\"color\":3}");
+		m_server.Post("Player/Update", "{\"name\":\"" + defender + "\",\"hash\":\"" + defender + "\",\"fields\":{\"map_informations\":{\"1\":{\"difficulty\":1,\"items\":[{\"id\":0},{\"id\":1}]}}}}");
+		ReturningPlayer();
+		FromTheSplash();
+		Press("ColorWarButton");
+		Press("FindOpponent3");
+		RunUntilAnswered(() => Application.loadedLevelName == "LevelAttack");
+		Press("Show", () => GameObject.Find("Level1")?.transform.Find("DifficultyViewer/Show")?.gameObject);
+		RunUntilAnswered(() => ClassicGameplay.Instance?.State == ClassicGameplay.GameState.Playing && DropConfig.DropInformations.ContainsKey(1));
+		string card = DropConfig.DropInformations[1].ItemId + "_" + DropConfig.DropInformations[1].CardID;
+		Assert.False(GameTools.Player.Collection.GetPartState(card));
+
+		// The squad sent at the soldiers, their leader's bubble tapped: the card is won; the fight is then lost, quit.
+		BattleTests.Drag(SoldiersManager.Instance.CurrentSquad.CenterOfMass, GameObject.Find("Tile1").transform.position);
+		RunUntil(() =>
+		{
+			BattleTests.TapBubbles();
+			return GameTools.Player.Collection.GetPartState(card);
+		}, "no card won", 3000);
+		RunUntil(() => UICamera.Click(UnityEngine.Object.FindObjectOfType<ScoringLevel>()?.QuitButton), "the fight never ended in its scoring", 6000);
+		RunUntil(() => Application.loadedLevelName == "CreationMap" && LevelCreation.Instance?.gameObject.activeInHierarchy == true, "no map", 3000);
+		Press("CollectionMenuButton");
+		Press("CollectionCloseButton");
+		string[] ids = card.Split('_');
+		RunUntilAnswered(() => Saved()["collection"][ids[0]]["unlocked"].Childs.Any(c => c["id"].Value == ids[1]));
+		FromTheSplash();
+		Assert.True(GameTools.Player.Collection.GetPartState(card));
 	}
 
 	[Fact]

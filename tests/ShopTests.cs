@@ -46,6 +46,13 @@ public class ShopTests : IClassFixture<GameServerFixture>, IDisposable
 			using var http = new HttpClient();
 			http.GetStringAsync(m_server.Url + "/json/Store/v2/Shop/Buy?session_id=" + session + "&data=" + Uri.EscapeDataString("[{\"id\":7414,\"quantity\":1}]")).Wait();
 		}
+		Started();
+	}
+
+	// The game started: the title screen's Start pressed, the headquarters map shown, the shop's catalogue loaded.
+	static void Started()
+	{
+		GameTools.Player = null;
 		Application.LoadLevel("Splash");
 		RunUntil(() => Find<SceneIntro>() != null && Find<SceneIntro>().UIRoot.activeInHierarchy, "no title screen", 3000);
 		Press("Start");
@@ -132,6 +139,11 @@ public class ShopTests : IClassFixture<GameServerFixture>, IDisposable
 		Assert.Equal(prisms - 20, GameTools.Player.HardCurrency);
 		Assert.Equal(prisms - 20, Saved().HardCurrency);
 		RunUntil(() => Find<MercenaryMonoBehavior>() != null, "no mercenary in the fight", 3000);
+
+		// He is the player's: after a restart, his entry shows in the map's mercenary bar; the prisms were taken once.
+		Started();
+		Assert.NotNull(GameObject.Find("Mercs/Grid/1_Mercenary13"));
+		Assert.Equal(prisms - 20, GameTools.Player.HardCurrency);
 	}
 
 	[Fact]

@@ -10,6 +10,7 @@ using Xunit;
 public class WorkshopTests : IClassFixture<GameServerFixture>, IDisposable
 {
 	readonly GameServerFixture m_server;
+	string m_name, m_hash;
 
 	public WorkshopTests(GameServerFixture server)
 	{
@@ -28,12 +29,18 @@ public class WorkshopTests : IClassFixture<GameServerFixture>, IDisposable
 	// A player made on the server, whose game then starts on his headquarters map (pulled, connected for the shop).
 	string MapOfNewPlayer()
 	{
-		var (name, hash) = m_server.DevicePlayer("Work");
+		(m_name, m_hash) = m_server.DevicePlayer("Work");
+		Restart();
+		return m_name;
+	}
+
+	// His game started again, on his headquarters map.
+	void Restart()
+	{
 		GameTools.Player = null;
-		NetworkWrapper.Instance.ConnectPlayer(name, hash);
+		NetworkWrapper.Instance.ConnectPlayer(m_name, m_hash);
 		Application.LoadLevel("CreationMap");
 		RunUntilAnswered(() => GameTools.Player != null && ShopInfo.Instance != null && ShopInfo.Instance.IsReady && NetworkWrapper.Instance.Connected);
-		return name;
 	}
 
 	static NetworkPlayer Get(string name)
@@ -85,6 +92,27 @@ public class WorkshopTests : IClassFixture<GameServerFixture>, IDisposable
 		Assert.Equal("LegsJumpers", UnityEngine.Object.FindObjectOfType<BossRender>().GetComponentInChildren<BossLegsMonoBehavior>().GetType().Name);
 		Press("BossWorkshop/EquipButton");
 		Assert.NotNull(GameObject.Find("OpenShopCurrencyPack/Popup"));
+
+		// After a restart the jumpers are his, paid once.
+		Restart();
+		Assert.True(new BossCollectionData().GetUpgrades(802) >= 0);
+		Assert.Equal(0, GameTools.Player.HardCurrency);
+	}
+
+	[Fact]
+	public void Workshop_TheLongCannonsUpgradeA_BoughtWithPrisms_IsHisAfterARestart()
+	{
+		MapOfNewPlayer();
+		Press("WorkshopButton");
+		Pick("LongCannon", 900);
+		Press("BossWorkshop/Upgrades/UpgradeA");
+		Assert.Equal("10", UnityEngine.Object.FindObjectOfType<EquipeModuleButton>().PriceLabel.text);
+		Press("BossWorkshop/EquipButton");
+		Press("ValidationWindow(Clone)/AcceptButton");
+		RunUntilAnswered(() => GameTools.Player.HardCurrency == 20);
+		Restart();
+		Assert.True(new BossCollectionData().HasUpgrade(900, 1));
+		Assert.Equal(20, GameTools.Player.HardCurrency);
 	}
 
 	[Fact]

@@ -18,7 +18,7 @@ public sealed class Game
 	// Fields the client may not set through Player/Update.
 	static readonly string[] ReadOnly = { "id", "name", "hard_currency", "elo", "data" };
 	// Routes the client sends whose answer it does not read.
-	static readonly string[] Acknowledged = { "Player/PillagePieces", "Player/GetPieces", "Player/CollectCard", "Player/UpdateDailyQuest" };
+	static readonly string[] Acknowledged = { "Player/PillagePieces", "Player/GetPieces", "Player/UpdateDailyQuest" };
 
 	readonly List<Player> players = new();
 	readonly Dictionary<int, Player> sessions = new();
@@ -104,11 +104,25 @@ public sealed class Game
 				case "Player/TryBossOfTheDay":
 				case "Player/BeatBoss":
 					return Json.Ok(new JsonObject { ["drop"] = new JsonArray() });
-				case "Player/StartAttack": // one card to find on a tile of the attacked area, under one of its defence items
+				case "Player/CollectCard": // the card joins the player's collection, collected
+					var owned = Entry(player, Json.Str(q["item_id"]));
+					string card = Json.Str(q["card_id"]);
+					if (!owned["unlocked"]!.AsArray().Any(c => Json.Str(c?["id"]) == card))
+						owned["unlocked"]!.AsArray().Add(new JsonObject { ["id"] = card });
+					owned["not_collected"]!.AsArray().RemoveAll(c => Json.Str(c?["id"]) == card);
+					return Json.Ok();
+				case "Player/StartAttack": // one card that the attacker lacks, to find on a tile of the attacked area, under one of its defence items
 					var items = JsonNode.Parse(Json.Str(players.Find(p => p.Id == Json.Int(q["defender"]))?.Fields["map_informations"]) ?? "{}")?[Json.Str(q["area_id"])]?["items"] as JsonArray;
 					var held = Enumerable.Range(0, items?.Count ?? 0).Where(i => Json.Int(items![i]?["id"]) > 0).ToList();
 					int tile = held.Count > 0 ? held[Random.Shared.Next(held.Count)] : Random.Shared.Next(12);
-					return Json.Ok(new JsonObject { ["current_drop"] = new JsonObject { [tile.ToString()] = new JsonObject { ["rarity"] = 2, ["item_id"] = "02", ["card_id"] = 2 } } });
+					var lacked = Shop.Cards.Where(c => !(player.Fields["collection"]?[c.Item]?["unlocked"] as JsonArray ?? new JsonArray()).Any(u => Json.Int(u?["id"]) == c.Card)).ToList();
+					var drop = new JsonObject();
+					if (lacked.Count > 0)
+					{
+						var (item, id, rarity) = lacked[Random.Shared.Next(lacked.Count)];
+						drop[tile.ToString()] = new JsonObject { ["rarity"] = rarity, ["item_id"] = item, ["card_id"] = id };
+					}
+					return Json.Ok(new JsonObject { ["current_drop"] = drop });
 				case "Game/Store":
 					var attacker = players.Find(p => p.Id == Json.Int(q["attacker"]));
 					var defender = players.Find(p => p.Id == Json.Int(q["defender"]));
@@ -191,6 +205,24 @@ public sealed class Game
 				["player_league"] = league, ["player_rank"] = i + 1, ["player_global_rank"] = global.IndexOf(p) + 1,
 			});
 		return Json.Ok(new JsonObject { [route == "Ladder/GetRanks" ? "ranks" : "list"] = entries });
+	}
+
+	// The player's entry of the item in his collection, as Player/Pull hands it back ({"unlocked":[{"id":..}],"not_collected":[..],"upgrade":[..]}), made when he has none.
+	JsonObject Entry(Player player, string item)
+	{
+		var collection = (player.Fields["collection"] ??= new JsonObject()).AsObject();
+		return (collection[item] ??= new JsonObject { ["unlocked"] = new JsonArray(), ["not_collected"] = new JsonArray() }).AsObject();
+	}
+
+	// A workshop upgrade bought (Shop/Buy) joins the module's upgrades in the player's collection.
+	public void AddUpgrade(Player player, string item, int upgrade)
+	{
+		lock (this)
+		{
+			var upgrades = (Entry(player, item)["upgrade"] ??= new JsonArray()).AsArray();
+			if (!upgrades.Any(u => Json.Int(u) == upgrade))
+				upgrades.Add(upgrade);
+		}
 	}
 
 	// Takes amount of the player's hard currency; false when the balance is short.

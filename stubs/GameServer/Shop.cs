@@ -14,7 +14,14 @@ public sealed class Shop
 		this.game = game;
 		using var stream = typeof(Shop).Assembly.GetManifestResourceStream("GameServer.shop.json")!;
 		data = (JsonObject)JsonNode.Parse(stream)!;
+		using var table = new StreamReader(typeof(Shop).Assembly.GetManifestResourceStream("GameServer.CollectionItems.csv")!);
+		foreach (var cells in table.ReadToEnd().Split('\n').Skip(1).Select(line => line.Trim().Split(';')).Where(cells => cells.Length >= 5))
+			Cards.AddRange(cells[4].Split(',').Select((rarity, card) => (cells[0], card, "SGP".IndexOf(rarity) + 1)));
 	}
+
+	// Every collection card (its item, its id in the item, its rarity from 1, silver, to 3, platinium), from the game's own
+	// table of the collection's items (ID;Title;Category;Type;card rarities S/G/P).
+	public readonly List<(string Item, int Card, int Rarity)> Cards = new();
 
 	public int Version => Json.Int(data["version"]);
 	public int StartMoney => Json.Int(data["start_money"]);
@@ -60,15 +67,21 @@ public sealed class Shop
 		var player = game.BySession(Json.Int(q["session_id"]));
 		if (player == null) return Json.Error("NO_SESSION");
 		int total = 0;
+		var bought = new List<string>();
 		foreach (var item in (JsonNode.Parse(Json.Str(q["data"]) ?? "[]") as JsonArray ?? new JsonArray()).OfType<JsonObject>())
 		{
 			var article = Articles.FirstOrDefault(a => Json.Int(a["id"]) == Json.Int(item["id"]));
 			if (article == null) return Json.Error("UNKNOWN_ARTICLE");
+			bought.Add(Json.Str(article["key"]));
 			// A pack paid in real money (currency FAK) is paid through the store, not from the balance.
 			if (Json.Str(article["currency"]) != "FAK")
 				total += Json.Int(article["price"]) * Math.Max(1, Json.Int(item["quantity"]));
 		}
 		if (!game.Spend(player, total)) return Json.Error("NOT_ENOUGH_CURRENCY");
+		// A workshop upgrade (TACTILEWARS_UPGRADE_{module}_{upgrade}) is the player's at once; the cards bought join his
+		// collection as the client collects them (Player/CollectCard).
+		foreach (var key in bought.Where(k => k.StartsWith("TACTILEWARS_UPGRADE_")))
+			game.AddUpgrade(player, key.Split('_')[2], int.Parse(key.Split('_')[3]));
 		return Json.Ok(new JsonObject { ["order_id"] = Interlocked.Increment(ref nextOrder) });
 	}
 }

@@ -7,6 +7,9 @@ public class GridCollection : MonoBehaviour
 	{
 		foreach (CollectionBoard board in GetComponentsInChildren<CollectionBoard>(true))
 			board.gameObject.SetActive(board.Item != null && board.Item.Category == category);
+		// An item with missing cards shows its buy button with their price.
+		foreach (BuyCardButton buy in GetComponentsInChildren<BuyCardButton>())
+			buy.SetButtonState(buy.ItemParent.Item.IsAvailable(false));
 		ShowEquipStates();
 	}
 

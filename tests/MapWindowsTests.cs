@@ -77,6 +77,7 @@ public class MapWindowsTests : IClassFixture<GameServerFixture>, IDisposable
 		Assert.False(BoardPart("200", "EquipSwitch").activeInHierarchy);
 		// The potion's two missing cards are bought with 20 of the 30 prisms a new player holds.
 		Assert.Equal(30, GameTools.Player.HardCurrency);
+		Assert.Equal("20", BoardPart("100", "BuyButton/BuySprites/Price").GetComponent<UILabel>().text);
 		Press("BuyButton", () => BoardPart("100", "BuyButton"));
 		RunUntilAnswered(() => GameTools.Player.Collection.GetPartState("100_0") && GameTools.Player.Collection.GetPartState("100_1"));
 		Assert.Equal(10, GameTools.Player.HardCurrency);

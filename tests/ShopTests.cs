@@ -126,6 +126,7 @@ public class ShopTests : IClassFixture<GameServerFixture>, IDisposable
 		ScoringLevel scoring = LostAttack();
 		int prisms = GameTools.Player.HardCurrency;
 		RunUntil(() => scoring.Recommendation.transform.localScale == Vector3.one);
+		Assert.Equal("20", scoring.Recommendation.PriceLabel.text);
 		Press("RetryMercsButton");
 		Assert.Equal("20", GameObject.Find("ShopConfirmation/Price").GetComponent<UILabel>().text);
 		Press("DenyButton");

@@ -572,6 +572,9 @@ namespace TactileWarsHost.Builders
 			for (int i = 0; i < 4; i++)
 				scoring.Stamps.Add(Child(root, "Stamp" + i));
 			scoring.Recommendation = Child<ScoringRecommendation>(root, "Recommendation");
+			scoring.Recommendation.PriceLabel = Child<UILabel>(scoring.Recommendation.gameObject, "PriceLabel");
+			scoring.Recommendation.MercenarySprite = Child<UISprite>(scoring.Recommendation.gameObject, "MercenarySprite");
+			scoring.Recommendation.EnemySprite = Child<UISprite>(scoring.Recommendation.gameObject, "EnemySprite");
 			scoring.ScoringDatas = Child(root, "ScoringDatas");
 			scoring.ScoringDatas.AddComponent<ScoringDatas>().Steps = ScoringStepsData();
 			ShopBuilders.Scoring(root, scoring);

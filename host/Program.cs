@@ -298,9 +298,12 @@ namespace TactileWarsHost
 			// An attack on another player, found on the colour-war map: online the player of colour 3 who took a name
 			// (his map, Captain-Pink's, has a second area held by three tanks), offline one of the canned list.
 			yield return FindOpponent(3);
-			// Its first area won, the reward chest opened (or, without a key, the key's offer declined), then continued
-			// from the scoring to the second.
+			// Its first area won (the card hidden under one of its items, when that item falls, is won), the reward chest
+			// opened (or, without a key, the key's offer declined), then continued from the scoring to the second.
+			List<string> owned = OwnedCards();
 			yield return AttackArea(true, 1);
+			s_won = OwnedCards().Except(owned).ToList();
+			Debug.Log("[play] cards won in the fight: " + (s_won.Count > 0 ? string.Join(", ", s_won) : "none"));
 			yield return Chest();
 			yield return ScoringVideo();
 			yield return Press("ContinueButton");
@@ -322,6 +325,10 @@ namespace TactileWarsHost
 			yield return Until("BossRetry shown", () => s_shown.Contains("BossRetry"), 30f);
 			yield return Logout();
 		}
+
+		static List<string> s_won;
+
+		static List<string> OwnedCards() => GameTools.Player.Collection.GetAllCollectionParts().Where(part => part.Value).Select(part => part.Key).ToList();
 
 		// The game started again by a returning player, up to his headquarters map.
 		static IEnumerator Restart()
@@ -436,12 +443,27 @@ namespace TactileWarsHost
 		static IEnumerator Logout()
 		{
 			yield return Restart();
-			Debug.Log("[play] after the restart: title " + GameTools.Player.CurrentTitle + ", medals " + string.Join(", ", GameTools.Player.GetAllMedals()));
+			Debug.Log("[play] after the restart: title " + GameTools.Player.CurrentTitle + ", medals " + string.Join(", ", GameTools.Player.GetAllMedals())
+				+ "; the cards won " + (s_won.All(GameTools.Player.Collection.GetPartState) ? "owned" : "lost") + ", the mercenary bought for the retry "
+				+ (GameObject.Find("Mercs/Grid/1_Mercenary13") != null ? "in the mercenary bar" : "not in the mercenary bar") + ", prisms " + GameTools.Player.HardCurrency);
 			yield return Press("OptionsButton");
 			yield return Press("Logout");
 			yield return Scene("Splash");
 			yield return null;
 			Debug.Log("[play] logged out: the saved player's name is now '" + GameTools.GetPlayerPseudo() + "'");
+		}
+
+		static GameObject BoardPart(string item, string part) => Array.Find(LevelCreation.Instance.CollectionUI.GetComponentsInChildren<CollectionBoard>(), b => b.Item.ID == item)?.transform.Find(part).gameObject;
+
+		// The collection's buy button of the rookie's title, which shows its missing card's price, pressed: bought with prisms.
+		static IEnumerator CollectionPurchase()
+		{
+			yield return Press("CollectionMenuButton");
+			yield return Press("TabFame");
+			Debug.Log("[play] the rookie's title's buy button shows " + BoardPart("200", "BuyButton/BuySprites/Price").GetComponent<UILabel>().text + " (prisms " + GameTools.Player.HardCurrency + ")");
+			yield return Press("BuyButton", () => BoardPart("200", "BuyButton"));
+			yield return Until("the rookie's title bought with prisms", () => CollectionManager.HasItem("200"), 20f);
+			yield return Press("CollectionCloseButton");
 		}
 
 		// Back on the map: the collection (the won cards collected as it closes), the achievements (an unlocked one's reward
@@ -456,7 +478,7 @@ namespace TactileWarsHost
 			Debug.Log("[play] the collection's tabs marked new: " + string.Join(", ", LevelCreation.Instance.CollectionMenu.GetComponentsInChildren<CollectionCategoryButton>().Where(t => t.UnlockedItemIndicator.activeSelf).Select(t => t.Category)));
 			yield return Press("TabFame");
 			foreach (string item in new[] { "200", "250" })
-				yield return Press("EquipSwitch", () => Array.Find(LevelCreation.Instance.CollectionUI.GetComponentsInChildren<CollectionBoard>(), b => b.Item.ID == item)?.transform.Find("EquipSwitch").gameObject);
+				yield return Press("EquipSwitch", () => BoardPart(item, "EquipSwitch"));
 			Debug.Log("[play] title " + GameTools.Player.CurrentTitle + " and medals " + string.Join(", ", GameTools.Player.GetAllMedals()) + " equipped");
 			yield return Press("TabAttack");
 			yield return Press("CollectionCloseButton");
@@ -611,6 +633,7 @@ namespace TactileWarsHost
 			if (OfflineVersion.IsOffline)
 				yield break;
 			yield return Recommended();
+			Debug.Log("[play] mercenary " + Find<ScoringLevel>().Recommendation.MercenarySprite.spriteName + " recommended at " + Find<ScoringLevel>().Recommendation.PriceLabel.text + " prisms");
 			yield return Press("RetryMercsButton");
 			yield return Press("DenyButton");
 			yield return Recommended();
@@ -620,20 +643,15 @@ namespace TactileWarsHost
 			Debug.Log("[play] retried with mercenary " + MercenariesManager.MercenarySelected + ", prisms left " + GameTools.Player.HardCurrency);
 		}
 
-		// Prisms spent: "not enough prisms" refused (the retry), then accepted (the retry with a mercenary), which opens
-		// the shop's prisms page; no key for the chest, one bought, which leads to the shop too.
+		// Prisms spent: "not enough prisms" for the retry, refused (no mercenary is recommended now: the one bought for the
+		// first retry is the player's); no key for the chest, one bought, which leads to the shop's prisms page.
 		static IEnumerator ShortOfPrisms()
 		{
 			if (OfflineVersion.IsOffline)
 				yield break;
-			yield return Recommended();
 			yield return Press("RetryButton");
 			yield return Press("RefuseButton");
 			yield return Until("the popup refused, closed", () => GameObject.Find("OpenShopCurrencyPack") == null);
-			yield return Press("RetryMercsButton");
-			yield return Press("AcceptButton");
-			yield return Until("the popup accepted: the shop's prisms page", () => ShopPage != null);
-			yield return Press("CloseButton");
 			yield return Press("Chest");
 			yield return Press("ValidateButton");
 			yield return Until("a key bought: the shop's prisms page", () => ShopPage != null);
@@ -702,7 +720,7 @@ namespace TactileWarsHost
 		}
 
 		// The boss workshop, opened from the map: the legs, two cannons and the long cannon picked (online, the missing
-		// paint brush and the long cannon's upgrade C bought with prisms), the preview turned by a drag to a full turn, the
+		// paint brush and the long cannon's upgrade A bought with prisms), the preview turned by a drag to a full turn, the
 		// missing jumpers tried: too few prisms.
 		static IEnumerator Workshop()
 		{
@@ -713,8 +731,8 @@ namespace TactileWarsHost
 			yield return Buy("the paint brush", () => new BossCollectionData().GetUpgrades(852) >= 0);
 			yield return Pick("CannonRight", 850);
 			yield return Pick("LongCannon", 900);
-			yield return Press("UpgradeC", () => GameObject.Find("BossWorkshop/Upgrades/UpgradeC"));
-			yield return Buy("upgrade C of the long cannon", () => new BossCollectionData().HasUpgrade(900, 3));
+			yield return Press("UpgradeA", () => GameObject.Find("BossWorkshop/Upgrades/UpgradeA"));
+			yield return Buy("upgrade A of the long cannon", () => new BossCollectionData().HasUpgrade(900, 1));
 
 			bool turned = false;
 			SuccesManager.Instance.OnVarDataUpdated += (id, value) => turned |= id == "AP036";
@@ -733,7 +751,7 @@ namespace TactileWarsHost
 			if (!OfflineVersion.IsOffline)
 			{
 				NetworkPlayer saved = null;
-				for (int i = 0; saved == null || saved.SaveBossData == null || saved.SaveBossData.LongCannon.Upgrade != BossMonoBehavior.BossPartCannonType.UpgradeC; i++)
+				for (int i = 0; saved == null || saved.SaveBossData == null || saved.SaveBossData.LongCannon.Upgrade != BossMonoBehavior.BossPartCannonType.UpgradeA; i++)
 				{
 					if (i > 20)
 						throw new TimeoutException("the boss was never saved on the server");
@@ -810,6 +828,10 @@ namespace TactileWarsHost
 			yield return Restart();
 			TutorialPassed();
 			yield return Workshop();
+			yield return CollectionPurchase();
+			yield return Restart();
+			Debug.Log("[play] after the restart: the paint brush " + (new BossCollectionData().GetUpgrades(852) >= 0 ? "owned" : "not owned") + ", the long cannon's upgrade A "
+				+ (new BossCollectionData().HasUpgrade(900, 1) ? "owned" : "not owned") + ", the rookie's title " + (CollectionManager.HasItem("200") ? "owned" : "not owned") + ", prisms " + GameTools.Player.HardCurrency);
 			yield return PickMercenary();
 			string raider = GameTools.Player.Name;
 			yield return FindOpponent(ownerColor);

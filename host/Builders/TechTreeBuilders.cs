@@ -385,6 +385,8 @@ namespace TactileWarsHost.Builders
 			loot.ItemInfos = new List<BossLootMonobehavior.BossLootItemInformation>
 			{
 				new BossLootMonobehavior.BossLootItemInformation { Item = CommonLoader.SpecialItem.Soldiers, RequiredSolider = 5 },
+				// Fewer, whatever the player's soldiers left: GetRandomItem always has one to give.
+				new BossLootMonobehavior.BossLootItemInformation { Item = CommonLoader.SpecialItem.Soldiers, Upgrade = 0 },
 			};
 			loot.PrefabExplosion = AroundBuilders.Child<ParticleSystem>(go, "Explosion").gameObject;
 			return go;

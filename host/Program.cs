@@ -240,8 +240,9 @@ namespace TactileWarsHost
 					continue;
 				int before = takenMedals();
 				yield return TapUI(medal.gameObject);
-				if (takenMedals() > before)
-					Debug.Log("[play] medal tapped: " + (takenMedals() - before) + " taken (" + (s_medalsTaken += takenMedals() - before) + " in this fight)");
+				int takenNow = takenMedals() - before;
+				if (takenNow > 0)
+					Debug.Log("[play] medal tapped: " + takenNow + " taken (" + (s_medalsTaken += takenNow) + " in this fight)");
 			}
 			GameObject reserve = GameObject.Find("Reserve2");
 			Squad squad = SoldiersManager.Instance.CurrentSquad;
@@ -275,9 +276,9 @@ namespace TactileWarsHost
 			Func<Vector3> pointed = () => hand.GetComponent<TutorialHandManager>().HandCamera.WorldToScreenPoint(hand.transform.position);
 			yield return Until("the tutorial's hand points at the spot to tap, on the screen", () => (hand = GameObject.Find("HandTutoUI")) != null && Fighting
 				&& Vector2.Distance(pointed(), Camera.main.WorldToScreenPoint(tap)) < 20f && Inside(Camera.main.WorldToScreenPoint(tap)), 10f);
-			Vector3 spot = Camera.main.WorldToScreenPoint(tap);
+			Vector3 spot = Camera.main.WorldToScreenPoint(tap), at = pointed();
 			Debug.Log("[play] the spot to tap shows at (" + (int)spot.x + ", " + (int)spot.y + ") on the " + Screen.width + "x" + Screen.height
-				+ " screen, the hand at (" + (int)pointed().x + ", " + (int)pointed().y + ")");
+				+ " screen, the hand at (" + (int)at.x + ", " + (int)at.y + ")");
 			for (int i = 0; SoldiersManager.Instance == null || SoldiersManager.Instance.CurrentSquad == null
 				|| Vector3.Distance(SoldiersManager.Instance.CurrentSquad.CenterOfMass, tap) > 5f; i++)
 			{
@@ -873,7 +874,6 @@ namespace TactileWarsHost
 			yield return Scene(VersusScene.SceneToLoad);
 			yield return Until("the fight starts", () => Fighting);
 			MercenaryFought();
-			s_medalsTaken = 0;
 			SpawnAction.LastCreatedSquad = null;
 			List<Squad> taken = new List<Squad>();
 			for (int frame = 0; !(SpawnAction.LastCreatedSquad?.FirstUnit is BossGeneric); frame++)

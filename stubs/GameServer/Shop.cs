@@ -80,8 +80,8 @@ public sealed class Shop
 		if (!game.Spend(player, total)) return Json.Error("NOT_ENOUGH_CURRENCY");
 		// A workshop upgrade (TACTILEWARS_UPGRADE_{module}_{upgrade}) is the player's at once; the cards bought join his
 		// collection as the client collects them (Player/CollectCard).
-		foreach (var key in bought.Where(k => k.StartsWith("TACTILEWARS_UPGRADE_")))
-			game.AddUpgrade(player, key.Split('_')[2], int.Parse(key.Split('_')[3]));
+		foreach (var key in bought.Where(k => k.StartsWith("TACTILEWARS_UPGRADE_")).Select(k => k.Split('_')))
+			game.AddUpgrade(player, key[2], int.Parse(key[3]));
 		return Json.Ok(new JsonObject { ["order_id"] = Interlocked.Increment(ref nextOrder) });
 	}
 }

@@ -896,6 +896,7 @@ namespace TactileWarsHost
 			{
 				BossGenericMonoBehavior parts = boss.BossMonoBehavior;
 				Debug.Log("[play] " + owner + "'s boss comes: " + parts.Legs.GetType().Name + ", " + parts.Cannons[0].name + ", " + parts.Cannons[1].name + ", " + parts.LongCannon.name + " " + parts.UpgradeLongCannon);
+				yield return BossCrate(boss);
 			}
 			else
 				Debug.Log("[play] the fight ended (" + ClassicGameplay.Instance.State + ") before " + owner + "'s boss came (" + ClassicGameplay.BossModeActive + " mode)");
@@ -907,6 +908,45 @@ namespace TactileWarsHost
 			if (s_shown.Contains("Scoring"))
 				yield return Press("QuitButton");
 			yield return Scene("CreationMap");
+		}
+
+		// A boss fight: the squad keeps to the boss's side, in reach of its cannons (so that it stays and fires rather than
+		// running the squad over), until the boss's crate falls, 35 s in; then it goes up to the crate and shoots it open,
+		// and the defender's soldiers inside come out to fight. Each line ends at its farthest point on the screen, if any.
+		static IEnumerator BossCrate(BossGeneric boss)
+		{
+			IEnumerator Line(Vector3 to)
+			{
+				Vector3 from = SoldiersManager.Instance.CurrentSquad.CenterOfMass;
+				for (int i = 0; i < 10 && !Inside(Camera.main.WorldToScreenPoint(to)); i++)
+					to = Vector3.Lerp(from, to, 0.8f);
+				if (Inside(Camera.main.WorldToScreenPoint(to)))
+					yield return Touch(from, Vector3.Lerp(from, to, 0.5f), to);
+			}
+			BossLootMonobehavior crate = null;
+			for (int frame = 0; crate == null; frame++)
+			{
+				if (!Fighting)
+					throw new TimeoutException("the boss fight ended before his crate fell");
+				if (frame % 60 == 0)
+					yield return Line(new Vector3(SoldiersManager.Instance.CurrentSquad.CenterOfMass.x > 0f ? 30f : -30f, 0f, boss.Position.z));
+				crate = Find<BossLootMonobehavior>();
+				yield return null;
+			}
+			string spot = crate.WorldTagName;
+			Debug.Log("[play] the boss's crate falls at " + spot + ", the squad of " + SoldiersManager.Instance.CurrentSquad.Count + " goes to it");
+			for (int frame = 0; crate != null; frame++)
+			{
+				if (!Fighting)
+					throw new TimeoutException("the boss fight ended before his crate opened");
+				if (frame % 60 == 0)
+					yield return Line(crate.transform.position + (SoldiersManager.Instance.CurrentSquad.CenterOfMass - crate.transform.position).normalized * 8f);
+				yield return null;
+			}
+			Func<Squad> soldiers = () => Enumerable.Range(0, SoldiersManager.Instance.SquadCount).Select(i => SoldiersManager.Instance.GetSquad(i))
+				.FirstOrDefault(squad => squad.FirstUnit?.AreaToDefend == spot && squad.Enabled);
+			yield return Until("the crate shot open, its soldiers out", () => soldiers() != null, 10f);
+			Debug.Log("[play] " + soldiers().Count + " soldiers of team " + soldiers().FirstUnit.Team + " come out of the crate to fight");
 		}
 
 		// The raid listed in the debrief with its revenge button: pressed, it attacks the raider back; back on the map,

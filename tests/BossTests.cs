@@ -26,7 +26,7 @@ public class BossTests : IDisposable
 	// The defender's boss as the server sends it (wheels, two cannons, the missile launcher upgraded): in the
 	// fight, BossMode spawns it and its AI starts.
 	static BossGeneric StartFight(ClassicGameplay.BossModeState mode,
-		string modules = "{\"Leg\":{\"id\":801},\"Cannon0\":{\"id\":850},\"Cannon1\":{\"id\":851},\"Long\":{\"id\":900,\"upgrade\":1}}")
+		string modules = "{\"Leg\":{\"id\":801},\"Cannon0\":{\"id\":850},\"Cannon1\":{\"id\":851},\"Long\":{\"id\":900,\"upgrade\":1}}", bool shielded = true)
 	{
 		BossSaveData saved = new BossSaveData();
 		saved.Load(SimpleJSON.JSON.Parse(modules));
@@ -38,11 +38,14 @@ public class BossTests : IDisposable
 		LevelAttack.CurrentMapToAttackSelected = 1;
 		ClassicGameplay.BossModeActive = mode;
 		Application.LoadLevel("Level_Boss");
-		// The player's squad, which nothing kills here and which holds its fire (the test hits the boss), walks off from under the falling boss.
+		// Shielded, the player's squad, which nothing kills then and which holds its fire (the test hits the boss), walks off from under the falling boss.
 		RunUntil(() => SoldiersManager.Instance?.CurrentSquad != null, "the squad", 100);
-		SoldiersManager.Instance.CurrentSquad.Invulnerable = true;
-		SoldiersManager.Instance.CurrentSquad.DisableShoot = true;
-		SoldiersManager.Instance.MoveCurrentSquad(GameObject.Find("Start").transform.position + new Vector3(0f, 0f, 25f));
+		if (shielded)
+		{
+			SoldiersManager.Instance.CurrentSquad.Invulnerable = true;
+			SoldiersManager.Instance.CurrentSquad.DisableShoot = true;
+			SoldiersManager.Instance.MoveCurrentSquad(GameObject.Find("Start").transform.position + new Vector3(0f, 0f, 25f));
+		}
 		SpawnAction.LastCreatedSquad = null;
 		RunUntil(() => SpawnAction.LastCreatedSquad?.FirstUnit is BossGeneric && SpawnAction.LastCreatedSquad.AITree != null
 			&& !SpawnAction.LastCreatedSquad.Paused && ClassicGameplay.Instance.State == ClassicGameplay.GameState.Playing, "the boss comes", 300);
@@ -86,18 +89,43 @@ public class BossTests : IDisposable
 		Assert.DoesNotContain(Engine.Errors, e => e.Contains("Exception") || e.Contains("can't find"));
 	}
 
-	// The crate the boss drops, shot open by the squad brought beside it by a tap, sends its soldiers into the fight.
+	// The crate the boss drops 35 s into the fight: the squad, led by lines to the boss's side (where the boss stays and
+	// fires rather than running it over), then up to the crate, shoots it open, and the defender's soldiers come out.
+	// Each line ends at its farthest point on the screen, if any.
 	[Fact]
 	public void BossCrateShotOpenSendsItsSoldiers()
 	{
-		StartFight(ClassicGameplay.BossModeState.None);
-		RunUntil(() => UnityEngine.Object.FindObjectOfType<BossLootMonobehavior>() != null, "loot", 1500);
-		BossLootMonobehavior crate = UnityEngine.Object.FindObjectOfType<BossLootMonobehavior>();
-		string spot = crate.WorldTagName;
-		SoldiersManager.Instance.CurrentSquad.DisableShoot = false;
-		BattleTests.Drag(crate.transform.position + new Vector3(0f, 0f, -10f));
-
-		RunUntil(() => crate == null, "the crate stays shut", 900);
+		BossGeneric boss = StartFight(ClassicGameplay.BossModeState.None, shielded: false);
+		Func<BossLootMonobehavior> crate = () => UnityEngine.Object.FindObjectOfType<BossLootMonobehavior>();
+		Func<Vector3, bool> shown = world =>
+		{
+			Vector3 at = Camera.main.WorldToScreenPoint(world);
+			return at.x >= 0f && at.x <= Screen.width && at.y >= 0f && at.y <= Screen.height;
+		};
+		Action<Vector3> line = to =>
+		{
+			Vector3 from = SoldiersManager.Instance.CurrentSquad.CenterOfMass;
+			for (int i = 0; i < 10 && !shown(to); i++)
+				to = Vector3.Lerp(from, to, 0.8f);
+			if (shown(to))
+				BattleTests.Drag(from, to);
+		};
+		for (int frame = 0; crate() == null; frame++)
+		{
+			Assert.True(frame < 1500 && ClassicGameplay.Instance.State == ClassicGameplay.GameState.Playing, "no crate " + frame + " " + ClassicGameplay.Instance.State);
+			if (frame % 60 == 0)
+				line(new Vector3(-30f, 0f, boss.Position.z));
+			Engine.Step(1f / 30f);
+		}
+		BossLootMonobehavior shut = crate();
+		string spot = shut.WorldTagName;
+		for (int frame = 0; shut != null; frame++)
+		{
+			Assert.True(frame < 600 && ClassicGameplay.Instance.State == ClassicGameplay.GameState.Playing, "the crate stays shut " + frame + " " + ClassicGameplay.Instance.State + " " + SoldiersManager.Instance.CurrentSquad?.Count);
+			if (frame % 60 == 0)
+				line(shut.transform.position + (SoldiersManager.Instance.CurrentSquad.CenterOfMass - shut.transform.position).normalized * 8f);
+			Engine.Step(1f / 30f);
+		}
 		Func<Squad> soldiers = () => Enumerable.Range(0, SoldiersManager.Instance.SquadCount).Select(i => SoldiersManager.Instance.GetSquad(i))
 			.FirstOrDefault(squad => squad.FirstUnit?.AreaToDefend == spot && squad.Enabled);
 		RunUntil(() => soldiers() != null, "no soldiers from the crate", 150);

@@ -112,7 +112,7 @@ public class BossTests : IDisposable
 		};
 		for (int frame = 0; crate() == null; frame++)
 		{
-			Assert.True(frame < 1500 && ClassicGameplay.Instance.State == ClassicGameplay.GameState.Playing, "no crate " + frame + " " + ClassicGameplay.Instance.State);
+			Assert.True(frame < 1500 && ClassicGameplay.Instance.State == ClassicGameplay.GameState.Playing, "no crate (" + ClassicGameplay.Instance.State + ")");
 			if (frame % 60 == 0)
 				line(new Vector3(-30f, 0f, boss.Position.z));
 			Engine.Step(1f / 30f);
@@ -121,7 +121,7 @@ public class BossTests : IDisposable
 		string spot = shut.WorldTagName;
 		for (int frame = 0; shut != null; frame++)
 		{
-			Assert.True(frame < 600 && ClassicGameplay.Instance.State == ClassicGameplay.GameState.Playing, "the crate stays shut " + frame + " " + ClassicGameplay.Instance.State + " " + SoldiersManager.Instance.CurrentSquad?.Count);
+			Assert.True(frame < 600 && ClassicGameplay.Instance.State == ClassicGameplay.GameState.Playing, "the crate stays shut (" + ClassicGameplay.Instance.State + ")");
 			if (frame % 60 == 0)
 				line(shut.transform.position + (SoldiersManager.Instance.CurrentSquad.CenterOfMass - shut.transform.position).normalized * 8f);
 			Engine.Step(1f / 30f);

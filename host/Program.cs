@@ -923,26 +923,25 @@ namespace TactileWarsHost
 				if (Inside(Camera.main.WorldToScreenPoint(to)))
 					yield return Touch(from, Vector3.Lerp(from, to, 0.5f), to);
 			}
-			BossLootMonobehavior crate = null;
-			for (int frame = 0; crate == null; frame++)
+			// Lines drawn every 2 s until done, the fight going on.
+			IEnumerator Lead(Func<Vector3> to, Func<bool> done, string what)
 			{
-				if (!Fighting)
-					throw new TimeoutException("the boss fight ended before his crate fell");
-				if (frame % 60 == 0)
-					yield return Line(new Vector3(SoldiersManager.Instance.CurrentSquad.CenterOfMass.x > 0f ? 30f : -30f, 0f, boss.Position.z));
-				crate = Find<BossLootMonobehavior>();
-				yield return null;
+				for (int frame = 0; !done(); frame++)
+				{
+					if (!Fighting)
+						throw new TimeoutException("the boss fight ended before " + what);
+					if (frame % 60 == 0)
+						yield return Line(to());
+					yield return null;
+				}
 			}
+			BossLootMonobehavior crate = null;
+			yield return Lead(() => new Vector3(SoldiersManager.Instance.CurrentSquad.CenterOfMass.x > 0f ? 30f : -30f, 0f, boss.Position.z),
+				() => (crate = Find<BossLootMonobehavior>()) != null, "his crate fell");
 			string spot = crate.WorldTagName;
 			Debug.Log("[play] the boss's crate falls at " + spot + ", the squad of " + SoldiersManager.Instance.CurrentSquad.Count + " goes to it");
-			for (int frame = 0; crate != null; frame++)
-			{
-				if (!Fighting)
-					throw new TimeoutException("the boss fight ended before his crate opened");
-				if (frame % 60 == 0)
-					yield return Line(crate.transform.position + (SoldiersManager.Instance.CurrentSquad.CenterOfMass - crate.transform.position).normalized * 8f);
-				yield return null;
-			}
+			yield return Lead(() => crate.transform.position + (SoldiersManager.Instance.CurrentSquad.CenterOfMass - crate.transform.position).normalized * 8f,
+				() => crate == null, "his crate opened");
 			Func<Squad> soldiers = () => Enumerable.Range(0, SoldiersManager.Instance.SquadCount).Select(i => SoldiersManager.Instance.GetSquad(i))
 				.FirstOrDefault(squad => squad.FirstUnit?.AreaToDefend == spot && squad.Enabled);
 			yield return Until("the crate shot open, its soldiers out", () => soldiers() != null, 10f);

@@ -110,22 +110,22 @@ public class BossTests : IDisposable
 			if (shown(to))
 				BattleTests.Drag(from, to);
 		};
-		for (int frame = 0; crate() == null; frame++)
+		// Lines drawn every 2 s until done, the fight going on.
+		Action<Func<Vector3>, Func<bool>, int, string> lead = (to, done, maxFrames, what) =>
 		{
-			Assert.True(frame < 1500 && ClassicGameplay.Instance.State == ClassicGameplay.GameState.Playing, "no crate (" + ClassicGameplay.Instance.State + ")");
-			if (frame % 60 == 0)
-				line(new Vector3(-30f, 0f, boss.Position.z));
-			Engine.Step(1f / 30f);
-		}
+			for (int frame = 0; !done(); frame++)
+			{
+				Assert.True(frame < maxFrames && ClassicGameplay.Instance.State == ClassicGameplay.GameState.Playing, what + " (" + ClassicGameplay.Instance.State + ")");
+				if (frame % 60 == 0)
+					line(to());
+				Engine.Step(1f / 30f);
+			}
+		};
+		lead(() => new Vector3(-30f, 0f, boss.Position.z), () => crate() != null, 1500, "no crate");
 		BossLootMonobehavior shut = crate();
 		string spot = shut.WorldTagName;
-		for (int frame = 0; shut != null; frame++)
-		{
-			Assert.True(frame < 600 && ClassicGameplay.Instance.State == ClassicGameplay.GameState.Playing, "the crate stays shut (" + ClassicGameplay.Instance.State + ")");
-			if (frame % 60 == 0)
-				line(shut.transform.position + (SoldiersManager.Instance.CurrentSquad.CenterOfMass - shut.transform.position).normalized * 8f);
-			Engine.Step(1f / 30f);
-		}
+		lead(() => shut.transform.position + (SoldiersManager.Instance.CurrentSquad.CenterOfMass - shut.transform.position).normalized * 8f,
+			() => shut == null, 600, "the crate stays shut");
 		Func<Squad> soldiers = () => Enumerable.Range(0, SoldiersManager.Instance.SquadCount).Select(i => SoldiersManager.Instance.GetSquad(i))
 			.FirstOrDefault(squad => squad.FirstUnit?.AreaToDefend == spot && squad.Enabled);
 		RunUntil(() => soldiers() != null, "no soldiers from the crate", 150);

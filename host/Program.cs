@@ -376,6 +376,9 @@ namespace TactileWarsHost
 
 		static string Label(string path) => GameObject.Find(path).GetComponent<UILabel>().text;
 
+		// What the item bar's shown entries have left.
+		static string Offered() => string.Join(", ", UnityEngine.Object.FindObjectsOfType<ItemSelector>().Select(e => e.ItemInfos.MicroItem + " " + LevelCreation.Instance.Inventory.GetRemainingItem(e.ItemInfos)));
+
 		static string ItemOn(int tile)
 		{
 			MacroDropableItem item = GameObject.Find("Level1/Points/Tile" + tile).GetComponentInChildren<MacroDropableItem>();
@@ -383,7 +386,8 @@ namespace TactileWarsHost
 		}
 
 		// On the headquarters map: the options (volumes, version, gift code, language), an area's difficulty, two items
-		// dragged from the bar onto tiles, the camera panned and zoomed; then, the game started again, what was saved.
+		// dragged from the bar onto tiles, the first placed until none is left, one of them picked up and moved, then all
+		// taken off, the camera panned and zoomed; then, the game started again, what was saved.
 		static IEnumerator Headquarters()
 		{
 			yield return Press("OptionsButton");
@@ -419,7 +423,19 @@ namespace TactileWarsHost
 				Debug.Log("[play] dragged from the item bar: Tile5 holds " + ItemOn(5) + ", Tile6 " + ItemOn(6) + "; area 1 costs " + Label("Level1/CostSpriteArea/LabelCost"));
 				string held = ItemOn(5);
 				yield return Drag(Camera.main.WorldToScreenPoint(entries[1].transform.position), OnScreen("Level1/Points/Tile5"), entries[1].gameObject);
-				Debug.Log("[play] dropped onto Tile5, which held " + held + ": Tile5 holds " + ItemOn(5));
+				Debug.Log("[play] dropped onto Tile5, which held " + held + ": Tile5 holds " + ItemOn(5) + "; the bar offers " + Offered());
+				// The first entry placed until none is left, one of them moved to another tile, then all taken off the map.
+				GameObject first = entries[0].gameObject;
+				List<int> placed = new List<int>();
+				for (int tile = 0; first.activeSelf && tile < 5; placed.Add(tile++))
+					yield return Drag(Camera.main.WorldToScreenPoint(first.transform.position), OnScreen("Level1/Points/Tile" + tile), first);
+				Debug.Log("[play] " + placed.Count + " more placed: the bar offers " + Offered() + ", the entry " + (first.activeSelf ? "shown" : "hidden, a press on it " + (UICamera.Click(first) ? "taken" : "refused")));
+				yield return Drag(OnScreen("Level1/Points/Tile0"), OnScreen("Level1/Points/Tile4"), GameObject.Find("Level1/Points/Tile0"));
+				placed[0] = 4;
+				Debug.Log("[play] picked up from Tile0 onto Tile4: Tile0 holds " + ItemOn(0) + ", Tile4 " + ItemOn(4) + "; the bar offers " + Offered());
+				foreach (int tile in placed)
+					yield return Drag(OnScreen("Level1/Points/Tile" + tile), new Vector3(5, 5, 0), GameObject.Find("Level1/Points/Tile" + tile));
+				Debug.Log("[play] taken off the map: the bar offers " + Offered() + ", the entry " + (first.activeSelf ? "shown" : "hidden"));
 			}
 
 			Camera camera = Camera.main;
@@ -447,7 +463,7 @@ namespace TactileWarsHost
 			if (OfflineVersion.IsOffline)
 				yield break;
 			yield return Restart();
-			Debug.Log("[play] after the restart: Tile5 holds " + ItemOn(5) + ", Tile6 " + ItemOn(6) + "; area 1 difficulty " + MacroLevelCommon.Instance.Areas[0].SubId
+			Debug.Log("[play] after the restart: Tile5 holds " + ItemOn(5) + ", Tile6 " + ItemOn(6) + ", the bar offers " + Offered() + "; area 1 difficulty " + MacroLevelCommon.Instance.Areas[0].SubId
 				+ (GameTools.Player.OwnTerritoryDifficulty(1, 2) ? " (difficulty 2 owned)" : ""));
 			SimpleJSON.JSONNode saved = null;
 			NetworkWrapper.Instance.PullPlayer(GameTools.GetPlayerPseudo(), GameTools.GetPlayerHash(), (state, node) => saved = node);
@@ -734,6 +750,8 @@ namespace TactileWarsHost
 		static IEnumerator Fought(bool win, bool scoring = true)
 		{
 			yield return Scene("VersusScene");
+			yield return null;
+			Debug.Log("[play] the versus screen's tip: " + Find<VersusScene>().TipsLabel.text);
 			yield return Scene(VersusScene.SceneToLoad);
 			yield return Fight(win);
 			if (!scoring)

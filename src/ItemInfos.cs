@@ -11,12 +11,18 @@ public class ItemInfos : IComparable<ItemInfos>
 	public int UpgradeIndex;
 	public SalesGroups Family;
 	public int Cost;
-	public int CurrentCount;
 	public string TextureName;
 	public float OnMapScale = 1f;
 	public Vector3 PositionOffset;
 	public string DailyQuestID;
 	public bool TechTreeActivated = true;
+
+	// How many of the item the map holds: its inventory's used count, which the item bar takes off what the player owns.
+	public int CurrentCount
+	{
+		get { int used; return LevelCreation.Instance.Inventory.usedItem.TryGetValue(this, out used) ? used : 0; }
+		set { LevelCreation.Instance.Inventory.usedItem[this] = value; }
+	}
 
 	public int GetCost()
 	{

@@ -104,8 +104,8 @@ public class LevelCreation : MacroLevelCommon
 		}
 		player.CheckGiftCode();
 		Inventory = player.Inventory != null ? new Inventory(player.Inventory) : new Inventory();
-		UpdateInventoryCount(Inventory.inventoryTotalCount);
 		LoadMap(new MapDescription(player.LevelDescription));
+		UpdateInventoryCount(Inventory.inventoryTotalCount);
 		// A new player's map, never saved, is the one his headquarters shows him: saved, so that an attacker finds it.
 		if (string.IsNullOrEmpty(player.LevelDescription))
 			SaveLevel(false, null);
@@ -257,7 +257,7 @@ public class LevelCreation : MacroLevelCommon
 		RefreshLabels();
 	}
 
-	// Items given (achievement rewards...): their entries of the item bar show again.
+	// Items given (achievement rewards...) or taken off the map: their entries of the item bar show again, or hide with none left.
 	public void UpdateInventoryCount(Dictionary<ItemInfos, int> newItems)
 	{
 		foreach (ItemSelector selector in GetComponentsInChildren<ItemSelector>(true))
@@ -272,9 +272,11 @@ public class LevelCreation : MacroLevelCommon
 		State = LevelCreationState.Dragging;
 	}
 
+	// The item bar shows what the map now leaves of each item.
 	public void EndDragging()
 	{
 		State = LevelCreationState.Idle;
+		UpdateInventoryCount(Inventory.inventoryTotalCount);
 	}
 
 	// The league's ranking: its elo/rank curve and its best players, then the panel.

@@ -202,6 +202,7 @@ public class MacroDropableItem : TileItem
         LevelCreation.Instance.StartDragging(gameObject);
 
         AreaBehavior area = transform.parent.GetComponent<TileMacro>().GetArea();
+        ItemInfos.CurrentCount--;
         DestroyImmediate(this.gameObject);
 
         area.UpdateCost(0);
@@ -229,6 +230,8 @@ public class MacroDropableItem : TileItem
             //Si il y a assez d'argent pour l'acheter
             if (area.IsCostValid())
             {
+                if (tm.GetTileItem() != null)
+                    tm.GetTileItem().GetComponent<TileItem>().ItemInfos.CurrentCount--;
                 if (tm.transform.childCount > 0)
                     Destroy(tm.transform.GetChild(0).gameObject);
 

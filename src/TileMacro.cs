@@ -35,6 +35,14 @@ public class TileMacro : MonoBehaviour, IComparable<TileMacro>
 		return items;
 	}
 
+	// Pressed while the map may be changed: the item it holds is picked up under the finger.
+	void OnPress(bool pressed)
+	{
+		MacroDropableItem item = GetComponentInChildren<MacroDropableItem>();
+		if (pressed && item != null && LevelCreation.Instance != null && !LevelCreation.Instance.BlockMapModification)
+			item.IsDragging = true;
+	}
+
 	public void Unlock()
 	{
 		Locked = false;

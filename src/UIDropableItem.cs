@@ -36,7 +36,11 @@ public class UIDropableItem : MonoBehaviour
 			tile.GetArea().UpdateCost();
 		}
 		else if (LevelCreation.Instance != null)
+		{
+			// One picked up from a tile has left the map.
+			MacroLevelCommon.Instance.SaveLevel(true, null);
 			LevelCreation.Instance.EndDragging();
+		}
 		Destroy(gameObject);
 	}
 }

@@ -102,6 +102,9 @@ public class AroundTests : IClassFixture<GameServerFixture>, IDisposable
 	[Fact]
 	public void VersusSplash_ShowsBothPlayers_ThenLoadsTheFight_ThroughTheLoadingScreen()
 	{
+		// The translations, kept from the first scene on.
+		Application.LoadLevel("Splash");
+		Engine.Run(1);
 		GameTools.Player = FakePlayer("FakePlayerReceived", "Sergent-Orange");
 		LevelAttack.PlayerToAttack = FakePlayer("FakePlayerReceivedDef", "Captain-Pink");
 		VersusScene.SceneToLoad = "Empty_Scene";
@@ -110,6 +113,8 @@ public class AroundTests : IClassFixture<GameServerFixture>, IDisposable
 		RunUntil(() => Application.loadedLevelName == "VersusScene");
 		Assert.Equal("Captain-Pink", Find<VersusScene>().OpponentInfos.LabelLogin.text);
 		Assert.Equal(PlayerProgression.GetLife(3).ToString(), Find<VersusScene>().OpponentInfos.LabelLife.text);
+		Engine.Run(2);
+		Assert.Contains(" ", Find<VersusScene>().TipsLabel.text);
 		RunUntil(() => Application.loadedLevelName == "Intro");
 	}
 

@@ -178,6 +178,40 @@ public class HeadquartersTests : IClassFixture<GameServerFixture>, IDisposable
 		Assert.Equal(CommonLoader.SpecialItem.Bomb, GameObject.Find("Level1/Points/Tile5").GetComponentInChildren<MacroDropableItem>().ItemInfos.MicroItem);
 	}
 
+	// The player owns 3 squads of soldiers and 3 mines (the server's start_items).
+	[Fact]
+	public void ItemBar_OffersWhatTheMapLeaves_AsItemsArePlaced_PickedUp_Moved_TakenOff_OrReplaced_AndAfterARestart()
+	{
+		SavedPlayer();
+		OpenMap();
+		GameObject soldiers = GameObject.Find("ItemBar/Grid/Item00"), mine = GameObject.Find("ItemBar/Grid/Item05");
+		ItemInfos soldier = soldiers.GetComponent<ItemSelector>().ItemInfos;
+		GameObject Tile(int i) => GameObject.Find("Level1/Points/Tile" + i);
+		for (int i = 0; i < 3; i++)
+			Drag(OnScreen(soldiers), OnScreen(Tile(i)), soldiers);
+		Assert.False(soldiers.activeSelf, "3 soldiers of 3 placed, the bar still offers them");
+		Assert.False(UICamera.Click(soldiers));
+
+		Vector3 camera = Camera.main.transform.position;
+		Drag(OnScreen(Tile(0)), OnScreen(Tile(4)), Tile(0));
+		Assert.Equal(camera, Camera.main.transform.position);
+		Assert.Null(Tile(0).GetComponentInChildren<MacroDropableItem>());
+		Assert.Equal(soldier, Tile(4).GetComponentInChildren<MacroDropableItem>().ItemInfos);
+		Assert.False(soldiers.activeSelf, "a soldier moved to another tile came back to the bar");
+
+		Drag(OnScreen(Tile(1)), new Vector3(5, 5, 0), Tile(1));
+		Assert.Null(Tile(1).GetComponentInChildren<MacroDropableItem>());
+		Assert.True(soldiers.activeSelf, "a soldier taken off the map did not come back to the bar");
+		Assert.Equal(1, LevelCreation.Instance.Inventory.GetRemainingItem(soldier));
+
+		Drag(OnScreen(mine), OnScreen(Tile(2)), mine);
+		Assert.Equal(2, LevelCreation.Instance.Inventory.GetRemainingItem(soldier));
+		RunUntilAnswered(() => new MapDescription(Pulled().LevelDescription).GetArea(1)?.Items.Take(5).SequenceEqual(new[] { 0, 0, 6, 0, 1 }) == true);
+
+		OpenMap();
+		Assert.Equal(new[] { 2, 2 }, new[] { "Item00", "Item05" }.Select(entry => LevelCreation.Instance.Inventory.GetRemainingItem(GameObject.Find("ItemBar/Grid/" + entry).GetComponent<ItemSelector>().ItemInfos)));
+	}
+
 	[Fact]
 	public void Camera_ADragPansTheMap_APinchZoomsIt_WithinItsBounds()
 	{

@@ -28,7 +28,7 @@ namespace TactileWarsHost.Builders
 			Engine.RegisterScene("LevelAttack", BuildLevelAttack);
 			Engine.RegisterPrefab("Resources/Macro3/TrainingButton", () => new GameObject("TrainingButton").AddComponent<AttackMyselfButton>().gameObject);
 			Engine.RegisterPrefab("Resources/Macro3/MacroDropableItem", BuildMacroItem);
-			Engine.RegisterPrefab("Resources/Macro3/UIDropableItem", () => Child<UISprite>(new GameObject("UIDropableItem"), "Sprite").transform.parent.gameObject.AddComponent<UIDropableItem>().gameObject);
+			Engine.RegisterPrefab("Resources/Macro3/UIDropableItem", BuildDropableItem);
 			Engine.RegisterPrefab("Resources/Macro3/DebriefItem", BuildDebriefItem);
 			Engine.RegisterPrefab("Resources/Territories/DifficultySelector", HeadquartersBuilders.DifficultySelector);
 			Engine.RegisterPrefab("Resources/Ranking/RankingEntry", () => RankingEntry(null));
@@ -358,7 +358,7 @@ namespace TactileWarsHost.Builders
 			};
 		}
 
-		// An area of the map ("Level<id>") with 12 tiles, the points its buttons appear at, and its cost panel.
+		// An area of the map ("Level<id>") with 12 tiles (a press on one picks up its item, the map not panning under it), the points its buttons appear at, and its cost panel.
 		static AreaBehavior Area(GameObject map, int areaId)
 		{
 			GameObject go = Child(map, "Level" + areaId, false);
@@ -376,6 +376,7 @@ namespace TactileWarsHost.Builders
 				tile.transform.localPosition = new Vector3((i % 4) * 100, -(i / 4) * 90, 0);
 				tile.gameObject.AddComponent<BoxCollider>().size = new Vector3(90, 80, 10);
 				tile.gameObject.AddComponent<UISprite>();
+				tile.gameObject.AddComponent<CameraBlocker>();
 			}
 			Child(go, "Center");
 			area.TrainingStartPoint = Child(go, "TrainingStartPoint");
@@ -399,7 +400,7 @@ namespace TactileWarsHost.Builders
 			versus.LoadingScreen.material = new Material(Shader.Find("Versus"));
 			versus.LoadingScreen.gameObject.SetActive(false);
 			versus.CameraToResize = Child<Camera>(uiRoot, "Camera");
-			versus.Tips = new List<string> { "Tip_1", "Tip_2" };
+			versus.Tips = new List<string> { "Tip_14", "Tip_15", "Tip_16" };
 			versus.TipsLabel = Child<UILabel>(uiRoot, "Tips");
 			versus.TexturesName = new[] { "Versus_0" };
 			versus.CustomTexturesName = new[] { "Versus_Custom_0" };
@@ -446,6 +447,16 @@ namespace TactileWarsHost.Builders
 			item.Smoke2 = Smoke(go, "Smoke2");
 			item.Smoke3 = Smoke(go, "Smoke3");
 			return go;
+		}
+
+		// An item under the finger, its sprite from the map items' atlas (blank sprites named after their textures).
+		static GameObject BuildDropableItem()
+		{
+			GameObject go = new GameObject("UIDropableItem");
+			UIAtlas atlas = Child<UIAtlas>(go, "Atlas");
+			atlas.spriteList = MacroItems().ConvertAll(infos => new UIAtlas.Sprite { name = infos.TextureName });
+			Child<UISprite>(go, "Sprite").atlas = atlas;
+			return go.AddComponent<UIDropableItem>().gameObject;
 		}
 
 		static GameObject Smoke(GameObject parent, string name)

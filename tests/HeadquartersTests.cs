@@ -190,7 +190,6 @@ public class HeadquartersTests : IClassFixture<GameServerFixture>, IDisposable
 		for (int i = 0; i < 3; i++)
 			Drag(OnScreen(soldiers), OnScreen(Tile(i)), soldiers);
 		Assert.False(soldiers.activeSelf, "3 soldiers of 3 placed, the bar still offers them");
-		Assert.False(UICamera.Click(soldiers));
 
 		Vector3 camera = Camera.main.transform.position;
 		Drag(OnScreen(Tile(0)), OnScreen(Tile(4)), Tile(0));

@@ -464,7 +464,8 @@ namespace TactileWarsHost
 				yield break;
 			yield return Restart();
 			Debug.Log("[play] after the restart: Tile5 holds " + ItemOn(5) + ", Tile6 " + ItemOn(6) + ", the bar offers " + Offered() + "; area 1 difficulty " + MacroLevelCommon.Instance.Areas[0].SubId
-				+ (GameTools.Player.OwnTerritoryDifficulty(1, 2) ? " (difficulty 2 owned)" : ""));
+				+ (GameTools.Player.OwnTerritoryDifficulty(1, 2) ? " (difficulty 2 owned)" : "") + "; the booster's cards " + (s_booster.All(GameTools.Player.Collection.GetPartState) ? "owned" : "lost")
+				+ ", prisms " + GameTools.Player.HardCurrency);
 			SimpleJSON.JSONNode saved = null;
 			NetworkWrapper.Instance.PullPlayer(GameTools.GetPlayerPseudo(), GameTools.GetPlayerHash(), (state, node) => saved = node);
 			yield return Until("the server's record of the player", () => saved != null, 20f);
@@ -503,7 +504,7 @@ namespace TactileWarsHost
 		static IEnumerator MapWindows()
 		{
 			yield return Until("headquarters map active", () => OnTheMap);
-			// A title and a medal, as a booster's rewards give them (nothing in the fragment opens a booster or gives a title).
+			// A title and a medal, as a booster's rewards give them (the booster bought deals its cards at random; nothing else gives a title).
 			GameTools.Player.Collection.UnlockSpecificCard(200, 0);
 			GameTools.Player.Collection.UnlockSpecificCard(250, 0);
 			yield return Press("CollectionMenuButton");
@@ -626,7 +627,8 @@ namespace TactileWarsHost
 		static GameObject ShopPage => GameObject.Find("ShopRoot/Window/Pages/" + Builders.ShopBuilders.CurrencyPage);
 
 		// The map's shop (online: offline the catalogue never loads): its prism packs, one tried (the store answers
-		// unpaid, and the shop says so), its video for gold, closed back to the map.
+		// unpaid, and the shop says so), its video for gold, its boosters' page; closed back to the map, the booster bought
+		// there opened.
 		static IEnumerator ShopOnTheMap()
 		{
 			if (OfflineVersion.IsOffline)
@@ -644,9 +646,27 @@ namespace TactileWarsHost
 				yield return Press("VideoButton");
 				yield return Until("the shop's video watched (" + video + "): gold " + money + " and more", () => (int)GameTools.Player.Money > money);
 			}
+			// The boosters' page: a Silver booster bought with prisms, a Gold one refused (too few prisms left).
+			yield return Press("BoostersButton");
+			grid = GameObject.Find("ShopRoot/Window/Pages/" + Builders.ShopBuilders.BoostersPage + "/Grid").transform;
+			Debug.Log("[play] the shop's boosters page lists " + string.Join(", ", grid.Cast<Transform>().Select(t => t.name)) + "; prisms " + GameTools.Player.HardCurrency);
+			List<string> owned = OwnedCards();
+			yield return Press("BOOSTER_SILVER");
+			yield return Until("the Silver booster bought: it waits on the map", () => Find<MacroBooster>() != null);
+			Debug.Log("[play] Silver booster bought, prisms " + GameTools.Player.HardCurrency);
+			yield return Press("BOOSTER_GOLD");
+			yield return Until("the Gold booster refused: the shop says " + ShopArticle.PurchaseRefused, () => message.OriginalText == ShopArticle.PurchaseRefused);
 			yield return Press("CloseButton");
 			yield return Until("the shop closed, the map's front menu back", () => ShopPage == null && GameObject.Find("FrontUI") != null);
+			yield return Until("the booster in the centre", () => Find<MacroBooster>().transform.parent.name == "CenterAnchor");
+			int gold = (int)GameTools.Player.Money;
+			yield return Press("MacroBooster", () => Find<MacroBooster>().gameObject);
+			yield return Until("the booster opened", () => Find<MacroBooster>() == null, 20f);
+			s_booster = OwnedCards().Except(owned).ToList();
+			Debug.Log("[play] the booster's cards: " + string.Join(", ", s_booster) + "; money " + gold + " -> " + (int)GameTools.Player.Money + ", prisms " + GameTools.Player.HardCurrency);
 		}
+
+		static List<string> s_booster = new List<string>();
 
 		// At level 2 the scoring's video, once offered (the chest opened), adds 10 to the gold won.
 		static IEnumerator ScoringVideo()

@@ -3,7 +3,8 @@ using UnityEngine;
 
 // An article on a shop page: its name, what it gives and its price. A press buys it: a pack paid in real money is
 // ordered from the shop server, paid through the store (Unibill), and the store's receipt validated by the shop server;
-// a refusal is shown to the player.
+// an article paid in prisms (a booster) is paid by its order, and the order's rewards come onto the map as a booster to
+// open; a refusal is shown to the player.
 public class ShopArticle : MonoBehaviour
 {
 	public const string PurchaseRefused = "SHOP_PURCHASE_REFUSED";
@@ -20,7 +21,7 @@ public class ShopArticle : MonoBehaviour
 		m_booster = booster;
 		m_shop = shop;
 		NameLabel.text = booster.ID;
-		QuantityLabel.text = booster.HardPurse.ToString();
+		QuantityLabel.text = (booster.HardPurse > 0 ? booster.HardPurse : booster.CardsRarity.Count).ToString();
 		PriceLabel.text = booster.IsRealCurency ? booster.CostRealID : booster.CostStrong.ToString();
 	}
 
@@ -41,9 +42,22 @@ public class ShopArticle : MonoBehaviour
 		if (Refused(state))
 			return;
 		int orderID = node["order_id"].AsInt;
+		if (!m_booster.IsRealCurency)
+		{
+			LevelCreation.Instance.ModifyPlayerHardMoney(-m_booster.CostStrong);
+			m_shop.RefreshAccount();
+			NetworkWrapper.Instance.GetOrderRewards(orderID, RewardsReceived);
+			return;
+		}
 		UniBillManager.Purchase(m_booster.CostRealID,
 			receipt => NetworkWrapper.Instance.MobileValidateOrder(receipt, orderID, UniBillManager.GetCurrency(), OrderValidated),
 			() => m_shop.ShowMessage(PurchaseRefused));
+	}
+
+	void RewardsReceived(HttpServiceJSONCall.ConnectionState state, JSONNode node)
+	{
+		if (!Refused(state))
+			GameObject.FindGameObjectWithTag("BoosterMacroManager").GetComponent<BoosterArea>().CreateBoosterFromRewardHander(node, m_booster.ArticleID);
 	}
 
 	void OrderValidated(HttpServiceJSONCall.ConnectionState state, JSONNode node)

@@ -2,6 +2,7 @@ using static TestEngine;
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using SimpleJSON;
 using TactileWarsHost.Builders;
@@ -118,22 +119,48 @@ public class AroundTests : IClassFixture<GameServerFixture>, IDisposable
 		RunUntil(() => Application.loadedLevelName == "Intro");
 	}
 
+	// A Silver booster (3 silver cards, 5 prisms of the 30 a new player has) bought in the map's shop by a player who owns
+	// every silver card but the Gatling's first: it waits while the shop shows, then a tap opens it; the card he lacked
+	// joins his collection and the two doubles are paid back in gold (10 each), still so after a restart; a Gold booster
+	// (50 prisms), short of prisms, is refused.
 	[Fact]
 	public void BoughtBooster_OpensItsCards_IntoTheCollection()
 	{
-		ServerPlayer();
-		LevelCreation creation = HeadquartersTests.OpenMap();
-		int money = GameTools.Player.Money;
-		string reward = "{\"drop\":[{\"item_id\":13,\"card_id\":0,\"prisms_given\":0,\"gold_given\":0},{\"item_id\":13,\"card_id\":1,\"prisms_given\":0,\"gold_given\":5},{\"KEYS\":1}]}";
-		Find<BoosterArea>().CreateBoosterFromRewardHander(JSON.Parse(reward), MacroBooster.SilverArticle);
-		Assert.Equal(2, GameTools.Player.Keys);
+		var (name, hash) = m_server.DevicePlayer("T");
+		string[] items = ((TextAsset)Resources.Load("Collection/CollectionItems")).text.Trim().Split('\n')[1..];
+		string silver = string.Join(",", items.Select(line => line.Trim().Split(';')).Select(cells => "\"" + cells[0] + "\":{\"not_collected\":[],\"unlocked\":["
+			+ string.Join(",", cells[4].Split(',').Select((rarity, card) => (rarity, card)).Where(c => c.rarity == "S" && cells[0] + "_" + c.card != "13_0").Select(c => "{\"id\":" + c.card + "}")) + "]}"));
+		m_server.Post("Player/Update", "{\"name\":\"" + name + "\",\"hash\":\"" + hash + "\",\"fields\":{\"tutorial_step\":50,\"collection\":{" + silver + "}}}");
+		ShopTests.Started();
+		int money = GameTools.Player.Money, owned = GameTools.Player.Collection.GetAllCollectionParts().Count(part => part.Value);
+		Press("ShopButton");
+		Press("BoostersButton");
+		Press("BOOSTER_SILVER");
+		RunUntilAnswered(() => Find<MacroBooster>() != null);
+		Assert.Equal(25, GameTools.Player.HardCurrency);
 		Engine.Run(10);
-		Assert.True(UICamera.Click(Find<MacroBooster>().gameObject));
+		Assert.NotEqual("CenterAnchor", Find<MacroBooster>().transform.parent.name);
+		Press("CloseButton");
+		RunUntil(() => Find<MacroBooster>().transform.parent.name == "CenterAnchor");
+		Press("MacroBooster", () => Find<MacroBooster>().gameObject);
 		RunUntil(() => Find<MacroBooster>() == null);
 		Assert.True(GameTools.Player.Collection.GetPartState("13_0"));
-		Assert.False(GameTools.Player.Collection.GetPartState("13_1"));
-		Assert.Equal(money + 5, (int)GameTools.Player.Money);
+		Assert.Equal(owned + 1, GameTools.Player.Collection.GetAllCollectionParts().Count(part => part.Value));
+		Assert.Equal(money + 20, (int)GameTools.Player.Money);
 		NoErrors();
+
+		Press("ShopButton");
+		Press("BoostersButton");
+		Press("BOOSTER_GOLD");
+		UILabel message = GameObject.Find("ShopRoot/Window/Message").GetComponent<UILabel>();
+		RunUntilAnswered(() => message.text != "");
+		Assert.Equal("Payment refused: nothing was paid", message.text);
+		Assert.Null(Find<MacroBooster>());
+
+		ShopTests.Started();
+		Assert.True(GameTools.Player.Collection.GetPartState("13_0"));
+		Assert.Equal(25, GameTools.Player.HardCurrency);
+		Assert.Equal(money + 20, (int)GameTools.Player.Money);
 	}
 
 	[Fact]

@@ -50,7 +50,7 @@ public class ShopTests : IClassFixture<GameServerFixture>, IDisposable
 	}
 
 	// The game started: the title screen's Start pressed, the headquarters map shown, the shop's catalogue loaded.
-	static void Started()
+	internal static void Started()
 	{
 		GameTools.Player = null;
 		Application.LoadLevel("Splash");

@@ -33,6 +33,9 @@ namespace TactileWarsHost.Builders
 			Engine.RegisterPrefab("Resources/Territories/DifficultySelector", HeadquartersBuilders.DifficultySelector);
 			Engine.RegisterPrefab("Resources/Ranking/RankingEntry", () => RankingEntry(null));
 			Engine.RegisterPrefab("Resources/Macro3/MacroBooster", BuildMacroBooster);
+			// The boosters' art (MacroBooster.loadTexture), blank.
+			foreach (string texture in new[] { "Booster_Free_Bronze", "Booster_Random_Silver", "Booster_Random_Gold", "Booster_Random_Platinium", "Booster_Cat_Prog", "Booster_Cat_Mercs", "Booster_Cat_Custom", "Booster_Cat_Boss" })
+				Engine.RegisterAsset("Resources/Boosters/" + texture, () => new Texture2D(1, 1) { name = texture });
 			Engine.RegisterPrefab("Resources/Macro3/BoosterReward", () => new GameObject("BoosterReward").AddComponent<MapCreationBoosterReward>().gameObject);
 			Engine.RegisterPrefab("Resources/Macro3/PillagingPiece", BuildPillagingPiece);
 			Engine.RegisterPrefab("Resources/Collection/CollectionBoard", MapWindowsBuilders.CollectionBoard);

@@ -6,11 +6,13 @@ namespace TactileWarsHost.Builders
 	// The shop window "ShopRoot" (ShopRootUI, MenuDisableOtherTask and its ShopButton) as the scenes hold it: on the
 	// headquarters map, opened by the front menu's shop button; on the scoring screen, opened by its popups ("not
 	// enough prisms", the key's offer). Its window holds the player's account, the message line, the close button and
-	// the pages; the prisms page ("TresorGridHardOnly") lists the catalogue's prism packs. With the scoring's
+	// the pages; the prisms page ("TresorGridHardOnly") lists the catalogue's prism packs, the map's boosters page
+	// ("BoostersGrid", opened by the window's boosters button) its boosters. With the scoring's
 	// confirmation of a retry with a mercenary ("ShopConfirmation") and the buttons that reach it and the video.
 	public static class ShopBuilders
 	{
 		public const string CurrencyPage = "TresorGridHardOnly";
+		public const string BoostersPage = "BoostersGrid";
 
 		public static void Register()
 		{
@@ -26,7 +28,8 @@ namespace TactileWarsHost.Builders
 		}
 
 		// The map's shop: while it shows, the front menu and the mercenary bar are hidden; they come back when it closes
-		// (MercenaryShopListener). Its prisms page also offers a video that gives gold.
+		// (MercenaryShopListener), and a booster bought waits (LevelCreationSubMenus). Its prisms page also offers a video
+		// that gives gold.
 		public static GameObject CreationMap(GameObject map, GameObject front)
 		{
 			ShopRootUI shop = Shop(map);
@@ -35,6 +38,11 @@ namespace TactileWarsHost.Builders
 			tasks.OtherTasks = new List<string> { "Root_Front", "Mercs" };
 			tasks.ShopButton = Opener(AroundBuilders.Child(front, "ShopButton"), shop);
 			tasks.ShopButton.gameObject.AddComponent<BoxCollider>();
+			shop.Window.AddComponent<LevelCreationSubMenus>();
+			Page(shop, BoostersPage, ShopCategory.Booster);
+			OpenShopButton boosters = Opener(AroundBuilders.Child(shop.Window, "BoostersButton"), shop);
+			boosters.PageToOpen = BoostersPage;
+			boosters.gameObject.AddComponent<BoxCollider>();
 
 			GameObject page = shop.Pages.Find(CurrencyPage).gameObject;
 			GameObject button = AroundBuilders.Child(page, "VideoButton");
@@ -88,14 +96,20 @@ namespace TactileWarsHost.Builders
 			FlowBuilders.Message(AroundBuilders.Child(shop.Window, "CloseButton"), shop.gameObject, "Close");
 			shop.Pages = AroundBuilders.Child(shop.Window, "Pages").transform;
 
-			ShopGridPage page = AroundBuilders.Child<ShopGridPage>(shop.Pages.gameObject, CurrencyPage);
-			page.Category = ShopCategory.Tresor;
-			page.HardCurrencyOnly = true;
+			Page(shop, CurrencyPage, ShopCategory.Tresor).HardCurrencyOnly = true;
+			return shop;
+		}
+
+		// A page of the shop's window: its category's articles, one ShopArticle each in its grid.
+		static ShopGridPage Page(ShopRootUI shop, string name, ShopCategory category)
+		{
+			ShopGridPage page = AroundBuilders.Child<ShopGridPage>(shop.Pages.gameObject, name);
+			page.Category = category;
 			page.Shop = shop;
 			page.Grid = AroundBuilders.Child<UIGrid>(page.gameObject, "Grid");
 			page.ArticlePrefab = (GameObject)Resources.Load("Shop/ShopArticle");
 			page.gameObject.SetActive(false);
-			return shop;
+			return page;
 		}
 
 		// A balance of the account ("Weak": gold, "Strong": prisms): its count, its title and the light that flashes as it rises.

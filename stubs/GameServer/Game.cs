@@ -101,6 +101,8 @@ public sealed class Game
 					foreach (var other in players.Where(p => p != player && p.Name != null && Json.Int(p.Fields["color"]) == Json.Int(q["color"])).OrderBy(p => Math.Abs(Json.Int(p.Fields["level"]) - Json.Int(player.Fields["level"]))).ThenByDescending(p => p.Id).Take(5))
 						list.Add(View(other));
 					return list.Count == 0 ? Json.Error("NO_OPPONENT") : Json.Ok(new JsonObject { ["list"] = list });
+				case "Player/GetOrderRewards":
+					return Shop.Rewards(player, Json.Int(q["order_id"]));
 				case "Player/TryBossOfTheDay":
 				case "Player/BeatBoss":
 					return Json.Ok(new JsonObject { ["drop"] = new JsonArray() });
@@ -115,7 +117,7 @@ public sealed class Game
 					var items = JsonNode.Parse(Json.Str(players.Find(p => p.Id == Json.Int(q["defender"]))?.Fields["map_informations"]) ?? "{}")?[Json.Str(q["area_id"])]?["items"] as JsonArray;
 					var held = Enumerable.Range(0, items?.Count ?? 0).Where(i => Json.Int(items![i]?["id"]) > 0).ToList();
 					int tile = held.Count > 0 ? held[Random.Shared.Next(held.Count)] : Random.Shared.Next(12);
-					var lacked = Shop.Cards.Where(c => !(player.Fields["collection"]?[c.Item]?["unlocked"] as JsonArray ?? new JsonArray()).Any(u => Json.Int(u?["id"]) == c.Card)).ToList();
+					var lacked = Shop.Cards.Where(c => !Owns(player, c.Item, c.Card)).ToList();
 					var drop = new JsonObject();
 					if (lacked.Count > 0)
 					{
@@ -212,6 +214,17 @@ public sealed class Game
 	{
 		var collection = (player.Fields["collection"] ??= new JsonObject()).AsObject();
 		return (collection[item] ??= new JsonObject { ["unlocked"] = new JsonArray(), ["not_collected"] = new JsonArray() }).AsObject();
+	}
+
+	public bool Owns(Player player, string item, int card) =>
+		(player.Fields["collection"]?[item]?["unlocked"] as JsonArray ?? new JsonArray()).Any(u => Json.Int(u?["id"]) == card);
+
+	// A card dealt from a booster joins the player's collection, new until he collects it (Player/CollectCard).
+	public void AddCard(Player player, string item, int card)
+	{
+		lock (this)
+			foreach (string list in new[] { "unlocked", "not_collected" })
+				Entry(player, item)[list]!.AsArray().Add(new JsonObject { ["id"] = card.ToString() });
 	}
 
 	// A workshop upgrade bought (Shop/Buy) joins the module's upgrades in the player's collection.

@@ -8,6 +8,8 @@ public sealed class Shop
 	readonly Game game;
 	readonly JsonObject data;
 	int nextOrder;
+	// The orders paid from the balance, until their rewards are dealt (Player/GetOrderRewards).
+	readonly Dictionary<int, (Player Player, List<JsonObject> Articles)> orders = new();
 
 	public Shop(Game game)
 	{
@@ -68,6 +70,7 @@ public sealed class Shop
 		if (player == null) return Json.Error("NO_SESSION");
 		int total = 0;
 		var bought = new List<string>();
+		var paid = new List<JsonObject>();
 		foreach (var item in (JsonNode.Parse(Json.Str(q["data"]) ?? "[]") as JsonArray ?? new JsonArray()).OfType<JsonObject>())
 		{
 			var article = Articles.FirstOrDefault(a => Json.Int(a["id"]) == Json.Int(item["id"]));
@@ -75,13 +78,42 @@ public sealed class Shop
 			bought.Add(Json.Str(article["key"]));
 			// A pack paid in real money (currency FAK) is paid through the store, not from the balance.
 			if (Json.Str(article["currency"]) != "FAK")
+			{
 				total += Json.Int(article["price"]) * Math.Max(1, Json.Int(item["quantity"]));
+				paid.Add(article);
+			}
 		}
 		if (!game.Spend(player, total)) return Json.Error("NOT_ENOUGH_CURRENCY");
 		// A workshop upgrade (TACTILEWARS_UPGRADE_{module}_{upgrade}) is the player's at once; the cards bought join his
 		// collection as the client collects them (Player/CollectCard).
 		foreach (var key in bought.Where(k => k.StartsWith("TACTILEWARS_UPGRADE_")).Select(k => k.Split('_')))
 			game.AddUpgrade(player, key[2], int.Parse(key[3]));
-		return Json.Ok(new JsonObject { ["order_id"] = Interlocked.Increment(ref nextOrder) });
+		int order = Interlocked.Increment(ref nextOrder);
+		lock (orders) orders[order] = (player, paid);
+		return Json.Ok(new JsonObject { ["order_id"] = order });
+	}
+
+	// Player/GetOrderRewards: for each card reference of the order's articles, that many cards of its rarity, each one that
+	// the player lacks where one is left (his at once, new in his collection), else a double, paid back in gold by the
+	// client; dealt once, to the order's player only.
+	public JsonObject Rewards(Player player, int orderId)
+	{
+		(Player Player, List<JsonObject> Articles) order;
+		lock (orders)
+			if (!orders.TryGetValue(orderId, out order) || order.Player != player || !orders.Remove(orderId)) return Json.Error("UNKNOWN_ORDER");
+		var drop = new JsonArray();
+		foreach (var reference in order.Articles.SelectMany(a => a["references"]!.AsArray()).Where(r => Json.Str(r!["type"]) == "TACTILWARSCARD"))
+			for (int i = 0; i < Json.Int(reference!["quantity"]); i++)
+			{
+				int rarity = Json.Int(reference["reference_tactilewars"]?["rarity"]);
+				var ofRarity = Cards.Where(c => c.Rarity == rarity).ToList();
+				var lacked = ofRarity.Where(c => !game.Owns(player, c.Item, c.Card)).ToList();
+				var pool = lacked.Count > 0 ? lacked : ofRarity;
+				var (item, card, _) = pool[Random.Shared.Next(pool.Count)];
+				int gold = lacked.Count > 0 ? 0 : Json.Int(data["double_gold"]![rarity - 1]);
+				if (gold == 0) game.AddCard(player, item, card);
+				drop.Add(new JsonObject { ["item_id"] = int.Parse(item), ["card_id"] = card, ["prisms_given"] = 0, ["gold_given"] = gold });
+			}
+		return Json.Ok(new JsonObject { ["return"] = new JsonObject { ["drop"] = drop } });
 	}
 }

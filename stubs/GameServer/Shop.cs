@@ -103,10 +103,11 @@ public sealed class Shop
 			if (!orders.TryGetValue(orderId, out order) || order.Player != player || !orders.Remove(orderId)) return Json.Error("UNKNOWN_ORDER");
 		var drop = new JsonArray();
 		foreach (var reference in order.Articles.SelectMany(a => a["references"]!.AsArray()).Where(r => Json.Str(r!["type"]) == "TACTILWARSCARD"))
-			for (int i = 0; i < Json.Int(reference!["quantity"]); i++)
+		{
+			int rarity = Json.Int(reference!["reference_tactilewars"]?["rarity"]);
+			var ofRarity = Cards.Where(c => c.Rarity == rarity).ToList();
+			for (int i = 0; i < Json.Int(reference["quantity"]); i++)
 			{
-				int rarity = Json.Int(reference["reference_tactilewars"]?["rarity"]);
-				var ofRarity = Cards.Where(c => c.Rarity == rarity).ToList();
 				var lacked = ofRarity.Where(c => !game.Owns(player, c.Item, c.Card)).ToList();
 				var pool = lacked.Count > 0 ? lacked : ofRarity;
 				var (item, card, _) = pool[Random.Shared.Next(pool.Count)];
@@ -114,6 +115,7 @@ public sealed class Shop
 				if (gold == 0) game.AddCard(player, item, card);
 				drop.Add(new JsonObject { ["item_id"] = int.Parse(item), ["card_id"] = card, ["prisms_given"] = 0, ["gold_given"] = gold });
 			}
+		}
 		return Json.Ok(new JsonObject { ["return"] = new JsonObject { ["drop"] = drop } });
 	}
 }

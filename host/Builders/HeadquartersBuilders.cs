@@ -30,7 +30,7 @@ namespace TactileWarsHost.Builders
 		static void Options(GameObject go, GameObject front)
 		{
 			OptionMenu options = go.GetComponent<OptionMenu>();
-			Child<UIButton>(front, "OptionsButton").gameObject.AddComponent<UIButtonActivate>().target = go;
+			Button<UIButton>(front, "OptionsButton").gameObject.AddComponent<UIButtonActivate>().target = go;
 			FlowBuilders.Message(options.SoundFXObject, go, "OnSoundFXValueChanged");
 			Child<UILabel>(options.SoundFXObject, "Label").text = "Options_Sound";
 			FlowBuilders.Message(options.MusicObject, go, "OnMusicValueChanged");
@@ -44,7 +44,7 @@ namespace TactileWarsHost.Builders
 			GameObject languages = Child(go, "Languages");
 			foreach (string lang in new[] { "FR", "EN", "IT", "SP", "GE", "CH", "JP", "RU", "PT" })
 			{
-				LangageManager language = Child<LangageManager>(languages, "Lang_" + lang);
+				LangageManager language = Button<LangageManager>(languages, "Lang_" + lang);
 				language.extention = lang;
 				FlowBuilders.Message(language.gameObject, language.gameObject, "ChangeLangage");
 			}

@@ -23,7 +23,7 @@ namespace TactileWarsHost
 			bool play = args.Contains("--play");
 			args = args.Where(a => a != "--play").ToArray();
 			string scene = args.Length > 0 ? args[0] : "Splash";
-			int frames = args.Length > 1 ? int.Parse(args[1]) : 600;
+			int frames = args.Length > 1 ? int.Parse(args[1]) : play ? int.MaxValue : 600;
 			RegisterAll();
 			Application.LoadLevel(scene);
 			if (play)
@@ -46,7 +46,7 @@ namespace TactileWarsHost
 				}
 			}
 			Debug.Log("[host] ran " + frames + " frames, last scene " + Application.loadedLevelName);
-			return 0;
+			return play ? 1 : 0;
 		}
 	}
 
@@ -817,6 +817,7 @@ namespace TactileWarsHost
 				{
 					if (i > 20)
 						throw new TimeoutException("the boss was never saved on the server");
+					saved = null;
 					NetworkWrapper.Instance.GetPlayer(GameTools.Player.Name, (state, node) => saved = new NetworkPlayer(node));
 					yield return Until("the server answers", () => saved != null, 20f);
 				}

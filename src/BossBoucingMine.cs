@@ -20,7 +20,7 @@ public class BossBoucingMine : MonoBehaviour
 		{
 			m_timer += Time.deltaTime;
 			float lerp = Mathf.Max(0, Mathf.Sin((m_timer / m_duration) * Mathf.PI));
-			transform.position = _startPosition + Vector3.up * 5 * lerp + (EndPosition - _startPosition) * m_timer;
+			transform.position = _startPosition + Vector3.up * 5 * lerp + (EndPosition - _startPosition) * Mathf.Clamp01(m_timer / m_duration);
 		}
 	}
 }

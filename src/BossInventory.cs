@@ -42,6 +42,11 @@ public class BossInventory : MonoBehaviour
             ResetCategory(ModuleType.MOVE, null);
             ResetCategory(ModuleType.SHORT, null);
             ResetCategory(ModuleType.LONG, null);
+            DestroyModules(m_MoveModuls);
+            DestroyModules(m_ShortModuls);
+            DestroyModules(m_LongModuls);
+            DestroyModules(m_backDeco);
+            DestroyModules(m_frontDeco);
         }
         m_initialised = true;
         m_moduleInfos = infos;
@@ -126,6 +131,12 @@ public class BossInventory : MonoBehaviour
             ++i;
         }
         return modules;
+    }
+
+    private void DestroyModules(List<GameObject> modules)
+    {
+        foreach (GameObject module in modules)
+            Destroy(module);
     }
 
     private void ClearInventory()

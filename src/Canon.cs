@@ -168,11 +168,11 @@ public class Canon : Unit
         Vector3 canonDirection = m_targetTransform.position - Position;
         canonDirection.y = 0.0f;
 
-        float a = canonDirection.z / canonDirection.x;
-        float c = m_targetTransform.position.z - a * m_targetTransform.position.x;
+        float a = canonDirection.z;
+        float c = -canonDirection.x;
 
-        float distance = Mathf.Abs(a * pointPosition.x - pointPosition.z + c);
-        float normalize = Mathf.Sqrt(a * a + 1);
+        float distance = Mathf.Abs(a * (pointPosition.x - m_targetTransform.position.x) + c * (pointPosition.z - m_targetTransform.position.z));
+        float normalize = Mathf.Sqrt(a * a + c * c);
 
         canonDirection.Normalize();
 

@@ -111,9 +111,10 @@ public class CanonBullet : Projectile
 			}
 		}
 
-		if (index != -1 && deadSoldiers > 0)
+		if (index != -1)
 		{
-			GameHistoriesManager.Instance.AddLoseSoldierFromItemAction(deadSoldiers, GetComponent<MacroItemInformation>());
+			if (deadSoldiers > 0)
+				GameHistoriesManager.Instance.AddLoseSoldierFromItemAction(deadSoldiers, GetComponent<MacroItemInformation>());
 			GameHistoriesManager.Instance.DisableLoseSoldier = false;
 		}
 	}
@@ -183,6 +184,8 @@ public class CanonBullet : Projectile
 						m_targetPosition = WarningObject.transform.position;
 					}
 					Destroy(gameObject);
+					m_destroyed = true;
+					return true;
 				}
 			}
 		}

@@ -188,7 +188,7 @@ public class CanonFeedback
 
     private float CalculateDistanceBetweenTwoPoints(Vector3 p1, Vector3 p2)
     {
-        return Mathf.Sqrt((p2.x - p1.x) * (p2.x - p1.x) - (p2.y - p1.y) * (p2.y - p1.y));
+        return Mathf.Sqrt((p2.x - p1.x) * (p2.x - p1.x) + (p2.y - p1.y) * (p2.y - p1.y) + (p2.z - p1.z) * (p2.z - p1.z));
     }
 
     private void DrawLineFeedback(Vector3 from, Vector3 to)

@@ -1594,7 +1594,7 @@ public class ClassicGameplay : MonoBehaviour
         }
 
         // Avoid overflow
-        m_nbKills = (int)Mathf.Clamp(Instance.NbKills, 0, ReservePercentMaxValue * (Instance.KillToNextStep * 10));
+        m_nbKills = Mathf.Clamp(Instance.NbKills, 0, ReservePercentMaxValue * (Instance.KillToNextStep * 10));
         float fill = (m_nbKills / (Instance.KillToNextStep * 10));
         fill = Mathf.Clamp(fill, 0, ReservePercentMaxValue);
 

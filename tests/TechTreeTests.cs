@@ -78,6 +78,30 @@ public class TechTreeTests : IClassFixture<GameServerFixture>, IDisposable
 	}
 
 	[Fact]
+	public void EmergencyNode_KillsFillTheReserveGaugeWithItsBonus()
+	{
+		Environment.SetEnvironmentVariable("TACTILEWARS_OFFLINE", "1");
+		// The Support branch's second node: +5% gauge per kill while the attacker has 10 soldiers or fewer
+		GameTools.Player = Player(5, Tree.Replace("\"Support\":{\"count\":\"1\"}", "\"Support\":{\"count\":\"2\"}"));
+		LoadTree();
+		Assert.Equal(5, GlobalsVariables.SupportBoostOnEmergency);
+		LevelAttack.PlayerToAttack = new NetworkPlayer("Defender") { ID = 7, LevelDescription = "{\"1\":{\"difficulty\":1,\"items\":[]}}" };
+		LevelAttack.CurrentMapToAttackSelected = 1;
+		Engine.Step(1f / 30f);
+		Application.LoadLevel("Level_Easy_0");
+		RunUntil(() => ClassicGameplay.Instance != null && ClassicGameplay.Instance.State == ClassicGameplay.GameState.Playing);
+		Assert.True(SoldiersManager.Instance.GetTeamSoldierCount(0) <= GlobalsVariables.SoldierEmergencyTreshold);
+
+		// 10 kills, the gauge shown after each: 10 * 1.05 (under its cap of 12)
+		for (int i = 0; i < 10; i++)
+		{
+			ClassicGameplay.Instance.AddGauge(ClassicGameplay.Instance.ReservePerKill, true);
+			Engine.Step(1f / 30f);
+		}
+		Assert.Equal(10.5f, ClassicGameplay.Instance.NbKills, 3);
+	}
+
+	[Fact]
 	public void TreeChange_UnAppliesTheNodes_BackToTheDefaults()
 	{
 		GameTools.Player = Player(5, Tree);

@@ -20,7 +20,7 @@ public class CollectionButtonEnabler : MonoBehaviour
         }
         if (GameTools.Player.Collection != null)
         {
-            GetComponent<UIButton>().enabled = (GameTools.Player.Collection.UnlockedPartCount() > 0);
+            GetComponent<UIButton>().enabled = (GameTools.Player.Collection.UnlockedPartCount() > 0 && AllowEnable);
         }
         else
         {

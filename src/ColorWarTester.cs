@@ -147,6 +147,8 @@ public class ColorWarTester : MonoBehaviour
 			for (int J =0; J < X *2; J++ )
 			{
 				TileParameter P = FindTileToFreed(Order[I], false);
+				if (P == null)
+					break;
 				ColorsArea[Order[I]].Remove(P);
 				P.m_color.a = 0;
 			}
@@ -195,6 +197,8 @@ public class ColorWarTester : MonoBehaviour
 				for (int J = C; J < 0; J++)
 				{
 					TileParameter T = FindTileToFreed(I);
+					if (T == null)
+						break;
 					FreeTiles.Add(T);
 					T.m_color = Color.white;
 					ColorsArea[I].Remove(T);
@@ -345,7 +349,9 @@ public class ColorWarTester : MonoBehaviour
 		FillingPercent = Mathf.Clamp(FillingPercent, 0, 100);
 		if (reset)
 		{
+			reset = false;
 			Start();
+			return;
 		}
 		reset = false;
 		PreparreGridFilling();

@@ -103,7 +103,7 @@ namespace HttpServiceJSONCall
 
             if (node == null || (node is JSONClass && node["status"] != null && node["status"].AsInt != 0))
             {
-                Logger.LogError("JSONService : " + (answered ? answer.Result : answer.Exception.GetBaseException().Message), LogLevel.Error, "NONE");
+                Logger.LogError("JSONService : " + (answered ? answer.Result : (answer.Exception != null ? answer.Exception.GetBaseException().Message : answer.Status.ToString())), LogLevel.Error, "NONE");
                 state.Status = ConnectionStateStatus.Error;
             }
 

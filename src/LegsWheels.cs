@@ -138,7 +138,7 @@ public class LegsWheels : BossLegsMonoBehavior
 		Timer -= Time.deltaTime;
 		if(Timer < 0)
 		{
-			Timer -= Time.deltaTime;
+			Timer = 3;
 			SpeedDirection*=-1;
 		}
 		

@@ -393,6 +393,7 @@ public class NetworkPlayer
 		{
 			Logger.LogError ("InitializeFromNodeNoName : node == null");
 			Application.LoadLevel("splash");
+			return;
 		}
 		if (node["status"] != null)
 			if (node["status"].AsInt == 1 )
@@ -671,7 +672,7 @@ public class NetworkPlayer
 		int temp;
 		int.TryParse(results[3], out temp);
 		Money = new SafeInt(temp);
-		Inventory = results[4];
+		Inventory = JSON.Parse(results[4]);
 		int color = 0;
 		int.TryParse(results[5], out color);
         Color = ColorTool.GetColorFromIndex(color);

@@ -261,7 +261,7 @@ public class PowerUpsManager : MonoBehaviour
 
 	public void PowerUpConsumption(PowerUpsType powerupType, float durability, bool IsRealPowerUp)
 	{
-		PowerUpConsumption(powerupType, durability, CurrentPowerInfo.PowerUpType, true);
+		PowerUpConsumption(powerupType, durability, CurrentPowerInfo.PowerUpType, IsRealPowerUp);
 	}
 
 	IEnumerator StartNewPowerUp(PowerUpsType powerupType, float durability, float waitTime, bool IsRealPowerUp)

@@ -472,8 +472,6 @@ public class ScoringLevel : MonoBehaviour
                     ScoringLevel.PrismAlreadyAdded += 3;
                     ScoringLevel.PrismToAdd += 3;
                 }
-
-                DailyQuestSingleton.Instance.PushDailyQuest("M2014", (int)m_xp);
             }
         }
     }
@@ -890,6 +888,11 @@ public class ScoringLevel : MonoBehaviour
         {
             NetworkWrapper.Instance.StoreGame(m_lastStoreData, StoreGameHandler);
 
+            DailyQuestSingleton.Instance.PushDailyQuest("M2014", (int)m_xp);
+        }
+
+        if (win && m_lastStoreData != null)
+        {
             DailyQuestSingleton.Instance.PushDailyQuest("M2014", (int)m_xp);
         }
 

@@ -128,6 +128,7 @@ class Shoot
             float aroundDistance = Target.TeamInformation.PushAroundDistance;
             if (vectBetween.sqrMagnitude < aroundDistance * aroundDistance)
             {
+                float distanceBetween = vectBetween.magnitude;
                 vectBetween.Normalize();
                 bool isHitLifeNotZeroAlreay = unit.Life > 0;
                 unit.Hit(AreaDamage);
@@ -150,7 +151,7 @@ class Shoot
                         toapply = unit.PushForce.InitialPosition;
                     }
                     // step 3 : calculate force appling to unit, to do a sphere animttion (the surface of it go to the center)
-                    float forceToApply = Mathf.Lerp(0.0f, Target.TeamInformation.PushBaseForce, vectBetween.magnitude / aroundDistance);
+                    float forceToApply = Mathf.Lerp(0.0f, Target.TeamInformation.PushBaseForce, distanceBetween / aroundDistance);
 
                     forceToApply = Target.TeamInformation.PushBaseForce - forceToApply;
                     if (unit.IsLeader)

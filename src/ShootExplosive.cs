@@ -188,6 +188,7 @@ class ShootExplosive
             float aroundDistance = target.TeamInformation.PushAroundDistance;
             if (vectBetween.sqrMagnitude < aroundDistance * aroundDistance)
             {
+                float distanceBetween = vectBetween.magnitude;
                 vectBetween.Normalize();
                 bool isHitLifeNotZeroAlreay = unit.Life > 0;
                 unit.Hit(AreaDamage);
@@ -210,7 +211,7 @@ class ShootExplosive
                         toapply = unit.PushForce.InitialPosition;
                     }
                     // step 3 : calculate force appling to unit, to do a sphere animttion (the surface of it go to the center)
-                    float forceToApply = Mathf.Lerp(0.0f, target.TeamInformation.PushBaseForce, vectBetween.magnitude / aroundDistance);
+                    float forceToApply = Mathf.Lerp(0.0f, target.TeamInformation.PushBaseForce, distanceBetween / aroundDistance);
 
                     forceToApply = target.TeamInformation.PushBaseForce - forceToApply;
                 

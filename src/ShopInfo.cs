@@ -153,7 +153,8 @@ public class ShopInfo : MonoBehaviour
 		{
 			m_imageCache.Save();
 		}
-		ShopInfo.Instance = null;
+		if (ShopInfo.Instance == this)
+			ShopInfo.Instance = null;
 	}
 
 	void CatListHandler(HttpServiceJSONCall.ConnectionState state, JSONNode node)
@@ -326,6 +327,13 @@ public class ShopInfo : MonoBehaviour
 		{
 			int value = m_categorieToLoad[0];
 			Logger.LogError("categorie can't be loaded " + value + " : " + GetCateagoryKey(value), LogLevel.Error, "NONE");
+			if (node == null && NetworkWrapper.Instance.ConnectionTroublesPopupEnabled)
+				return; // not answered: the connection popup's retry asks for this category again
+			m_categorieToLoad.RemoveAt(0);
+			if (m_categorieToLoad.Count > 0)
+				PreloadCategorie(m_categorieToLoad[0]);
+			else
+				OnAllCategoryLoaded();
 		}
 	}
 

@@ -32,6 +32,9 @@ public class SkinTextureBuilder : MonoBehaviour {
 
         LoadTexturesAndMasks("RuntimeModification/Skins/Soldiers/Micro");
 
+        RenderToTextureMaterial.SetColor("_MyColor", MyColor);
+        RenderToTextureMaterial.SetColor("_TheirColor", TheirColor);
+
         RenderToTextureMaterial.SetTexture("_MainTex", MySkin);
         RenderToTextureMaterial.SetTexture("_MaskTex", MySkinMask);
 

@@ -665,6 +665,7 @@ public class SoldiersManager : MonoBehaviour
         if (newList.Count == 0)
         {
             newList.OnDestroy();
+            squad.SpecialUnit = specialUnit;
             return;
         }
 

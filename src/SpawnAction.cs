@@ -102,6 +102,7 @@ public class SpawnAction : BehaviorNode, IOutableBehavior
                 if (spawnPoint == null)
                 {
                     Debug.LogError("can't find " + WorldTagName);
+                    return NodeState.Fail;
                 }
 
                 m_position = spawnPoint.transform.position;
@@ -114,6 +115,7 @@ public class SpawnAction : BehaviorNode, IOutableBehavior
                 if (tdestination == null)
                 {
                     Debug.LogError("can't find " + DestinationStr);
+                    return NodeState.Fail;
                 }
 
                 m_destination = tdestination.transform.position;
@@ -211,6 +213,9 @@ public class SpawnAction : BehaviorNode, IOutableBehavior
         };
 
         copy.NameLeader = NameLeader;
+        copy.m_position = m_position;
+        copy.m_destination = m_destination;
+        copy.m_positionInitialized = m_positionInitialized;
 
         return copy;
     }

@@ -21,6 +21,7 @@ public class SpritePartAnimable
     private bool m_baseSaved;
     private Vector3 m_basePosition;
     private Vector3 m_baseScale;
+    private Quaternion m_baseRotation;
 
     /// <summary>
     /// The value of a curve at the given time (0..1), times the factor; 0 when the part has no such curve.
@@ -43,6 +44,7 @@ public class SpritePartAnimable
         {
             m_basePosition = transform.localPosition;
             m_baseScale = transform.localScale;
+            m_baseRotation = transform.localRotation;
             m_baseSaved = true;
         }
 
@@ -76,5 +78,6 @@ public class SpritePartAnimable
 
         Part.transform.localPosition = m_basePosition;
         Part.transform.localScale = m_baseScale;
+        Part.transform.localRotation = m_baseRotation;
     }
 }

@@ -423,6 +423,8 @@ public class Squad : IScriptOwner
                                 continue;
 							
 							MacroItemInformationUnit macroItemInformations = otherUnit.Squad.MacroItemInformations;
+							if(macroItemInformations.MacroTileIndex == -1)
+								macroItemInformations = null;
 							
 							
 							if(macroItemInformations != null)

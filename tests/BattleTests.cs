@@ -274,6 +274,23 @@ public class BattleTests : IDisposable
 		Assert.True(ClassicGameplay.Instance.SoldiersLost >= 1);
 	}
 
+	// Under the invincibility power-up the enemy that touches a soldier dies instead, and no soldier is counted lost.
+	[Fact]
+	public void EnemyTouchingAnInvinciblePlayerSoldierDiesInstead()
+	{
+		StartBattle(0);
+		PowerUpsManager.Instance.PowerUpConsumption(PowerUpsManager.PowerUpsType.Invincibility, 10f, PowerUpsManager.PowerUpsType.Invincibility, false);
+		Unit soldier = Player.Units[0];
+		Squad enemy = SoldiersManager.Instance.CreateASquadOf(null, 1, soldier.Position, null, 0, false);
+
+		Run(8);
+
+		Assert.False(soldier.IsDead);
+		Assert.True(enemy.FirstUnit == null || enemy.FirstUnit.IsDead);
+		Assert.DoesNotContain(GameHistoriesManager.Instance.GetCurentHistory().Actions, action =>
+			action.ActionType == GameAction.GameActionType.LoseSoldierFromItem && action.Value2 == -1);
+	}
+
 	// The defence items that DefenceTests and TrapTests leave out, on tile 1, and the squad walking up to it: each kills
 	// soldiers (geyser, van, rototank, sniper, turtles), and the vehicles drive to the squad.
 	[Theory]

@@ -24,7 +24,7 @@ public class SquadMoveCurrentFormationToTarget : BehaviorNode
 			{
 				unit.ChangeUnitMonoBehaviorUpdatePosition( false );
 			}
-			SoldiersManager.Instance.MoveSquadCurrentFormation(thisSquad, m_destination + direction, -1f);
+			SoldiersManager.Instance.MoveSquadCurrentFormation(thisSquad, m_destination + direction.normalized, -1f);
 
 			m_isInitialized = true;
 		}	

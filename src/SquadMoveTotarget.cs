@@ -125,8 +125,8 @@ public class SquadMoveTotarget : BehaviorNode
 	
 	private float calc(Vector3 a,Vector3 b, Vector3 dest,Vector3 iniP)
 	{
-		float num = (a.z - iniP.z) + (iniP.x - a.x)*(b.z - a.z)/(b.x - a.x);
-		float den = (dest.z - iniP.z) - ( dest.x - iniP.x)*(b.z - a.z)/(b.x - a.x);
+		float num = (a.z - iniP.z)*(b.x - a.x) + (iniP.x - a.x)*(b.z - a.z);
+		float den = (dest.z - iniP.z)*(b.x - a.x) - ( dest.x - iniP.x)*(b.z - a.z);
 		return num/den;
 	}
 

@@ -89,7 +89,7 @@ public class SquadTankMoveToTarget : BehaviorNode
 
         m_destination += direction.normalized * DistanceContinueMove;
         
-        float distToTarget = m_destination.magnitude;
+        float distToTarget = (m_destination - m_unit.Position).magnitude;
         Ray ray = new Ray(m_unit.Position, direction);
         RaycastHit[] hits = Physics.SphereCastAll(ray, 0.2f, direction.magnitude, 1 << LayerMask.NameToLayer("Camera"));
 
@@ -120,6 +120,7 @@ public class SquadTankMoveToTarget : BehaviorNode
     public override void Reset()
     {
         m_isInitialized = false;
+        m_timer = 0;
     }
 
     /// <summary>

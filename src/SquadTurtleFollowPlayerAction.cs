@@ -126,7 +126,7 @@ public class SquadTurtleFollowPlayerAction : BehaviorNode
 
         //get the current squad rank
         bool follower = false;
-        Squad firstFollowerSquad = TurtleSquadByPlayerDistance.Values.ElementAt(0);
+        Squad firstFollowerSquad = TurtleSquadByPlayerDistance.Count > 0 ? TurtleSquadByPlayerDistance.Values.ElementAt(0) : currentOwner;
         Squad previousSquad = null;
         if (firstFollowerSquad == currentOwner)
         {

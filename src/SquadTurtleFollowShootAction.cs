@@ -159,7 +159,10 @@ public class SquadTurtleFollowShootAction : BehaviorNode, IInableBehavior
                     {
                         if (turtle.ForceFollower)
                         {
-                            CloseDoor(turtle);
+                            if (turtle.IsOpenDoor)
+                            {
+                                CloseDoor(turtle);
+                            }
                             info.m_stateShoot = StateShoot.OpenDoor;
                             info.m_stateTimer = 0f;
                             continue;
@@ -216,11 +219,12 @@ public class SquadTurtleFollowShootAction : BehaviorNode, IInableBehavior
                     }
                 }
 
-                if (numberOfUnitsInLine == 0)
-                {
-                    indexline--;
-                }
             }
+        }
+
+        if (numberOfUnitsInLine == 0 && indexline > 0)
+        {
+            indexline--;
         }
 
         int nbUnitWithoutTarget = 0;
@@ -371,6 +375,12 @@ public class SquadTurtleFollowShootAction : BehaviorNode, IInableBehavior
         {
             IsBlockingAction = IsBlockingAction,
             Move1RotateAllSquad = Move1RotateAllSquad,
+            Move2NormalSpeed = Move2NormalSpeed,
+            Move3FollowSpeed = Move3FollowSpeed,
+            Move4WaitDuration = Move4WaitDuration,
+            Move5FollowDuration = Move5FollowDuration,
+            Move6WaitDeathDuration = Move6WaitDeathDuration,
+            Move7LineRepositionSpeed = Move7LineRepositionSpeed,
             UnitDeathFrequency = UnitDeathFrequency,
             NumberUnitShooting = NumberUnitShooting,
             Shoot1Duration = Shoot1Duration,

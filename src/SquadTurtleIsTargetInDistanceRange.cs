@@ -42,7 +42,6 @@ public class SquadTurtleIsTargetInDistanceRange : BehaviorNode, IOutableBehavior
             if ((distance < (Distance * Distance)) && squad2 != null)
             {
                 squad.TargetSquad = squad2;
-                Distance = UnityEngine.Mathf.Infinity;
 
                 return NodeState.Success;
             }
@@ -57,7 +56,6 @@ public class SquadTurtleIsTargetInDistanceRange : BehaviorNode, IOutableBehavior
                     if (distVec.sqrMagnitude < (Distance * Distance))
                     {
                         squad.TargetSquad = ennemy;
-                        Distance = UnityEngine.Mathf.Infinity;
 
                         return NodeState.Success;
                     }

@@ -436,6 +436,10 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 		m_needSave = true;
 		m_lastTimeSave = UnityEngine.Time.realtimeSinceStartup;
 		Success succesByID = GetSuccesByID(ID);
+		if (succesByID == null)
+		{
+			return;
+		}
 		succesByID.NeedRefreshVisual = true;
 		if (succesByID.State == SuccesState.Locked && succesVar >= succesByID.GetVarStep() && succesVar > 0)
 		{
@@ -738,7 +742,12 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 		foreach (KeyValuePair<string, int> item in m_remoteSuccesVar)
 		{
 			SuccesVarDico[item.Key] = item.Value;
-			JSONClass value = SuccesToNode(GetSuccesByID(item.Key));
+			Success success = GetSuccesByID(item.Key);
+			if (success == null)
+			{
+				continue;
+			}
+			JSONClass value = SuccesToNode(success);
 			JSONClass jSONClass = new JSONClass();
 			jSONClass.RemoveBracket = true;
 			jSONClass.Add(item.Key, value);
@@ -792,9 +801,9 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 		JSONNode jSONClass = JSON.Parse(text);
 		if (jSONClass == null)
 		{
-			SaveSucces();
+			PushToDataBase(true);
 			text = GameTools.Player.UnlockedSuccesDescription;
-			jSONClass = (JSON.Parse(text) as JSONClass);
+			jSONClass = JSON.Parse(text);
 		}
 		
 		foreach (KeyValuePair<string, JSONNode> item in jSONClass.ChildrenDict)
@@ -1105,7 +1114,7 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 			list.Add(b);
 			list.Add((byte)(bytes[i] >> 4));
 		}
-		if (OtherColor > 0 && list[OtherColor] < 10)
+		if (OtherColor >= 0 && list[OtherColor] < 10)
 		{
 			list[OtherColor]++;
 		}
@@ -1126,7 +1135,7 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 		{
 			bytes[k] = (byte)(list[k * 2] + (list[k * 2 + 1] << 4));
 		}
-		if (OtherColor > 0)
+		if (OtherColor >= 0)
 		{
 			Instance.SetVarData("AD017", BitConverter.ToInt32(bytes, 0));
 		}

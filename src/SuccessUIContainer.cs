@@ -442,7 +442,7 @@ public class SuccessUIContainer : MonoBehaviour
                 SuccesComponent.GetItemRewardAmound(), 0, 0, 0, 0, 0);
         }
         
-        if (GameTools.Player.TutorialStep < 10)
+        if (GameTools.Player != null && GameTools.Player.TutorialStep < 10)
 	        TutoMacroManager.WaitPlayerInput = false;
 
         GetComponentInParent<SuccesGridManager>().VerifyUnlockedAchievment();

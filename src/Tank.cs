@@ -103,6 +103,7 @@ public class Tank : Unit
 			Animations.Remove(GetAnimation<TankVibration>());
             if(Squad.AITree == null)
             {
+                m_animationState = AnimationState.Dead;
                 return false;
             }
             Squad.AITree.Stop();
@@ -629,6 +630,8 @@ public class Tank : Unit
         m_animationState = AnimationState.Death;
 
         AudioController.Stop("Fol_Veh_Tank0" + m_tankMonoBehavior.TankLevel + "_Static_Lp");
+        AudioController.Stop("Fol_Veh_Tank0" + m_tankMonoBehavior.TankLevel + "_Run_Lp");
+        AudioController.Stop("Fol_Veh_TankGen_Turret_Lp");
         AudioController.Play("Fol_Veh_Tank0" + m_tankMonoBehavior.TankLevel + "_Death");
 
         OnKillArmoredUnit();

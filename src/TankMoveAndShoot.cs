@@ -153,7 +153,7 @@ public class TankMoveAndShoot : BehaviorNode
 
         m_destination += direction.normalized * DistanceContinueMove;
 
-        float distanceToCamera = m_destination.magnitude;
+        float distanceToCamera = (m_destination - m_unit.Position).magnitude;
 
         Ray rayToDestination = new Ray(m_unit.Position, direction);
 
@@ -190,6 +190,7 @@ public class TankMoveAndShoot : BehaviorNode
     {
         m_isInitialized = false;
         m_soundLoopLaunched = false;
+        m_timer = 0;
     }
 
     protected override BehaviorNode CopyInternal()

@@ -321,12 +321,14 @@ public class TexturesModifier : MonoBehaviour
             {
                 string property = texName.Substring(startIndex + 1, endIndex - (startIndex + 1));
 
-                string propertyValue = s_addonProperties[property];
+                string propertyValue = GetAddonProperty(property);
 
                 texName = propertyValue + texName.Substring(endIndex + 1, texName.Length - (endIndex + 1));
             }
 
             Texture2D addonTexture = Resources.Load<Texture2D>(texName);
+            if (addonTexture == null)
+                continue;
             Texture2D addonMask = Resources.Load<Texture2D>("Mask/" + texName);
 
             RenderToTextureMaterial.SetTexture("_MainTex", addonTexture);
@@ -351,7 +353,15 @@ public class TexturesModifier : MonoBehaviour
 
         // Association of the newly build RenderTexture to the desired material
 		if( modification.MaterialToModify != null )
+		{
+			RenderTexture oldRT = modification.MaterialToModify.mainTexture as RenderTexture;
         	modification.MaterialToModify.mainTexture = newRT;
+			if (oldRT != null && oldRT != newRT)
+			{
+				oldRT.Release();
+				Destroy(oldRT);
+			}
+		}
 
         RenderTexture.active = null;
     }

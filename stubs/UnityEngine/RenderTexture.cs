@@ -17,5 +17,8 @@ namespace UnityEngine
 
 		public int depth { get; set; }
 		public RenderTextureFormat format { get; set; }
+
+		// Frees the pixels; a later draw into it starts from a cleared buffer, as Unity recreates a released one
+		public void Release() => FreePixels();
 	}
 }

@@ -14,6 +14,8 @@ namespace UnityEngine
 
 		internal Color[] Pixels => m_pixels ??= new Color[Math.Max(0, width * height)];
 
+		protected void FreePixels() => m_pixels = null;
+
 		internal Color Pixel(int x, int y)
 			=> width > 0 && height > 0 ? Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)] : Color.clear;
 	}

@@ -95,7 +95,7 @@ public class TileDrawer : MonoBehaviour {
         // add an offset to the position so we only have to deal with one view of positions going left-right and down-up
         int y = (int)Mathf.Round(transform.localPosition.z / ((float)m_TileSize * Mathf.Sqrt(3) / 2));
 
-        float modifier = m_TileSize * (((y + 2000) % 2)) * 0.5f;
+        float modifier = (((y + 2000) % 2)) * 0.5f;
 
         // we went on a hexagon grid here, where the step x is 3/2 the size of the hexagon and y is sqrt(3) / 2 the wight * y
         int x = (int)Mathf.Round((transform.localPosition.x) / ((float)m_TileSize * 3) - modifier);

@@ -75,6 +75,7 @@ public class TurretDead : Projectile
 				if (GenericTool.GetDistanceWithoutYSq(unit.Position, this.transform.position) < 25)
 				{
 					DoDamage();
+					return;
 				}
 			}
 		}

@@ -30,6 +30,10 @@ public class TutoPanic : BehaviorNode
         {
             foreach (Unit s in squad.Units)
             {
+                if (s == null)
+                {
+                    continue;
+                }
                 s.Animations.Add(new UnitAnimationWave("panic", float.MaxValue, 0.3f, 10f, 0.0f, 1.0f));
             }
         }

@@ -257,6 +257,10 @@ public class UI : MonoBehaviour
 		{
 			this.m_linePaste.active = false;
 			this.m_linePasteBlack.active = false;
+			if (this.m_pasteArrow != null)
+			{
+				this.m_pasteArrow.SetActive(false);
+			}
 		}
 		this.m_inputsManager.Update();
 		this.m_inputsGameplay.Update();
@@ -675,6 +679,7 @@ public class UI : MonoBehaviour
 		}
         this.m_camSize = size;
 		this.m_wantedCamSize = size;
+		this.SetCameraProjection();
 	}
 
 	internal void FadeCamSize(float value)

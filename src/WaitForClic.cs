@@ -24,6 +24,7 @@ public class WaitForClic : BehaviorNode
 	{
         if(NextFrameValidation == true)
         {
+            NextFrameValidation = false;
             return NodeState.Success;
         }
         if (ClassicGameplay.Instance.GameplayPaused == false)

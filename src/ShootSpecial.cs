@@ -132,6 +132,7 @@ class ShootSpecial : Shoot
 			float distance = target.TeamInformation.PushAroundDistance;
 			if (direction.sqrMagnitude < (distance * distance))
 			{
+				float length = direction.magnitude;
 				direction.Normalize();
 				
 				bool wasDying = unit.Life > 0;
@@ -151,7 +152,7 @@ class ShootSpecial : Shoot
 						pos = unit.PushForce.InitialPosition;
 					
 					// fake quadratic evaluation
-					float force = Mathf.Lerp(0, target.TeamInformation.PushBaseForce, direction.magnitude / distance);
+					float force = Mathf.Lerp(0, target.TeamInformation.PushBaseForce, length / distance);
 					force = target.TeamInformation.PushBaseForce - force;
 					if (unit.IsLeader == true)
 						force = force / 10;

@@ -664,9 +664,10 @@ public class BossLaserBeam : MonoBehaviour
             pos += new Vector3(-1.16f, 0f, -1.01f);
 
 
-            if (idItem != -1 && deadSoldierCount > 0)
+            if (idItem != -1)
             {
-                GameHistoriesManager.Instance.AddLoseSoldierFromItemAction(deadSoldierCount, GetComponent<MacroItemInformation>());
+                if (deadSoldierCount > 0)
+                    GameHistoriesManager.Instance.AddLoseSoldierFromItemAction(deadSoldierCount, GetComponent<MacroItemInformation>());
                 GameHistoriesManager.Instance.DisableLoseSoldier = false;
             }
         }

@@ -22,7 +22,7 @@ public class ColorWarTests : IClassFixture<GameServerFixture>
 	public void APlayerFoundByHisColour_IsRaided_AndSeesTheRaidInHisDebrief()
 	{
 		// A new player, whose map was never saved, on his headquarters: it saves the map it shows him.
-		string defender = AroundPart2Tests.ServerPlayer(m_server, "Defender", 3)["name"];
+		string defender = SkinAndRevengeTests.ServerPlayer(m_server, "Defender", 3)["name"];
 		HeadquartersTests.OpenMap();
 		RunUntilAnswered(() => m_server.Record(defender)["map_informations"] != null);
 		string device = Application.persistentDataPath;
@@ -30,8 +30,8 @@ public class ColorWarTests : IClassFixture<GameServerFixture>
 		// The raider, on his own device, presses the defender's colour (his own colour's button is hidden; the newest
 		// player, of another colour, is not found).
 		Application.persistentDataPath = Directory.CreateTempSubdirectory("tw").FullName;
-		AroundPart2Tests.ServerPlayer(m_server, "Other", 4);
-		JSONNode raider = AroundPart2Tests.ServerPlayer(m_server, "Raider", 2);
+		SkinAndRevengeTests.ServerPlayer(m_server, "Other", 4);
+		JSONNode raider = SkinAndRevengeTests.ServerPlayer(m_server, "Raider", 2);
 		m_server.Post("Player/Update", "{\"name\":\"" + raider["name"] + "\",\"hash\":\"" + PlayerPrefs.GetString("Hash") + "\",\"fields\":{\"tutorial_step\":50}}");
 		HeadquartersTests.OpenMap();
 		Press("ColorWarButton");

@@ -88,7 +88,7 @@ namespace TactileWarsHost.Builders
 			intro.ButtonGPGLoggedIn.gameObject.AddComponent<UITexture>();
 
 			intro.TextureModifier = Child(root, "TexturesModifier", false);
-			AroundPart2Builders.TeamColours(intro.TextureModifier.AddComponent<TexturesModifier>());
+			TeamColourBuilders.TeamColours(intro.TextureModifier.AddComponent<TexturesModifier>());
 		}
 
 		// Headquarters map. Its content waits under CreationMapRoot until the scene loader activates it

@@ -588,7 +588,7 @@ namespace TactileWarsHost.Builders
 			AroundBuilders.Child<UILabel>(uiRoot, "TotalRank");
 			UiRoot(uiRoot);
 			new GameObject("DropConfig").AddComponent<DropConfig>();
-			AroundPart2Builders.TeamColours(new GameObject("TexturesModifier").AddComponent<TexturesModifier>());
+			TeamColourBuilders.TeamColours(new GameObject("TexturesModifier").AddComponent<TexturesModifier>());
 
 			CommonLoader loader = new GameObject("CommonLoader").AddComponent<CommonLoader>();
 			loader.LevelScript = levelScript;

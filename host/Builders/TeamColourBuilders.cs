@@ -6,7 +6,7 @@ namespace TactileWarsHost.Builders
 {
 	// The team-colour texture modifier of the title screen (which AroundBuilders makes), the materials it colours
 	// and the macro soldiers' skin textures (plain colours) that it draws.
-	public static class AroundPart2Builders
+	public static class TeamColourBuilders
 	{
 		public static void Register()
 		{

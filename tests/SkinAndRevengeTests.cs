@@ -7,14 +7,14 @@ using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
-// The game around the battle (second part): skins and team colours, the debrief's revenge, through the host's
+// The game around the battle: skins and team colours, the debrief's revenge, through the host's
 // scenes and the game-server stand-in.
 [Collection("Engine")]
-public class AroundPart2Tests : IClassFixture<GameServerFixture>
+public class SkinAndRevengeTests : IClassFixture<GameServerFixture>
 {
 	readonly GameServerFixture m_server;
 
-	public AroundPart2Tests(GameServerFixture server)
+	public SkinAndRevengeTests(GameServerFixture server)
 	{
 		m_server = server;
 		TestEngine.FreshOnline(server.Url);

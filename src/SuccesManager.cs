@@ -117,15 +117,14 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 	public void CreateCellsFromCSV(UnityEngine.TextAsset CSVFile)
 	{
 		m_cells = null;
-		string[] array = CSVFile.text.Split('\n');
-		m_cells = new string[array.Length][];
-		for (int i = 0; i < array.Length; i++)
+		string[] lines = CSVFile.text.Split('\n');
+		m_cells = new string[lines.Length][];
+		for (int i = 0; i < lines.Length; i++)
 		{
-			m_cells[i] = new string[array.Length];
-			for (int j = 0; j < array[i].Split(';').Length; j++)
+			m_cells[i] = new string[lines.Length];
+			for (int j = 0; j < lines[i].Split(';').Length; j++)
 			{
-				string text = array[i].Split(';')[j];
-				m_cells[i][j] = text;
+				m_cells[i][j] = lines[i].Split(';')[j];
 			}
 		}
 		BuildSucces();
@@ -150,13 +149,13 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 			for (int j = 0; j < success.TotalStepCount; j++)
 			{
 				success.Description.Add(m_cells[i + j][4]);
-				string[] array = m_cells[i + j][5].Split('/');
-				string[] array2 = m_cells[i + j][6].Split('/');
-				if (array.Length != array2.Length)
+				string[] rewardTypes = m_cells[i + j][5].Split('/');
+				string[] rewardAmounts = m_cells[i + j][6].Split('/');
+				if (rewardTypes.Length != rewardAmounts.Length)
 				{
 					continue;
 				}
-				for (int k = 0; k < array.Length; k++)
+				for (int k = 0; k < rewardTypes.Length; k++)
 				{
 					success.SoftCurrencyReward.Add(new SafeInt(0));
 					success.XPReward.Add(0);
@@ -167,85 +166,85 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 					success.ItemsRewardStep_upgrade.Add(1);
 					success.VarStepData.Add(1);
 				}
-				for (int l = 0; l < array.Length; l++)
+				for (int l = 0; l < rewardTypes.Length; l++)
 				{
-					int result = 0;
-					int.TryParse(array2[l], out result);
-					if (array[l].Trim() == "SC")
+					int rewardAmount = 0;
+					int.TryParse(rewardAmounts[l], out rewardAmount);
+					if (rewardTypes[l].Trim() == "SC")
 					{
-						success.SoftCurrencyReward[j] = new SafeInt(result);
+						success.SoftCurrencyReward[j] = new SafeInt(rewardAmount);
 					}
-					if (array[l].Trim() == "XP")
+					if (rewardTypes[l].Trim() == "XP")
 					{
-						success.XPReward[j] = result;
+						success.XPReward[j] = rewardAmount;
 					}
-					if (array[l].Trim() == "S")
+					if (rewardTypes[l].Trim() == "S")
 					{
-						success.CardReward[j] = result;
+						success.CardReward[j] = rewardAmount;
 					}
-					if (array[l].Trim() == "HC")
+					if (rewardTypes[l].Trim() == "HC")
 					{
-						success.HardCurrencyReward[j] = result;
+						success.HardCurrencyReward[j] = rewardAmount;
 					}
-					if (array[l].Contains("Mine"))
+					if (rewardTypes[l].Contains("Mine"))
 					{
-						success.ItemsRewardStepAmound[j] = result;
+						success.ItemsRewardStepAmound[j] = rewardAmount;
 						success.ItemsRewardStep[j] = SpecialItem.Bomb;
 						success.ItemsRewardStep_upgrade[j] = 1;
 					}
-					if (array[l].Contains("Geyser"))
+					if (rewardTypes[l].Contains("Geyser"))
 					{
-						success.ItemsRewardStepAmound[j] = result;
+						success.ItemsRewardStepAmound[j] = rewardAmount;
 						success.ItemsRewardStep[j] = SpecialItem.Geyser;
 						success.ItemsRewardStep_upgrade[j] = 1;
 					}
-					if (array[l] == "Pisteurs 1")
+					if (rewardTypes[l] == "Pisteurs 1")
 					{
-						success.ItemsRewardStepAmound[j] = result;
+						success.ItemsRewardStepAmound[j] = rewardAmount;
 						success.ItemsRewardStep[j] = SpecialItem.Soldiers;
 						success.ItemsRewardStep_upgrade[j] = 1;
 					}
-					if (array[l] == "Pisteurs 2")
+					if (rewardTypes[l] == "Pisteurs 2")
 					{
-						success.ItemsRewardStepAmound[j] = result;
+						success.ItemsRewardStepAmound[j] = rewardAmount;
 						success.ItemsRewardStep[j] = SpecialItem.Soldiers;
 						success.ItemsRewardStep_upgrade[j] = 2;
 					}
-					if (array[l] == "Pisteurs 3")
+					if (rewardTypes[l] == "Pisteurs 3")
 					{
-						success.ItemsRewardStepAmound[j] = result;
+						success.ItemsRewardStepAmound[j] = rewardAmount;
 						success.ItemsRewardStep[j] = SpecialItem.Soldiers;
 						success.ItemsRewardStep_upgrade[j] = 3;
 					}
-					if (array[l] == "Tourelle 3")
+					if (rewardTypes[l] == "Tourelle 3")
 					{
-						success.ItemsRewardStepAmound[j] = result;
+						success.ItemsRewardStepAmound[j] = rewardAmount;
 						success.ItemsRewardStep[j] = SpecialItem.Turret;
 						success.ItemsRewardStep_upgrade[j] = 3;
 					}
-					if (array[l] == "Tank 1")
+					if (rewardTypes[l] == "Tank 1")
 					{
-						success.ItemsRewardStepAmound[j] = result;
+						success.ItemsRewardStepAmound[j] = rewardAmount;
 						success.ItemsRewardStep[j] = SpecialItem.Tank;
 						success.ItemsRewardStep_upgrade[j] = 1;
 					}
-					if (array[l] == "Tank 2")
+					if (rewardTypes[l] == "Tank 2")
 					{
-						success.ItemsRewardStepAmound[j] = result;
+						success.ItemsRewardStepAmound[j] = rewardAmount;
 						success.ItemsRewardStep[j] = SpecialItem.Tank;
 						success.ItemsRewardStep_upgrade[j] = 2;
 					}
-					if (array[l] == "Tank 3")
+					if (rewardTypes[l] == "Tank 3")
 					{
-						success.ItemsRewardStepAmound[j] = result;
+						success.ItemsRewardStepAmound[j] = rewardAmount;
 						success.ItemsRewardStep[j] = SpecialItem.Tank;
 						success.ItemsRewardStep_upgrade[j] = 3;
 					}
 				}
-				int result2 = 0;
-				if (int.TryParse(m_cells[i + j][7], out result2))
+				int stepVarValue = 0;
+				if (int.TryParse(m_cells[i + j][7], out stepVarValue))
 				{
-					success.VarStepData[j] = result2;
+					success.VarStepData[j] = stepVarValue;
 				}
 			}
 			Successes.Add(success);
@@ -255,28 +254,28 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 
 	public int UnlockedSuccesCount()
 	{
-		int num = 0;
-		foreach (Success successe in Successes)
+		int unlockedCount = 0;
+		foreach (Success success in Successes)
 		{
-			if (successe.State == SuccesState.Unlocked)
+			if (success.State == SuccesState.Unlocked)
 			{
-				num++;
+				unlockedCount++;
 			}
 		}
-		return num;
+		return unlockedCount;
 	}
 
 	public SuccesCat GetUnlockedInCategory()
 	{
 		SuccesCat result = SuccesCat.Attack;
-		foreach (Success successe in Successes)
+		foreach (Success success in Successes)
 		{
-			if (successe.State == SuccesState.Unlocked)
+			if (success.State == SuccesState.Unlocked)
 			{
-				result = successe.Category;
-				if (successe.Category == SuccesCat.Attack)
+				result = success.Category;
+				if (success.Category == SuccesCat.Attack)
 				{
-					return successe.Category;
+					return success.Category;
 				}
 			}
 		}
@@ -285,9 +284,9 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 
 	public bool HasUnlockedInCategory(SuccesCat category)
 	{
-		foreach (Success successe in Successes)
+		foreach (Success success in Successes)
 		{
-			if (successe.State == SuccesState.Unlocked && successe.Category == category)
+			if (success.State == SuccesState.Unlocked && success.Category == category)
 			{
 				return true;
 			}
@@ -302,8 +301,8 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 
 	public void Update()
 	{
-		float num = UnityEngine.Time.realtimeSinceStartup - m_lastTimeSave;
-		if (m_needSave && CanSaveSucces && num > 10f)
+		float timeSinceLastSave = UnityEngine.Time.realtimeSinceStartup - m_lastTimeSave;
+		if (m_needSave && CanSaveSucces && timeSinceLastSave > 10f)
 		{
 			if (OnVarFlush != null)
 			{
@@ -321,21 +320,21 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 			}
 			if (m_succesPastille == null)
 			{
-				UnityEngine.GameObject gameObject = UnityEngine.GameObject.Find("SuccesPastilleRoot");
-				if (gameObject != null)
+				UnityEngine.GameObject pastilleRoot = UnityEngine.GameObject.Find("SuccesPastilleRoot");
+				if (pastilleRoot != null)
 				{
 					m_succesPastille = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Feedbacks/newItemPastille")) as UnityEngine.GameObject;
-					m_succesPastille.transform.parent = gameObject.transform;
+					m_succesPastille.transform.parent = pastilleRoot.transform;
 					m_succesPastille.transform.localPosition = UnityEngine.Vector3.zero;
 					m_succesPastille.transform.localScale = UnityEngine.Vector3.one;
 					m_succesPastille.transform.localRotation = UnityEngine.Quaternion.Euler(UnityEngine.Vector3.zero);
 					m_succesPastille.GetComponent<NewPastilleBehavior>().SetIconRotation(UnityEngine.Quaternion.Euler(UnityEngine.Vector3.zero));
 					m_succesPastille.GetComponent<NewPastilleBehavior>().setNewIcon();
 					UISprite[] componentsInChildren = m_succesPastille.GetComponentsInChildren<UISprite>();
-					foreach (UISprite obj in componentsInChildren)
+					foreach (UISprite sprite in componentsInChildren)
 					{
-						obj.alpha = 0f;
-						TweenAlpha.Begin(obj.gameObject, 0.25f, 1f);
+						sprite.alpha = 0f;
+						TweenAlpha.Begin(sprite.gameObject, 0.25f, 1f);
 					}
 					NeedUpdateSuccesPastille = false;
 				}
@@ -354,9 +353,9 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 		
 		if (m_delayUnlockSucces != null)
 		{
-			foreach (KeyValuePair<string, int> item in m_delayUnlockSucces)
+			foreach (KeyValuePair<string, int> delayedUnlock in m_delayUnlockSucces)
 			{
-				TryUnlockSucces(item.Key, item.Value, true);
+				TryUnlockSucces(delayedUnlock.Key, delayedUnlock.Value, true);
 				m_delayUnlockSucces.RemoveAt(0);
 				m_needSave = true;
 				m_lastTimeSave = UnityEngine.Time.realtimeSinceStartup;
@@ -396,8 +395,8 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 
 	public int SuccesToShowCount()
 	{
-		int num = ((m_showTimer > 0f) ? 1 : 0);
-		return SuccesToShow.Count + num;
+		int showingCount = ((m_showTimer > 0f) ? 1 : 0);
+		return SuccesToShow.Count + showingCount;
 	}
 
 	public void CallVerifySucces(string ID, int varValue, bool HappendVSMe)
@@ -462,9 +461,9 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 		}
 	}
 
-	private void ModifySucces(JSONArray array)
+	private void ModifySucces(JSONArray successNodes)
 	{
-		NetworkWrapper.Instance.ModifySuccess(array, SuccesSaveComplete);
+		NetworkWrapper.Instance.ModifySuccess(successNodes, SuccesSaveComplete);
 	}
 
 	private void SaveSucces()
@@ -487,11 +486,11 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 				ScoringLevel.PrismToAdd += result["amount"].AsInt;
 			}
 			JSONArray asArray = result["cards"].AsArray;
-			foreach (JSONNode item in asArray)
+			foreach (JSONNode card in asArray)
 			{
-				int num = item["item_id"].AsInt;
-				int num2 = item["card_id"].AsInt;
-				GameTools.Player.Collection.UnlockSpecificCard(num, num2, true);
+				int itemId = card["item_id"].AsInt;
+				int cardId = card["card_id"].AsInt;
+				GameTools.Player.Collection.UnlockSpecificCard(itemId, cardId, true);
 			}
 		}
 	}
@@ -526,47 +525,47 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 
 	public JSONNode GetAllSuccesNode()
 	{
-		JSONArray jSONArray = new JSONArray();
-		jSONArray.Name = "success";
-		jSONArray.AddBracket = true;
-		jSONArray.UniqueItem = true;
-		foreach (Success successe in Successes)
+		JSONArray successNodes = new JSONArray();
+		successNodes.Name = "success";
+		successNodes.AddBracket = true;
+		successNodes.UniqueItem = true;
+		foreach (Success success in Successes)
 		{
-			JSONClass value = SuccesToNode(successe);
-			JSONClass jSONClass = new JSONClass();
-			jSONClass.RemoveBracket = true;
-			jSONClass.Add(successe.ID, value);
-			jSONArray.Add(successe.ID, jSONClass);
+			JSONClass successNode = SuccesToNode(success);
+			JSONClass successEntry = new JSONClass();
+			successEntry.RemoveBracket = true;
+			successEntry.Add(success.ID, successNode);
+			successNodes.Add(success.ID, successEntry);
 		}
-		return jSONArray;
+		return successNodes;
 	}
 
-	private JSONClass SuccesToNode(Success s)
+	private JSONClass SuccesToNode(Success success)
 	{
-		int value = 0;
-		SuccesVarDico.TryGetValue(s.ID, out value);
-		int num = 0;
-		if (s.State == SuccesState.Unlocked)
+		int localVariable = 0;
+		SuccesVarDico.TryGetValue(success.ID, out localVariable);
+		int stateId = 0;
+		if (success.State == SuccesState.Unlocked)
 		{
-			num = 1;
+			stateId = 1;
 		}
-		if (s.State == SuccesState.Completed)
+		if (success.State == SuccesState.Completed)
 		{
-			num = 2;
+			stateId = 2;
 		}
 		return new JSONClass
 		{
 			{
 				"current_step",
-				new JSONData(s.CurrentStep)
+				new JSONData(success.CurrentStep)
 			},
 			{
 				"state_id",
-				new JSONData(num)
+				new JSONData(stateId)
 			},
 			{
 				"local_variable",
-				new JSONData(value)
+				new JSONData(localVariable)
 			}
 		};
 	}
@@ -612,8 +611,7 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 				return;
 			}
 			SetRemoteVar(ID, value);
-			int succesVar = value;
-			TryUnlockSucces(ID, succesVar, false);
+			TryUnlockSucces(ID, value, false);
 		}
 	}
 
@@ -731,29 +729,29 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 
 	public void PushToDataBase(bool forcePush = false)
 	{
-		JSONArray jSONArray = new JSONArray();
-		jSONArray.Name = "success";
-		jSONArray.AddBracket = true;
-		jSONArray.UniqueItem = true;
+		JSONArray successNodes = new JSONArray();
+		successNodes.Name = "success";
+		successNodes.AddBracket = true;
+		successNodes.UniqueItem = true;
 		if (m_remoteSuccesVar.Count == 0 && !forcePush)
 		{
 			return;
 		}
-		foreach (KeyValuePair<string, int> item in m_remoteSuccesVar)
+		foreach (KeyValuePair<string, int> remoteVar in m_remoteSuccesVar)
 		{
-			SuccesVarDico[item.Key] = item.Value;
-			Success success = GetSuccesByID(item.Key);
+			SuccesVarDico[remoteVar.Key] = remoteVar.Value;
+			Success success = GetSuccesByID(remoteVar.Key);
 			if (success == null)
 			{
 				continue;
 			}
-			JSONClass value = SuccesToNode(success);
-			JSONClass jSONClass = new JSONClass();
-			jSONClass.RemoveBracket = true;
-			jSONClass.Add(item.Key, value);
-			jSONArray.Add(item.Key, jSONClass);
+			JSONClass successNode = SuccesToNode(success);
+			JSONClass successEntry = new JSONClass();
+			successEntry.RemoveBracket = true;
+			successEntry.Add(remoteVar.Key, successNode);
+			successNodes.Add(remoteVar.Key, successEntry);
 		}
-		ModifySucces(jSONArray);
+		ModifySucces(successNodes);
 		if (GameTools.Player != null)
 		{
 			GameTools.Player.UnlockedSuccesDescription = GetAllSuccesString();
@@ -764,52 +762,52 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 	public void ReadDescription()
 	{
 		m_initialisedSuccesPanelCount = 0;
-		int num2 = 0;
-		int num3 = 0;
-		int num4 = 0;
-		List<int> list = new List<int>();
-		list.Add(0);
-		list.Add(0);
-		list.Add(0);
-		list.Add(0);
-		list.Add(0);
-		list.Add(0);
-		SuccesCountPerType = list;
+		int completedAttackCount = 0;
+		int completedDefenceCount = 0;
+		int completedProgressCount = 0;
+		List<int> countPerType = new List<int>();
+		countPerType.Add(0);
+		countPerType.Add(0);
+		countPerType.Add(0);
+		countPerType.Add(0);
+		countPerType.Add(0);
+		countPerType.Add(0);
+		SuccesCountPerType = countPerType;
 		SuccesVarDico = new Dictionary<string, int>();
-		List<int> list2 = new List<int>();
-		list2.Add(0);
-		list2.Add(0);
-		list2.Add(0);
-		list2.Add(0);
-		list2.Add(0);
-		list2.Add(0);
-		SuccesCountUnlockPerType = list2;
+		List<int> unlockCountPerType = new List<int>();
+		unlockCountPerType.Add(0);
+		unlockCountPerType.Add(0);
+		unlockCountPerType.Add(0);
+		unlockCountPerType.Add(0);
+		unlockCountPerType.Add(0);
+		unlockCountPerType.Add(0);
+		SuccesCountUnlockPerType = unlockCountPerType;
 		m_initialised = true;
-		num2 = 0;
-		num3 = 0;
-		num4 = 0;
+		completedAttackCount = 0;
+		completedDefenceCount = 0;
+		completedProgressCount = 0;
 		if (GameTools.Player.UnlockedSuccesDescription == null || GameTools.Player.UnlockedSuccesDescription == "null")
 		{
 			PushToDataBase(true);
 		}
-		string text = GameTools.Player.UnlockedSuccesDescription;
-		if (text == null)
+		string description = GameTools.Player.UnlockedSuccesDescription;
+		if (description == null)
 		{
 			PushToDataBase(true);
-			text = GameTools.Player.UnlockedSuccesDescription;
+			description = GameTools.Player.UnlockedSuccesDescription;
 		}
-		JSONNode jSONClass = JSON.Parse(text);
-		if (jSONClass == null)
+		JSONNode descriptionNode = JSON.Parse(description);
+		if (descriptionNode == null)
 		{
 			PushToDataBase(true);
-			text = GameTools.Player.UnlockedSuccesDescription;
-			jSONClass = JSON.Parse(text);
+			description = GameTools.Player.UnlockedSuccesDescription;
+			descriptionNode = JSON.Parse(description);
 		}
 		
-		foreach (KeyValuePair<string, JSONNode> item in jSONClass.ChildrenDict)
+		foreach (KeyValuePair<string, JSONNode> successEntry in descriptionNode.ChildrenDict)
 		{
-			JSONNode jSONNode = item.Value;
-			Success succesByID = GetSuccesByID(item.Key);
+			JSONNode successNode = successEntry.Value;
+			Success succesByID = GetSuccesByID(successEntry.Key);
 			if (succesByID == null)
 			{
 				continue;
@@ -820,47 +818,47 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 				continue;
 			}
 			SuccesCountPerType[2 * succesCatIndex] += succesByID.TotalStepCount;
-			succesByID.CurrentStep = jSONNode["current_step"].AsInt;
+			succesByID.CurrentStep = successNode["current_step"].AsInt;
 
 			
-			int asInt = jSONNode["state_id"].AsInt;
-			if (asInt == 2)
+			int stateId = successNode["state_id"].AsInt;
+			if (stateId == 2)
 			{
 				SuccesCountPerType[2 * succesCatIndex + 1] += succesByID.TotalStepCount;
 				succesByID.CurrentStep = succesByID.TotalStepCount;
 				succesByID.State = SuccesState.Completed;
 				if (succesCatIndex == 0)
 				{
-					num2++;
+					completedAttackCount++;
 				}
 				if (succesCatIndex == 1)
 				{
-					num3++;
+					completedDefenceCount++;
 				}
 				if (succesCatIndex == 2)
 				{
-					num4++;
+					completedProgressCount++;
 				}
 			}
-			if (asInt == 0)
+			if (stateId == 0)
 			{
 				SuccesCountPerType[2 * succesCatIndex + 1] += succesByID.CurrentStep;
 				succesByID.State = SuccesState.Locked;
 			}
-			if (asInt == 1)
+			if (stateId == 1)
 			{
 				SuccesCountPerType[2 * succesCatIndex + 1] += succesByID.CurrentStep;
 				succesByID.State = SuccesState.Unlocked;
 				NeedUpdateSuccesPastille = true;
 			}
-			int asInt2 = jSONNode["local_variable"].AsInt;
-			SuccesVarDico[succesByID.ID] = asInt2;
-			CallVerifySucces(succesByID.ID, asInt2);
+			int localVariable = successNode["local_variable"].AsInt;
+			SuccesVarDico[succesByID.ID] = localVariable;
+			CallVerifySucces(succesByID.ID, localVariable);
 			succesByID.NeedRefreshVisual = true;
 		}
-		Instance.SetVarData("AA099", num2);
-		Instance.SetVarData("AD099", num3);
-		Instance.SetVarData("AP099", num4);
+		Instance.SetVarData("AA099", completedAttackCount);
+		Instance.SetVarData("AD099", completedDefenceCount);
+		Instance.SetVarData("AP099", completedProgressCount);
 	}
 
 	public float GetCompletedSuccesRatio(SuccesCat category)
@@ -903,11 +901,11 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 
 	private Success GetSuccesByID(string succesID)
 	{
-		foreach (Success successe in Successes)
+		foreach (Success success in Successes)
 		{
-			if (successe.ID == succesID)
+			if (success.ID == succesID)
 			{
-				return successe;
+				return success;
 			}
 		}
 		Logger.LogError("Can't find Succes: " + succesID);
@@ -916,18 +914,18 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 
 	public void SaveLevelHandler()
 	{
-		string text = string.Empty;
-		int num = -1;
-		List<int> list = new List<int>();
-		int num2 = MacroItemInfos.Instance.GetitemCountInGroup(SalesGroups.TRAPS);
-		int num3 = 0;
+		string itemsString = string.Empty;
+		int areaIndex = -1;
+		List<int> placedTypes = new List<int>();
+		int trapItemCount = MacroItemInfos.Instance.GetitemCountInGroup(SalesGroups.TRAPS);
+		int placedTrapTypeCount = 0;
 		foreach (AreaBehavior area in MacroLevelCommon.Instance.Areas)
 		{
-			int num4 = 0;
-			int num5 = 0;
-			int num6 = 0;
-			int num7 = 0;
-			num++;
+			int bombCount = 0;
+			int geyserCount = 0;
+			int dalleTrapCount = 0;
+			int teslaCount = 0;
+			areaIndex++;
 			UnityEngine.GameObject pointsParent = area.PointsParent;
 			for (int i = 0; i < area.Tiles.Count; i++)
 			{
@@ -941,47 +939,47 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 				{
 					if (item.ItemInfos.MicroItem == SpecialItem.Bomb)
 					{
-						num4++;
+						bombCount++;
 					}
 					else if (item.ItemInfos.MicroItem == SpecialItem.Geyser)
 					{
-						num5++;
+						geyserCount++;
 					}
 					else if (item.ItemInfos.MicroItem == SpecialItem.DalleTrap)
 					{
-						num6++;
+						dalleTrapCount++;
 					}
 					else if (item.ItemInfos.MicroItem == SpecialItem.Tesla)
 					{
-						num7++;
+						teslaCount++;
 					}
 					int number = item.ItemInfos.Index + 1;
 					int typeIndex = GetTypeIndex(item.ItemInfos);
-					if (typeIndex != 0 && !list.Contains(typeIndex))
+					if (typeIndex != 0 && !placedTypes.Contains(typeIndex))
 					{
-						list.Add(typeIndex);
+						placedTypes.Add(typeIndex);
 						if (item.ItemInfos.Family == SalesGroups.TRAPS)
 						{
-							num3++;
+							placedTrapTypeCount++;
 						}
 					}
-					text += NetworkWrapper.GetstringFromNumber(number);
+					itemsString += NetworkWrapper.GetstringFromNumber(number);
 				}
 			}
-			if (num4 >= 8)
+			if (bombCount >= 8)
 			{
 				Instance.CallVerifySucces("AD007", 8);
 			}
-			if (num5 >= 10)
+			if (geyserCount >= 10)
 			{
 				Instance.CallVerifySucces("AD008", 10);
 			}
 		}
-		if (list.Count >= 5)
+		if (placedTypes.Count >= 5)
 		{
 			Instance.CallVerifySucces("AD009", 5);
 		}
-		Instance.SetVarData("AD006", num3);
+		Instance.SetVarData("AD006", placedTrapTypeCount);
 	}
 
 	public void CheckNoteSucces(string results)
@@ -1011,30 +1009,30 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 		{
 			return;
 		}
-		bool flag = true;
-		bool flag2 = true;
-		bool flag3 = true;
-		flag &= allResults[0] == "A";
-		flag &= allResults[1] == "C";
-		flag &= allResults[2] == "D";
-		flag &= allResults[3] == "C";
-		flag2 &= allResults[0] == "A";
-		flag2 &= allResults[1] == "B";
-		flag2 &= allResults[2] == "B";
-		flag2 &= allResults[3] == "A";
-		flag3 &= allResults[0] == "D";
-		flag3 &= allResults[1] == "D";
-		flag3 &= allResults[2] == "D";
-		flag3 &= allResults[3] == "D";
-		if (flag2)
+		bool isAcdc = true;
+		bool isAbba = true;
+		bool isDddd = true;
+		isAcdc &= allResults[0] == "A";
+		isAcdc &= allResults[1] == "C";
+		isAcdc &= allResults[2] == "D";
+		isAcdc &= allResults[3] == "C";
+		isAbba &= allResults[0] == "A";
+		isAbba &= allResults[1] == "B";
+		isAbba &= allResults[2] == "B";
+		isAbba &= allResults[3] == "A";
+		isDddd &= allResults[0] == "D";
+		isDddd &= allResults[1] == "D";
+		isDddd &= allResults[2] == "D";
+		isDddd &= allResults[3] == "D";
+		if (isAbba)
 		{
 			Instance.CallVerifySucces("AP009", 1);
 		}
-		if (flag)
+		if (isAcdc)
 		{
 			Instance.CallVerifySucces("AP008", 1);
 		}
-		if (flag3)
+		if (isDddd)
 		{
 			Instance.CallVerifySucces("AP017", 1);
 		}
@@ -1043,29 +1041,29 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 	public void CheckAllColorAttacked(int OtherColor)
 	{
 		int varData = Instance.GetVarData("AA014");
-		bool[] array = new bool[6];
+		bool[] attackedColors = new bool[6];
 		for (int i = 5; i > -1; i--)
 		{
-			int num = (int)UnityEngine.Mathf.Pow(2f, i);
-			if (varData >= num)
+			int colorBit = (int)UnityEngine.Mathf.Pow(2f, i);
+			if (varData >= colorBit)
 			{
-				array[i] = true;
-				varData -= num;
+				attackedColors[i] = true;
+				varData -= colorBit;
 			}
 			else
 			{
-				array[i] = false;
+				attackedColors[i] = false;
 			}
 		}
-		array[OtherColor] = true;
-		array[GameTools.Player.ColorID] = true;
+		attackedColors[OtherColor] = true;
+		attackedColors[GameTools.Player.ColorID] = true;
 		varData = 0;
 		for (int j = 5; j > -1; j--)
 		{
-			int num2 = (int)UnityEngine.Mathf.Pow(2f, j);
-			if (array[j])
+			int colorBit = (int)UnityEngine.Mathf.Pow(2f, j);
+			if (attackedColors[j])
 			{
-				varData += num2;
+				varData += colorBit;
 			}
 		}
 		Instance.SetVarData("AA014", varData);
@@ -1074,29 +1072,29 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 	public void CheckWinAgainAllColor(int OtherColor)
 	{
 		int varData = Instance.GetVarData("AD014");
-		bool[] array = new bool[6];
+		bool[] beatenColors = new bool[6];
 		for (int i = 5; i > -1; i--)
 		{
-			int num = (int)UnityEngine.Mathf.Pow(2f, i);
-			if (varData >= num)
+			int colorBit = (int)UnityEngine.Mathf.Pow(2f, i);
+			if (varData >= colorBit)
 			{
-				array[i] = true;
-				varData -= num;
+				beatenColors[i] = true;
+				varData -= colorBit;
 			}
 			else
 			{
-				array[i] = false;
+				beatenColors[i] = false;
 			}
 		}
-		array[OtherColor] = true;
-		array[GameTools.Player.ColorID] = true;
+		beatenColors[OtherColor] = true;
+		beatenColors[GameTools.Player.ColorID] = true;
 		varData = 0;
 		for (int j = 5; j > -1; j--)
 		{
-			int num2 = (int)UnityEngine.Mathf.Pow(2f, j);
-			if (array[j])
+			int colorBit = (int)UnityEngine.Mathf.Pow(2f, j);
+			if (beatenColors[j])
 			{
-				varData += num2;
+				varData += colorBit;
 			}
 		}
 		Instance.SetVarData("AD014", varData);
@@ -1104,36 +1102,36 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 
 	public void CheckAttackedByAllColor(int OtherColor = -1)
 	{
-		int num = UnityEngine.Mathf.Max(0, Instance.GetVarData("AD017"));
-		byte[] bytes = BitConverter.GetBytes(num);
-		List<byte> list = new List<byte>();
+		int packedAttackCounts = UnityEngine.Mathf.Max(0, Instance.GetVarData("AD017"));
+		byte[] bytes = BitConverter.GetBytes(packedAttackCounts);
+		List<byte> attackCountPerColor = new List<byte>();
 		for (int i = 0; i < 4; i++)
 		{
-			byte b = (byte)(bytes[i] << 4);
-			b = (byte)(b >> 4);
-			list.Add(b);
-			list.Add((byte)(bytes[i] >> 4));
+			byte lowNibble = (byte)(bytes[i] << 4);
+			lowNibble = (byte)(lowNibble >> 4);
+			attackCountPerColor.Add(lowNibble);
+			attackCountPerColor.Add((byte)(bytes[i] >> 4));
 		}
-		if (OtherColor >= 0 && list[OtherColor] < 10)
+		if (OtherColor >= 0 && attackCountPerColor[OtherColor] < 10)
 		{
-			list[OtherColor]++;
+			attackCountPerColor[OtherColor]++;
 		}
 		
-		int num2 = 99;
+		int minAttackCount = 99;
 		for (int j = 0; j < 6; j++)
 		{
 			if (j != GameTools.Player.ColorID)
 			{
-				num2 = UnityEngine.Mathf.Min((int)list[j], num2);
+				minAttackCount = UnityEngine.Mathf.Min((int)attackCountPerColor[j], minAttackCount);
 			}
 		}
-		if (num2 > 9 && GetSuccesByID("AD017").State == SuccesState.Locked)
+		if (minAttackCount > 9 && GetSuccesByID("AD017").State == SuccesState.Locked)
 		{
 			UnlockSucces("AD017", true, true);
 		}
 		for (int k = 0; k < 4; k++)
 		{
-			bytes[k] = (byte)(list[k * 2] + (list[k * 2 + 1] << 4));
+			bytes[k] = (byte)(attackCountPerColor[k * 2] + (attackCountPerColor[k * 2 + 1] << 4));
 		}
 		if (OtherColor >= 0)
 		{
@@ -1149,16 +1147,16 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 	public void ResetSucces()
 	{
 		m_remoteSuccesVar.Clear();
-		foreach (Success successe in Successes)
+		foreach (Success success in Successes)
 		{
-			successe.CurrentStep = 0;
-			successe.State = SuccesState.Locked;
-			if (SuccesVarDico.ContainsKey(successe.ID))
+			success.CurrentStep = 0;
+			success.State = SuccesState.Locked;
+			if (SuccesVarDico.ContainsKey(success.ID))
 			{
-				SuccesVarDico[successe.ID] = 0;
+				SuccesVarDico[success.ID] = 0;
 			}
-			m_remoteSuccesVar.Add(successe.ID, 0);
-			SetVarData(successe.ID, 0);
+			m_remoteSuccesVar.Add(success.ID, 0);
+			SetVarData(success.ID, 0);
 		}
 		GameTools.Player.UnlockedSuccesDescription = GetAllSuccesString();
 		PushToDataBase();
@@ -1167,13 +1165,13 @@ public class SuccesManager : UnityEngine.MonoBehaviour
 	public void ResetSpecificSucces(string ID)
 	{
 		SetVarData(ID, 0);
-		foreach (Success successe in Successes)
+		foreach (Success success in Successes)
 		{
 			int value = 0;
-			SuccesVarDico.TryGetValue(successe.ID, out value);
-			if (successe.ID == ID)
+			SuccesVarDico.TryGetValue(success.ID, out value);
+			if (success.ID == ID)
 			{
-				successe.CurrentStep = 0;
+				success.CurrentStep = 0;
 			}
 		}
 		GameTools.Player.UnlockedSuccesDescription = GetAllSuccesString();

@@ -48,20 +48,20 @@ public class NetworkWrapper : MonoBehaviour
             // Auto instantiation (c'est vrai que c'est le top... :-))
             if (s_instance == null)
             {
-                GameObject o = new GameObject("NetworkWrapper");
+                GameObject wrapperObject = new GameObject("NetworkWrapper");
 
                 // Est-ce que l'on est en mode offline ?
                 if (OfflineVersion.IsOffline)
                 {
-                    s_instance = o.AddComponent<NetworkWrapperOffline>();
+                    s_instance = wrapperObject.AddComponent<NetworkWrapperOffline>();
                 }
                 else
                 {
-                    s_instance = o.AddComponent<NetworkWrapper>();
+                    s_instance = wrapperObject.AddComponent<NetworkWrapper>();
                 }
 
                 s_instance.m_timeLastInput = Time.realtimeSinceStartup;
-                DontDestroyOnLoad(o);
+                DontDestroyOnLoad(wrapperObject);
             }
 
             return s_instance;
@@ -86,7 +86,7 @@ public class NetworkWrapper : MonoBehaviour
     {
         if (state.Status == HttpServiceJSONCall.ConnectionStateStatus.OK)
         {
-            GameTools.SetPlayerID((int)node["id"].AsInt);
+            GameTools.SetPlayerID(node["id"].AsInt);
             PlayerPrefs.SetString("Hash", node["security_hash"]);
             ConnectPlayer(string.Empty, GameTools.GetPlayerHash());
 
@@ -110,7 +110,7 @@ public class NetworkWrapper : MonoBehaviour
         GameTools.Player = null;
         Service.DisableSessionDevice = true;
         Service.Call("Player/FinalizeAccount", handler,
-                           new KeyValuePair<string, object>("id", (int)GameTools.GetPlayerID()),
+                           new KeyValuePair<string, object>("id", GameTools.GetPlayerID()),
                            new KeyValuePair<string, object>("hash", GameTools.GetPlayerHash()),
                            new KeyValuePair<string, object>("final_name", username),
                            new KeyValuePair<string, object>("final_color", colorID));
@@ -680,13 +680,13 @@ public class NetworkWrapper : MonoBehaviour
 
     public virtual void GetArticleID(List<int> iList, System.Action<HttpServiceJSONCall.ConnectionState, SimpleJSON.JSONNode> handler)
     {
-        string conv = string.Empty;
+        string idsQuery = string.Empty;
         foreach (int i in iList)
         {
-            conv += "&ids=" + i;
+            idsQuery += "&ids=" + i;
         }
 
-        string method = "Shop/ArticlesListByIds?" + GetApiKeyField() + conv;
+        string method = "Shop/ArticlesListByIds?" + GetApiKeyField() + idsQuery;
 
         CallGetMethod(method, handler);
     }
@@ -830,8 +830,8 @@ public class NetworkWrapper : MonoBehaviour
         if (DisconnectionInactivity.Instance == null && ConnectionTroubles.Instance == null)
         {
             AudioController.Play("Gui_Warning_Opening");
-            GameObject obj = GameObjectExtension.Instantiate("DisconnectionInactivity", new Vector3(-5000, 5000, 0), Quaternion.identity);
-            obj.GetComponent<DisconnectionInactivity>().TimeBeforeSplash -= (int)(Time.realtimeSinceStartup - m_timeLastInput - SecondsBeforeDisconnection);
+            GameObject inactivityPopup = GameObjectExtension.Instantiate("DisconnectionInactivity", new Vector3(-5000, 5000, 0), Quaternion.identity);
+            inactivityPopup.GetComponent<DisconnectionInactivity>().TimeBeforeSplash -= (int)(Time.realtimeSinceStartup - m_timeLastInput - SecondsBeforeDisconnection);
         }
     }
 
@@ -892,14 +892,14 @@ public class NetworkWrapper : MonoBehaviour
 
     public static int GetNumberFromChar(char c)
     {
-        int i;
+        int digitValue;
 
-        if (!int.TryParse(c.ToString(), out i))
+        if (!int.TryParse(c.ToString(), out digitValue))
         {
-            i = c - 'a' + 10;
+            digitValue = c - 'a' + 10;
         }
 
-        return i;
+        return digitValue;
     }
 
     public static void AddNumberToString(ref string str, int number)

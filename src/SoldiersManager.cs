@@ -370,8 +370,8 @@ public class SoldiersManager : MonoBehaviour
         }
 
         TeamInformation information = TeamInformations.Instance.GetInformation(team, alternativeIndex);
-        Squad newList = new Squad(team, formation.Count, noSquadCollider);
-        newList.TeamInformation = information;
+        Squad newSquad = new Squad(team, formation.Count, noSquadCollider);
+        newSquad.TeamInformation = information;
         List<Vector3> usedPositions = new List<Vector3>();
         bool haveToDisplay = IsOnScreen(position);
 
@@ -382,36 +382,36 @@ public class SoldiersManager : MonoBehaviour
             {
                 usedPositions.Add(candidate);
 
-                GameObject go = (GameObject)PoolManager.Spawn(m_crossPrefab, candidate + new Vector3(0f, 0.1f, 0f), Quaternion.Euler(new Vector3(90f, 0f, 0f)));
-                go.GetComponent<exSpriteAnimation>().PlayDefault();
+                GameObject cross = PoolManager.Spawn(m_crossPrefab, candidate + new Vector3(0f, 0.1f, 0f), Quaternion.Euler(new Vector3(90f, 0f, 0f)));
+                cross.GetComponent<exSpriteAnimation>().PlayDefault();
             }
             else if (haveToDisplay && displayCross)
             {
-                GameObject go = (GameObject)PoolManager.Spawn(m_crossRedPrefab, candidate + new Vector3(0f, 0.1f, 0f), Quaternion.Euler(new Vector3(90f, 0f, 0f)));
-                go.GetComponent<exSpriteAnimation>().PlayDefault();
-                go.GetComponent<exSpriteAnimation>().playAutomatically = true;
+                GameObject cross = PoolManager.Spawn(m_crossRedPrefab, candidate + new Vector3(0f, 0.1f, 0f), Quaternion.Euler(new Vector3(90f, 0f, 0f)));
+                cross.GetComponent<exSpriteAnimation>().PlayDefault();
+                cross.GetComponent<exSpriteAnimation>().playAutomatically = true;
             }
             if (prefab != null)
             {
-                GameObject computer;
+                GameObject unitObject;
                 if (isPrefab)
                 {
                     if ((prefab as GameObject).GetComponent<PoolObject>() != null)
                     {
-                        computer = PoolManager.Spawn((GameObject)prefab);
+                        unitObject = PoolManager.Spawn((GameObject)prefab);
                     }
                     else
                     {
-                        computer = (GameObject)GameObject.Instantiate(prefab, position, Quaternion.identity);
+                        unitObject = (GameObject)GameObject.Instantiate(prefab, position, Quaternion.identity);
                     }
                 }
                 else
                 {
-                    computer = prefab as GameObject;
+                    unitObject = prefab as GameObject;
                 }
 
-                computer.name = string.Format("S{0}-{1}", m_squads.Count, i);
-                UnitMonoBehaviour unitMono = computer.GetComponent<UnitMonoBehaviour>();
+                unitObject.name = string.Format("S{0}-{1}", m_squads.Count, i);
+                UnitMonoBehaviour unitMono = unitObject.GetComponent<UnitMonoBehaviour>();
 
                 if (unitMono.Unit == null)
                 {
@@ -420,19 +420,19 @@ public class SoldiersManager : MonoBehaviour
 
                 unitMono.Unit.OriginalOffset = formation[i];
                 unitMono.Unit.InitializePosition(candidate);
-                unitMono.Unit.Squad = newList;
+                unitMono.Unit.Squad = newSquad;
                 unitMono.Unit.SetTeamInformation(information);
                 unitMono.Unit.Initialize();
-                newList.Add(unitMono.Unit);
+                newSquad.Add(unitMono.Unit);
 
                 if (unitMono.Unit.IsSpecialUnit)
                 {
-                    newList.SpecialUnit = unitMono.Unit;
+                    newSquad.SpecialUnit = unitMono.Unit;
                 }
 
-                if (newList.Team == 102)
+                if (newSquad.Team == 102)
                 {
-                    unitMono.transform.parent = newList.SquadContainer.transform;
+                    unitMono.transform.parent = newSquad.SquadContainer.transform;
                 }
             }
             else
@@ -456,7 +456,7 @@ public class SoldiersManager : MonoBehaviour
                         flag.name = nameLeader;
                     }
 
-                    newList.Leader = soldier;
+                    newSquad.Leader = soldier;
                 }
 
                 if (!addLeader)
@@ -464,22 +464,22 @@ public class SoldiersManager : MonoBehaviour
                     soldier.GiveReserve = false;
                 }
 
-                soldier.Squad = newList;
+                soldier.Squad = newSquad;
                 soldier.SetTeamInformation(information);
                 soldier.TextureOverride = information.TextureOverride;
                 soldier.Initialize();
-                newList.Add(soldier);
+                newSquad.Add(soldier);
             }
         }
 
-        m_squads.Add(newList);
+        m_squads.Add(newSquad);
 
         if (!latePresenceBuild)
         {
-            newList.BuildPresenceGrid();
+            newSquad.BuildPresenceGrid();
         }
 
-        return newList;
+        return newSquad;
     }
 
     public Squad CreateAnOrientedSquadOf(UnityEngine.Object prefab, int team, Vector3 position, List<Vector3> formation, List<Quaternion> orientation, int alternativeIndex = 0, bool addLeader = true, string nameLeader = "")
@@ -497,8 +497,8 @@ public class SoldiersManager : MonoBehaviour
         }
 
         TeamInformation information = TeamInformations.Instance.GetInformation(team, alternativeIndex);
-        Squad newList = new Squad(team, formation.Count);
-        newList.TeamInformation = information;
+        Squad newSquad = new Squad(team, formation.Count);
+        newSquad.TeamInformation = information;
         List<Vector3> usedPositions = new List<Vector3>();
 
         for (int i = 0; i < formation.Count; ++i)
@@ -509,40 +509,40 @@ public class SoldiersManager : MonoBehaviour
             {
                 usedPositions.Add(candidate);
 
-                GameObject go = (GameObject)PoolManager.Spawn(m_crossPrefab, candidate + new Vector3(0, 0.1f, 0), Quaternion.Euler(new Vector3(90, 0, 0)));
-                go.GetComponent<exSpriteAnimation>().PlayDefault();
+                GameObject cross = PoolManager.Spawn(m_crossPrefab, candidate + new Vector3(0, 0.1f, 0), Quaternion.Euler(new Vector3(90, 0, 0)));
+                cross.GetComponent<exSpriteAnimation>().PlayDefault();
             }
             else
             {
-                GameObject go = (GameObject)PoolManager.Spawn(m_crossRedPrefab, candidate + new Vector3(0, 0.1f, 0), Quaternion.Euler(new Vector3(90, 0, 0)));
-                go.GetComponent<exSpriteAnimation>().PlayDefault();
-                go.GetComponent<exSpriteAnimation>().playAutomatically = true;
+                GameObject cross = PoolManager.Spawn(m_crossRedPrefab, candidate + new Vector3(0, 0.1f, 0), Quaternion.Euler(new Vector3(90, 0, 0)));
+                cross.GetComponent<exSpriteAnimation>().PlayDefault();
+                cross.GetComponent<exSpriteAnimation>().playAutomatically = true;
             }
             if (prefab != null)
             {
-                GameObject computer;
+                GameObject unitObject;
 
                 if ((prefab as GameObject).GetComponent<PoolObject>() != null)
                 {
-                    computer = PoolManager.Spawn((GameObject)prefab);
+                    unitObject = PoolManager.Spawn((GameObject)prefab);
                 }
                 else
                 {
-                    computer = (GameObject)GameObject.Instantiate(prefab, position, donneOrientation);
+                    unitObject = (GameObject)GameObject.Instantiate(prefab, position, donneOrientation);
                 }
 
-                computer.name = string.Format("S{0}-{1}", m_squads.Count, i);
-                UnitMonoBehaviour unitMono = computer.GetComponent<UnitMonoBehaviour>();
+                unitObject.name = string.Format("S{0}-{1}", m_squads.Count, i);
+                UnitMonoBehaviour unitMono = unitObject.GetComponent<UnitMonoBehaviour>();
                 unitMono.Unit.OriginalOffset = formation[i];
                 unitMono.Unit.InitializePosition(candidate);
-                unitMono.Unit.Squad = newList;
+                unitMono.Unit.Squad = newSquad;
                 unitMono.Unit.SetTeamInformation(information);
                 unitMono.Unit.Initialize();
-                newList.Add(unitMono.Unit);
+                newSquad.Add(unitMono.Unit);
 
                 if (unitMono.Unit.IsSpecialUnit)
                 {
-                    newList.SpecialUnit = unitMono.Unit;
+                    newSquad.SpecialUnit = unitMono.Unit;
                 }
             }
             else
@@ -566,7 +566,7 @@ public class SoldiersManager : MonoBehaviour
                         flag.name = nameLeader;
                     }
 
-                    newList.Leader = soldier;
+                    newSquad.Leader = soldier;
                 }
 
                 if (!addLeader)
@@ -574,20 +574,20 @@ public class SoldiersManager : MonoBehaviour
                     soldier.GiveReserve = false;
                 }
 
-                soldier.Squad = newList;
+                soldier.Squad = newSquad;
                 soldier.SetTeamInformation(information);
                 soldier.TextureOverride = information.TextureOverride;
                 soldier.Initialize();
-                newList.Add(soldier);
+                newSquad.Add(soldier);
             }
         }
 
-        m_squads.Add(newList);
+        m_squads.Add(newSquad);
 
 
-        newList.BuildPresenceGrid();
+        newSquad.BuildPresenceGrid();
 
-        return newList;
+        return newSquad;
     }
 
     bool IsOnScreen(Vector3 position)
@@ -620,7 +620,7 @@ public class SoldiersManager : MonoBehaviour
 
         TeamInformation originalInfos = squad.TeamInformation;
 
-        Squad newList = new Squad(0);
+        Squad newSquad = new Squad(0);
         int half = squad.Count / 2;
 
         List<SplitCandidate> candidates = new List<SplitCandidate>();
@@ -643,7 +643,7 @@ public class SoldiersManager : MonoBehaviour
             if (squad.Count > 1 && candidates[i].m_matchingFactor > 0)
             {
                 Unit unit = squad[candidates[i].m_id];
-                newList.Add(unit);
+                newSquad.Add(unit);
                 toRemove.Add(candidates[i].m_id);
                 --half;
 
@@ -662,14 +662,14 @@ public class SoldiersManager : MonoBehaviour
             squad.RemoveAt(toRemove[i]);
         }
 
-        if (newList.Count == 0)
+        if (newSquad.Count == 0)
         {
-            newList.OnDestroy();
+            newSquad.OnDestroy();
             squad.SpecialUnit = specialUnit;
             return;
         }
 
-        FinaliseSplitSquad(newList, squad, out otherSquad, originalInfos);
+        FinaliseSplitSquad(newSquad, squad, out otherSquad, originalInfos);
 
         if (specialUnit != null)
         {
@@ -990,9 +990,9 @@ public class SoldiersManager : MonoBehaviour
         {
             Debug.DrawRay(closest.Destination, Vector3.up, Color.cyan, 2f);
 
-            Vector3 cache = closest.Destination;
+            Vector3 closestDestination = closest.Destination;
             closest.SetDestination(ref squad.SpecialUnit.Destination);
-            squad.SpecialUnit.SetDestination(ref cache);
+            squad.SpecialUnit.SetDestination(ref closestDestination);
         }
     }
 

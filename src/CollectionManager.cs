@@ -53,10 +53,10 @@ public class CollectionManager
         {
             return false;
         }
-        foreach (KeyValuePair<string, JSONNode> pairs in node.ChildrenDict)
+        foreach (KeyValuePair<string, JSONNode> itemEntry in node.ChildrenDict)
         {
-            String itemId = pairs.Key;
-            SimpleJSON.JSONNode item = pairs.Value;
+            String itemId = itemEntry.Key;
+            SimpleJSON.JSONNode item = itemEntry.Value;
 
             //unlocked cards
             foreach (JSONNode card in item["unlocked"].AsArray)
@@ -276,8 +276,8 @@ public class CollectionManager
     {
         foreach(CollectionItem item in s_collectionItems)
         {
-            int conv = -1;
-            if(int.TryParse(item.ID, out conv) && itemID == conv)
+            int parsedItemId = -1;
+            if(int.TryParse(item.ID, out parsedItemId) && itemID == parsedItemId)
             {
                 JustUnlockedPart(item.ID + "_" + partID.ToString(), CollectionRarity.Silver, false);
                 SetPartState(item.ID + "_" + partID.ToString(), true, false);
@@ -429,10 +429,10 @@ public class CollectionManager
 
     private JSONNode GetCollection()
     {
-        JSONArray array = new JSONArray();
-        array.Name = "collection";
-        array.AddBracket = true;
-        array.UniqueItem = true;
+        JSONArray collectionNode = new JSONArray();
+        collectionNode.Name = "collection";
+        collectionNode.AddBracket = true;
+        collectionNode.UniqueItem = true;
 
         foreach (CollectionItem item in s_collectionItems)
         {
@@ -445,7 +445,7 @@ public class CollectionManager
             JSONClass newItem = new JSONClass();
             newItem.RemoveBracket = true;
             newItem.Add(item.ID, itemRoot);
-            array.Add(item.ID, newItem);
+            collectionNode.Add(item.ID, newItem);
 
             foreach (CollectionPart part in item.Parts)
             {
@@ -463,7 +463,7 @@ public class CollectionManager
                 }
             }
         }
-        return array;
+        return collectionNode;
     }
 
     public CollectionPart GetPart(string partID)
@@ -475,8 +475,8 @@ public class CollectionManager
             {
                 foreach(CollectionPart part in item.Parts)
                 {
-                    int conv = 0;
-                    if(int.TryParse(ids[1], out conv) && part.ID == conv)
+                    int parsedPartId = 0;
+                    if(int.TryParse(ids[1], out parsedPartId) && part.ID == parsedPartId)
                     {
                         return part;
                     }
@@ -587,24 +587,24 @@ public class CollectionManager
 
     public static int MercenaryUnlockedCount()
     {
-        int cpt = 0;
+        int mercenaryCount = 0;
         foreach (CollectionItem item in s_collectionItems)
         {
             if (item.IsAvailable() && item.CollecType == CollectionType.Mercenary)
             {
-                cpt++;
+                mercenaryCount++;
             }
         }
-        return cpt;
+        return mercenaryCount;
     }
 
     public static CollectionItem GetCollectionItem(int item)
     {
-        foreach (CollectionItem iterator in s_collectionItems)
+        foreach (CollectionItem collectionItem in s_collectionItems)
         {
-            if (iterator.ID == string.Format("{0:00}", item))
+            if (collectionItem.ID == string.Format("{0:00}", item))
             {
-                return iterator;
+                return collectionItem;
             }
         }
         return null;

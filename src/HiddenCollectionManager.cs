@@ -35,9 +35,9 @@ public class HiddenCollectionManager
 			m_items.Add(id);
 		else
 			m_items.Remove(id);
-		JSONArray array = new JSONArray();
-		foreach (string item in m_items)
-			array.Add(new JSONData(item));
-		NetworkWrapper.Instance.UpdatePlayerHiddenCollection(array);
+		JSONArray itemIds = new JSONArray();
+		foreach (string itemId in m_items)
+			itemIds.Add(new JSONData(itemId));
+		NetworkWrapper.Instance.UpdatePlayerHiddenCollection(itemIds);
 	}
 }

@@ -250,9 +250,9 @@ public class ClassicGameplay : MonoBehaviour
         GameObjectExtension.PreloadPrefab("Feedbacks/Smoke");
 
         // Preload scripts
-        foreach (string s in CommonLoader.Instance.ScriptsToPrecache)
+        foreach (string scriptName in CommonLoader.Instance.ScriptsToPrecache)
         {
-            ScriptAssetsManager.Precache(s);
+            ScriptAssetsManager.Precache(scriptName);
         }
 
         // Tutorial assets
@@ -971,13 +971,13 @@ public class ClassicGameplay : MonoBehaviour
 
         if (ScoringLevel.Win)
         {
-            int currentSquad = 0;
+            int survivingSoldierCount = 0;
             foreach (Squad squad in SoldiersManager.Instance.GetSquads(0))
             {
-                currentSquad += squad.Count;
+                survivingSoldierCount += squad.Count;
             }
 
-            if (currentSquad == 1)
+            if (survivingSoldierCount == 1)
             {
                 SuccesManager.Instance.CallVerifySucces("AA009", 1, false);
             }

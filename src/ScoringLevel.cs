@@ -224,12 +224,12 @@ public class ScoringLevel : MonoBehaviour
             return;
 
         m_rewardWon = true;
-        string value = "+10";
+        string boostText = "+10";
 
         if (m_medals < 0.0f)
             m_medals = 0.0f;
 
-        StartCoroutine(SetGoldBoost(value, 1.0f));
+        StartCoroutine(SetGoldBoost(boostText, 1.0f));
 
         MedalToAdd += 10;
         m_medals = (int)(m_medals + 10);
@@ -552,11 +552,11 @@ public class ScoringLevel : MonoBehaviour
                 else if (action.ActionType == GameAction.GameActionType.DestroyLandItem)
                 {
                     bool isNew = true;
-                    foreach (var add in actions)
+                    foreach (var keptAction in actions)
                     {
-                        if (add.ActionType == GameAction.GameActionType.DestroyLandItem)
+                        if (keptAction.ActionType == GameAction.GameActionType.DestroyLandItem)
                         {
-                            if (add.Value2 == action.Value2)
+                            if (keptAction.Value2 == action.Value2)
                             {
                                 isNew = false;
                                 break;

@@ -184,8 +184,7 @@ internal class Turret : Unit
         {
             exSprite[] componentsInChildren = this.m_warningObject.transform.GetComponentsInChildren<exSprite>();
             this._targetFadeCurrentValue = ((this.m_corkTimer > 0f) ? (1f - this.m_targetFadeTimer) : this.m_targetFadeTimer);
-            exSprite[] array = componentsInChildren;
-            foreach (exSprite exSprite in array)
+            foreach (exSprite exSprite in componentsInChildren)
             {
                 Color color = exSprite.color;
                 exSprite.renderer.material.color = new Color(color.r, color.g, color.b, 1f - 0.8f * this._targetFadeCurrentValue);
@@ -218,20 +217,19 @@ internal class Turret : Unit
         {
             return;
         }
-        Vector3? vector = this.m_lastTargetPosition;
-        if (!vector.HasValue)
+        if (!this.m_lastTargetPosition.HasValue)
         {
             return;
         }
-        Vector3 vector2 = this.m_lastTargetPosition.Value - this.Position;
-        vector2.y = 0f;
-        float magnitude = vector2.magnitude;
-        float num = magnitude - this.m_warningDistance;
-        if (num > Time.deltaTime * this.MTurret.WarningSpeed)
+        Vector3 offset = this.m_lastTargetPosition.Value - this.Position;
+        offset.y = 0f;
+        float magnitude = offset.magnitude;
+        float distanceToWarning = magnitude - this.m_warningDistance;
+        if (distanceToWarning > Time.deltaTime * this.MTurret.WarningSpeed)
         {
             this.m_warningDistance += Time.deltaTime * this.MTurret.WarningSpeed;
         }
-        else if (num < (0f - Time.deltaTime) * this.MTurret.WarningSpeed)
+        else if (distanceToWarning < (0f - Time.deltaTime) * this.MTurret.WarningSpeed)
         {
             this.m_warningDistance -= Time.deltaTime * this.MTurret.WarningSpeed;
         }
@@ -239,19 +237,19 @@ internal class Turret : Unit
         {
             this.m_warningDistance = magnitude;
         }
-        Transform transform = this.GameObject.transform.FindChild("Tourelle_");
-        Vector3 vector3 = transform.rotation * Vector3.forward;
-        float num2 = Mathf.Atan2(vector3.z, vector3.x);
-        this.WarningObject.transform.position = transform.position + new Vector3(Mathf.Cos(num2) * this.m_warningDistance, 0f, Mathf.Sin(num2) * this.m_warningDistance) + new Vector3(0f, 0.1f, 0f);
+        Transform turretTransform = this.GameObject.transform.FindChild("Tourelle_");
+        Vector3 turretForward = turretTransform.rotation * Vector3.forward;
+        float turretAngle = Mathf.Atan2(turretForward.z, turretForward.x);
+        this.WarningObject.transform.position = turretTransform.position + new Vector3(Mathf.Cos(turretAngle) * this.m_warningDistance, 0f, Mathf.Sin(turretAngle) * this.m_warningDistance) + new Vector3(0f, 0.1f, 0f);
         Vector3 position = this.Position;
-        vector2 = this.WarningObject.transform.position - this.Position;
-        if (vector2.magnitude > vector2.normalized.magnitude * 5f)
+        offset = this.WarningObject.transform.position - this.Position;
+        if (offset.magnitude > offset.normalized.magnitude * 5f)
         {
-            Vector3 vector4 = position + vector2 - vector2.normalized * 4.2f;
-            vector4 = new Vector3(vector4.x, this.WarningObject.transform.position.y, vector4.z);
+            Vector3 lineEnd = position + offset - offset.normalized * 4.2f;
+            lineEnd = new Vector3(lineEnd.x, this.WarningObject.transform.position.y, lineEnd.z);
             position = new Vector3(position.x, 0.05f, position.z);
-            position += vector2.normalized * 3.2f;
-            this.DrawLineFeedback(position, vector4);
+            position += offset.normalized * 3.2f;
+            this.DrawLineFeedback(position, lineEnd);
         }
     }
 
@@ -280,8 +278,8 @@ internal class Turret : Unit
                 animation.Play("TurretShoot");
             }
             Vector3 position = this.MTurret.Cork.transform.position;
-            GameObject gameObject = GameObjectExtension.Instantiate("Feedbacks/Explosion", position, Quaternion.Euler(30f, 45f, 0f));
-            gameObject.transform.localScale *= 3f;
+            GameObject explosion = GameObjectExtension.Instantiate("Feedbacks/Explosion", position, Quaternion.Euler(30f, 45f, 0f));
+            explosion.transform.localScale *= 3f;
             AudioController.Play("Fight_Merc_CrocTourelles_CorkExplosion");
             this.MTurret.Cork.gameObject.SetActive(false);
             this.State = "None";
@@ -292,44 +290,44 @@ internal class Turret : Unit
 
     private void DrawLineFromWarning(Vector3 from, Vector3 to)
     {
-        Vector3[] array = new Vector3[2]
+        Vector3[] endPoints = new Vector3[2]
         {
             Vector3.Lerp(from, to, 0.75f),
             Vector3.Lerp(from, to, 1f)
         };
-        int num = 0;
-        int num2 = 0;
-        int num3 = 50;
-        Vector3[] array2 = new Vector3[num3];
-        Color[] array3 = new Color[num3 / 2];
-        for (float num4 = 1f; num4 > 0.15f; num4 -= 0.04f)
+        int vertexIndex = 0;
+        int colorIndex = 0;
+        int vertexCount = 50;
+        Vector3[] vertices = new Vector3[vertexCount];
+        Color[] colors = new Color[vertexCount / 2];
+        for (float fraction = 1f; fraction > 0.15f; fraction -= 0.04f)
         {
-            array2[num++] = Vector3.Lerp(array[0], array[1], num4);
-            array2[num++] = Vector3.Lerp(array[0], array[1], num4 - 0.04f);
-            float b = Mathf.Clamp(1f - this._targetFadeCurrentValue, 0.2f, 1f);
-            array3[num2++] = new Color(150f, 150f, 150f, num4 * b);
+            vertices[vertexIndex++] = Vector3.Lerp(endPoints[0], endPoints[1], fraction);
+            vertices[vertexIndex++] = Vector3.Lerp(endPoints[0], endPoints[1], fraction - 0.04f);
+            float opacity = Mathf.Clamp(1f - this._targetFadeCurrentValue, 0.2f, 1f);
+            colors[colorIndex++] = new Color(150f, 150f, 150f, fraction * opacity);
         }
         if (this.m_warningLineE == null)
         {
-            this.m_warningLineE = new VectorLine("LineVector", array2, array3, this.LineVectorMaterial, 0.5f);
+            this.m_warningLineE = new VectorLine("LineVector", vertices, colors, this.LineVectorMaterial, 0.5f);
         }
         else
         {
-            this.m_warningLineE.UpdateMesh(array2);
-            this.m_warningLineE.SetColors(array3);
+            this.m_warningLineE.UpdateMesh(vertices);
+            this.m_warningLineE.SetColors(colors);
         }
         this.m_warningLineE.Draw3DFlat(to.y + 0.01f);
     }
 
     private void UpdateLineFromWarningColor()
     {
-        int num = 0;
-        int num2 = 50;
-        Color[] array = new Color[num2 / 2];
-        for (float num3 = 1f; num3 > 0.15f; num3 -= 0.04f)
+        int colorIndex = 0;
+        int vertexCount = 50;
+        Color[] colors = new Color[vertexCount / 2];
+        for (float fraction = 1f; fraction > 0.15f; fraction -= 0.04f)
         {
-            float b = Mathf.Clamp(1f - this._targetFadeCurrentValue, 0.2f, 1f);
-            array[num++] = new Color(150f, 150f, 150f, num3 * b);
+            float opacity = Mathf.Clamp(1f - this._targetFadeCurrentValue, 0.2f, 1f);
+            colors[colorIndex++] = new Color(150f, 150f, 150f, fraction * opacity);
         }
         if (this.m_warningLineE == null)
         {
@@ -339,46 +337,46 @@ internal class Turret : Unit
 
     private void DrawLine(Vector3 from, Vector3 to)
     {
-        int num = 30;
+        int vertexCount = 30;
         if (this.m_warningLine != null)
         {
-            this.m_warningLine.Resize(num);
+            this.m_warningLine.Resize(vertexCount);
         }
         if (this.m_warningLineTransparent != null)
         {
-            this.m_warningLineTransparent.Resize(num);
+            this.m_warningLineTransparent.Resize(vertexCount);
         }
-        Vector3[] lineVertices = new Vector3[num];
-        Vector3[] lineVerticesTransparent = new Vector3[num];
-        int num2 = 0;
-        int num3 = 0;
+        Vector3[] lineVertices = new Vector3[vertexCount];
+        Vector3[] lineVerticesTransparent = new Vector3[vertexCount];
+        int vertexIndex = 0;
+        int transparentVertexIndex = 0;
         Color color = new Color(150f, 150f, 150f, 1f);
-        Color color2 = new Color(150f, 150f, 150f, 0.1f * (1f - this._targetFadeCurrentValue));
-        Color[] lineColors = new Color[num / 2];
-        int num4 = 0;
-        float num5 = Vector3.Distance(to, from);
-        float num6 = num5 / 2f;
-        float num7 = num5 / 4f;
+        Color transparentColor = new Color(150f, 150f, 150f, 0.1f * (1f - this._targetFadeCurrentValue));
+        Color[] lineColors = new Color[vertexCount / 2];
+        int colorIndex = 0;
+        float distance = Vector3.Distance(to, from);
+        float halfDistance = distance / 2f;
+        float quarterDistance = distance / 4f;
         float num8 = 0f;
-        float num9 = 1f;
-        for (float num10 = 0f; num10 < 1f; num10 += 2f / (float)num)
+        float alpha = 1f;
+        for (float fraction = 0f; fraction < 1f; fraction += 2f / (float)vertexCount)
         {
-            if (num10 < 1f && num10 > 0f)
+            if (fraction < 1f && fraction > 0f)
             {
-                if (Vector3.Distance(from, Vector3.Lerp(from, to, num10 + 1f / (float)num)) > num7 + num6)
+                if (Vector3.Distance(from, Vector3.Lerp(from, to, fraction + 1f / (float)vertexCount)) > quarterDistance + halfDistance)
                 {
-                    num8 = Vector3.Distance(from, Vector3.Lerp(to, from, num10 + 1f / (float)num));
+                    num8 = Vector3.Distance(from, Vector3.Lerp(to, from, fraction + 1f / (float)vertexCount));
                 }
-                else if (Vector3.Distance(from, Vector3.Lerp(from, to, num10 + 1f / (float)num)) < num7)
+                else if (Vector3.Distance(from, Vector3.Lerp(from, to, fraction + 1f / (float)vertexCount)) < quarterDistance)
                 {
-                    num8 = Vector3.Distance(from, Vector3.Lerp(from, to, num10 + 1f / (float)num));
+                    num8 = Vector3.Distance(from, Vector3.Lerp(from, to, fraction + 1f / (float)vertexCount));
                 }
-                lineVertices[num2++] = Vector3.Lerp(from, to, num10 + 1f / (float)num);
-                lineVertices[num2++] = Vector3.Lerp(from, to, num10 + 2f / (float)num);
-                float b = Mathf.Clamp(1f - this._targetFadeCurrentValue, 0.2f, 1f);
-                lineColors[num4++] = new Color(150f, 150f, 150f, num9 * b);
-                lineVerticesTransparent[num3++] = Vector3.Lerp(from, to, num10);
-                lineVerticesTransparent[num3++] = Vector3.Lerp(from, to, num10 + 1f / (float)num);
+                lineVertices[vertexIndex++] = Vector3.Lerp(from, to, fraction + 1f / (float)vertexCount);
+                lineVertices[vertexIndex++] = Vector3.Lerp(from, to, fraction + 2f / (float)vertexCount);
+                float opacity = Mathf.Clamp(1f - this._targetFadeCurrentValue, 0.2f, 1f);
+                lineColors[colorIndex++] = new Color(150f, 150f, 150f, alpha * opacity);
+                lineVerticesTransparent[transparentVertexIndex++] = Vector3.Lerp(from, to, fraction);
+                lineVerticesTransparent[transparentVertexIndex++] = Vector3.Lerp(from, to, fraction + 1f / (float)vertexCount);
             }
         }
         if (this.m_warningLine == null)
@@ -393,36 +391,36 @@ internal class Turret : Unit
         this.m_warningLine.Draw3DFlat(to.y);
         if (this.m_warningLineTransparent == null)
         {
-            this.m_warningLineTransparent = new VectorLine("WhiteTransparentDashedLine", lineVerticesTransparent, color2, this.LineVectorMaterial, 0.5f, LineType.Discrete);
+            this.m_warningLineTransparent = new VectorLine("WhiteTransparentDashedLine", lineVerticesTransparent, transparentColor, this.LineVectorMaterial, 0.5f, LineType.Discrete);
         }
         else
         {
             this.m_warningLineTransparent.UpdateMesh(lineVerticesTransparent);
-            this.m_warningLineTransparent.SetColor(color2);
+            this.m_warningLineTransparent.SetColor(transparentColor);
         }
         this.m_warningLineTransparent.Draw3DFlat(to.y);
     }
 
     private void UpdateLineColor()
     {
-        int num = 30;
+        int vertexCount = 30;
         Color white = new Color(150f, 150f, 150f, 0.1f * (1f - this._targetFadeCurrentValue));
-        Color[] array = new Color[num / 2];
-        int num2 = 0;
-        float num3 = 1f;
-        for (float num4 = 0f; num4 < 1f; num4 += 2f / (float)num)
+        Color[] colors = new Color[vertexCount / 2];
+        int colorIndex = 0;
+        float alpha = 1f;
+        for (float fraction = 0f; fraction < 1f; fraction += 2f / (float)vertexCount)
         {
-            if (num4 < 1f && num4 > 0f)
+            if (fraction < 1f && fraction > 0f)
             {
-                float b = Mathf.Clamp(1f - this._targetFadeCurrentValue, 0.2f, 1f);
-                array[num2++] = new Color(150f, 150f, 150f, num3 * b);
+                float opacity = Mathf.Clamp(1f - this._targetFadeCurrentValue, 0.2f, 1f);
+                colors[colorIndex++] = new Color(150f, 150f, 150f, alpha * opacity);
             }
         }
         if (this.m_warningLine == null)
         {
             return;
         }
-        this.m_warningLine.SetColors(array);
+        this.m_warningLine.SetColors(colors);
         if (this.m_warningLineTransparent == null)
         {
             return;
@@ -447,33 +445,32 @@ internal class Turret : Unit
         {
             return;
         }
-        Vector3? vector = this.m_lastTargetPosition;
-        if (!vector.HasValue)
+        if (!this.m_lastTargetPosition.HasValue)
         {
             return;
         }
-        Vector3 vector2 = this.m_lastTargetPosition.Value - this.Position;
-        Transform transform = this.GameObject.transform.FindChild("Base_");
-        Transform transform2 = this.GameObject.transform.FindChild("Tourelle_");
-        float num = GenericTool.AngleSigned(transform2.rotation * Vector3.forward, vector2, Vector3.up);
-        bool flag = false;
-        if (num > 2f)
+        Vector3 toTarget = this.m_lastTargetPosition.Value - this.Position;
+        Transform baseTransform = this.GameObject.transform.FindChild("Base_");
+        Transform turretTransform = this.GameObject.transform.FindChild("Tourelle_");
+        float angleToTarget = GenericTool.AngleSigned(turretTransform.rotation * Vector3.forward, toTarget, Vector3.up);
+        bool rotated = false;
+        if (angleToTarget > 2f)
         {
-            transform2.RotateAround(transform.position, Vector3.up, this.MTurret.MaxRotationSpeed * 100f * Time.deltaTime);
-            flag = true;
+            turretTransform.RotateAround(baseTransform.position, Vector3.up, this.MTurret.MaxRotationSpeed * 100f * Time.deltaTime);
+            rotated = true;
         }
-        else if (num < -2f)
+        else if (angleToTarget < -2f)
         {
-            transform2.RotateAround(transform.position, Vector3.up, (0f - this.MTurret.MaxRotationSpeed) * 100f * Time.deltaTime);
-            flag = true;
+            turretTransform.RotateAround(baseTransform.position, Vector3.up, (0f - this.MTurret.MaxRotationSpeed) * 100f * Time.deltaTime);
+            rotated = true;
         }
-        if (flag && this.MTurret.Cog != null)
+        if (rotated && this.MTurret.Cog != null)
         {
-            this.MTurret.Cog.eulerAngles = new Vector3(0f, this.MTurret.Cog.eulerAngles.y - Mathf.Sign(num) * 180f * Time.deltaTime, 0f);
+            this.MTurret.Cog.eulerAngles = new Vector3(0f, this.MTurret.Cog.eulerAngles.y - Mathf.Sign(angleToTarget) * 180f * Time.deltaTime, 0f);
         }
-        if (flag && this.MTurret.Cog2 != null)
+        if (rotated && this.MTurret.Cog2 != null)
         {
-            this.MTurret.Cog2.eulerAngles = new Vector3(0f, this.MTurret.Cog2.eulerAngles.y + Mathf.Sign(num) * 180f * Time.deltaTime, 0f);
+            this.MTurret.Cog2.eulerAngles = new Vector3(0f, this.MTurret.Cog2.eulerAngles.y + Mathf.Sign(angleToTarget) * 180f * Time.deltaTime, 0f);
         }
     }
 
@@ -527,20 +524,20 @@ internal class Turret : Unit
         {
             return;
         }
-        Vector3 vector = this.WarningObject.transform.position - this.Position;
-        vector.y = 0f;
-        float num = vector.magnitude;
-        vector.Normalize();
-        this.m_shellPathInfos.PositionStart = this.Position + vector * 2f + new Vector3(0f, 3f, 0f);
-        this.m_shellPathInfos.AnchorStart = this.m_shellPathInfos.PositionStart + vector * 5f + new Vector3(0f, 2f, 0f);
+        Vector3 direction = this.WarningObject.transform.position - this.Position;
+        direction.y = 0f;
+        float distance = direction.magnitude;
+        direction.Normalize();
+        this.m_shellPathInfos.PositionStart = this.Position + direction * 2f + new Vector3(0f, 3f, 0f);
+        this.m_shellPathInfos.AnchorStart = this.m_shellPathInfos.PositionStart + direction * 5f + new Vector3(0f, 2f, 0f);
         this.m_shellPathInfos.PositionEnd = this.WarningObject.transform.position;
-        this.m_shellPathInfos.AnchorEnd = this.m_shellPathInfos.PositionEnd - vector + new Vector3(0f, 8f, 0f);
+        this.m_shellPathInfos.AnchorEnd = this.m_shellPathInfos.PositionEnd - direction + new Vector3(0f, 8f, 0f);
         for (int i = 2; (float)i < 18f; i++)
         {
             Vector3 bezierPoint3D = VectorLine.GetBezierPoint3D(ref this.m_shellPathInfos.PositionStart, ref this.m_shellPathInfos.AnchorStart, ref this.m_shellPathInfos.PositionEnd, ref this.m_shellPathInfos.AnchorEnd, (float)i / 18f);
             GameObjectExtension.Instantiate("Feedbacks/ShootLine", bezierPoint3D, Quaternion.identity);
         }
-        int num2 = (int)num;
+        int num2 = (int)distance;
         this.ThrowBullet();
     }
 
@@ -551,29 +548,28 @@ internal class Turret : Unit
 
     private void ThrowBullet()
     {
-        Vector3? vector = this.m_lastTargetPosition;
-        if (!vector.HasValue)
+        if (!this.m_lastTargetPosition.HasValue)
         {
             return;
         }
-        Vector3 vector2 = this.WarningObject.transform.position - this.Position;
-        vector2.y = 0f;
-        float magnitude = vector2.magnitude;
-        vector2.Normalize();
+        Vector3 direction = this.WarningObject.transform.position - this.Position;
+        direction.y = 0f;
+        float magnitude = direction.magnitude;
+        direction.Normalize();
         Vector3 position = this.Position;
         position.y = 1f;
-        GameObject gameObject = PoolManager.Spawn(Resources.Load("Soldiers/Shell1") as GameObject);
-        gameObject.transform.position = position + new Vector3(0f, 0.1f, 0f);
-        gameObject.SetActive(true);
-        gameObject.GetComponentInChildren<Renderer>().enabled = true;
-        gameObject.GetComponent<Shell>().Target = this.m_lastTargetPosition.Value;
-        gameObject.GetComponent<Shell>().Damage = this.TeamInformation.ShootDamage;
-        gameObject.GetComponent<Shell>().AreaDamage = this.TeamInformation.ShootAreaDamage;
+        GameObject shellObject = PoolManager.Spawn(Resources.Load("Soldiers/Shell1") as GameObject);
+        shellObject.transform.position = position + new Vector3(0f, 0.1f, 0f);
+        shellObject.SetActive(true);
+        shellObject.GetComponentInChildren<Renderer>().enabled = true;
+        shellObject.GetComponent<Shell>().Target = this.m_lastTargetPosition.Value;
+        shellObject.GetComponent<Shell>().Damage = this.TeamInformation.ShootDamage;
+        shellObject.GetComponent<Shell>().AreaDamage = this.TeamInformation.ShootAreaDamage;
         float speed = 45f;
-        gameObject.GetComponent<Shell>().PathInfos = this.m_shellPathInfos;
-        gameObject.GetComponent<Shell>().LifeTime = magnitude / speed;
-        gameObject.GetComponent<Shell>().Initialize();
-        gameObject.AddComponent<MacroItemInformation>().MacroTileIndex = this.Squad.MacroItemInformations.MacroTileIndex;
+        shellObject.GetComponent<Shell>().PathInfos = this.m_shellPathInfos;
+        shellObject.GetComponent<Shell>().LifeTime = magnitude / speed;
+        shellObject.GetComponent<Shell>().Initialize();
+        shellObject.AddComponent<MacroItemInformation>().MacroTileIndex = this.Squad.MacroItemInformations.MacroTileIndex;
         this.Target = null;
         this.ShootTimer = this.TeamInformation.ShootRate;
     }
@@ -599,9 +595,9 @@ internal class Turret : Unit
             this.m_unitsToShoot.AddRange(squadsInRange[i].Units);
         }
         this.Target = null;
-        Vector3 zero = Vector3.zero;
-        Vector3 zero2 = Vector3.zero;
-        float num = 3.40282347E+38f;
+        Vector3 closestOffset = Vector3.zero;
+        Vector3 offset = Vector3.zero;
+        float closestSqrDistance = 3.40282347E+38f;
         for (int j = 0; j < this.m_unitsToShoot.Count; j++)
         {
             Unit unit = this.m_unitsToShoot[j];
@@ -609,21 +605,21 @@ internal class Turret : Unit
             {
                 continue;
             }
-            zero2 = unit.Position - this.Position;
-            zero2.y = 0f;
-            float sqrMagnitude = zero2.sqrMagnitude;
-            if (sqrMagnitude < this.TeamInformation.ShootRange * this.TeamInformation.ShootRange && sqrMagnitude < num)
+            offset = unit.Position - this.Position;
+            offset.y = 0f;
+            float sqrMagnitude = offset.sqrMagnitude;
+            if (sqrMagnitude < this.TeamInformation.ShootRange * this.TeamInformation.ShootRange && sqrMagnitude < closestSqrDistance)
             {
-                num = sqrMagnitude;
-                zero = zero2;
+                closestSqrDistance = sqrMagnitude;
+                closestOffset = offset;
                 this.Target = unit;
             }
         }
         this.TimeNextTargetCheck = Time.time + 0.1f;
         if (this.Target != null)
         {
-            Ray ray = new Ray(this.Position, zero);
-            if (Physics.Raycast(ray, Mathf.Sqrt(num), 1 << LayerMask.NameToLayer("Not Walkable")))
+            Ray ray = new Ray(this.Position, closestOffset);
+            if (Physics.Raycast(ray, Mathf.Sqrt(closestSqrDistance), 1 << LayerMask.NameToLayer("Not Walkable")))
             {
                 this.Target = null;
                 this.TimeNextTargetCheck = Time.time + 0.3f;

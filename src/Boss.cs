@@ -146,8 +146,8 @@ public class Boss : Unit
 
                 if (m_waypoints != null && m_currentWaypoint < m_waypoints.Length)
                 {
-                    Vector3 vector = m_waypoints[m_currentWaypoint];
-                    Vector3 forward = vector - Position;
+                    Vector3 waypoint = m_waypoints[m_currentWaypoint];
+                    Vector3 forward = waypoint - Position;
                     forward.y = 0;
 
                     if (Mathf.Abs(m_bossMonoBehavior.Turret.transform.localRotation.eulerAngles.y) > 5)
@@ -170,9 +170,9 @@ public class Boss : Unit
                         {
                             UpdateMovingAnimation();
 
-                            Vector3 vector2 = m_waypoints[m_currentWaypoint];
-                            Vector3 forward2 = vector2 - Position;
-                            forward2.y = 0;
+                            Vector3 waypoint = m_waypoints[m_currentWaypoint];
+                            Vector3 toWaypoint = waypoint - Position;
+                            toWaypoint.y = 0;
 
                             if (Mathf.Abs(m_bossMonoBehavior.Turret.transform.localRotation.eulerAngles.y) > 5)
                             {
@@ -181,17 +181,17 @@ public class Boss : Unit
                                     Time.deltaTime*m_bossMonoBehavior.RotationSpeed);
                             }
 
-                            float angle = GenericTool.AngleSigned(forward2,
+                            float angle = GenericTool.AngleSigned(toWaypoint,
                                 GameObject.transform.rotation*Vector3.forward, Vector3.up);
                             if (Mathf.Abs(angle) > 5)
                             {
                                 GameObject.transform.rotation = Quaternion.RotateTowards(
-                                    GameObject.transform.rotation, Quaternion.LookRotation(forward2),
+                                    GameObject.transform.rotation, Quaternion.LookRotation(toWaypoint),
                                     Time.deltaTime*m_bossMonoBehavior.RotationSpeed);
                             }
                             else
                             {
-                                float magnitude = forward2.magnitude;
+                                float magnitude = toWaypoint.magnitude;
 
                                 if (magnitude < 5f && !m_isSlowing)
                                 {
@@ -206,23 +206,23 @@ public class Boss : Unit
                                     m_isSlowing = true;
                                 }
 
-                                float num3 = Mathf.Max(m_bossMonoBehavior.SpeedSlow,
+                                float speed = Mathf.Max(m_bossMonoBehavior.SpeedSlow,
                                     Mathf.Min(TeamInformation.SoldierSpeed, magnitude*2));
                                 if (m_currentWaypoint != m_waypoints.Length - 1)
                                 {
-                                    num3 = TeamInformation.SoldierSpeed;
+                                    speed = TeamInformation.SoldierSpeed;
                                 }
 
-                                float num4 = num3*Time.deltaTime;
+                                float step = speed*Time.deltaTime;
 
-                                if (GenericTool.GetDistanceWithoutYSq(vector2, Position) > num4*num4)
+                                if (GenericTool.GetDistanceWithoutYSq(waypoint, Position) > step*step)
                                 {
-                                    float num5 = num4/magnitude;
-                                    Position = new Vector3(Position.x + (num5*forward2.x), 0f, Position.z + (num5*forward2.z));
+                                    float stepRatio = step/magnitude;
+                                    Position = new Vector3(Position.x + (stepRatio*toWaypoint.x), 0f, Position.z + (stepRatio*toWaypoint.z));
                                 }
                                 else
                                 {
-                                    Position = new Vector3(vector2.x, 0f, vector2.z);
+                                    Position = new Vector3(waypoint.x, 0f, waypoint.z);
                                     m_currentWaypoint++;
                                     if (m_currentWaypoint >= m_waypoints.Length)
                                     {
@@ -256,8 +256,8 @@ public class Boss : Unit
 
         if (m_animationState == AnimationState.Dead || m_animationState == AnimationState.Death) return;
 
-        Vector3 vector = m_waypoints[m_currentWaypoint];
-        Vector3 dir = vector - Position;
+        Vector3 waypoint = m_waypoints[m_currentWaypoint];
+        Vector3 dir = waypoint - Position;
         dir.y = 0;
 
         if (Mathf.Abs(m_bossMonoBehavior.Turret.transform.localRotation.eulerAngles.y) > 5)
@@ -301,18 +301,18 @@ public class Boss : Unit
 
         m_currentWaypoint = 0;
         m_path.ClearCorners();
-        bool flag;
+        bool pathFound;
         if (!BossGeneric.IsBossFighting)
         {
-            flag = NavMesh.CalculatePath(Position, destination, SoldiersManager.NavmeshPassableMask, m_path.NavPath);
+            pathFound = NavMesh.CalculatePath(Position, destination, SoldiersManager.NavmeshPassableMask, m_path.NavPath);
         }
         else
         {
-            flag = true;
+            pathFound = true;
             m_path = new NavMeshPathWrapper(new Vector3[] {Position, destination}, NavMeshPathStatus.PathComplete);
         }
 
-        if (flag)
+        if (pathFound)
         {
             if (m_path.corners.Length >= 2)
             {
@@ -323,7 +323,7 @@ public class Boss : Unit
             else
             {
                 m_waypoints = null;
-                flag = false;
+                pathFound = false;
             }
         }
         else
@@ -335,7 +335,7 @@ public class Boss : Unit
         m_animationState = AnimationState.PrepareMoving;
         m_isSlowing = false;
 
-        return flag;
+        return pathFound;
     }
 
     public override void FindTarget(List<Squad> squadsInRange)

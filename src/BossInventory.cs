@@ -121,13 +121,13 @@ public class BossInventory : MonoBehaviour
         int i = 0;
         foreach (ModuleInfo info in infos)
         {
-            GameObject obj = Instantiate(ModuleSelectorPrefab) as GameObject;
-            obj.transform.parent = InventoryGrid.transform;
-            obj.transform.localPosition = new Vector3(i * 64, 0, 0);
-            obj.transform.localScale = Vector3.one;
+            GameObject selectorObject = Instantiate(ModuleSelectorPrefab) as GameObject;
+            selectorObject.transform.parent = InventoryGrid.transform;
+            selectorObject.transform.localPosition = new Vector3(i * 64, 0, 0);
+            selectorObject.transform.localScale = Vector3.one;
 
-            obj.GetComponent<ModuleSelector>().Initialise(info, m_collectionData.GetUpgrades(info.ID));
-            modules.Add(obj);
+            selectorObject.GetComponent<ModuleSelector>().Initialise(info, m_collectionData.GetUpgrades(info.ID));
+            modules.Add(selectorObject);
             ++i;
         }
         return modules;

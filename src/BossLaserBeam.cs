@@ -107,8 +107,8 @@ public class BossLaserBeam : MonoBehaviour
 
     private void CreateLines()
     {
-        Vector3[] temp = new Vector3[] { TowerPosition + new Vector3(0f, 5f, 0f), transform.position };
-        CreateLine(TowerPosition + new Vector3(0f, 5f, 0f), transform.position, temp);
+        Vector3[] linePoints = new Vector3[] { TowerPosition + new Vector3(0f, 5f, 0f), transform.position };
+        CreateLine(TowerPosition + new Vector3(0f, 5f, 0f), transform.position, linePoints);
     }
 
     void LateUpdate()
@@ -123,8 +123,8 @@ public class BossLaserBeam : MonoBehaviour
         m_line.active = true;
         m_lineShadow.active = true;
 
-        Vector3[] temp = new Vector3[] { TowerPosition + new Vector3(0f, 5f+2.5f*LazerIndex, 0f), transform.position };
-        CreateLine(temp[0], temp[1], temp);
+        Vector3[] linePoints = new Vector3[] { TowerPosition + new Vector3(0f, 5f+2.5f*LazerIndex, 0f), transform.position };
+        CreateLine(linePoints[0], linePoints[1], linePoints);
         
          m_line.Draw3DFlat(heights);
          m_lineShadow.Draw3DFlat(0.3f);
@@ -133,7 +133,7 @@ public class BossLaserBeam : MonoBehaviour
             InternalKill();
     }
 
-    private void CreateLine(Vector3 newpos, Vector3 end,Vector3[]vec)
+    private void CreateLine(Vector3 start, Vector3 end,Vector3[]linePoints)
     {
         if (LaserMaxRange == 0)
             return;
@@ -146,36 +146,36 @@ public class BossLaserBeam : MonoBehaviour
 
             Color[] colors = new Color[nbElements-1];
 
-            Vector3 direction = (end-newpos).normalized;
+            Vector3 direction = (end-start).normalized;
             for (int id = 0; id < nbElements; id++)
             {
                 if (id < 1f && id > 0f)
                 {
                     heights[id] = (0.3f);
-                    positions[id] = (newpos + (direction *id)* squareSize);
+                    positions[id] = (start + (direction *id)* squareSize);
                 }
             }
 
 
             m_line = new VectorLine("DashedWhiteLine", positions, colors, aim_Mat, 2f, LineType.Continuous);
             m_lineShadow = new VectorLine("DashedWhiteLine", positions, colors, aim_Mat_Shadow, 0.5f, LineType.Continuous);
-            UpdateLine(newpos,end);
+            UpdateLine(start,end);
         }
         else
         {
-            UpdateLine(newpos, end);
+            UpdateLine(start, end);
         }
 
     }
 
-    void UpdateLine(Vector3 newpos,Vector3 end)
+    void UpdateLine(Vector3 start,Vector3 end)
     {
         m_refreshLineTimer -= Time.deltaTime;
         heights = new float[m_line.points3.Length];
 
-        Vector3 realPos = newpos;
-        Vector3 direction = (end - newpos).normalized;
-        Vector3 realEnd = direction * LaserMaxRange + newpos;
+        Vector3 realPos = start;
+        Vector3 direction = (end - start).normalized;
+        Vector3 realEnd = direction * LaserMaxRange + start;
         
         Color[] colors = new Color[m_line.points3.Length - 1];
         Color[] lineShadowColors = new Color[m_line.points3.Length - 1];
@@ -189,10 +189,10 @@ public class BossLaserBeam : MonoBehaviour
             next = next % ((realPos - realEnd).magnitude / 2f- squareSize);
  
             heights[id] = (m_line.points3[id].y);
-            m_line.points3[id] = newpos+(realEnd - newpos).normalized *next * squareSize  ;
+            m_line.points3[id] = start+(realEnd - start).normalized *next * squareSize  ;
 
-            float total = (newpos - end).magnitude;
-            float temp = total - (newpos - m_line.points3[id]).magnitude;
+            float total = (start - end).magnitude;
+            float distanceToEnd = total - (start - m_line.points3[id]).magnitude;
            
             if (id < colors.Length)
             {
@@ -203,15 +203,15 @@ public class BossLaserBeam : MonoBehaviour
             if (heights[id] < 0 && m_state != LaserState.COOLDOWN)
                 PlayFX(true);
             heights[id] = (m_line.points3[id].y);
-            if (temp < squareSize || next<0 || m_curentTimer==0)
+            if (distanceToEnd < squareSize || next<0 || m_curentTimer==0)
                 continue;
             
-            float tempC = m_state == LaserState.COOLDOWN || m_targetPosition == Vector3.zero || m_killing || m_killed ? 0 : 1;
+            float alpha = m_state == LaserState.COOLDOWN || m_targetPosition == Vector3.zero || m_killing || m_killed ? 0 : 1;
             if (id < colors.Length)
             {
                colors[id] = Color.white;
-               colors[id].a = tempC;
-                lineShadowColors[id] = new Color(0, 0, 0, tempC/4);
+               colors[id].a = alpha;
+                lineShadowColors[id] = new Color(0, 0, 0, alpha/4);
             }
         }
         m_line.SetColors(colors);
@@ -244,8 +244,8 @@ public class BossLaserBeam : MonoBehaviour
         {
             if (m_groundLine == null)
             {
-                var obj = Instantiate(GroundLinePrefab) as GameObject;
-                m_groundLine = obj.GetComponent<BossLaserGroundLines>();
+                var groundLineObject = Instantiate(GroundLinePrefab) as GameObject;
+                m_groundLine = groundLineObject.GetComponent<BossLaserGroundLines>();
             }
             else
                 m_groundLine.AddPoint(transform.position);
@@ -550,9 +550,9 @@ public class BossLaserBeam : MonoBehaviour
     {
         aim += new Vector3(0.22f, 0f, 0.25f);
         Vector3 dir = aim - transform.position;
-        Vector3 aim2 = aim - TowerPosition;
-        aim2.y = 0f;
-        aim2.Normalize();
+        Vector3 aimDirection = aim - TowerPosition;
+        aimDirection.y = 0f;
+        aimDirection.Normalize();
 
         float dist = dir.magnitude;
         if (dist != 0f)
@@ -561,14 +561,14 @@ public class BossLaserBeam : MonoBehaviour
         if (m_targetPosition == Vector3.zero)
         {
             m_initialDistance = (aim - TowerPosition).magnitude + 30f;
-            m_targetPosition = TowerPosition + m_initialDistance * aim2;
-            m_targetPosition -= 0f * new Vector3(aim2.z, 0f, -aim2.x);
+            m_targetPosition = TowerPosition + m_initialDistance * aimDirection;
+            m_targetPosition -= 0f * new Vector3(aimDirection.z, 0f, -aimDirection.x);
 
 
 
             m_targetPosition.y = 0f;
 
-            transform.position = (m_targetPosition + 30f * new Vector3(aim2.z, 0f, -aim2.x));
+            transform.position = (m_targetPosition + 30f * new Vector3(aimDirection.z, 0f, -aimDirection.x));
 
 
             m_curentTimer = 0f;
@@ -580,9 +580,9 @@ public class BossLaserBeam : MonoBehaviour
             transform.position = Vector3.Lerp(transform.position, m_targetPosition, .2f);
         else
         {
-            Vector3 destination = TowerPosition + m_initialDistance * aim2;
+            Vector3 destination = TowerPosition + m_initialDistance * aimDirection;
             destination.y = 0f;
-            destination += 15f * Mathf.Sign(sinus) * new Vector3(aim2.z, 0f, -aim2.x);
+            destination += 15f * Mathf.Sign(sinus) * new Vector3(aimDirection.z, 0f, -aimDirection.x);
             m_targetPosition = destination;
 
             m_initialDistance -= LaserToTargetSpeed * Time.deltaTime;
@@ -596,10 +596,10 @@ public class BossLaserBeam : MonoBehaviour
         if (m_line != null)
             return;
 
-        Vector3 res = Camera.main.WorldToViewportPoint(transform.position);
+        Vector3 viewportPoint = Camera.main.WorldToViewportPoint(transform.position);
 
 
-        if (res.x > -0.1f && res.x < 1.1f && res.y < 1.1f && res.y > -0.1f)
+        if (viewportPoint.x > -0.1f && viewportPoint.x < 1.1f && viewportPoint.y < 1.1f && viewportPoint.y > -0.1f)
             CreateLines();
 
     }

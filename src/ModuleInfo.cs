@@ -62,7 +62,7 @@ public class EquipedModuleInfo
 
     public void AddUpgrade(int upgradeIndex)
     {
-        bool[] array = Info.GetUpgradeArray();
+        bool[] upgrades = Info.GetUpgradeArray();
 
         if (Info.UpgradeField < 0)
         {
@@ -73,7 +73,7 @@ public class EquipedModuleInfo
         {
             Info.UpgradeField = 0;
         }
-        else if (!array[upgradeIndex - 1])
+        else if (!upgrades[upgradeIndex - 1])
         {
             Info.UpgradeField += (int)Mathf.Pow(2, upgradeIndex - 1);
         }

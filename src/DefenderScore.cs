@@ -100,16 +100,16 @@ public class DefenderScore
 
                     int pieceStolen = 0;
                     GameHistory history = GetHistoryFromDescription(tmpInfo.GameDescriptions);
-                    foreach (GameAction ga in history.Actions)
+                    foreach (GameAction action in history.Actions)
                     {
-                        if (ga.ActionType == GameAction.GameActionType.PiecesCollected)
+                        if (action.ActionType == GameAction.GameActionType.PiecesCollected)
                         {
                             SuccesManager.Instance.AddVarData("AD018", 1, true);
                             pieceStolen++;
                             PiecesStolen = true;
                         }
 
-                        if (tmpInfo.DefenderVictory && ga.ActionType == GameAction.GameActionType.StartBossFight)
+                        if (tmpInfo.DefenderVictory && action.ActionType == GameAction.GameActionType.StartBossFight)
                         {
                             SuccesManager.Instance.AddVarData("AD021", 1, true);
                         }
@@ -128,10 +128,10 @@ public class DefenderScore
             }
 
 
-            foreach (string str in destructions)
+            foreach (string destruction in destructions)
             {
-                if (str == "No_Destruction" || str == null) continue;
-                string[] values = str.Split(' ');
+                if (destruction == "No_Destruction" || destruction == null) continue;
+                string[] values = destruction.Split(' ');
                 int j = 0;
                 if (String.IsNullOrEmpty(values[j]) || values[j] == "null") continue;
                 int areaID = Int32.Parse(values[j++]);
@@ -206,7 +206,7 @@ public class DefenderScore
                 debriefItem.RevengeButton.SetActive(true);
                 debriefItem.RevengeButton.GetComponent<ButtonRevenge>().PlayerName = gamePlayedInfo.Attacker;
                 debriefItem.RevengeButton.GetComponent<ButtonRevenge>().PlayerID = gamePlayedInfo.AttackerID;
-                debriefItem.RevengeButton.GetComponent<ButtonRevenge>().PlayerVersion = (string)gamePlayedInfo.Version;
+                debriefItem.RevengeButton.GetComponent<ButtonRevenge>().PlayerVersion = gamePlayedInfo.Version;
             }
            
             TimeSpan sinceDate = DateTime.Now - gamePlayedInfo.Date;
@@ -377,7 +377,7 @@ public class DefenderScore
         }
     }
 
-    void CreatePastille(JSONArray array)
+    void CreatePastille(JSONArray usersListData)
     {
         //instanciate pastille option if not exist
         GameObject newItemPastille = GameObject.Find("newDebriefPastille");
@@ -402,7 +402,7 @@ public class DefenderScore
 
         if (newItemPastille != null)
         {
-            newItemPastille.SetActive((array.Count > 0 && boutonNew));
+            newItemPastille.SetActive((usersListData.Count > 0 && boutonNew));
         }  
     }
 
@@ -421,11 +421,11 @@ public class DefenderScore
         int nbTrap = mapDescriptionReceived.GetCountItemsCategory(SalesGroups.TRAPS, mapReceived);
         int nbTrapDestroyed = 0;
 
-        foreach (GameAction ga1 in history.Actions)
+        foreach (GameAction action in history.Actions)
         {
-            if (ga1.ActionType == GameAction.GameActionType.DestroyLandItem)
+            if (action.ActionType == GameAction.GameActionType.DestroyLandItem)
             {
-                nbTrapDestroyed += ga1.Value;
+                nbTrapDestroyed += action.Value;
             }
         }
 

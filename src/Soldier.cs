@@ -107,7 +107,7 @@ public class Soldier : Unit
         m_yDefaultSpriteSize = UnitSizeY;
         m_lastAngle = float.MaxValue;
 
-        m_randomMoveOffset = Random.Range(0, (float)Mathf.PI * 2);
+        m_randomMoveOffset = Random.Range(0, Mathf.PI * 2);
 
         UnitAnimationSpawn animSpawn = new UnitAnimationSpawn("spawn", 0.1f, 6);
         animSpawn.WaitOffset = 0.3f;
@@ -427,23 +427,23 @@ public class Soldier : Unit
         Vector3 direction = currentTarget - Position;
         direction.y = 0;
         direction.Normalize();
-        RaycastHit infos;
+        RaycastHit hit;
         int layer = 1 << LayerMask.NameToLayer("Avoid");
-        Ray cur = new Ray(Position, direction);
-        if (Physics.Raycast(cur, out infos, 10, layer))
+        Ray ray = new Ray(Position, direction);
+        if (Physics.Raycast(ray, out hit, 10, layer))
         {
             Debug.DrawLine(Position, Position + direction * 10, Color.red, 0.5f);
-            CapsuleCollider capsule = infos.collider as CapsuleCollider;
+            CapsuleCollider capsule = hit.collider as CapsuleCollider;
             var wayPoints = new List<Vector3>(m_waypoints);
-            wayPoints.Insert(m_currentWaypoint, infos.point + new Vector3(-direction.z, 0, direction.x) * capsule.radius * 3);
-            wayPoints.Insert(m_currentWaypoint + 1, infos.point + direction * capsule.radius * 3);
+            wayPoints.Insert(m_currentWaypoint, hit.point + new Vector3(-direction.z, 0, direction.x) * capsule.radius * 3);
+            wayPoints.Insert(m_currentWaypoint + 1, hit.point + direction * capsule.radius * 3);
             Debug.DrawLine(Position, wayPoints[m_currentWaypoint], Color.green, 0.5f);
             Debug.DrawLine(wayPoints[m_currentWaypoint], wayPoints[m_currentWaypoint+1], Color.green, 0.5f);
             m_waypoints = wayPoints.ToArray();
-            float dist = Vector3.Distance(Position, wayPoints[m_currentWaypoint]) + Vector3.Distance(wayPoints[m_currentWaypoint], wayPoints[m_currentWaypoint + 1]);
-            float dist2 = Vector3.Distance(Position, wayPoints[m_currentWaypoint + 1]);
+            float detourDistance = Vector3.Distance(Position, wayPoints[m_currentWaypoint]) + Vector3.Distance(wayPoints[m_currentWaypoint], wayPoints[m_currentWaypoint + 1]);
+            float directDistance = Vector3.Distance(Position, wayPoints[m_currentWaypoint + 1]);
             m_boostIndex = 2;
-            m_speedBoost = dist / dist2;
+            m_speedBoost = detourDistance / directDistance;
         }
     }
 
@@ -452,10 +452,10 @@ public class Soldier : Unit
         if (this.Sprite != null && this.Sprite.hidden)
             return;
 
-        float axeX = Squad.LastDestination.x - Squad.LastDestination.z;
-        float axeXX = Squad.CenterOfMass.x - Squad.CenterOfMass.z;
+        float destinationAxeX = Squad.LastDestination.x - Squad.LastDestination.z;
+        float centerOfMassAxeX = Squad.CenterOfMass.x - Squad.CenterOfMass.z;
 
-        if (axeX - axeXX > 0.1f)
+        if (destinationAxeX - centerOfMassAxeX > 0.1f)
         {
             if (m_tweenScale.enabled == false)
             {
@@ -556,12 +556,12 @@ public class Soldier : Unit
         if (s_path.status != NavMeshPathStatus.PathComplete)
         {
             Debug.DrawRay(Position, Vector3.up, Color.red, 3);
-            RaycastHit infos;
+            RaycastHit hit;
             Vector3 diff = destination - Position;
-            Ray cur = new Ray(Position + new Vector3(0, 1, 0), diff);
-            if (Physics.Raycast(cur, out infos, diff.magnitude, 1 << LayerMask.NameToLayer("Not Walkable")))
+            Ray ray = new Ray(Position + new Vector3(0, 1, 0), diff);
+            if (Physics.Raycast(ray, out hit, diff.magnitude, 1 << LayerMask.NameToLayer("Not Walkable")))
             {
-                diff = infos.point - Position;
+                diff = hit.point - Position;
                 var wallHitDist = diff.magnitude;
                 diff /= wallHitDist;
                 wallHitDist = System.Math.Max(0f, wallHitDist - 2f);
@@ -785,23 +785,23 @@ public class Soldier : Unit
                 if (!string.IsNullOrEmpty(TextureOverride))
                 {
                     CurrentTextureName = TextureOverride;
-                    bool IsMirror1 = IsMirror(ref infos);
+                    bool mirrored = IsMirror(ref infos);
                     CurrentTextureName = CurrentTextureName + "_000" + s_textureDirections[infos.Direction];
                     if (this.Sprite != null)
                     {
-                        SpriteElement se = SpriteManager.Instance.GetSpriteBatchInfos("Soldiers").GetElement(CurrentTextureName);
-                        if (se != null)
+                        SpriteElement spriteElement = SpriteManager.Instance.GetSpriteBatchInfos("Soldiers").GetElement(CurrentTextureName);
+                        if (spriteElement != null)
                         {
-                            Rect uvs = se.UVs;
+                            Rect uvs = spriteElement.UVs;
 
-                            if (IsMirror1)
+                            if (mirrored)
                             {
                                 float min = uvs.xMin;
                                 uvs.xMin = uvs.xMax;
                                 uvs.xMax = min;
                             }
 
-                            Sprite.SetUV(se, uvs);
+                            Sprite.SetUV(spriteElement, uvs);
                         }
                     }
                     return;
@@ -904,9 +904,9 @@ public class Soldier : Unit
 
             if (ExplodeOnKill == true)
             {
-                var go = PoolManager.Spawn("Dead", Position + new Vector3(0, 3.6f, 0) + DrawingOffset, Quaternion.Euler(30f, 45f, 0f));
+                var deadSplashObject = PoolManager.Spawn("Dead", Position + new Vector3(0, 3.6f, 0) + DrawingOffset, Quaternion.Euler(30f, 45f, 0f));
 
-                DeadSplash deadSplash = go.GetComponent<DeadSplash>();
+                DeadSplash deadSplash = deadSplashObject.GetComponent<DeadSplash>();
                 deadSplash.Initialize(GameTools.PlayerColor, 1f);
             }
             else
@@ -947,8 +947,8 @@ public class Soldier : Unit
                     diffLeader.y = 0;
                     if (diffLeader.sqrMagnitude < diffTargetLeader.sqrMagnitude)
                     {
-                        Ray cur = new Ray(Position, diffLeader);
-                        if (!Physics.Raycast(cur, Mathf.Sqrt(diffLeader.sqrMagnitude), 1 << LayerMask.NameToLayer("Not Walkable")))
+                        Ray ray = new Ray(Position, diffLeader);
+                        if (!Physics.Raycast(ray, Mathf.Sqrt(diffLeader.sqrMagnitude), 1 << LayerMask.NameToLayer("Not Walkable")))
                         {
                             this.Target = this.Target.Squad.Leader;
                             isBehindLeader = true;
@@ -1015,8 +1015,8 @@ public class Soldier : Unit
 
             if (Target != null)
             {
-                Ray cur = new Ray(Position, targetDiff);
-                if (Physics.Raycast(cur, Mathf.Sqrt(bestSqrMagnitude), 1 << LayerMask.NameToLayer("Not Walkable")))
+                Ray ray = new Ray(Position, targetDiff);
+                if (Physics.Raycast(ray, Mathf.Sqrt(bestSqrMagnitude), 1 << LayerMask.NameToLayer("Not Walkable")))
                 {
                     Target = null;
                     TimeNextTargetCheck = Time.time + 0.3f;
@@ -1025,16 +1025,16 @@ public class Soldier : Unit
         }
     }
 
-    private Unit GetBestLeader(List<Unit> Leader)
+    private Unit GetBestLeader(List<Unit> leaders)
     {
         Vector3 diff;
         Vector3 targetDiff = Vector3.zero;
         float bestSqrMagnitude = float.MaxValue;
-        Unit leadRef = null;
+        Unit bestLeader = null;
 
-        for (int i = 0; i < Leader.Count; ++i)
+        for (int i = 0; i < leaders.Count; ++i)
         {
-            Unit curTarget = Leader[i];
+            Unit curTarget = leaders[i];
 
             if (curTarget == null)
                 continue;
@@ -1047,10 +1047,10 @@ public class Soldier : Unit
             {
                 bestSqrMagnitude = sqrMagnitude;
                 targetDiff = diff;
-                leadRef = curTarget;
+                bestLeader = curTarget;
             }
         }
-        return leadRef;
+        return bestLeader;
     }
 
     public override void Shoot()
@@ -1064,8 +1064,8 @@ public class Soldier : Unit
                 Target = null;
                 return;
             }
-            Ray cur = new Ray(Position, diff);
-            if (Physics.Raycast(cur, Mathf.Sqrt(diff.sqrMagnitude), 1 << LayerMask.NameToLayer("Not Walkable")))
+            Ray ray = new Ray(Position, diff);
+            if (Physics.Raycast(ray, Mathf.Sqrt(diff.sqrMagnitude), 1 << LayerMask.NameToLayer("Not Walkable")))
             {
                 Target = null;
                 return;

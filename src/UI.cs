@@ -269,11 +269,11 @@ public class UI : MonoBehaviour
 
 		if (Math.Abs(this.m_wantedCamSize - this.m_camSize) > 0.0001f)
 		{
-			float f = this.m_wantedCamSize - this.m_camSize;
-			float num = Mathf.Abs(f * Time.deltaTime);
-			if (num < Math.Abs(f))
+			float sizeDifference = this.m_wantedCamSize - this.m_camSize;
+			float sizeStep = Mathf.Abs(sizeDifference * Time.deltaTime);
+			if (sizeStep < Math.Abs(sizeDifference))
 			{
-				this.m_camSize += f * Time.deltaTime;
+				this.m_camSize += sizeDifference * Time.deltaTime;
 			}
 			else
 			{
@@ -293,42 +293,41 @@ public class UI : MonoBehaviour
 		{
 			return;
 		}
-		Vector3 vector = Camera.main.transform.position;
-		vector.y = 0f;
+		Vector3 targetPosition = Camera.main.transform.position;
+		targetPosition.y = 0f;
 		if (ClassicGameplay.Instance.State != 0)
 		{
-			bool flag = ClassicGameplay.Instance.State == ClassicGameplay.GameState.GameOver && GameHistoriesManager.Instance.ContainsCapturePointGameOver();
-			if (flag)
+			if (ClassicGameplay.Instance.State == ClassicGameplay.GameState.GameOver && GameHistoriesManager.Instance.ContainsCapturePointGameOver())
 			{
-				vector = this.CameraForcedPosition;
+				targetPosition = this.CameraForcedPosition;
 			}
 			else
 			{
 				Vector3 centerOfMass = this.m_squadsManager.CurrentSquad.CenterOfMass;
-				vector = this.m_squadsManager.CurrentSquad.ComputeCenterOfDestination();
-				float num = Vector3.Distance(centerOfMass, vector);
-				if (num > 30f)
+				targetPosition = this.m_squadsManager.CurrentSquad.ComputeCenterOfDestination();
+				float distanceToDestination = Vector3.Distance(centerOfMass, targetPosition);
+				if (distanceToDestination > 30f)
 				{
-					Vector3 normalized = (vector - centerOfMass).normalized;
-					vector = centerOfMass + normalized * 30f;
+					Vector3 normalized = (targetPosition - centerOfMass).normalized;
+					targetPosition = centerOfMass + normalized * 30f;
 				}
 			}
 		}
 		if (this.ForceCameraPosition)
 		{
-			vector = this.CameraForcedPosition;
+			targetPosition = this.CameraForcedPosition;
 		}
-		float num2;
-		Vector3 vector2 = Camera.main.transform.position - this.m_cameraOffset;
-		vector += this.CameraOffset;
-		Vector3 vector3 = vector - vector2;
-		vector3.y = 0f;
-		num2 = vector3.magnitude;
-		UnityEngine.Ray ray = new UnityEngine.Ray(vector2 - vector3.normalized, vector3);
-		RaycastHit[] array = Physics.SphereCastAll(ray, 0.2f, num2, this.m_cameraLayer);
-		if (array.Length > 0)
+		float distance;
+		Vector3 currentPosition = Camera.main.transform.position - this.m_cameraOffset;
+		targetPosition += this.CameraOffset;
+		Vector3 toTarget = targetPosition - currentPosition;
+		toTarget.y = 0f;
+		distance = toTarget.magnitude;
+		UnityEngine.Ray ray = new UnityEngine.Ray(currentPosition - toTarget.normalized, toTarget);
+		RaycastHit[] hits = Physics.SphereCastAll(ray, 0.2f, distance, this.m_cameraLayer);
+		if (hits.Length > 0)
 		{
-			RaycastHit closestHit = UI.GetClosestHit(array);
+			RaycastHit closestHit = UI.GetClosestHit(hits);
 			Vector3 point = closestHit.point + closestHit.normal * 0.2f;
 			CameraCollider cameraCollider = closestHit.transform.GetComponent<CameraCollider>();
 			if (cameraCollider != null && Vector3.Dot(cameraCollider.NormalDirection, closestHit.normal) < 0f)
@@ -337,48 +336,48 @@ public class UI : MonoBehaviour
 			}
 			else
 			{
-				num2 = Mathf.Abs(Vector3.Dot(closestHit.normal, vector - point));
-				vector += closestHit.normal * num2;
-				vector3 = vector - vector2;
-				vector3.y = 0f;
-				num2 = vector3.magnitude;
-				Vector3 normalized = vector3.normalized;
-				ray = new UnityEngine.Ray(vector2 - normalized, 2f * normalized);
-				array = Physics.SphereCastAll(ray, 0.2f, 2f, this.m_cameraLayer);
-				if (array.Length > 0)
+				distance = Mathf.Abs(Vector3.Dot(closestHit.normal, targetPosition - point));
+				targetPosition += closestHit.normal * distance;
+				toTarget = targetPosition - currentPosition;
+				toTarget.y = 0f;
+				distance = toTarget.magnitude;
+				Vector3 normalized = toTarget.normalized;
+				ray = new UnityEngine.Ray(currentPosition - normalized, 2f * normalized);
+				hits = Physics.SphereCastAll(ray, 0.2f, 2f, this.m_cameraLayer);
+				if (hits.Length > 0)
 				{
-					closestHit = UI.GetClosestHit(array);
-					vector = closestHit.point - vector3.normalized * 0.2f;
+					closestHit = UI.GetClosestHit(hits);
+					targetPosition = closestHit.point - toTarget.normalized * 0.2f;
 				}
-				vector3 = vector - vector2;
-				vector3.y = 0f;
-				num2 = vector3.magnitude;
-				ray = new UnityEngine.Ray(vector2 - vector3.normalized, vector3);
-				array = Physics.SphereCastAll(ray, 0.2f, num2, this.m_cameraLayer);
-				if (array.Length > 0)
+				toTarget = targetPosition - currentPosition;
+				toTarget.y = 0f;
+				distance = toTarget.magnitude;
+				ray = new UnityEngine.Ray(currentPosition - toTarget.normalized, toTarget);
+				hits = Physics.SphereCastAll(ray, 0.2f, distance, this.m_cameraLayer);
+				if (hits.Length > 0)
 				{
-					closestHit = UI.GetClosestHit(array);
-					vector = closestHit.point + closestHit.normal * 0.2f;
+					closestHit = UI.GetClosestHit(hits);
+					targetPosition = closestHit.point + closestHit.normal * 0.2f;
 				}
-				vector3 = vector - vector2;
-				vector3.y = 0f;
-				num2 = vector3.magnitude;
-				ray = new UnityEngine.Ray(vector2 - vector3.normalized, vector3);
-				array = Physics.SphereCastAll(ray, 0.2f, num2, this.m_cameraLayer);
-				if (array.Length > 0)
+				toTarget = targetPosition - currentPosition;
+				toTarget.y = 0f;
+				distance = toTarget.magnitude;
+				ray = new UnityEngine.Ray(currentPosition - toTarget.normalized, toTarget);
+				hits = Physics.SphereCastAll(ray, 0.2f, distance, this.m_cameraLayer);
+				if (hits.Length > 0)
 				{
-					vector = vector2;
-					vector3 = Vector3.zero;
-					num2 = 0f;
+					targetPosition = currentPosition;
+					toTarget = Vector3.zero;
+					distance = 0f;
 					Logger.LogError("mmmm", LogLevel.Error, "NONE");
 				}
 			}
 		}
-		if (vector3.magnitude > 0f)
+		if (toTarget.magnitude > 0f)
 		{
-			vector3.Normalize();
+			toTarget.Normalize();
 		}
-		float b = num2 * Time.deltaTime * 2f;
+		float maxStep = distance * Time.deltaTime * 2f;
 		if (ClassicGameplay.Instance.State == 0 && !this.ClassicCamMoveInCinematic)
 		{
 			if (!this.ForceCameraPosition)
@@ -390,19 +389,19 @@ public class UI : MonoBehaviour
 			{
 				t = Mathf.Clamp(this.m_currentMoveTimer / this.MoveDuration, 0f, 1f);
 			}
-			vector = this.CameraForcedPosition + this.m_cameraOffset;
-			Vector3 position = this.m_cameraInitialPosition + (vector - this.m_cameraInitialPosition) * this.MoveCurve.Evaluate(t);
+			targetPosition = this.CameraForcedPosition + this.m_cameraOffset;
+			Vector3 position = this.m_cameraInitialPosition + (targetPosition - this.m_cameraInitialPosition) * this.MoveCurve.Evaluate(t);
 			this.m_currentMoveTimer += Time.deltaTime;
 			position.y = Camera.main.transform.position.y;
 			Camera.main.transform.position = position;
 		}
-		else if (num2 > b)
+		else if (distance > maxStep)
 		{
-			Camera.main.transform.position += b * vector3;
+			Camera.main.transform.position += maxStep * toTarget;
 		}
 		else
 		{
-			Camera.main.transform.position = new Vector3(vector.x + this.m_cameraOffset.x, Camera.main.transform.position.y, vector.z + this.m_cameraOffset.z);
+			Camera.main.transform.position = new Vector3(targetPosition.x + this.m_cameraOffset.x, Camera.main.transform.position.y, targetPosition.z + this.m_cameraOffset.z);
 		}
 	}
 
@@ -414,31 +413,31 @@ public class UI : MonoBehaviour
 
 	private void CheckCameraCollision()
 	{
-		Vector3 vector = this.CameraTarget.transform.position + Vector3.up * 10f;
+		Vector3 rayOrigin = this.CameraTarget.transform.position + Vector3.up * 10f;
 		Vector3 direction = -Vector3.up;
-		foreach (RaycastHit raycastHit in Physics.RaycastAll(vector, direction, 100f))
+		foreach (RaycastHit raycastHit in Physics.RaycastAll(rayOrigin, direction, 100f))
 		{
-			CameraCollider component = raycastHit.transform.GetComponent<CameraCollider>();
-			if (component != null)
+			CameraCollider cameraCollider = raycastHit.transform.GetComponent<CameraCollider>();
+			if (cameraCollider != null)
 			{
-				base.transform.position += this.pushFactor * component.NormalDirection * Time.deltaTime;
+				base.transform.position += this.pushFactor * cameraCollider.NormalDirection * Time.deltaTime;
 			}
 		}
 	}
 
 	public static RaycastHit GetClosestHit(RaycastHit[] hits)
 	{
-		float num = float.MaxValue;
-		RaycastHit raycastHit = hits[0];
-		foreach (RaycastHit raycastHit2 in hits)
+		float closestDistance = float.MaxValue;
+		RaycastHit closestHit = hits[0];
+		foreach (RaycastHit hit in hits)
 		{
-			if (raycastHit2.distance < num)
+			if (hit.distance < closestDistance)
 			{
-				num = raycastHit2.distance;
-				raycastHit = raycastHit2;
+				closestDistance = hit.distance;
+				closestHit = hit;
 			}
 		}
-		return raycastHit;
+		return closestHit;
 	}
 
 	private void UpdateCameraTarget()
@@ -448,10 +447,10 @@ public class UI : MonoBehaviour
 			return;
 		}
 		Vector3 centerOfMass = this.m_squadsManager.CurrentSquad.CenterOfMass;
-		Vector3 vector = Camera.main.WorldToScreenPoint(centerOfMass);
-		Vector3 vector2 = this.m_squadsManager.CurrentSquad.ComputeCenterOfDestination() * 4f + this.m_squadsManager.CurrentSquad.CenterOfMass;
-		vector2 /= 5f;
-		this.SetCameraTarget(vector2);
+		Vector3 screenCenterOfMass = Camera.main.WorldToScreenPoint(centerOfMass);
+		Vector3 targetPosition = this.m_squadsManager.CurrentSquad.ComputeCenterOfDestination() * 4f + this.m_squadsManager.CurrentSquad.CenterOfMass;
+		targetPosition /= 5f;
+		this.SetCameraTarget(targetPosition);
 	}
 
 	public void InitLine()
@@ -469,17 +468,17 @@ public class UI : MonoBehaviour
 
 	private void TryToAddPoint(Vector3 position)
 	{
-		float num = this.m_lastPos.Distance(ref position);
-		if (num > 1f)
+		float distance = this.m_lastPos.Distance(ref position);
+		if (distance > 1f)
 		{
-			Vector3 vector = position - this.m_lastPos.Position;
-			vector.Normalize();
-			Vector3 position2 = this.m_lastPos.Position;
-			int num2 = (int)(num / 1f);
-			for (int i = 0; i < num2; i++)
+			Vector3 direction = position - this.m_lastPos.Position;
+			direction.Normalize();
+			Vector3 startPosition = this.m_lastPos.Position;
+			int pointCount = (int)(distance / 1f);
+			for (int i = 0; i < pointCount; i++)
 			{
 				this.m_lastPos.DistanceFromPrevious = 1f;
-				this.m_lastPos.Position = position2 + vector * (float)(i + 1) * 1f;
+				this.m_lastPos.Position = startPosition + direction * (float)(i + 1) * 1f;
 				this.m_currentLine.AddPoint(this.m_lastPos);
 			}
 		}
@@ -521,7 +520,7 @@ public class UI : MonoBehaviour
 		lineNormal.AddPoint(start);
 		lineNormal.AddPoint(end);
 		lineNormal.SpreadPoints(1f);
-		List<Vector3> list = new List<Vector3>();
+		List<Vector3> cutPoints = new List<Vector3>();
 		for (int i = 0; i + 2 < lineNormal.PointCount - 1; i++)
 		{
 			if (i % 3 == 0)
@@ -531,18 +530,17 @@ public class UI : MonoBehaviour
 				Vector3 normal = lineNormal.GetPoint(i).Normal;
 				normal.y = 0f;
 				normal.Normalize();
-				Vector3 position2 = lineNormal.GetPosition(i + 2);
-				position2.y = 0f;
-				Vector3 normal2 = lineNormal.GetPoint(i + 2).Normal;
-				normal2.y = 0f;
-				normal2.Normalize();
-				list.Add(position);
-				list.Add(position2);
+				Vector3 nextPosition = lineNormal.GetPosition(i + 2);
+				nextPosition.y = 0f;
+				Vector3 nextNormal = lineNormal.GetPoint(i + 2).Normal;
+				nextNormal.y = 0f;
+				nextNormal.Normalize();
+				cutPoints.Add(position);
+				cutPoints.Add(nextPosition);
 			}
 		}
 		this.m_lineCut.active = true;
-		Vector3[] array = list.ToArray();
-		this.m_lineCut.Resize(array);
+		this.m_lineCut.Resize(cutPoints.ToArray());
 		this.m_lineCut.Draw3DFlat(0.3f);
 	}
 
@@ -552,12 +550,12 @@ public class UI : MonoBehaviour
 		end.y = 0f;
 		this.m_pasteTimer = 0.02f;
 		this.m_linePaste.active = true;
-		Vector3 normalized = (end - start).normalized;
-		end -= normalized * 8f;
+		Vector3 direction = (end - start).normalized;
+		end -= direction * 8f;
 		Vector3[] points = new Vector3[]
 		{
 			start,
-			end - normalized * 0.5f
+			end - direction * 0.5f
 		};
 		this.m_linePaste.Resize(points);
 		this.m_linePaste.Draw3DFlat(0.05f);
@@ -566,22 +564,22 @@ public class UI : MonoBehaviour
 		points = new Vector3[]
 		{
 			start,
-			end - normalized * 2.16f
+			end - direction * 2.16f
 		};
 		this.m_linePasteBlack.Resize(points);
 		this.m_linePasteBlack.Draw3DFlat(0.05f);
 		if (this.m_pasteArrow == null)
 		{
-			this.m_pasteArrow = (UnityEngine.Object.Instantiate(Resources.Load("Feedbacks/PasteArrow"), end + normalized * 2f, Quaternion.identity) as GameObject);
+			this.m_pasteArrow = (UnityEngine.Object.Instantiate(Resources.Load("Feedbacks/PasteArrow"), end + direction * 2f, Quaternion.identity) as GameObject);
 			this.m_pasteArrow.transform.GetChild(0).GetComponent<exSprite>().color = GameTools.PlayerColor;
 		}
 		else
 		{
 			this.m_pasteArrow.SetActive(true);
 		}
-		float num = Mathf.Atan2(normalized.x, normalized.z) - 1.57079637f;
+		float angle = Mathf.Atan2(direction.x, direction.z) - 1.57079637f;
 		this.m_pasteArrow.transform.position = end + new Vector3(0f, 0.06f, 0f);
-		this.m_pasteArrow.transform.rotation = Quaternion.Euler(0f, num * 57.29578f, 0f);
+		this.m_pasteArrow.transform.rotation = Quaternion.Euler(0f, angle * 57.29578f, 0f);
 		this.m_lineFormation.active = false;
 	}
 
@@ -597,7 +595,7 @@ public class UI : MonoBehaviour
 	{
 		if (this.m_currentLine != null && this.m_currentLine.PointCount > 1)
 		{
-			int num = 0;
+			int pointCount = 0;
             newLine.Initialize(this.m_currentLine);
             for (int i = 0; i + 2 < this.newLine.PointCount - 1; i++)
             {
@@ -608,14 +606,14 @@ public class UI : MonoBehaviour
 					Vector3 normal = this.newLine.GetPoint(i).Normal;
 					normal.y = 0f;
 					normal.Normalize();
-					Vector3 position2 = this.newLine.GetPosition(i + 2);
-					position2.y = 0f;
-					Vector3 normal2 = this.newLine.GetPoint(i + 2).Normal;
-					normal2.y = 0f;
-					normal2.Normalize();
-					this.points[num++] = position;
-					this.points[num++] = position2;
-					if (num >= 380)
+					Vector3 nextPosition = this.newLine.GetPosition(i + 2);
+					nextPosition.y = 0f;
+					Vector3 nextNormal = this.newLine.GetPoint(i + 2).Normal;
+					nextNormal.y = 0f;
+					nextNormal.Normalize();
+					this.points[pointCount++] = position;
+					this.points[pointCount++] = nextPosition;
+					if (pointCount >= 380)
 					{
 						break;
 					}
@@ -623,7 +621,7 @@ public class UI : MonoBehaviour
 			}
 			this.m_lineFormation.active = true;
 			this.m_lineFormation.drawStart = 0;
-			this.m_lineFormation.drawEnd = num - 1;
+			this.m_lineFormation.drawEnd = pointCount - 1;
 			this.m_lineFormation.Draw3DFlat(0.3f);
 		}
 	}
@@ -632,10 +630,10 @@ public class UI : MonoBehaviour
 	{
 		Plane plane = new Plane(Vector3.up, 0f);
 		UnityEngine.Ray ray = Camera.main.ScreenPointToRay(screenPos);
-		float num;
-		if (plane.Raycast(ray, out num))
+		float distance;
+		if (plane.Raycast(ray, out distance))
 		{
-			return ray.origin + num * ray.direction + 0.1f * Vector3.up;
+			return ray.origin + distance * ray.direction + 0.1f * Vector3.up;
 		}
 		return screenPos;
 	}
@@ -700,9 +698,9 @@ public class UI : MonoBehaviour
 	public void SetCameraPosition(Vector3 position)
 	{
 		this.m_cameraTargetPosition = position + this.CameraOffset;
-		Vector3 vector = this.ComputeWorldPos(this.ScreenCenter());
-		Vector3 vector2 = position - vector;
-		Camera.main.transform.position = new Vector3(Camera.main.transform.position.x + vector2.x, Camera.main.transform.position.y, Camera.main.transform.position.z + vector2.z);
+		Vector3 screenCenterWorld = this.ComputeWorldPos(this.ScreenCenter());
+		Vector3 delta = position - screenCenterWorld;
+		Camera.main.transform.position = new Vector3(Camera.main.transform.position.x + delta.x, Camera.main.transform.position.y, Camera.main.transform.position.z + delta.z);
 	}
 
 	private void ResetResolution()

@@ -195,8 +195,7 @@ public class HeliPigment : FlyingUnit
 		if (s_propellerTextureIndexes == null)
 		{
 			s_propellerTextureIndexes = new List<int>();
-			string[] propellerTextureNames = m_helicopter.PropellerTextureNames;
-			foreach (string name in propellerTextureNames)
+			foreach (string name in m_helicopter.PropellerTextureNames)
 			{
 				s_propellerTextureIndexes.Add(m_propellerSprite.atlas.GetIndexByName(name));
 			}
@@ -205,8 +204,7 @@ public class HeliPigment : FlyingUnit
 		{
 			TextureOverride = m_helicopter.TextureName;
 			s_textureIndexes = new Dictionary<int, int>();
-			int[] textureDirections = s_textureDirections;
-			foreach (int direction in textureDirections)
+			foreach (int direction in s_textureDirections)
 			{
 				s_textureIndexes[direction] = m_visualSprite.atlas.GetIndexByName(TextureOverride + direction);
 			}
@@ -410,7 +408,7 @@ public class HeliPigment : FlyingUnit
 			AudioController.Play("Fol_Veh_Hive_Fly_Death");
 			m_deathInitialized = true;
 			m_deathPosition = Position;
-			Vector3 vector = Position - Ruche.ReloadingPosition;
+			Vector3 fromReloadingPosition = Position - Ruche.ReloadingPosition;
 			ChangeSpeed(m_helicopter.FlyingSpeedFallingDeath);
 			m_randomArea = new Vector3(UnityEngine.Random.Range(0f - m_helicopter.RandomDyingAreaWidth, m_helicopter.RandomDyingAreaWidth), 0f, UnityEngine.Random.Range(0f - m_helicopter.RandomDyingAreaHeight, m_helicopter.RandomDyingAreaHeight));
 			m_rotationSide = UnityEngine.Random.Range(-1, 1);
@@ -426,19 +424,18 @@ public class HeliPigment : FlyingUnit
 		}
 		float y = Camera.main.WorldToViewportPoint(m_flyingObjectsParent.transform.position).y;
 		y = Mathf.Clamp(y, 0f, 1.2f);
-		float num = 1f - y / 1.2f;
-		m_flyingObjectsParent.transform.localPosition = Vector3.Lerp(m_flyingObjectsParent.transform.localPosition, m_flyingObjectsParent.transform.localPosition + Vector3.up * 10f * (1f + num), Time.deltaTime * m_helicopter.FallingSpeed);
+		float heightLeftRatio = 1f - y / 1.2f;
+		m_flyingObjectsParent.transform.localPosition = Vector3.Lerp(m_flyingObjectsParent.transform.localPosition, m_flyingObjectsParent.transform.localPosition + Vector3.up * 10f * (1f + heightLeftRatio), Time.deltaTime * m_helicopter.FallingSpeed);
 		if (y >= 1.2f)
 		{
 			Debug.DrawRay(Position, Vector3.up, Color.red, 10f);
 			DeadEnd();
 			return;
 		}
-		m_helicopter.Shadow.GetComponent<exSprite>().color = new Color(1f, 1f, 1f, num * 0.3f);
+		m_helicopter.Shadow.GetComponent<exSprite>().color = new Color(1f, 1f, 1f, heightLeftRatio * 0.3f);
 		if (m_bullet != null && !BombLaunched)
 		{
-			Transform transform = m_bullet.transform.Find("Shadow");
-			transform.GetComponent<exSprite>().color = new Color(1f, 1f, 1f, num * 0.3f);
+			m_bullet.transform.Find("Shadow").GetComponent<exSprite>().color = new Color(1f, 1f, 1f, heightLeftRatio * 0.3f);
 		}
 		m_turningState.CenterPosition = Position;
 		m_turningState.UpdateInternal();
@@ -450,8 +447,8 @@ public class HeliPigment : FlyingUnit
 	{
 		if (!Ruche.StartShoot && !BombLaunched && Ruche.FirstHelicopter.CurvePercent > Ruche.PercentFirstCorner && (CurvePercent > Ruche.PercentTargetPlayerOnCurve || (Ruche.GetTargetPosition() - Position).sqrMagnitude < m_helicopter.ShootDistanceMax * m_helicopter.ShootDistanceMax * m_helicopter.DistanceShoot * m_helicopter.DistanceShoot))
 		{
-			float magnitude = (Ruche.GetTargetPosition() - Ruche.Position).magnitude;
-			Ruche.SpaceBetweenHelicoptersCoefficient = Mathf.Min(1f, magnitude / 55f);
+			float targetDistance = (Ruche.GetTargetPosition() - Ruche.Position).magnitude;
+			Ruche.SpaceBetweenHelicoptersCoefficient = Mathf.Min(1f, targetDistance / 55f);
 			return true;
 		}
 		return false;
@@ -508,17 +505,17 @@ public class HeliPigment : FlyingUnit
 			Destination = Ruche.GetCurvePosition(this, 0f);
 			return;
 		}
-		float sqrMagnitude = (Position - Parent.Position).sqrMagnitude;
+		float parentDistanceSqr = (Position - Parent.Position).sqrMagnitude;
 		Destination = Parent.Position;
-		if (sqrMagnitude > DistanceBetweenHelicoptersSqr * 2f)
+		if (parentDistanceSqr > DistanceBetweenHelicoptersSqr * 2f)
 		{
 			ChangeSpeed(Parent.FlyingSpeed * 1.2f);
 		}
-		else if (sqrMagnitude < 0.125f)
+		else if (parentDistanceSqr < 0.125f)
 		{
 			ChangeSpeed(Parent.FlyingSpeed * 0.3f, 0.1f);
 		}
-		else if (sqrMagnitude < DistanceBetweenHelicoptersSqr * 0.5f)
+		else if (parentDistanceSqr < DistanceBetweenHelicoptersSqr * 0.5f)
 		{
 			ChangeSpeed(Parent.FlyingSpeed * 0.8f, 0.2f);
 		}
@@ -530,8 +527,8 @@ public class HeliPigment : FlyingUnit
 
 	public bool UpdateMovement()
 	{
-		float num = Mathf.Min(0.032f, Time.deltaTime);
-		m_direction = Vector3.Lerp(Destination - Position, m_direction, num * m_helicopter.SmoothCoefficient);
+		float clampedDeltaTime = Mathf.Min(0.032f, Time.deltaTime);
+		m_direction = Vector3.Lerp(Destination - Position, m_direction, clampedDeltaTime * m_helicopter.SmoothCoefficient);
 		m_direction.y = 0f;
 		if (m_direction.sqrMagnitude < 0.05f)
 		{
@@ -541,16 +538,16 @@ public class HeliPigment : FlyingUnit
 			}
 			return false;
 		}
-		float magnitude = (Destination - Position).magnitude;
-		float num2 = TeamInformation.SoldierSpeed * num * FlyingSpeed;
-		if (num2 <= magnitude)
+		float distanceToDestination = (Destination - Position).magnitude;
+		float step = TeamInformation.SoldierSpeed * clampedDeltaTime * FlyingSpeed;
+		if (step <= distanceToDestination)
 		{
 			UpdateTexture();
 			Vector3 position = Position;
-			Vector3 normalized = m_direction.normalized;
-			Position.x += num2 * normalized.x;
+			Vector3 moveDirection = m_direction.normalized;
+			Position.x += step * moveDirection.x;
 			Position.y = 0f;
-			Position.z += num2 * normalized.z;
+			Position.z += step * moveDirection.z;
 			if (Ruche.StartShoot)
 			{
 				m_launchingBombDistance -= (position - Position).magnitude;
@@ -562,9 +559,9 @@ public class HeliPigment : FlyingUnit
 			Ruche.IncrementCurvePercent(this);
 		}
 		Vector3 position2 = Position;
-		Position.x += num2 * m_direction.x;
+		Position.x += step * m_direction.x;
 		Position.y = 0f;
-		Position.z += num2 * m_direction.z;
+		Position.z += step * m_direction.z;
 		return false;
 	}
 
@@ -595,17 +592,17 @@ public class HeliPigment : FlyingUnit
 		m_shell.DamagingArea = m_helicopter.DamagingAreaRadius;
 		m_bullet.transform.parent = null;
 		m_helicopter.Shadow.SetActive(value: true);
-		Vector3 vector;
+		Vector3 bombTarget;
 		if (IsFirst)
 		{
-			vector = Position + randomShoot + m_direction * m_helicopter.DistanceShootInDirection;
-			Ruche.ShootDirection = vector - Position;
+			bombTarget = Position + randomShoot + m_direction * m_helicopter.DistanceShootInDirection;
+			Ruche.ShootDirection = bombTarget - Position;
 		}
 		else
 		{
-			vector = Position + randomShoot + m_direction * m_helicopter.DistanceShootInDirection;
+			bombTarget = Position + randomShoot + m_direction * m_helicopter.DistanceShootInDirection;
 		}
-		m_shell.EnableFall(vector, m_helicopter.BombAnimationDuration, m_helicopter);
+		m_shell.EnableFall(bombTarget, m_helicopter.BombAnimationDuration, m_helicopter);
 	}
 
 	public override void Stop()
@@ -625,77 +622,77 @@ public class HeliPigment : FlyingUnit
 
 	private void UpdatePropeller()
 	{
-		int num = (int)(Time.realtimeSinceStartup * 20f) % s_propellerTextureIndexes.Count;
-		if (num != m_propellerTextureIndex)
+		int textureIndex = (int)(Time.realtimeSinceStartup * 20f) % s_propellerTextureIndexes.Count;
+		if (textureIndex != m_propellerTextureIndex)
 		{
-			m_propellerSprite.SetSprite(m_visualSprite.atlas, s_propellerTextureIndexes[num]);
-			m_propellerTextureIndex = num;
+			m_propellerSprite.SetSprite(m_visualSprite.atlas, s_propellerTextureIndexes[textureIndex]);
+			m_propellerTextureIndex = textureIndex;
 		}
 	}
 
 	private void UpdateTexture()
 	{
-		Vector3 vector = Destination - Position;
-		float num = Mathf.Atan2(vector.x, vector.z) + -0.7853982f;
-		if (!(Mathf.Abs(m_lastAngle - num) < (float)Math.PI / 8f))
+		Vector3 toDestination = Destination - Position;
+		float angle = Mathf.Atan2(toDestination.x, toDestination.z) + -0.7853982f;
+		if (!(Mathf.Abs(m_lastAngle - angle) < (float)Math.PI / 8f))
 		{
-			m_lastAngle = num;
-			int num2 = 1;
-			bool flag = false;
-			if (num < -(float)Math.PI)
+			m_lastAngle = angle;
+			int textureDirection = 1;
+			bool flipped = false;
+			if (angle < -(float)Math.PI)
 			{
-				num += (float)Math.PI * 2f;
+				angle += (float)Math.PI * 2f;
 			}
-			if (num >= 0f)
+			if (angle >= 0f)
 			{
-				if (num < (float)Math.PI / 8f)
+				if (angle < (float)Math.PI / 8f)
 				{
-					num2 = 6;
+					textureDirection = 6;
 				}
-				else if (num < (float)Math.PI * 3f / 8f)
+				else if (angle < (float)Math.PI * 3f / 8f)
 				{
-					num2 = 5;
+					textureDirection = 5;
 				}
-				else if (num < (float)Math.PI * 5f / 8f)
+				else if (angle < (float)Math.PI * 5f / 8f)
 				{
-					num2 = 8;
-					flag = true;
+					textureDirection = 8;
+					flipped = true;
 				}
-				else if (num < (float)Math.PI * 7f / 8f)
+				else if (angle < (float)Math.PI * 7f / 8f)
 				{
-					num2 = 1;
-					flag = true;
+					textureDirection = 1;
+					flipped = true;
 				}
 				else
 				{
-					num2 = 2;
+					textureDirection = 2;
 				}
 			}
-			else if (num > -(float)Math.PI / 8f)
+			else if (angle > -(float)Math.PI / 8f)
 			{
-				num2 = 6;
+				textureDirection = 6;
 			}
-			else if (num > -(float)Math.PI * 3f / 8f)
+			else if (angle > -(float)Math.PI * 3f / 8f)
 			{
-				num2 = 5;
-				flag = true;
+				textureDirection = 5;
+				flipped = true;
 			}
-			else if (num > -(float)Math.PI * 5f / 8f)
+			else if (angle > -(float)Math.PI * 5f / 8f)
 			{
-				num2 = 8;
+				textureDirection = 8;
 			}
-			else if (num > -(float)Math.PI * 7f / 8f)
+			else if (angle > -(float)Math.PI * 7f / 8f)
 			{
-				num2 = 1;
+				textureDirection = 1;
 			}
 			else
 			{
-				num2 = 2;
+				textureDirection = 2;
 			}
 			if (m_visualSprite != null)
 			{
-				m_visualSprite.SetSprite(m_visualSprite.atlas, s_textureIndexes[num2]);
-				if (flag != m_visualSprite.isHFlipped)
+				m_visualSprite.SetSprite(m_visualSprite.atlas, s_textureIndexes[textureDirection]);
+				if (flipped != m_visualSprite.isHFlipped)
 				{
 					m_visualSprite.HFlip();
 				}

@@ -18,9 +18,9 @@ public class VunglePlayVideo : MonoBehaviour
 		if (!m_rewardWon)
 		{
 			m_rewardWon = true;
-			int i = (int)UnityEngine.Random.Range(MoneyAmoung.x, MoneyAmoung.y);
-			LevelCreation.Instance.ModifyPlayerMoney(i, true, true);
-			MenuDisableOtherTask.PieceDrop += i;
+			int reward = (int)UnityEngine.Random.Range(MoneyAmoung.x, MoneyAmoung.y);
+			LevelCreation.Instance.ModifyPlayerMoney(reward, true, true);
+			MenuDisableOtherTask.PieceDrop += reward;
 			ModifyLabels();
 		}
 	}
@@ -45,10 +45,10 @@ public class VunglePlayVideo : MonoBehaviour
 	{
 		base.collider.enabled = enable;
 		OosRoot.SetActive(!enable);
-		UIButton component = base.GetComponent<UIButton>();
-		if (component != null)
+		UIButton button = base.GetComponent<UIButton>();
+		if (button != null)
 		{
-			component.isEnabled = enable;
+			button.isEnabled = enable;
 		}
 	}
 
@@ -93,10 +93,10 @@ public class VunglePlayVideo : MonoBehaviour
 
 	public void ModifyLabels()
 	{
-		int num = (int)GameTools.Player.Money - int.Parse(SoftCurrLabel.text);
-		ShopRoot.StartCoroutine(PlayFeedback(SoftCurrLabel, "Weak", num, (int)GameTools.Player.Money));
-		num = GameTools.Player.HardCurrency - int.Parse(HardCurrencyLabel.text);
-		ShopRoot.StartCoroutine(PlayFeedback(HardCurrencyLabel, "Strong", num, GameTools.Player.HardCurrency));
+		int gain = (int)GameTools.Player.Money - int.Parse(SoftCurrLabel.text);
+		ShopRoot.StartCoroutine(PlayFeedback(SoftCurrLabel, "Weak", gain, (int)GameTools.Player.Money));
+		gain = GameTools.Player.HardCurrency - int.Parse(HardCurrencyLabel.text);
+		ShopRoot.StartCoroutine(PlayFeedback(HardCurrencyLabel, "Strong", gain, GameTools.Player.HardCurrency));
 	}
 
 	private IEnumerator PlayFeedback(UILabel label, string moneyType, int lossCount, int finalCount)
@@ -124,8 +124,7 @@ public class VunglePlayVideo : MonoBehaviour
 				scale.enabled = true;
 				scale.Reset();
 				scale.Play(true);
-				int currentCount = i;
-				label.text = currentCount.ToString();
+				label.text = i.ToString();
 				GenericTool.TweenBumpBounce(label.transform.parent.Find(moneyType + "Title").gameObject, delay, 1f, 0.9f, true);
 				yield return new WaitForSeconds(delay);
 				scale.enabled = false;

@@ -10,11 +10,11 @@ public class SquadSpawnWarning : BehaviorNode
 	{
 		Squad thisSquad = CurrentOwner as Squad;
 
-		GameObject obj = (GameObject) PoolManager.Spawn(Resources.Load("CrossRed") as GameObject, thisSquad.TargetSquad.CenterOfMass + new Vector3(0,0.1f,0), Quaternion.Euler(90f,0,0));
+		GameObject warningCross = PoolManager.Spawn(Resources.Load("CrossRed") as GameObject, thisSquad.TargetSquad.CenterOfMass + new Vector3(0,0.1f,0), Quaternion.Euler(90f,0,0));
 
-		obj.GetComponent<exSpriteAnimation>().PlayDefault();
-		obj.GetComponent<exSpriteAnimation>().playAutomatically = true;
-		obj.transform.localScale = new Vector3(3,3,3);
+		warningCross.GetComponent<exSpriteAnimation>().PlayDefault();
+		warningCross.GetComponent<exSpriteAnimation>().playAutomatically = true;
+		warningCross.transform.localScale = new Vector3(3,3,3);
 		return NodeState.Success;
 	}
 	public override void Reset()
@@ -22,7 +22,6 @@ public class SquadSpawnWarning : BehaviorNode
 	}
 	protected override BehaviorNode CopyInternal()
 	{
-		var result = new SquadSpawnWarning ();
-		return result;
+		return new SquadSpawnWarning ();
 	}
 }

@@ -148,8 +148,7 @@ public class BehaviorTree : IScriptOwner
             int succeededChildCount = 0;
             foreach (BehaviorNode child in m_children)
             {
-                NodeState ret = child.Update();
-                if (ret == NodeState.Success)
+                if (child.Update() == NodeState.Success)
                 {
                     succeededChildCount++;
                 }
@@ -189,9 +188,9 @@ public class BehaviorTree : IScriptOwner
 
     private void InternalReset()
     {
-        foreach (BehaviorNode n in m_children)
+        foreach (BehaviorNode child in m_children)
         {
-            n.Reset();
+            child.Reset();
         }
 
         m_timer = 0;
@@ -202,9 +201,9 @@ public class BehaviorTree : IScriptOwner
 
     private void InternalLoopFromRoot()
     {
-        foreach (BehaviorNode n in m_children)
+        foreach (BehaviorNode child in m_children)
         {
-            n.LoopFromRoot();
+            child.LoopFromRoot();
         }
 
         m_timer = 0;

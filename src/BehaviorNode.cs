@@ -209,11 +209,11 @@ public abstract class BehaviorNode : EntityChild
 
     public BehaviorNode Copy()
     {
-        BehaviorNode n = CopyInternal();
-        n.Initialize();
-        n.EditorPosition = EditorPosition;
-        n.Guid = Guid;
-        return n;
+        BehaviorNode copy = CopyInternal();
+        copy.Initialize();
+        copy.EditorPosition = EditorPosition;
+        copy.Guid = Guid;
+        return copy;
     }
 
     protected object GetRootOwner()

@@ -113,8 +113,6 @@ public class WaitSquadPercentAlive : BehaviorNode, IInableBehavior
 
     protected override BehaviorNode CopyInternal()
     {
-        var node = new WaitSquadPercentAlive(Percent, CheckOnLifePoint, ApplyOnOwner);
-
-        return node;
+        return new WaitSquadPercentAlive(Percent, CheckOnLifePoint, ApplyOnOwner);
     }
 }

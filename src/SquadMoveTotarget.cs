@@ -77,57 +77,57 @@ public class SquadMoveTotarget : BehaviorNode
 		return result;
 	}
 	
-	private Vector3 LimitToRect(Vector3 d,Vector3 initialPosition)
+	private Vector3 LimitToRect(Vector3 destination,Vector3 initialPosition)
 	{
-		float ratioAB = Vector3.Dot(d - m_a, m_b - m_a )/ (m_b - m_a).magnitude/ (m_b - m_a).magnitude;
-		float ratioAC = Vector3.Dot(d - m_a, m_c - m_a )/ (m_c - m_a).magnitude/ (m_c - m_a).magnitude;
+		float ratioAB = Vector3.Dot(destination - m_a, m_b - m_a )/ (m_b - m_a).magnitude/ (m_b - m_a).magnitude;
+		float ratioAC = Vector3.Dot(destination - m_a, m_c - m_a )/ (m_c - m_a).magnitude/ (m_c - m_a).magnitude;
 		float ratio  = 0; 
 		if (ratioAB < 0 || ratioAB > 1 || ratioAC < 0 || ratioAC > 1)
 		{
 			if (ratioAB < 0 && ratioAC <0)
 			{
-				ratio = Math.Min(calc(m_a,m_b,d,initialPosition) , calc(m_a,m_c,d,initialPosition));
+				ratio = Math.Min(calc(m_a,m_b,destination,initialPosition) , calc(m_a,m_c,destination,initialPosition));
 			}
 			if (ratioAB >= 0 && ratioAB <=1 && ratioAC < 0)
 			{
-				ratio = calc(m_a,m_b,d,initialPosition);
+				ratio = calc(m_a,m_b,destination,initialPosition);
 			}
 			if (ratioAB >1 && ratioAC < 0)
 			{
-				ratio = Math.Min(calc(m_a,m_b,d,initialPosition) , calc(m_b,m_b + (m_c-m_a),d,initialPosition));
+				ratio = Math.Min(calc(m_a,m_b,destination,initialPosition) , calc(m_b,m_b + (m_c-m_a),destination,initialPosition));
 			}
 			if (ratioAB >1 && ratioAC >=0 && ratioAC <=1)
 			{
-				ratio = calc(m_b,m_b + (m_c-m_a),d,initialPosition);
+				ratio = calc(m_b,m_b + (m_c-m_a),destination,initialPosition);
 			}
 			if (ratioAB >1 && ratioAC >1)
 			{
-				ratio = Math.Min( calc(m_c,m_b + (m_c-m_a),d,initialPosition) ,calc(m_b,m_b + (m_c-m_a),d,initialPosition) );
+				ratio = Math.Min( calc(m_c,m_b + (m_c-m_a),destination,initialPosition) ,calc(m_b,m_b + (m_c-m_a),destination,initialPosition) );
 			}
 			if (ratioAC >1 && ratioAB <= 1 && ratioAB >= 0)
 			{
-				ratio = calc(m_c,m_c+(m_b-m_a),d,initialPosition);
+				ratio = calc(m_c,m_c+(m_b-m_a),destination,initialPosition);
 			}
 			if (ratioAB <0 && ratioAC > 1)
 			{
-				ratio = Math.Min(calc(m_c,m_c+(m_b-m_a),d,initialPosition),calc(m_a,m_c,d,initialPosition));
+				ratio = Math.Min(calc(m_c,m_c+(m_b-m_a),destination,initialPosition),calc(m_a,m_c,destination,initialPosition));
 			}
 			if (ratioAB <0 && ratioAC >= 0 && ratioAC <=1)
 			{
-				ratio = calc(m_a,m_c,d,initialPosition);
+				ratio = calc(m_a,m_c,destination,initialPosition);
 			}
-			return initialPosition + (d-initialPosition)*ratio + (d-initialPosition).normalized*10.0f;
+			return initialPosition + (destination-initialPosition)*ratio + (destination-initialPosition).normalized*10.0f;
 			
 		}
-		return d;
+		return destination;
 		
 	}
 	
-	private float calc(Vector3 a,Vector3 b, Vector3 dest,Vector3 iniP)
+	private float calc(Vector3 a,Vector3 b, Vector3 dest,Vector3 initialPosition)
 	{
-		float num = (a.z - iniP.z)*(b.x - a.x) + (iniP.x - a.x)*(b.z - a.z);
-		float den = (dest.z - iniP.z)*(b.x - a.x) - ( dest.x - iniP.x)*(b.z - a.z);
-		return num/den;
+		float numerator = (a.z - initialPosition.z)*(b.x - a.x) + (initialPosition.x - a.x)*(b.z - a.z);
+		float denominator = (dest.z - initialPosition.z)*(b.x - a.x) - ( dest.x - initialPosition.x)*(b.z - a.z);
+		return numerator/denominator;
 	}
 
 }

@@ -48,13 +48,13 @@ public class LegsCaterpillarTrack : BossLegsMonoBehavior
 		}
 		else
 		{
-			GameObject gameObject = GameObjectExtension.Instantiate("Feedbacks/Track", boss.Position + new Vector3(0f, 0.1f, 0f), Quaternion.Euler(90f, boss.GameObject.transform.rotation.eulerAngles.y - 90f, 0f));
-			gameObject.transform.localScale = gameObject.transform.localScale * this.ScaleTracks;
+			GameObject trackMark = GameObjectExtension.Instantiate("Feedbacks/Track", boss.Position + new Vector3(0f, 0.1f, 0f), Quaternion.Euler(90f, boss.GameObject.transform.rotation.eulerAngles.y - 90f, 0f));
+			trackMark.transform.localScale = trackMark.transform.localScale * this.ScaleTracks;
 			boss.Animations.Add(new BossPrepareMoveAnimation());
 			boss.SetAnimation(BossGeneric.AnimationState.Moving);
-			Quaternion quaternion = Quaternion.Euler(-10f, boss.BossMonoBehavior.Body.transform.localRotation.eulerAngles.y, boss.BossMonoBehavior.Body.transform.localRotation.eulerAngles.z);
+			Quaternion tiltRotation = Quaternion.Euler(-10f, boss.BossMonoBehavior.Body.transform.localRotation.eulerAngles.y, boss.BossMonoBehavior.Body.transform.localRotation.eulerAngles.z);
 			float duration = 0.3f;
-			TweenRotation tweenRotation = TweenRotation.Begin(boss.BossMonoBehavior.Body.gameObject, duration, quaternion);
+			TweenRotation tweenRotation = TweenRotation.Begin(boss.BossMonoBehavior.Body.gameObject, duration, tiltRotation);
 			tweenRotation.animationCurve.RemoveKey(1);
 			tweenRotation.animationCurve.AddKey(0.3f, 1f);
 			tweenRotation.animationCurve.AddKey(1f, 0f);
@@ -78,9 +78,8 @@ public class LegsCaterpillarTrack : BossLegsMonoBehavior
 		}
 		if (waypoints != null && currentWaypoint < waypoints.Length)
 		{
-			Vector3 vector = waypoints[currentWaypoint];
-			Vector3 vector2 = vector - boss.Position;
-			vector2.y = 0f;
+			Vector3 toWaypoint = waypoints[currentWaypoint] - boss.Position;
+			toWaypoint.y = 0f;
 			if (Mathf.Abs(boss.BossMonoBehavior.Body.transform.localRotation.eulerAngles.y) > 5f)
 			{
 				boss.BossMonoBehavior.Body.transform.localRotation = Quaternion.RotateTowards(boss.BossMonoBehavior.Body.transform.localRotation, Quaternion.identity, Time.deltaTime * this.RotationSpeed);
@@ -98,47 +97,47 @@ public class LegsCaterpillarTrack : BossLegsMonoBehavior
 				else
 				{
 					this.UpdateMovingAnimation();
-					Vector2 vector3 = this.Tracks.renderer.material.GetTextureOffset("_MainTex");
-					this.Tracks.renderer.material.SetTextureOffset("_MainTex", vector3 + new Vector2(0f, Time.deltaTime * 10f));
-					Vector3 vector4 = waypoints[currentWaypoint];
-					Vector3 vector5 = vector4 - boss.Position;
-					vector5.y = 0f;
+					Vector2 textureOffset = this.Tracks.renderer.material.GetTextureOffset("_MainTex");
+					this.Tracks.renderer.material.SetTextureOffset("_MainTex", textureOffset + new Vector2(0f, Time.deltaTime * 10f));
+					Vector3 waypoint = waypoints[currentWaypoint];
+					Vector3 toWaypoint = waypoint - boss.Position;
+					toWaypoint.y = 0f;
 					if (Mathf.Abs(boss.BossMonoBehavior.Body.transform.localRotation.eulerAngles.y) > 5f)
 					{
 						boss.BossMonoBehavior.Body.transform.localRotation = Quaternion.RotateTowards(boss.BossMonoBehavior.Body.transform.localRotation, Quaternion.identity, Time.deltaTime * this.RotationSpeed);
 					}
-					if (Mathf.Abs(vector5.AngleSigned(boss.GameObject.transform.rotation * Vector3.forward, Vector3.up)) > 5f)
+					if (Mathf.Abs(toWaypoint.AngleSigned(boss.GameObject.transform.rotation * Vector3.forward, Vector3.up)) > 5f)
 					{
-						boss.GameObject.transform.rotation = Quaternion.RotateTowards(boss.GameObject.transform.rotation, Quaternion.LookRotation(vector5), Time.deltaTime * this.RotationSpeed);
+						boss.GameObject.transform.rotation = Quaternion.RotateTowards(boss.GameObject.transform.rotation, Quaternion.LookRotation(toWaypoint), Time.deltaTime * this.RotationSpeed);
 					}
 					else
 					{
-						float magnitude = vector5.magnitude;
-						if (magnitude < 5f && !this.m_isSlowing)
+						float distanceToWaypoint = toWaypoint.magnitude;
+						if (distanceToWaypoint < 5f && !this.m_isSlowing)
 						{
 							boss.Animations.Add(new BossEndMoveAnimation());
 							AudioController.Play("Fol_Boss_Gen_Run_Stop");
-							Quaternion quaternion = Quaternion.Euler(10f, boss.BossMonoBehavior.Body.transform.localRotation.eulerAngles.y, boss.BossMonoBehavior.transform.localRotation.eulerAngles.z);
-							TweenRotation tweenRotation = TweenRotation.Begin(boss.BossMonoBehavior.Body.gameObject, 0.3f, quaternion);
+							Quaternion tiltRotation = Quaternion.Euler(10f, boss.BossMonoBehavior.Body.transform.localRotation.eulerAngles.y, boss.BossMonoBehavior.transform.localRotation.eulerAngles.z);
+							TweenRotation tweenRotation = TweenRotation.Begin(boss.BossMonoBehavior.Body.gameObject, 0.3f, tiltRotation);
 							tweenRotation.animationCurve.RemoveKey(1);
 							tweenRotation.animationCurve.AddKey(0.3f, 1f);
 							tweenRotation.animationCurve.AddKey(1f, 0f);
 							this.m_isSlowing = true;
 						}
-						float num = Mathf.Max(this.SpeedSlow, Mathf.Min(this.Speed, magnitude * 2f));
+						float moveSpeed = Mathf.Max(this.SpeedSlow, Mathf.Min(this.Speed, distanceToWaypoint * 2f));
 						if (currentWaypoint != waypoints.Length - 1)
 						{
-							num = this.Speed;
+							moveSpeed = this.Speed;
 						}
-						float num2 = num * Time.deltaTime;
-						if (vector4.GetDistanceWithoutYSq(boss.Position) > num2 * num2)
+						float stepDistance = moveSpeed * Time.deltaTime;
+						if (waypoint.GetDistanceWithoutYSq(boss.Position) > stepDistance * stepDistance)
 						{
-							float d = num2 / magnitude;
-							boss.Position = new Vector3(boss.Position.x + d * vector5.x, 0f, boss.Position.z + d * vector5.z);
+							float stepFraction = stepDistance / distanceToWaypoint;
+							boss.Position = new Vector3(boss.Position.x + stepFraction * toWaypoint.x, 0f, boss.Position.z + stepFraction * toWaypoint.z);
 						}
 						else
 						{
-							boss.Position = new Vector3(vector4.x, 0f, vector4.z);
+							boss.Position = new Vector3(waypoint.x, 0f, waypoint.z);
 							currentWaypoint++;
 							if (currentWaypoint >= waypoints.Length)
 							{
@@ -161,7 +160,7 @@ public class LegsCaterpillarTrack : BossLegsMonoBehavior
 
 	private void UpdateMovingAnimation()
 	{
-		Vector2 vector = this.Tracks.renderer.material.GetTextureOffset("_MainTex");
-		this.Tracks.renderer.material.SetTextureOffset("_MainTex", vector + new Vector2(0f, Time.deltaTime * 1f));
+		Vector2 textureOffset = this.Tracks.renderer.material.GetTextureOffset("_MainTex");
+		this.Tracks.renderer.material.SetTextureOffset("_MainTex", textureOffset + new Vector2(0f, Time.deltaTime * 1f));
 	}
 }

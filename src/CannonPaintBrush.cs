@@ -225,9 +225,9 @@ public class CannonPaintBrush : BossCannonMonoBehavior
 
 	private void UpdateUpgradeCShootMove()
 	{
-		float num = Mathf.Abs(this.m_bodyRot - this.m_startBodyRot) / 360f;
-		float num2 = 1f / (float)this.UpgradeCGeyzerCount;
-		if (num - num2 * (float)this.m_currentGeyzerCount > num2)
+		float turnProgress = Mathf.Abs(this.m_bodyRot - this.m_startBodyRot) / 360f;
+		float geyserInterval = 1f / (float)this.UpgradeCGeyzerCount;
+		if (turnProgress - geyserInterval * (float)this.m_currentGeyzerCount > geyserInterval)
 		{
 			Vector3 position = this.CurrentBrushChild.transform.position;
 			position.y = 0f;
@@ -240,22 +240,21 @@ public class CannonPaintBrush : BossCannonMonoBehavior
 	{
 		if (this.m_geysers.Count >= 25)
 		{
-			GameObject gameObject = this.m_geysers.Dequeue();
-			UnityEngine.Object.Destroy(gameObject);
+			UnityEngine.Object.Destroy(this.m_geysers.Dequeue());
 		}
-		GameObject gameObject2 = Resources.Load("Field/geyser") as GameObject;
-		GameObject gameObject3 = UnityEngine.Object.Instantiate(gameObject2, position, Quaternion.identity) as GameObject;
-		gameObject3.GetComponentInChildren<StartScriptBehavior>().StartDelay = UnityEngine.Random.Range(0f, 5f);
-		this.m_geysers.Enqueue(gameObject3);
+		GameObject geyserPrefab = Resources.Load("Field/geyser") as GameObject;
+		GameObject geyser = UnityEngine.Object.Instantiate(geyserPrefab, position, Quaternion.identity) as GameObject;
+		geyser.GetComponentInChildren<StartScriptBehavior>().StartDelay = UnityEngine.Random.Range(0f, 5f);
+		this.m_geysers.Enqueue(geyser);
 	}
 
 	private void UpdateShootMove()
 	{
 		this.m_bossMonoBehavior.Body.transform.rotation = Quaternion.Euler(0f, this.m_bodyRot, 0f);
 		this.m_bodyRot += Time.deltaTime * this.RotationSpeed * base.AngleSign;
-		Transform transform = this.CurrentBrushChild.transform;
-		Vector3 vector = transform.localRotation.eulerAngles;
-		transform.localRotation = Quaternion.Euler(vector.x, vector.y, vector.z + base.AngleSign * this.RotationSpeed * 5f * Time.deltaTime);
+		Transform brushTransform = this.CurrentBrushChild.transform;
+		Vector3 brushEulerAngles = brushTransform.localRotation.eulerAngles;
+		brushTransform.localRotation = Quaternion.Euler(brushEulerAngles.x, brushEulerAngles.y, brushEulerAngles.z + base.AngleSign * this.RotationSpeed * 5f * Time.deltaTime);
 	}
 
 	private void Update()
@@ -280,11 +279,10 @@ public class CannonPaintBrush : BossCannonMonoBehavior
 		if (PowerUpsManager.Instance.PowerUpActual != PowerUpsManager.PowerUpsType.Invincibility)
 		{
 			List<Squad> squads = SoldiersManager.Instance.GetSquads(0);
-			foreach (Squad item in squads)
+			foreach (Squad squad in squads)
 			{
-				foreach (Unit current in item.Units)
+				foreach (Unit unit in squad.Units)
 				{
-					Unit unit = current;
 					this.m_trailCenters.ForEach(delegate(TrailData center)
 					{
 						center.SplashPositions.ForEach(delegate(SplashData splash)
@@ -306,28 +304,27 @@ public class CannonPaintBrush : BossCannonMonoBehavior
 
 	private static float GetAngle(Vector3 direction, TrailData center)
 	{
-		Vector3 vector = direction;
-		Vector3 lhs = Vector3.Cross(Vector3.up, vector);
+		Vector3 perpendicular = Vector3.Cross(Vector3.up, direction);
 		Vector3 baseDirection = center.BaseDirection;
-		float num = Vector3.Angle(baseDirection, vector);
-		float num2 = Mathf.Sign(Vector3.Dot(baseDirection, lhs));
-		float num3 = num2 * num;
-		if (num3 < 0f)
+		float unsignedAngle = Vector3.Angle(baseDirection, direction);
+		float sign = Mathf.Sign(Vector3.Dot(baseDirection, perpendicular));
+		float angle = sign * unsignedAngle;
+		if (angle < 0f)
 		{
-			num3 += 360f;
+			angle += 360f;
 		}
-		return num3;
+		return angle;
 	}
 
 	private void AddTrailData()
 	{
-		Transform transform = this.CurrentBrushChild.transform;
-		Vector3 vector = transform.position - this.m_bossMonoBehavior.Body.transform.position;
-		vector.y = 0f;
+		Transform brushTransform = this.CurrentBrushChild.transform;
+		Vector3 brushOffset = brushTransform.position - this.m_bossMonoBehavior.Body.transform.position;
+		brushOffset.y = 0f;
 		TrailData newCenter = new TrailData
 		{
 			Position = this.m_bossMonoBehavior.Body.transform.position,
-			BaseDirection = vector.normalized,
+			BaseDirection = brushOffset.normalized,
 			StartTimer = Time.time
 		};
 		this.m_trailCenters.Add(newCenter);
@@ -339,14 +336,14 @@ public class CannonPaintBrush : BossCannonMonoBehavior
 		if (PowerUpsManager.Instance.PowerUpActual != PowerUpsManager.PowerUpsType.Invincibility)
 		{
 			List<Squad> squads = SoldiersManager.Instance.GetSquads(0);
-			CapsuleCollider component = this.CurrentBrushChild.GetComponent<CapsuleCollider>();
-			foreach (Squad item in squads)
+			CapsuleCollider brushCollider = this.CurrentBrushChild.GetComponent<CapsuleCollider>();
+			foreach (Squad squad in squads)
 			{
-				foreach (Unit current in item.Units)
+				foreach (Unit unit in squad.Units)
 				{
-					if (component.bounds.Contains(current.Position))
+					if (brushCollider.bounds.Contains(unit.Position))
 					{
-						current.Hit(1000);
+						unit.Hit(1000);
 					}
 				}
 			}
@@ -374,20 +371,20 @@ public class CannonPaintBrush : BossCannonMonoBehavior
 		AudioController.Play("Fol_Boss_PaintBrush_Anim_Stopping");
 		this.m_currentTrailData.Duration = Time.time - this.m_currentTrailData.StartTimer;
 		yield return new WaitForSeconds(0.1f);
-		Vector3 position = this.BrushArm3.transform.localPosition;
-		TweenPosition.Begin(this.BrushArm3, 0.25f, new Vector3(-2.45f, position.y, position.z));
-		Vector3 position2 = this.BrushArm3Bis.transform.localPosition;
-		TweenPosition.Begin(this.BrushArm3Bis, 0.25f, new Vector3(-1.7f, position2.y, position2.z));
+		Vector3 arm3Position = this.BrushArm3.transform.localPosition;
+		TweenPosition.Begin(this.BrushArm3, 0.25f, new Vector3(-2.45f, arm3Position.y, arm3Position.z));
+		Vector3 arm3BisPosition = this.BrushArm3Bis.transform.localPosition;
+		TweenPosition.Begin(this.BrushArm3Bis, 0.25f, new Vector3(-1.7f, arm3BisPosition.y, arm3BisPosition.z));
 		yield return new WaitForSeconds(0.25f);
 		TweenRotation.Begin(this.BrushArm0, 0.25f, Quaternion.identity);
 		yield return new WaitForSeconds(0.1f);
 		TweenRotation.Begin(this.BrushArm4, 0.25f, Quaternion.identity);
 		yield return new WaitForSeconds(0.1f);
-		Vector3 position3 = this.BrushArm2.transform.localPosition;
-		TweenPosition.Begin(this.BrushArm2, 0.25f, new Vector3(position3.x, position3.y, 1f));
+		Vector3 arm2Position = this.BrushArm2.transform.localPosition;
+		TweenPosition.Begin(this.BrushArm2, 0.25f, new Vector3(arm2Position.x, arm2Position.y, 1f));
 		yield return new WaitForSeconds(0.1f);
-		Vector3 position4 = this.BrushArm1.transform.localPosition;
-		TweenPosition.Begin(this.BrushArm1, 0.25f, new Vector3(position4.x, position4.y, 1f));
+		Vector3 arm1Position = this.BrushArm1.transform.localPosition;
+		TweenPosition.Begin(this.BrushArm1, 0.25f, new Vector3(arm1Position.x, arm1Position.y, 1f));
 		yield return new WaitForSeconds(0.25f);
 		this.m_currentTrailData = null;
 		this.m_endShooting = false;
@@ -410,23 +407,23 @@ public class CannonPaintBrush : BossCannonMonoBehavior
 		bool isUpgradeC = base.CannonType == BossMonoBehavior.BossPartCannonType.UpgradeC;
 		if (!isUpgradeC)
 		{
-			Vector3 position = this.BrushArm1.transform.localPosition;
-			TweenPosition.Begin(this.BrushArm1, 0.25f, new Vector3(position.x, position.y, 6f));
+			Vector3 arm1Position = this.BrushArm1.transform.localPosition;
+			TweenPosition.Begin(this.BrushArm1, 0.25f, new Vector3(arm1Position.x, arm1Position.y, 6f));
 			yield return new WaitForSeconds(0.1f);
-			Vector3 position2 = this.BrushArm2.transform.localPosition;
-			TweenPosition.Begin(this.BrushArm2, 0.25f, new Vector3(position2.x, position2.y, 6f));
+			Vector3 arm2Position = this.BrushArm2.transform.localPosition;
+			TweenPosition.Begin(this.BrushArm2, 0.25f, new Vector3(arm2Position.x, arm2Position.y, 6f));
 			yield return new WaitForSeconds(0.1f);
 		}
 		TweenRotation.Begin(this.BrushArm4, 0.25f, Quaternion.Euler(0f, 180f, 0f));
 		yield return new WaitForSeconds(0.1f);
 		float paintBrushHeightDelta = ((!(this.m_bossMonoBehavior.Legs == null)) ? this.m_bossMonoBehavior.Legs.PaintBrushHeightDelta : 0f);
-		Vector3 position3 = this.BrushArm3.transform.localPosition;
-		float num = Mathf.Min(paintBrushHeightDelta, 1.55f);
-		paintBrushHeightDelta -= num;
-		TweenPosition.Begin(this.BrushArm3, 0.25f, new Vector3(position3.x - num, position3.y, position3.z));
-		Vector3 position4 = this.BrushArm3Bis.transform.localPosition;
-		float num2 = Mathf.Min(paintBrushHeightDelta, 1.2f);
-		TweenPosition.Begin(this.BrushArm3Bis, 0.25f, new Vector3(position4.x - num2, position4.y, position4.z));
+		Vector3 arm3Position = this.BrushArm3.transform.localPosition;
+		float arm3Shift = Mathf.Min(paintBrushHeightDelta, 1.55f);
+		paintBrushHeightDelta -= arm3Shift;
+		TweenPosition.Begin(this.BrushArm3, 0.25f, new Vector3(arm3Position.x - arm3Shift, arm3Position.y, arm3Position.z));
+		Vector3 arm3BisPosition = this.BrushArm3Bis.transform.localPosition;
+		float arm3BisShift = Mathf.Min(paintBrushHeightDelta, 1.2f);
+		TweenPosition.Begin(this.BrushArm3Bis, 0.25f, new Vector3(arm3BisPosition.x - arm3BisShift, arm3BisPosition.y, arm3BisPosition.z));
 		yield return new WaitForSeconds(0.25f);
 		this.InitShootVariables();
 		yield return new WaitForSeconds(this.DurationBeforeTurn);

@@ -74,8 +74,8 @@ public class LegsBossBall : BossLegsMonoBehavior
 		boss.RealRadius = 5f;
 		boss.SetAnimation(BossGeneric.AnimationState.Moving);
 		AudioController.Play("Fol_Boss_Ball_Run_Lp");
-		Quaternion quaternion = Quaternion.Euler(-10f, boss.BossMonoBehavior.Body.transform.localRotation.eulerAngles.y, boss.BossMonoBehavior.Body.transform.localRotation.eulerAngles.z);
-		TweenRotation tweenRotation = TweenRotation.Begin(boss.BossMonoBehavior.Body.gameObject, 0.3f, quaternion);
+		Quaternion tiltRotation = Quaternion.Euler(-10f, boss.BossMonoBehavior.Body.transform.localRotation.eulerAngles.y, boss.BossMonoBehavior.Body.transform.localRotation.eulerAngles.z);
+		TweenRotation tweenRotation = TweenRotation.Begin(boss.BossMonoBehavior.Body.gameObject, 0.3f, tiltRotation);
 		tweenRotation.animationCurve.RemoveKey(1);
 		tweenRotation.animationCurve.AddKey(0.3f, 1f);
 		tweenRotation.animationCurve.AddKey(1f, 0f);
@@ -105,34 +105,33 @@ public class LegsBossBall : BossLegsMonoBehavior
 		{
 			return false;
 		}
-		Vector3 vector = this.m_destination - boss.Position;
-		float magnitude = vector.magnitude;
+		Vector3 toDestination = this.m_destination - boss.Position;
+		float distanceToDestination = toDestination.magnitude;
 		if (this.Type != LegsBossBall.MoveType.Default)
 		{
 			if (this.Type == LegsBossBall.MoveType.LineCircle)
 			{
-				this.UpdateMoveLineCircle(boss, vector);
+				this.UpdateMoveLineCircle(boss, toDestination);
 			}
 			else if (this.Type == LegsBossBall.MoveType.Circle)
 			{
-				this.UpdateMoveCircle(boss, vector);
+				this.UpdateMoveCircle(boss, toDestination);
 			}
 		}
 		else
 		{
-			this.UpdateMoveDefault(vector);
+			this.UpdateMoveDefault(toDestination);
 		}
 		boss.BossMonoBehavior.Body.transform.localRotation = Quaternion.RotateTowards(boss.BossMonoBehavior.Body.transform.localRotation, Quaternion.identity, Time.deltaTime * this.RotationSpeed);
 		if (waypoints != null && Time.time - boss.DontMoveTimer >= 1f && boss.GetAnimation<BossPrepareMoveAnimation>() == null)
 		{
 			boss.BossMonoBehavior.Body.transform.localRotation = Quaternion.RotateTowards(boss.BossMonoBehavior.Body.transform.localRotation, Quaternion.identity, Time.deltaTime * this.RotationSpeed);
 			boss.GameObject.transform.rotation = Quaternion.RotateTowards(boss.GameObject.transform.rotation, Quaternion.LookRotation(this.m_tempDirection), Time.deltaTime * this.RotationSpeed);
-			float num = magnitude;
-			if (num < 5f && !this.m_isSlowing)
+			if (distanceToDestination < 5f && !this.m_isSlowing)
 			{
 				boss.Animations.Add(new BossEndMoveAnimation());
-				Quaternion quaternion = Quaternion.Euler(10f, boss.BossMonoBehavior.Body.transform.localRotation.eulerAngles.y, boss.BossMonoBehavior.transform.localRotation.eulerAngles.z);
-				TweenRotation tweenRotation = TweenRotation.Begin(boss.BossMonoBehavior.Body.gameObject, 0.3f, quaternion);
+				Quaternion tiltRotation = Quaternion.Euler(10f, boss.BossMonoBehavior.Body.transform.localRotation.eulerAngles.y, boss.BossMonoBehavior.transform.localRotation.eulerAngles.z);
+				TweenRotation tweenRotation = TweenRotation.Begin(boss.BossMonoBehavior.Body.gameObject, 0.3f, tiltRotation);
 				tweenRotation.animationCurve.RemoveKey(1);
 				tweenRotation.animationCurve.AddKey(0.3f, 1f);
 				tweenRotation.animationCurve.AddKey(1f, 0f);
@@ -147,15 +146,15 @@ public class LegsBossBall : BossLegsMonoBehavior
 				}
 			}
 			this.UpdateMovingAnimation(boss);
-			float num2 = this.Speed;
+			float moveSpeed = this.Speed;
 			if (this.Type == LegsBossBall.MoveType.Circle)
 			{
-				num2 = this.SpeedCircle;
+				moveSpeed = this.SpeedCircle;
 			}
-			float num3 = num2 * Time.deltaTime;
-			if (this.m_destination.GetDistanceWithoutYSq(boss.Position) > num3 * num3)
+			float stepDistance = moveSpeed * Time.deltaTime;
+			if (this.m_destination.GetDistanceWithoutYSq(boss.Position) > stepDistance * stepDistance)
 			{
-				boss.Position = new Vector3(boss.Position.x + num3 * this.m_tempDirection.x, 0f, boss.Position.z + num3 * this.m_tempDirection.z);
+				boss.Position = new Vector3(boss.Position.x + stepDistance * this.m_tempDirection.x, 0f, boss.Position.z + stepDistance * this.m_tempDirection.z);
 			}
 			else
 			{
@@ -182,15 +181,15 @@ public class LegsBossBall : BossLegsMonoBehavior
 		{
 			this.m_angularSpeed = this.CircleMinimalAngularSpeed;
 		}
-		Vector3 direction = this.m_initialPosition - boss.Position;
-		Vector3 v = this.m_initialPosition - this.m_destination;
-		if (direction.magnitude > v.magnitude || Math.Abs(this.m_angularSpeed - this.CircleMinimalAngularSpeed) < 0.001f)
+		Vector3 bossToInitial = this.m_initialPosition - boss.Position;
+		Vector3 destinationToInitial = this.m_initialPosition - this.m_destination;
+		if (bossToInitial.magnitude > destinationToInitial.magnitude || Math.Abs(this.m_angularSpeed - this.CircleMinimalAngularSpeed) < 0.001f)
 		{
 			this.m_timer += Time.deltaTime;
-			direction.Normalize();
-			v.Normalize();
-			float num = Vector2.Dot(new Vector2(direction.x, direction.z), new Vector2(v.x, v.z));
-			if (num > 0.9f)
+			bossToInitial.Normalize();
+			destinationToInitial.Normalize();
+			float alignment = Vector2.Dot(new Vector2(bossToInitial.x, bossToInitial.z), new Vector2(destinationToInitial.x, destinationToInitial.z));
+			if (alignment > 0.9f)
 			{
 				this.m_destination = boss.Position;
 			}
@@ -203,11 +202,11 @@ public class LegsBossBall : BossLegsMonoBehavior
 		this.m_currentAngle += Time.deltaTime * this.m_angularSpeed * this.m_angleDirectionSign;
 		this.m_tempDirection = new Vector3(Mathf.Cos(this.m_currentAngle), 0f, Mathf.Sin(this.m_currentAngle));
 		directionToEnd.Normalize();
-		float num = Vector2.Dot(new Vector2(this.m_tempDirection.x, this.m_tempDirection.z), new Vector2(directionToEnd.x, directionToEnd.z));
-		this.m_angularSpeed = (-num / 2f + 0.5f) * 4f + 1.2f;
-		Vector3 direction = this.m_initialPosition - boss.Position;
-		Vector3 v = this.m_initialPosition - this.m_destination;
-		if (direction.magnitude > v.magnitude)
+		float alignment = Vector2.Dot(new Vector2(this.m_tempDirection.x, this.m_tempDirection.z), new Vector2(directionToEnd.x, directionToEnd.z));
+		this.m_angularSpeed = (-alignment / 2f + 0.5f) * 4f + 1.2f;
+		Vector3 bossToInitial = this.m_initialPosition - boss.Position;
+		Vector3 destinationToInitial = this.m_initialPosition - this.m_destination;
+		if (bossToInitial.magnitude > destinationToInitial.magnitude)
 		{
 			this.m_destination = boss.Position;
 		}
@@ -227,11 +226,11 @@ public class LegsBossBall : BossLegsMonoBehavior
 		if (this.m_moveState == 1 && this.m_timer > 2f)
 		{
 			this.m_angularSpeed = 3f;
-			float num = Mathf.Atan2(directionToEnd.z, directionToEnd.x);
-			if (Mathf.Abs(GenericTool.GetDistanceAngle(num, this.m_currentAngle)) < 0.15f)
+			float angleToEnd = Mathf.Atan2(directionToEnd.z, directionToEnd.x);
+			if (Mathf.Abs(GenericTool.GetDistanceAngle(angleToEnd, this.m_currentAngle)) < 0.15f)
 			{
-				this.m_currentAngle = num;
-				this.m_tempDirection = new Vector3(Mathf.Cos(num), 0f, Mathf.Sin(num));
+				this.m_currentAngle = angleToEnd;
+				this.m_tempDirection = new Vector3(Mathf.Cos(angleToEnd), 0f, Mathf.Sin(angleToEnd));
 			}
 		}
 	}

@@ -64,9 +64,9 @@ public class LegsJumpers : BossLegsMonoBehavior
 			AudioController.Play("Fol_Boss_Jumper_Jump");
 			if (Vector3.Distance(boss.Position, destination) < 20f)
 			{
-				float f = UnityEngine.Random.Range(0f, 6.28318548f);
-				float num = (float)UnityEngine.Random.Range(15, 25);
-				destination = boss.Position + new Vector3(Mathf.Cos(f) * num, 0f, Mathf.Sin(f) * num);
+				float randomAngle = UnityEngine.Random.Range(0f, 6.28318548f);
+				float randomDistance = (float)UnityEngine.Random.Range(15, 25);
+				destination = boss.Position + new Vector3(Mathf.Cos(randomAngle) * randomDistance, 0f, Mathf.Sin(randomAngle) * randomDistance);
 			}
 			this.m_destination = destination;
 			this.m_lastDestination = this.m_destination;
@@ -76,10 +76,10 @@ public class LegsJumpers : BossLegsMonoBehavior
 			this.m_rotation = boss.GameObject.transform.rotation;
 			this.m_initialScale = boss.GameObject.transform.localScale;
 			float duration = 0.6f;
-			TweenRotation tweenRotation = TweenRotation.Begin(this.LegsFront, duration, Quaternion.Euler(50f, 0f, 0f));
-			TweenRotation tweenRotation2 = TweenRotation.Begin(this.LegsBack, duration, Quaternion.Euler(-45f, 0f, 0f));
-			tweenRotation.animationCurve = this.GetEaseCurve();
-			tweenRotation2.animationCurve = this.GetEaseCurve();
+			TweenRotation legsFrontTween = TweenRotation.Begin(this.LegsFront, duration, Quaternion.Euler(50f, 0f, 0f));
+			TweenRotation legsBackTween = TweenRotation.Begin(this.LegsBack, duration, Quaternion.Euler(-45f, 0f, 0f));
+			legsFrontTween.animationCurve = this.GetEaseCurve();
+			legsBackTween.animationCurve = this.GetEaseCurve();
 			TweenRotation.Begin(boss.GameObject, 0.3f, Quaternion.Euler(boss.GameObject.transform.eulerAngles.x, boss.GameObject.transform.eulerAngles.y, boss.GameObject.transform.eulerAngles.z - 5f));
 			if (!this.m_initialPosition.HasValue)
 			{
@@ -88,25 +88,25 @@ public class LegsJumpers : BossLegsMonoBehavior
 			TweenPosition tweenPosition = TweenPosition.Begin(boss.BossMonoBehavior.Legs.gameObject, duration, new Vector3(boss.BossMonoBehavior.Legs.transform.localPosition.x, boss.BossMonoBehavior.Legs.transform.localPosition.y - 1.7f, boss.BossMonoBehavior.Legs.gameObject.transform.localPosition.z));
 			tweenPosition.animationCurve = this.GetEaseCurve();
 			this.m_state = LegsJumpers.TeleportState.PrepareJump;
-			Vector3 vector = this.m_destination - boss.Position;
-			vector.y = 0f;
-			float magnitude = vector.magnitude;
+			Vector3 toDestination = this.m_destination - boss.Position;
+			toDestination.y = 0f;
+			float jumpDistance = toDestination.magnitude;
 			this.m_currentSpeed = this.Speed;
-			this.m_timeToJump = magnitude / this.m_currentSpeed;
+			this.m_timeToJump = jumpDistance / this.m_currentSpeed;
 			if (this.m_timeToJump < 0.25f)
 			{
 				this.m_currentSpeed = this.Speed / 3f;
-				this.m_timeToJump = magnitude / this.m_currentSpeed;
+				this.m_timeToJump = jumpDistance / this.m_currentSpeed;
 			}
 			else if (this.m_timeToJump < 0.5f)
 			{
 				this.m_currentSpeed = this.Speed / 2f;
-				this.m_timeToJump = magnitude / this.m_currentSpeed;
+				this.m_timeToJump = jumpDistance / this.m_currentSpeed;
 			}
 			if (this.m_timeToJump < 0.1f)
 			{
 				this.m_timeToJump = 0.1f;
-				this.m_currentSpeed = this.m_timeToJump * magnitude;
+				this.m_currentSpeed = this.m_timeToJump * jumpDistance;
 			}
 		}
 		this.m_timerTeleporting += Time.deltaTime;
@@ -134,57 +134,56 @@ public class LegsJumpers : BossLegsMonoBehavior
 		this.m_boss = boss;
 		if (waypoints != null && waypoints.Length > 0)
 		{
-			float num = Mathf.Max(0.2f, 1f - Mathf.Sin(this.m_timerJumping / this.m_timeToJump * 3.14159274f));
-			this.m_shadowMaterial.SetColor("_Color", new Color(1f, 1f, 1f, num));
+			float shadowAlpha = Mathf.Max(0.2f, 1f - Mathf.Sin(this.m_timerJumping / this.m_timeToJump * 3.14159274f));
+			this.m_shadowMaterial.SetColor("_Color", new Color(1f, 1f, 1f, shadowAlpha));
 			if (this.m_state == LegsJumpers.TeleportState.Jumping && this.m_timerJumping >= this.m_timeToJump - 0.2f)
 			{
 				this.m_state = LegsJumpers.TeleportState.EndingJump;
 				Vector3 eulerAngles = this.m_rotation.eulerAngles;
 				TweenRotation.Begin(boss.GameObject, 0.1f, Quaternion.Euler(eulerAngles.x - 5f, eulerAngles.y, eulerAngles.z - 5f));
 				this.m_scale = TweenScale.Begin(boss.GameObject, 0.1f, new Vector3(boss.GameObject.transform.localScale.x * 5.5f / 6f, boss.GameObject.transform.localScale.y * 6f / 5f, boss.GameObject.transform.localScale.z * 5.5f / 6f));
-				TweenRotation tweenRotation = TweenRotation.Begin(this.LegsFront, 0.2f, Quaternion.Euler(50f, 0f, 0f));
-				TweenRotation tweenRotation2 = TweenRotation.Begin(this.LegsBack, 0.2f, Quaternion.Euler(-45f, 0f, 0f));
-				tweenRotation.animationCurve = this.GetEaseCurve();
-				tweenRotation2.animationCurve = this.GetEaseCurve();
+				TweenRotation legsFrontTween = TweenRotation.Begin(this.LegsFront, 0.2f, Quaternion.Euler(50f, 0f, 0f));
+				TweenRotation legsBackTween = TweenRotation.Begin(this.LegsBack, 0.2f, Quaternion.Euler(-45f, 0f, 0f));
+				legsFrontTween.animationCurve = this.GetEaseCurve();
+				legsBackTween.animationCurve = this.GetEaseCurve();
 			}
-			Vector3 vector = this.m_destination;
-			Vector3 vector2 = vector - boss.Position;
-			vector2.y = 0f;
-			float magnitude = vector2.magnitude;
-			vector2.Normalize();
-			if (this.m_currentSpeed * Time.deltaTime < magnitude)
+			Vector3 destination = this.m_destination;
+			Vector3 toDestination = destination - boss.Position;
+			toDestination.y = 0f;
+			float remainingDistance = toDestination.magnitude;
+			toDestination.Normalize();
+			if (this.m_currentSpeed * Time.deltaTime < remainingDistance)
 			{
-				boss.Position += this.m_currentSpeed * vector2 * Time.deltaTime;
+				boss.Position += this.m_currentSpeed * toDestination * Time.deltaTime;
 			}
 			else
 			{
-				boss.Position = new Vector3(vector.x, 0f, vector.z);
+				boss.Position = new Vector3(destination.x, 0f, destination.z);
 				this.m_state = LegsJumpers.TeleportState.None;
 				waypoints = null;
 				boss.Focusable = true;
 				this.ShowSmoke(boss.GameObject.transform);
 				TweenRotation.Begin(boss.GameObject, 0.1f, this.m_rotation);
 				BehaviorTree behaviorTree = new BehaviorTree(null, 0.016f);
-				CameraShake child = new CameraShake(0.3f, 2f);
-				behaviorTree.AddChild(child);
+				behaviorTree.AddChild(new CameraShake(0.3f, 2f));
 				AIManager.Instance.AddBehaviorTree(behaviorTree);
 				if (this.m_scale != null)
 				{
 					this.m_scale.enabled = false;
 				}
 				boss.GameObject.transform.localScale = this.m_initialScale;
-				TweenRotation tweenRotation3 = TweenRotation.Begin(this.LegsFront, 0.2f, Quaternion.Euler(0f, 0f, 0f));
-				TweenRotation tweenRotation4 = TweenRotation.Begin(this.LegsBack, 0.2f, Quaternion.Euler(0f, 0f, 0f));
-				tweenRotation3.animationCurve = this.GetEaseCurve();
-				tweenRotation4.animationCurve = this.GetEaseCurve();
+				TweenRotation legsFrontTween = TweenRotation.Begin(this.LegsFront, 0.2f, Quaternion.Euler(0f, 0f, 0f));
+				TweenRotation legsBackTween = TweenRotation.Begin(this.LegsBack, 0.2f, Quaternion.Euler(0f, 0f, 0f));
+				legsFrontTween.animationCurve = this.GetEaseCurve();
+				legsBackTween.animationCurve = this.GetEaseCurve();
 				boss.BossMonoBehavior.Legs.transform.localPosition = this.m_initialPosition.Value;
 				boss.SetAnimation(BossGeneric.AnimationState.None);
 				AudioController.Play("Fol_Boss_Jumper_Land");
 				return true;
 			}
-			float num2 = Mathf.Abs(Mathf.Sin(this.m_timerJumping * 3.14159274f / this.m_timeToJump) * 20f);
+			float jumpHeight = Mathf.Abs(Mathf.Sin(this.m_timerJumping * 3.14159274f / this.m_timeToJump) * 20f);
 			this.m_timerJumping += Time.deltaTime;
-			boss.Position = new Vector3(boss.Position.x, num2, boss.Position.z);
+			boss.Position = new Vector3(boss.Position.x, jumpHeight, boss.Position.z);
 			this.Visual.transform.localEulerAngles = new Vector3(this.Visual.transform.localEulerAngles.x, this.Visual.transform.localEulerAngles.y + Time.deltaTime * 360f, this.Visual.transform.localEulerAngles.z);
 		}
 		return true;
@@ -197,12 +196,12 @@ public class LegsJumpers : BossLegsMonoBehavior
 
 	private void ShowSmoke(Transform parent)
 	{
-		GameObject gameObject = GameObjectExtension.Instantiate("Feedbacks/TurretHitGround", Vector3.zero, Quaternion.identity);
-		gameObject.transform.parent = parent;
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.transform.localScale = Vector3.one * 6f;
-		TweenScale.Begin(gameObject, 0f, Vector3.zero);
-		TweenScale tweenScale = TweenScale.Begin(gameObject, 2f, Vector3.one * 6f);
+		GameObject smoke = GameObjectExtension.Instantiate("Feedbacks/TurretHitGround", Vector3.zero, Quaternion.identity);
+		smoke.transform.parent = parent;
+		smoke.transform.localPosition = Vector3.zero;
+		smoke.transform.localScale = Vector3.one * 6f;
+		TweenScale.Begin(smoke, 0f, Vector3.zero);
+		TweenScale tweenScale = TweenScale.Begin(smoke, 2f, Vector3.one * 6f);
 		tweenScale.animationCurve.RemoveKey(0);
 		tweenScale.animationCurve.RemoveKey(0);
 		tweenScale.animationCurve.AddKey(0f, 0f);

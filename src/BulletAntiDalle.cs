@@ -35,8 +35,8 @@ public class BulletAntiDalle : MonoBehaviour
 		this.m_timerSmoke -= Time.deltaTime;
 		if (this.m_timerSmoke < 0f) {
 			this.m_timerSmoke = UnityEngine.Random.Range (0.01f, 0.03f);
-			GameObject gameObject = GameObjectExtension.Instantiate ("Mercenaries/AntiTankSmoke", this.m_visual.transform.position, Quaternion.Euler (0f, 0f, 0f));
-			gameObject.transform.localScale = Vector3.one * UnityEngine.Random.Range (0.8f, 1.3f);
+			GameObject smoke = GameObjectExtension.Instantiate ("Mercenaries/AntiTankSmoke", this.m_visual.transform.position, Quaternion.Euler (0f, 0f, 0f));
+			smoke.transform.localScale = Vector3.one * UnityEngine.Random.Range (0.8f, 1.3f);
 		}
 
 		SetRotation ();
@@ -49,10 +49,10 @@ public class BulletAntiDalle : MonoBehaviour
 		if (m_speed > 33.0f) {
 			m_speed = 33.0f;
 		}
-		Vector3 vector = new Vector3 (Mathf.Cos (this.m_angle), 0f, Mathf.Sin (this.m_angle));
+		Vector3 heading = new Vector3 (Mathf.Cos (this.m_angle), 0f, Mathf.Sin (this.m_angle));
 
 		if (!m_diving) {
-			m_position += Time.deltaTime * this.m_speed * vector;
+			m_position += Time.deltaTime * this.m_speed * heading;
 			m_visual.transform.localPosition = new Vector3 (this.m_visual.transform.localPosition.x, Mathf.Sin (this.m_offsetPositionTimer * 2.0f) + 2f, this.m_visual.transform.localPosition.z);
 		} else {
 			m_position = new Vector3 (m_position.x, Mathf.Clamp01 (m_position.y - Time.deltaTime * this.m_speed / 2.0f), m_position.z);
@@ -63,22 +63,22 @@ public class BulletAntiDalle : MonoBehaviour
 		} else {
 			m_offsetPositionTimer += Time.deltaTime * 1.5f * Mathf.PI;
 
-			Vector3 vector2 = this.Target.transform.position - (base.transform.position - this.m_lastCrossDistance);
-			Vector3 vector2b = new Vector3 (vector2.x, 0f, vector2.z);
-			float num = vector2.magnitude;
-			float num2 = vector2b.magnitude;
+			Vector3 toTarget = this.Target.transform.position - (base.transform.position - this.m_lastCrossDistance);
+			Vector3 flatToTarget = new Vector3 (toTarget.x, 0f, toTarget.z);
+			float distanceToTarget = toTarget.magnitude;
+			float flatDistanceToTarget = flatToTarget.magnitude;
 			base.transform.position = m_position;
 
-			if (num2 < 1.0f) {
+			if (flatDistanceToTarget < 1.0f) {
 				m_diving = true;
 			}
 
 			if (m_position.y <= 0f) {
 				Explode ();
 			} else {
-				vector2.Normalize ();
-				float num3 = Mathf.Atan2 (vector2.z, vector2.x);
-				float distanceAngle = GenericTool.GetDistanceAngle (num3, this.m_angle);
+				toTarget.Normalize ();
+				float targetAngle = Mathf.Atan2 (toTarget.z, toTarget.x);
+				float distanceAngle = GenericTool.GetDistanceAngle (targetAngle, this.m_angle);
 				if (m_diving) {
 					this.m_angle = 180.0f;
 				} else if (Math.Abs (distanceAngle) > 0.1f) {
@@ -98,10 +98,10 @@ public class BulletAntiDalle : MonoBehaviour
 		AudioController.Play ("Fight_Merc_UFO-Z_ImpactDalle");
 		Target.Rivet ();
 		Vector3 pos = new Vector3 (base.transform.position.x, 2.3f, base.transform.position.z);
-		GameObject gameObject = GameObjectExtension.Instantiate ("Feedbacks/Explosion", pos, Quaternion.Euler (30f, 45f, 0f));
-		gameObject.transform.localScale *= 2.0f;
-		gameObject.transform.FindChild ("SpriteObject").localRotation = Quaternion.Euler (0f, 0f, (float)UnityEngine.Random.Range (0, 360));
-		gameObject.transform.FindChild ("SpriteObject").localScale = Vector3.one * UnityEngine.Random.Range (0.6f, 1f);
+		GameObject explosion = GameObjectExtension.Instantiate ("Feedbacks/Explosion", pos, Quaternion.Euler (30f, 45f, 0f));
+		explosion.transform.localScale *= 2.0f;
+		explosion.transform.FindChild ("SpriteObject").localRotation = Quaternion.Euler (0f, 0f, (float)UnityEngine.Random.Range (0, 360));
+		explosion.transform.FindChild ("SpriteObject").localScale = Vector3.one * UnityEngine.Random.Range (0.6f, 1f);
 		UnityEngine.Object.Destroy (base.gameObject);
 	}
 }

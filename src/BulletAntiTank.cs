@@ -35,8 +35,8 @@ public class BulletAntiTank : MonoBehaviour
 		this.m_timerSmoke -= Time.deltaTime;
 		if (this.m_timerSmoke < 0f) {
 			this.m_timerSmoke = UnityEngine.Random.Range (0.03f, 0.06f);
-			GameObject gameObject = GameObjectExtension.Instantiate ("Mercenaries/AntiTankSmoke", this.m_visual.transform.position, Quaternion.Euler (0f, 0f, 0f));
-			gameObject.transform.localScale = Vector3.one * UnityEngine.Random.Range (0.8f, 1.3f);
+			GameObject smoke = GameObjectExtension.Instantiate ("Mercenaries/AntiTankSmoke", this.m_visual.transform.position, Quaternion.Euler (0f, 0f, 0f));
+			smoke.transform.localScale = Vector3.one * UnityEngine.Random.Range (0.8f, 1.3f);
 		}
 
 		SetRotation ();
@@ -49,9 +49,9 @@ public class BulletAntiTank : MonoBehaviour
 		if (m_speed > 55.0f) {
 			m_speed = 55.0f;
 		}
-		Vector3 vector = new Vector3 (Mathf.Cos (this.m_angle), 0f, Mathf.Sin (this.m_angle));
+		Vector3 heading = new Vector3 (Mathf.Cos (this.m_angle), 0f, Mathf.Sin (this.m_angle));
 
-		m_position += Time.deltaTime * this.m_speed * vector;
+		m_position += Time.deltaTime * this.m_speed * heading;
 		m_visual.transform.localPosition = new Vector3 (this.m_visual.transform.localPosition.x, Mathf.Sin (this.m_offsetPositionTimer * 2.0f) + 2f, this.m_visual.transform.localPosition.z);
 
 		if (this.m_noForceTimer > 0f) {
@@ -64,16 +64,16 @@ public class BulletAntiTank : MonoBehaviour
 				return;
 			}
 
-			Vector3 vector2 = Target.Position - (base.transform.position - this.m_lastCrossDistance);
-			float num = vector2.magnitude;
+			Vector3 toTarget = Target.Position - (base.transform.position - this.m_lastCrossDistance);
+			float distanceToTarget = toTarget.magnitude;
 			base.transform.position = m_position;
 
-			if (num < Target.CylinderSize) {
+			if (distanceToTarget < Target.CylinderSize) {
 				Explode ();
 			} else {
-				vector2.Normalize ();
-				float num3 = Mathf.Atan2 (vector2.z, vector2.x);
-				float distanceAngle = GenericTool.GetDistanceAngle (num3, this.m_angle);
+				toTarget.Normalize ();
+				float targetAngle = Mathf.Atan2 (toTarget.z, toTarget.x);
+				float distanceAngle = GenericTool.GetDistanceAngle (targetAngle, this.m_angle);
 				if (Math.Abs (distanceAngle) > 0.1f) {
 					this.m_angle += (float)Math.PI * Time.deltaTime * Mathf.Sign (distanceAngle) * 1.5f * this.m_angleSpeed;
 				}
@@ -103,10 +103,10 @@ public class BulletAntiTank : MonoBehaviour
 			tweenScale.style = UITweener.Style.PingPongOnce;
 		}
 		Vector3 pos = new Vector3 (base.transform.position.x, 4.3f, base.transform.position.z);
-		GameObject gameObject = GameObjectExtension.Instantiate ("Feedbacks/Explosion", pos, Quaternion.Euler (30f, 45f, 0f));
-		gameObject.transform.localScale *= 2.0f;
-		gameObject.transform.FindChild ("SpriteObject").localRotation = Quaternion.Euler (0f, 0f, (float)UnityEngine.Random.Range (0, 360));
-		gameObject.transform.FindChild ("SpriteObject").localScale = Vector3.one * UnityEngine.Random.Range (0.6f, 1f);
+		GameObject explosion = GameObjectExtension.Instantiate ("Feedbacks/Explosion", pos, Quaternion.Euler (30f, 45f, 0f));
+		explosion.transform.localScale *= 2.0f;
+		explosion.transform.FindChild ("SpriteObject").localRotation = Quaternion.Euler (0f, 0f, (float)UnityEngine.Random.Range (0, 360));
+		explosion.transform.FindChild ("SpriteObject").localScale = Vector3.one * UnityEngine.Random.Range (0.6f, 1f);
 		UnityEngine.Object.Destroy (base.gameObject);
 	}
 }

@@ -35,8 +35,8 @@ public class BulletAntiTurret : MonoBehaviour
 		this.m_timerSmoke -= Time.deltaTime;
 		if (this.m_timerSmoke < 0f) {
 			this.m_timerSmoke = UnityEngine.Random.Range (0.01f, 0.03f);
-			GameObject gameObject = GameObjectExtension.Instantiate ("Mercenaries/AntiTankSmoke", this.m_visual.transform.position, Quaternion.Euler (0f, 0f, 0f));
-			gameObject.transform.localScale = Vector3.one * UnityEngine.Random.Range (0.8f, 1.3f);
+			GameObject smoke = GameObjectExtension.Instantiate ("Mercenaries/AntiTankSmoke", this.m_visual.transform.position, Quaternion.Euler (0f, 0f, 0f));
+			smoke.transform.localScale = Vector3.one * UnityEngine.Random.Range (0.8f, 1.3f);
 		}
 
 		SetRotation ();
@@ -49,9 +49,9 @@ public class BulletAntiTurret : MonoBehaviour
 		if (m_speed > 55.0f) {
 			m_speed = 55.0f;
 		}
-		Vector3 vector = new Vector3 (Mathf.Cos (this.m_angle), 0f, Mathf.Sin (this.m_angle));
+		Vector3 heading = new Vector3 (Mathf.Cos (this.m_angle), 0f, Mathf.Sin (this.m_angle));
 
-		m_position += Time.deltaTime * this.m_speed * vector;
+		m_position += Time.deltaTime * this.m_speed * heading;
 		m_visual.transform.localPosition = new Vector3 (this.m_visual.transform.localPosition.x, Mathf.Sin (this.m_offsetPositionTimer * 2.0f) + 2f, this.m_visual.transform.localPosition.z);
 
 		if (this.m_noForceTimer > 0f) {
@@ -64,17 +64,17 @@ public class BulletAntiTurret : MonoBehaviour
 				return;
 			}
 
-			GameObject go = (Target as Turret).MTurret.Cork;
-			Vector3 vector2 = go.transform.position - (base.transform.position - this.m_lastCrossDistance);
-			float numTurret = GenericTool.GetDistanceWithoutY (go.transform.position, base.transform.position - this.m_lastCrossDistance);
+			GameObject cork = (Target as Turret).MTurret.Cork;
+			Vector3 toCork = cork.transform.position - (base.transform.position - this.m_lastCrossDistance);
+			float distanceToCork = GenericTool.GetDistanceWithoutY (cork.transform.position, base.transform.position - this.m_lastCrossDistance);
 			base.transform.position = m_position;
 
-			if (numTurret < Target.CylinderSize/2.0f) {
+			if (distanceToCork < Target.CylinderSize/2.0f) {
 				Explode ();
 			} else {
-				vector2.Normalize ();
-				float num3 = Mathf.Atan2 (vector2.z, vector2.x);
-				float distanceAngle = GenericTool.GetDistanceAngle (num3, this.m_angle);
+				toCork.Normalize ();
+				float corkAngle = Mathf.Atan2 (toCork.z, toCork.x);
+				float distanceAngle = GenericTool.GetDistanceAngle (corkAngle, this.m_angle);
 				if (Math.Abs (distanceAngle) > 0.1f) {
 					this.m_angle += (float)Math.PI * Time.deltaTime * Mathf.Sign (distanceAngle) * 1.5f * this.m_angleSpeed;
 				}
@@ -91,8 +91,7 @@ public class BulletAntiTurret : MonoBehaviour
 	{
 		AudioController.Play ("Fight_Merc_CrocTourelles_Impact");
 		if (Target != null) {
-			Turret t = Target as Turret;
-			t.OnCorkEnabled (this.CorkCooldown);
+			(Target as Turret).OnCorkEnabled (this.CorkCooldown);
 
 			if (!s_initialScales.ContainsKey (Target)) {
 				s_initialScales [Target] = Target.GameObject.transform.localScale;
@@ -105,10 +104,10 @@ public class BulletAntiTurret : MonoBehaviour
 			tweenScale.style = UITweener.Style.PingPongOnce;
 		}
 		Vector3 pos = new Vector3 (base.transform.position.x, 4.3f, base.transform.position.z);
-		GameObject gameObject = GameObjectExtension.Instantiate ("Feedbacks/Explosion", pos, Quaternion.Euler (30f, 45f, 0f));
-		gameObject.transform.localScale *= 2.0f;
-		gameObject.transform.FindChild ("SpriteObject").localRotation = Quaternion.Euler (0f, 0f, (float)UnityEngine.Random.Range (0, 360));
-		gameObject.transform.FindChild ("SpriteObject").localScale = Vector3.one * UnityEngine.Random.Range (0.6f, 1f);
+		GameObject explosion = GameObjectExtension.Instantiate ("Feedbacks/Explosion", pos, Quaternion.Euler (30f, 45f, 0f));
+		explosion.transform.localScale *= 2.0f;
+		explosion.transform.FindChild ("SpriteObject").localRotation = Quaternion.Euler (0f, 0f, (float)UnityEngine.Random.Range (0, 360));
+		explosion.transform.FindChild ("SpriteObject").localScale = Vector3.one * UnityEngine.Random.Range (0.6f, 1f);
 		UnityEngine.Object.Destroy (base.gameObject);
 	}
 }

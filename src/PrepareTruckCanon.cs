@@ -55,23 +55,19 @@ public class PrepareTruckCanon : BehaviorNode, IOutableBehavior
         {
             for (int j = 0; j < ShooterCount * ShooterCount; j++)
             {
-                var obj = unit.ReferencePositions[Prefix + "Left_00" + (j + 1).ToString()];
-
-                AddOutObject(obj);
+                AddOutObject(unit.ReferencePositions[Prefix + "Left_00" + (j + 1).ToString()]);
             }
 
             for (int j = 0; j < ShooterCount * ShooterCount; j++)
             {
-                var obj = unit.ReferencePositions[Prefix + "Right_00" + (j + 1).ToString()];
-                AddOutObject(obj);
+                AddOutObject(unit.ReferencePositions[Prefix + "Right_00" + (j + 1).ToString()]);
             }
         }
         else
         {
             for (int j = 0; j < ShooterCount * ShooterCount; j++)
             {
-                var obj = unit.ReferencePositions[Prefix + wantedShooterList + (j + 1).ToString()];
-                AddOutObject(obj);
+                AddOutObject(unit.ReferencePositions[Prefix + wantedShooterList + (j + 1).ToString()]);
             }
         }
         return NodeState.Success;
@@ -83,12 +79,11 @@ public class PrepareTruckCanon : BehaviorNode, IOutableBehavior
 
         Vector3 forward = genericUnit.GameObject.transform.forward;
 
-        Vector3 p_normalized = target - squad.CenterOfMass;
+        Vector3 toTarget = target - squad.CenterOfMass;
 
-        float angle = GenericTool.AngleSigned(p_normalized, forward, Vector3.up);
-        int orientation = (int)Mathf.Sign(angle);
+        float angle = GenericTool.AngleSigned(toTarget, forward, Vector3.up);
 
-        return orientation;
+        return (int)Mathf.Sign(angle);
     }
     #region IOutputableBehavior
     /// <summary>

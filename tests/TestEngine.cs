@@ -9,8 +9,8 @@ using Xunit;
 [CollectionDefinition("Engine", DisableParallelization = true)]
 public class EngineCollection { }
 
-// Each test starts from an empty engine with every host builder registered, its own data folder and one random seed,
-// so that a test plays the same each run.
+// Each test starts from an empty engine with every host builder registered, its own data folder, one random seed and
+// scenes that wake as they load (as before the title screen's preload), so that a test plays the same each run.
 public static class TestEngine
 {
 	public static void Fresh()
@@ -18,6 +18,7 @@ public static class TestEngine
 		Engine.Reset();
 		StandIns.Reset();
 		UnityEngine.Random.seed = 1;
+		SceneManager.ForcedAwake = true;
 		Application.persistentDataPath = Directory.CreateTempSubdirectory("tw").FullName;
 		TactileWarsHost.Program.RegisterAll();
 	}

@@ -99,15 +99,15 @@ public class VunglePlayVideo : MonoBehaviour
 		ShopRoot.StartCoroutine(PlayFeedback(HardCurrencyLabel, "Strong", gain, GameTools.Player.HardCurrency));
 	}
 
-	private IEnumerator PlayFeedback(UILabel label, string moneyType, int lossCount, int finalCount)
+	private IEnumerator PlayFeedback(UILabel label, string moneyType, int gainCount, int finalCount)
 	{
 		yield return new WaitForSeconds(0.5f);
 		yield return new WaitForEndOfFrame();
-		if (lossCount > 0)
+		if (gainCount > 0)
 		{
 			int times = 10;
 			float delay = 1f / times;
-			int additionnalCount = lossCount / times;
+			int additionnalCount = gainCount / times;
 			Transform light = label.transform.parent.Find(moneyType + "Light");
 			light.gameObject.SetActive(true);
 			TweenScale scale = light.GetComponent<TweenScale>();
@@ -119,7 +119,7 @@ public class VunglePlayVideo : MonoBehaviour
 			{
 				AudioController.Play("Gui_Shop_Account_Prisms_Lp");
 			}
-			for (int i = finalCount - lossCount + 1; i < finalCount + 1; i++)
+			for (int i = finalCount - gainCount + 1; i < finalCount + 1; i++)
 			{
 				scale.enabled = true;
 				scale.Reset();

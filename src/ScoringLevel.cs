@@ -887,11 +887,9 @@ public class ScoringLevel : MonoBehaviour
         if (!win && m_lastStoreData != null)
         {
             NetworkWrapper.Instance.StoreGame(m_lastStoreData, StoreGameHandler);
-
-            DailyQuestSingleton.Instance.PushDailyQuest("M2014", (int)m_xp);
         }
 
-        if (win && m_lastStoreData != null)
+        if (m_lastStoreData != null)
         {
             DailyQuestSingleton.Instance.PushDailyQuest("M2014", (int)m_xp);
         }

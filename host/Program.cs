@@ -700,8 +700,9 @@ namespace TactileWarsHost
 			Debug.Log("[play] retried with mercenary " + MercenariesManager.MercenarySelected + ", prisms left " + GameTools.Player.HardCurrency);
 		}
 
-		// Prisms spent: "not enough prisms" for the retry (already shown when the booster's cards left too few for the retry), refused (no mercenary is recommended now: the one bought for the
-		// first retry is the player's); no key for the chest, one bought, which leads to the shop's prisms page.
+		// Prisms spent: "not enough prisms" for the retry (already shown when the booster's cards left too few for the retry),
+		// refused (no mercenary is recommended now: the one bought for the first retry is the player's); no key for the chest,
+		// one bought, which leads to the shop's prisms page.
 		static IEnumerator ShortOfPrisms()
 		{
 			if (OfflineVersion.IsOffline)

@@ -42,7 +42,7 @@ public class PrepareMoveToDestination : BehaviorNode {
         }
         else
         {
-            if (m_helicopter != null && m_helicopter.SpecialActionDone)
+            if (m_helicopter == null || m_helicopter.SpecialActionDone)
             {
                 // Shoot is done.
                 return NodeState.Success;

@@ -18,7 +18,7 @@ public class SquadSpecialAction : BehaviorNode, IInableBehavior
 			return Initialize();
 		}
 
-		if (m_helicopter != null && m_helicopter.SpecialActionDone)
+		if (m_helicopter == null || m_helicopter.SpecialActionDone)
 		{
 			return NodeState.Success;
 		}

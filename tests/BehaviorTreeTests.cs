@@ -142,6 +142,19 @@ public class BehaviorTreeTests
 		Assert.True(tree.Done);
 	}
 
+	// A blocking special action is done once its unit has shot: the squad's tree goes on.
+	[Fact]
+	public void BlockingSpecialActionsLetTheTreeGoOn()
+	{
+		TestEngine.Fresh();
+		string blocking = "<IsBlockingAction>true</IsBlockingAction>";
+		Script(new GameObject("Script"), Parse(Seq(Node("SquadSpecialAction", blocking), Node("PrepareMoveToDestination", blocking),
+			SetVar("done")))).Execute(new Squad(100, 1, true));
+
+		Engine.Run(10);
+		Assert.Equal(1f, Var("done"));
+	}
+
 	// A battle scene the host builds, initialized and in the given state, with or without its level script.
 	static Squad StartLevel(string scene = "Level_Easy_0", bool levelScript = true, ClassicGameplay.GameState state = ClassicGameplay.GameState.Playing)
 	{
